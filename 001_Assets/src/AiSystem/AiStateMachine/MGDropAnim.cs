@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace AssemblyCSharp
+{
+    public class MGDropAnim
+    {
+        public float LifeTime;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace AssemblyCSharp
+{
+    class UISelectChannel : UILogicBase
+    {
+        public UISelectChannel()
+        {
+        }  
+    }
+}

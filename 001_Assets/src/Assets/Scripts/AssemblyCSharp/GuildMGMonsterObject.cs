@@ -1,0 +1,13 @@
+namespace AssemblyCSharp
+{
+	public class GuildMGMonsterObject : MonsterObject
+	{
+		public GuildMGMonsterObject()
+		{
+		}
+
+		protected override void OnChangeAlphaFinished()
+		{
+		}
+	}
+}

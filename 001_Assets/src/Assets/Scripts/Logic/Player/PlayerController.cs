@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace AssemblyCSharp
+{
+  public class PlayerController
+  {
+    public PlayerController()
+    {
+    }
+
+    public void OnAbleBehaveStateChange()
+    {
+    }
+  }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using GameClientProxy;
+
+namespace AssemblyCSharp
+{
+    public class UIJiangLiLibao : UIJiangLiPageBase
+    {
+        public UIJiangLiLibao()
+        {
+
+        }
+
+        public override void Init(GameObject panelParent, GameObject panel)
+        {
+            base.Init(panelParent, panel);
+        }
+
+		public override void OnParentClose()
+		{
+		}
+    }
+}

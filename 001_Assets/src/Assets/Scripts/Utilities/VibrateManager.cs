@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace AssemblyCSharp
+{
+	public class VibrateManager {
+		
+		public VibrateManager () {
+		}	
+		
+		public static void Vibrate()
+		{
+			if(Singleton<GameSetting>.Instance.Vibrate)
+			{
+				iPhoneUtils.Vibrate();
+			}
+		}
+	}
+}

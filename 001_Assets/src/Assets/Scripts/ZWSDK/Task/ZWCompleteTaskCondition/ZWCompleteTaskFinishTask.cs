@@ -1,0 +1,97 @@
+using System;
+
+namespace AssemblyCSharp
+{
+    public class ZWCompleteTaskFinishTask : CompleteTaskCondition
+    {
+        uint m_uMaxCount;
+        uint m_uCurCount;
+
+
+        public ZWCompleteTaskFinishTask(uint completeTaskType)
+        {
+            this.m_taskCompleteConditionType = completeTaskType;
+        }
+
+        public uint CurCount
+        {
+            get { return m_uCurCount; }
+            set { m_uCurCount = value; }
+        }
+
+        public uint MaxCount
+        {
+            get { return m_uMaxCount; }
+        }
+
+
+        public override bool IsConditionComplete(ref int errorCode)
+        {
+            return m_uCurCount >= m_uMaxCount;
+        }
+
+
+        public override void SetAttribute(string attributeName, string attributeValue)
+        {
+            base.SetAttribute(attributeName, attributeValue);
+
+            if ("CompleteTaskCount" == attributeName)
+            {
+                m_uMaxCount = UInt32.Parse(attributeValue);
+            }
+        }
+
+        public override void DeSerialize(MemoryArchive memoryArchive)
+        {
+            this.m_uCurCount = memoryArchive.GetUInt();
+        }
+
+
+        public override CompleteTaskCondition CreateObject()
+        {
+            return new ZWCompleteTaskFinishTask(this.m_taskCompleteConditionType);
+        }
+
+
+        public override CompleteTaskCondition Clone()
+        {
+            ZWCompleteTaskFinishTask compleTaskCondition = Singleton<CompleteTaskConditionFactory>.Instance.GetCompleteTaskConditionByCompleteTaskConditionType(this.m_taskCompleteConditionType).CreateObject() as ZWCompleteTaskFinishTask;
+
+            compleTaskCondition.CompleteConditionBrief = CompleteConditionBrief;
+            // ZWCompleteTaskFinishTask特殊属性
+            compleTaskCondition.m_uMaxCount = this.m_uMaxCount;
+            compleTaskCondition.m_uCurCount = this.m_uCurCount;
+
+            return compleTaskCondition;
+        }
+
+
+        public override bool OnLogicEvent(LogicEvent logicEvent)
+        {
+            if (logicEvent.Type == LogicEventType.FinishTaskCount)
+            {
+                int finishCount = GameClient.Instance.SelfPlayer.Data.TaskSystem.TaskSet.CompletedTaskList.Count;
+                if (finishCount >= m_uMaxCount)
+                {
+                    m_uCurCount = MaxCount;
+                   
+                }
+                return true;
+            }
+            return false;
+        }
+
+
+        public override UInt32 GetCompleteConditionCurrentValue()
+        {
+            return CurCount;
+        }
+
+        
+        public override UInt32 GetCompleteConditionTargetValue()
+        {
+            return MaxCount;
+        }
+    }
+
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace AssemblyCSharp
+{
+	public class ScenarioTimeLineValue
+	{
+		public Dictionary<ScenarioTimeNode, List<ScenarioLineDirective>> m_kScenarioLineDirectiveTable = new Dictionary<ScenarioTimeNode, List<ScenarioLineDirective>>();
+
+		public ScenarioTimeLineValue()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace AssemblyCSharp
+{
+	internal class UIEquipmentStore : UILogicBase
+	{
+		 public static string assetUrl = @"UI/UIEquipmentStore.zwres";
+	}
+}

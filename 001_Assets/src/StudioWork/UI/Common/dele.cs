@@ -1,0 +1,10 @@
+namespace AssemblyCSharp
+{
+    class dele:EventDelegate
+    {
+        public int nArg = 100;
+        public dele(EventDelegate.Callback call) : base(call)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.TorteVia.ZW.GameLogic.State.ZWClientState
+{
+    class SceneLoadingState
+    {
+    }
+}

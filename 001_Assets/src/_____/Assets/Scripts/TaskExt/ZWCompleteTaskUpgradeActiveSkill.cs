@@ -1,0 +1,96 @@
+using Engine;
+using Engine.Utility;
+
+namespace AssemblyCSharp
+{
+	public class ZWCompleteTaskUpgradeActiveSkill: CompleteTaskCondition
+	{
+		private uint m_uMaxCount;
+		private uint m_uCurCount;
+		
+		public ZWCompleteTaskUpgradeActiveSkill(uint completeTaskType)
+        {
+			m_taskCompleteConditionType = completeTaskType;
+		}
+
+		public uint CurCount
+        {
+			set
+            {
+				m_uCurCount = value;
+			}
+			get
+            {
+				return m_uCurCount;
+			}
+		}
+		
+		public uint MaxCount
+        {
+			get
+            {
+				return m_uMaxCount;
+			}
+		}
+		
+		public override bool IsConditionComplete(ref int errorCode)
+        {
+			return m_uCurCount >= m_uMaxCount;
+		}
+		
+		public override void SetAttribute(string attributeName, string attributeValue)
+        {
+			base.SetAttribute(attributeName, attributeValue);
+			if("UpgradeActiveSkillCount" == attributeName)
+            {
+				m_uMaxCount = uint.Parse(attributeValue);
+			}
+		}
+		
+		public override void DeSerialize(MemoryArchive memoryArchive)
+        {
+			m_uCurCount = memoryArchive.GetUInt();
+		}
+		
+		public override CompleteTaskCondition CreateObject()
+        {
+            return new ZWCompleteTaskUpgradeActiveSkill(m_taskCompleteConditionType);
+		}
+		
+		public override CompleteTaskCondition Clone()
+		{
+			ZWCompleteTaskUpgradeActiveSkill retVal = Singleton<CompleteTaskConditionFactory>.Instance.GetCompleteTaskConditionByCompleteTaskConditionType(m_taskCompleteConditionType).CreateObject() as ZWCompleteTaskUpgradeActiveSkill;
+			retVal.CompleteConditionBrief = CompleteConditionBrief;
+			retVal.m_uMaxCount = m_uMaxCount;
+			retVal.m_uCurCount = m_uCurCount;
+			return retVal;
+		}
+		
+		public override bool OnLogicEvent(LogicEvent logicEvent)
+		{
+			if(logicEvent.Type == LogicEventType.UpgradeActiveSkill)
+			{
+				m_uCurCount += 1;
+				return true;
+			}
+			return false;
+		}
+		
+		/// <summary>
+        /// 得到完成条件的当前值
+        /// </summary>
+        /// <returns></returns>
+        public override uint GetCompleteConditionCurrentValue()
+        {
+            return CurCount;
+        }
+         /// <summary>
+        /// 得到完成条件的目标值
+        /// </summary>
+        /// <returns></returns>
+        public override uint GetCompleteConditionTargetValue()
+        {
+            return MaxCount;
+        }
+	}
+}
