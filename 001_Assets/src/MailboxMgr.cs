@@ -12,6 +12,7 @@ namespace AssemblyCSharp
             MailState_New,
             MailState_Show,
             MailState_Hide,
+            MailState_HasNew = MailState_New,
         };
 
         private Dictionary<ulong, Mail_Info> m_MailDictionary = new Dictionary<ulong, Mail_Info>();

@@ -109,7 +109,7 @@ namespace AssemblyCSharp
 
         public string GetString(LocalStringIndex index)
         {
-            if (index > LocalStringIndex.NONE && index < LocalStringIndex.MAX)
+            if (index > LocalStringIndex.Min && index < LocalStringIndex.MAX)
             {
                 return m_stringArray[(int)index];
             }

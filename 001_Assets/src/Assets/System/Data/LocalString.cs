@@ -725,6 +725,10 @@ public enum LocalStringIndex
     SERVERSTATE_LEISURE,//舒畅
     SERVERSTATE_ROWD,//繁忙(较为拥挤)
     SERVERSTATE_FULL,//爆满
+    JIANG_LI_WEI_DA_CHENG,//奖励未达成
+    GUILD_NOTICE_DEFAULT,//帮派默认公告
+    GUILD_NOTICE_EMPTY,//帮派公告为空
+    MAX,//字符串数量
 
     Max = 635
 }

@@ -17,6 +17,7 @@ namespace AssemblyCSharp
             DemonChanging,  //恶魔转换中
             HumanChanging,  //人类转换中
             TRANSFER, //转生
+            HumanNoGoods, //人类状态（未装备化魔）
         }
 
         private Player m_player;

@@ -56,6 +56,11 @@ public enum LogicEventType {
 	XinFaJingXiuHighest,
 	LastMonsterDie,
 	MopupDungeon,
+	// 另一种写法：进入世界（场景就绪）
+	READY_ENTER_WORLD = ReadyEnterWorld,
+	READY_ENTWER_WORLD = ReadyEnterWorld,
+	EntityWorld = ReadyEnterWorld,
+	ImmortalTreeStart = ReadyEnterWorld,
 }
 
 public enum LogicObjType {
@@ -164,6 +169,8 @@ public enum MGSkillProperty {
 	mgskilljouk,
 	mgskilltenacity,
 	max,
+	MG_PROPERTY_MAX = max,
+	MG_Property_End = max,
 }
 
 public enum MGSpecialProperty {
@@ -175,6 +182,7 @@ public enum MGSpecialProperty {
 	mgpeeratkspe,
 	mgpeerdefspe,
 	max,
+	MG_AdditionProperty_End = max,
 }
 
 public enum MGType {
@@ -233,6 +241,7 @@ public enum MagicGhostType {
 	NoneType,
 	DefenderMagicGhost,
 	ToDemonMagicGhost,
+	MT_NONE = NoneType,
 }
 
 public struct MaterialColorInfo {
@@ -357,6 +366,7 @@ public enum ParticleEmitterShapeType {
 public enum ParticleScaleType {
 	SCALE_NONE_DIRECTION,
 	SCALE_DIRECTION,
+	SCALE = SCALE_NONE_DIRECTION,
 }
 
 public enum ParticleTransferType {
@@ -381,6 +391,7 @@ public enum PlayerType {
 	FENCER = 0x65,
 	ALCHEMIST = 0x66,
 	ASSASSIN = 0x67,
+	PLAYERTYPE_ALL = 0,
 }
 
 enum QualityBoxType {
@@ -415,6 +426,7 @@ public enum QuickBuyType {
 	BLUE_HUNSHI,
 	PURPLE_HUNSHI,
 	ORANGE_HUNSHI,
+	NONE = 0,
 }
 
 public enum RefiningState {
@@ -436,6 +448,7 @@ public enum ReflectType {
 	VELOCITY = 0x4,
 	ANGLE = 0x5,
 	PLANE = 0x6,
+	PARTICLE = 0x7,
 }
 
 public enum RelativeToCameraRegionType {
@@ -554,6 +567,7 @@ public enum SequenceTargetOperateType
     BEGIN,
     MOVE_TO_TARGET,
     TERMINATE,
+    SEARCH_TARGET = BEGIN,
 }
 
 enum SerializeMark {
@@ -615,6 +629,11 @@ public enum SkillType {
 	SKILL_RANGE,
 	SKILL_MAX,
 	PASSIVE = 0x14,
+	// 技能属性 skilltype 的值（与 SkillSortType 同值）
+	SKILL_PASSIVE = (int)SkillSortType.PASSIVE,
+	SKILL_Curse = 5,
+	ST_MAGIC = SKILL_PASSIVE,
+	ST_PEERLESS = SKILL_Curse,
 }
 
 public struct SkillUpgardeNeed {
@@ -729,6 +748,8 @@ public enum TipsButtonType {
 	Btn_FangRu = 0x1,
 	Btn_XieXia = 0x2,
 	Btn_FenJie = 0x4,
+	Show_None = 0x0,
+	Show_Fangxia = 0x8,
 }
 
 public enum TipsType {
@@ -803,6 +824,7 @@ public enum VisibleInEntityViewState {
 public enum WeaponReason {
 	SKILL,
 	BUFF,
+	SKILL_BEHAVE = SKILL,
 }
 
 public struct WorldInfo {
@@ -823,6 +845,19 @@ public struct WorldInfo {
 public enum WorldType {
 	TOWN = 0x0,
 	DUNGEON,
+	NONE,
+	// 另一种写法：主城
+	NORMAL = TOWN,
+	HomeLand = TOWN,
+	TOWN_NETGAME = TOWN,
+	WORLD = TOWN,
+	WORLD_TOWN = TOWN,
+	TownWorld = TOWN,
+	REAL_WORLD = TOWN,
+	SERVER = TOWN,
+	SCHOOL_PANDORA = TOWN,
+	PVE = TOWN,
+	WORLD_TYPE_NONE = NONE,
 }
 
 public static class ZwNoviceGuidCommonDataDefine

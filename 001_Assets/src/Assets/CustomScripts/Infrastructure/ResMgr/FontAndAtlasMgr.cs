@@ -12,7 +12,8 @@ namespace AssemblyCSharp
         TongYongAtlas,
         KaPaiAtlas,
         DaBang,
-        JiNengAtlas
+        JiNengAtlas,
+        NullAtlas = -1,
     }
 
     public enum AtlasMap
@@ -24,6 +25,10 @@ namespace AssemblyCSharp
         KaPaiAtlas,
         DaBang,
         JiNengAtlas,
+        ZhuangbeiAtlas,
+        CailiaoAtlas,
+        BaoshiAtlas,
+        TuzhiAtlas,
     }
 
     public class FontAndAtlasMgr : Singleton<FontAndAtlasMgr>

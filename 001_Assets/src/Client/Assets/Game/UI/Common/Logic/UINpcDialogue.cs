@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using EWorldType = AssemblyCSharp.WorldType;
 
 
 namespace AssemblyCSharp

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace AssemblyCSharp
+{
+    /// <summary>
+    /// 调试控制台：日志转到 UnityEngine.Debug，保存监视变量表和调试开关
+    /// </summary>
+    public class DebugConsole
+    {
+        private static DebugConsole s_kInstance;
+
+        /// <summary>
+        /// 打印主角的移动目标
+        /// </summary>
+        public bool m_bLogMoveTo;
+
+        /// <summary>
+        /// 显示碰撞体
+        /// </summary>
+        public bool bDebugCollid;
+
+        private Dictionary<string, WatchVar> m_kWatchVarTable = new Dictionary<string, WatchVar>();
+
+        public static DebugConsole Instance
+        {
+            get
+            {
+                if (s_kInstance == null)
+                {
+                    s_kInstance = new DebugConsole();
+                }
+                return s_kInstance;
+            }
+        }
+
+        public void AddWatchVarToTable(string sName, WatchVar kWatchVar)
+        {
+            m_kWatchVarTable[sName] = kWatchVar;
+        }
+
+        public static void Log(object kMessage)
+        {
+            Debug.Log(kMessage);
+        }
+
+        public static void LogWarning(object kMessage)
+        {
+            Debug.LogWarning(kMessage);
+        }
+
+        public static void LogError(object kMessage)
+        {
+            Debug.LogError(kMessage);
+        }
+    }
+}

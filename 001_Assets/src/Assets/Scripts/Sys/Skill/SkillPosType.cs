@@ -1,0 +1,10 @@
+namespace AssemblyCSharp
+{
+    /// <summary>
+    /// 技能槽位
+    /// </summary>
+    public enum SkillPosType
+    {
+        SKILLPOS_TYPE_DEFENSESKILL = 4,
+    }
+}

@@ -1,0 +1,14 @@
+namespace AssemblyCSharp
+{
+    /// <summary>
+    /// 活动状态
+    /// </summary>
+    public enum ActivityState
+    {
+        None = 0,
+        Begin,
+        Open,
+        Opening,
+        Closed,
+    }
+}
