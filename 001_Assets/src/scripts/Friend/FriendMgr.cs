@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BlueTorch_Mobile_NETLIB;
+using TorteVia_Mobile_NETLIB;
 using vallerel;
 
 namespace AssemblyCSharp
