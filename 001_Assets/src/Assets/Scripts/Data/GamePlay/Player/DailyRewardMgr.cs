@@ -252,7 +252,7 @@ namespace AssemblyCSharp
 			{
 				List<RewardItemData> RewardItemList = new List<RewardItemData>();
 				RewardItemData data = new RewardItemData();
-				data.DType = totalRewardList.reward_item[i].reward_type;
+				data.DType = (RewardType)totalRewardList.reward_item[i].reward_type;
 				if (data.DType == RewardType.ITEM)
 				{
 					data.ID = totalRewardList.reward_item[i].value;
@@ -283,7 +283,7 @@ namespace AssemblyCSharp
 				for (int j = 0; j < totalRewardList[i].reward_item.Count; j++)
 				{               
 					RewardItemData data = new RewardItemData();
-					data.DType = totalRewardList[i].reward_item[j].reward_type;
+					data.DType = (RewardType)totalRewardList[i].reward_item[j].reward_type;
 
 					// 道具ID相同要合并
 					if (data.DType == RewardType.ITEM)

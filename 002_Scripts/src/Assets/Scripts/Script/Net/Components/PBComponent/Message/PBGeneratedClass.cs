@@ -16,6 +16,11 @@ namespace vallerel {
         OPTION_COMPENSATION_OR_GIFT = 6,
         [global::ProtoBuf.ProtoEnum(Name = "OPTION_WEEKSIGN_REWARD", Value = 7)]
         OPTION_WEEKSIGN_REWARD = 7,
+        REWARD_OPTION_DAILY_LOGIN = 1,
+        REWARD_OPTION_VIP_LOGIN = 2,
+        REWARD_OPTION_NOBILITY_REWARD = 3,
+        OPTION_VIP = 4,
+        REWARD_OPTION_WEEK = 7,
     }
     
     [global::ProtoBuf.ProtoContract(Name = "REWARD_PAGE_TYPE")]
@@ -26,6 +31,9 @@ namespace vallerel {
         PAGE_RECHARGE_REWARD = 2,
         [global::ProtoBuf.ProtoEnum(Name = "PAGE_COMPENSATION_OR_GIFT", Value = 3)]
         PAGE_COMPENSATION_OR_GIFT = 3,
+        REWARD_PAGE_DAILY_LOGINREWARD = 1,
+        REWARD_PAGE_CHANNEL_RECHARGE = 2,
+        REWARD_COMPENSATION_GIFT = 3,
     }
     
     [global::ProtoBuf.ProtoContract(Name = "REWARD_TYPE")]
