@@ -1,0 +1,117 @@
+// The host's view of the screen: lists the active widgets (NGUI's and the last OnGUI pass), clicks and types as
+// NGUI's camera would (the "OnClick" message to the GameObject; a UIInput's value).
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public static class HostScreen
+{
+    public static void Show(TextWriter output)
+    {
+        foreach (GameObject kRoot in EngineLoop.Roots)
+        {
+            if (kRoot.activeSelf)
+            {
+                Show(output, kRoot.transform, kRoot.name);
+            }
+        }
+        foreach (string sControl in EngineLoop.GuiControls)
+        {
+            output.WriteLine("GUI " + sControl);
+        }
+    }
+
+    private static void Show(TextWriter output, Transform kNode, string sPath)
+    {
+        string sValue = Describe(kNode.gameObject);
+        if (sValue != null)
+        {
+            output.WriteLine(sPath + " " + sValue);
+        }
+        for (int i = 0; i < kNode.childCount; i++)
+        {
+            Transform kChild = kNode.GetChild(i);
+            if (kChild.gameObject.activeSelf)
+            {
+                Show(output, kChild, sPath + "/" + kChild.name);
+            }
+        }
+    }
+
+    private static string Describe(GameObject kGo)
+    {
+        UIInput kInput = Existing<UIInput>(kGo);
+        if (kInput != null) return "input=\"" + kInput.value + "\"";
+        UIToggle kToggle = Existing<UIToggle>(kGo);
+        if (kToggle != null) return "toggle=" + (kToggle.value ? "on" : "off");
+        UISlider kSlider = Existing<UISlider>(kGo);
+        if (kSlider != null) return "slider=" + kSlider.value.ToString("0.##");
+        UILabel kLabel = Existing<UILabel>(kGo);
+        if (kLabel != null && kLabel.text.Length > 0) return "label=\"" + kLabel.text.Replace("\n", "\\n") + "\"";
+        UISprite kSprite = Existing<UISprite>(kGo);
+        if (kSprite != null && !string.IsNullOrEmpty(kSprite.spriteName)) return "sprite=" + kSprite.spriteName;
+        if (Existing<UIButton>(kGo) != null || Existing<UIEventListener>(kGo) != null) return "button";
+        return null;
+    }
+
+    // the component the object holds, without adding one to a blank placeholder as GetComponent would
+    private static T Existing<T>(GameObject kGo) where T : Component
+    {
+        T[] aFound = kGo.GetComponents<T>();
+        return aFound.Length > 0 ? aFound[0] : null;
+    }
+
+    // the GameObject at that path from a root ("GameClient/UI/..."), or the only active one whose path ends so
+    public static GameObject Find(string sPath)
+    {
+        List<GameObject> kFound = new List<GameObject>();
+        foreach (GameObject kRoot in EngineLoop.Roots)
+        {
+            Collect(kRoot.transform, kRoot.name, sPath, kFound);
+        }
+        foreach (GameObject kGo in kFound)
+        {
+            if (Path(kGo.transform) == sPath) return kGo;
+        }
+        return kFound.Count == 1 ? kFound[0] : null;
+    }
+
+    private static void Collect(Transform kNode, string sPath, string sWanted, List<GameObject> kFound)
+    {
+        if (!kNode.gameObject.activeSelf) return;
+        if (sPath == sWanted || sPath.EndsWith("/" + sWanted)) kFound.Add(kNode.gameObject);
+        for (int i = 0; i < kNode.childCount; i++)
+        {
+            Transform kChild = kNode.GetChild(i);
+            Collect(kChild, sPath + "/" + kChild.name, sWanted, kFound);
+        }
+    }
+
+    private static string Path(Transform kNode)
+    {
+        return kNode.parent == null ? kNode.name : Path(kNode.parent) + "/" + kNode.name;
+    }
+
+    public static void Click(TextWriter output, string sPath)
+    {
+        GameObject kGo = Find(sPath);
+        if (kGo == null)
+        {
+            output.WriteLine("no such object: " + sPath);
+            return;
+        }
+        kGo.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+    }
+
+    public static void Type(TextWriter output, string sPath, string sText)
+    {
+        GameObject kGo = Find(sPath);
+        UIInput kInput = kGo != null ? Existing<UIInput>(kGo) : null;
+        if (kInput == null)
+        {
+            output.WriteLine("no input at: " + sPath);
+            return;
+        }
+        kInput.value = sText;
+    }
+}
