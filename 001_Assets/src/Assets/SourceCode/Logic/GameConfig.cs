@@ -5,7 +5,9 @@ namespace AssemblyCSharp
 
     public class GameConfig
     {
-        public static string ANNOUNCEMENT_LIST_ADDRESS = "http://gameserver.example/announcement.xml";
+        // the game server's address comes from a setting (this machine's server stand-in), not the fixed one
+        public static string SERVER_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") ?? "http://127.0.0.1:5080";
+        public static string ANNOUNCEMENT_LIST_ADDRESS = SERVER_ADDRESS + "/announcement.xml";
         public static string ASSET_PATH = ("jar:file://" + Application.dataPath + "!/assets/");
         public static string DABANG_ATLAS = "Atlas/DabangAtlas.zwres";
         public static string DUNGEON_ATLAS = "Atlas/ZhandouAtlas.zwres";
@@ -63,7 +65,7 @@ namespace AssemblyCSharp
         public static int SCREEN_REFRESH_RATE = 30;
         public static int SCREEN_STANDARD_HEIGHT = 720;
         public static int SCREEN_STANDARD_WIDTH = 0x500;
-        public static string SERVER_LIST_ADDRESS = "http://gameserver.example/ServerList.xml";
+        public static string SERVER_LIST_ADDRESS = SERVER_ADDRESS + "/ServerList.xml";
         public static float UIScale
         {
             get
