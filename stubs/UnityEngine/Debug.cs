@@ -1,0 +1,27 @@
+// Stand-in for the Unity engine (UnityEngine.Debug): log lines go to standard error (standard output is the host's screen) and to the registered log callback.
+using System;
+
+namespace UnityEngine
+{
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Debug
+	{
+		internal static void Write(LogType eType, object message, string sStack)
+		{
+			string s = message == null ? "Null" : message.ToString();
+			Console.Error.WriteLine(eType + ": " + s);
+			Application.LogCallback kCallback = Application.s_kLogCallback;
+			if (kCallback != null)
+				kCallback(s, sStack ?? "", eType);
+		}
+
+		public static void Log(object message) { Write(LogType.Log, message, null); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, null); }
+		public static void LogError(object message) { Write(LogType.Error, message, null); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message, null); }
+		public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
+	}
+}

@@ -1,0 +1,157 @@
+// Stand-in for the Unity engine (UnityEngine.Quaternion): real rotation maths, Unity's Euler order (Z, then X, then Y).
+using System;
+
+namespace UnityEngine
+{
+	public struct Quaternion
+	{
+		public float x, y, z, w;
+
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			axis = axis.normalized;
+			float h = angle * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h);
+			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
+		}
+
+		public static Quaternion Euler(float x, float y, float z)
+		{
+			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+		}
+
+		public static Quaternion Euler(Vector3 euler)
+		{
+			return Euler(euler.x, euler.y, euler.z);
+		}
+
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				float r02 = 2f * (x * z + w * y), r10 = 2f * (x * y + w * z), r11 = 1f - 2f * (x * x + z * z);
+				float r12 = 2f * (y * z - w * x), r22 = 1f - 2f * (x * x + y * y), r20 = 2f * (x * z - w * y), r00 = 1f - 2f * (y * y + z * z);
+				float ex = (float)Math.Asin(Mathf.Clamp(-r12, -1f, 1f)), ey, ez;
+				if (Math.Abs(r12) < 0.9999f)
+				{
+					ey = (float)Math.Atan2(r02, r22);
+					ez = (float)Math.Atan2(r10, r11);
+				}
+				else
+				{
+					ey = (float)Math.Atan2(-r20, r00);
+					ez = 0f;
+				}
+				return new Vector3(Deg(ex), Deg(ey), Deg(ez));
+			}
+			set { this = Euler(value); }
+		}
+
+		private static float Deg(float fRad)
+		{
+			float d = fRad * Mathf.Rad2Deg % 360f;
+			return d < 0f ? d + 360f : d + 0f;
+		}
+
+		public static Quaternion Inverse(Quaternion q)
+		{
+			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
+			n = n > 0f ? 1f / n : 0f;
+			return new Quaternion(-q.x * n, -q.y * n, -q.z * n, q.w * n);
+		}
+
+		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+
+		public static float Angle(Quaternion a, Quaternion b)
+		{
+			return (float)Math.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg;
+		}
+
+		public static Quaternion LookRotation(Vector3 forward)
+		{
+			return LookRotation(forward, Vector3.up);
+		}
+
+		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+		{
+			Vector3 vz = forward.normalized;
+			if (vz == Vector3.zero)
+				return identity;
+			Vector3 vx = Vector3.Cross(upwards, vz).normalized;
+			if (vx == Vector3.zero)
+				vx = Vector3.Cross(Math.Abs(vz.y) < 0.9f ? Vector3.up : Vector3.right, vz).normalized;
+			Vector3 vy = Vector3.Cross(vz, vx);
+			// rotation matrix with columns vx, vy, vz
+			float t = vx.x + vy.y + vz.z, s;
+			if (t > 0f)
+			{
+				s = (float)Math.Sqrt(t + 1f) * 2f;
+				return new Quaternion((vy.z - vz.y) / s, (vz.x - vx.z) / s, (vx.y - vy.x) / s, 0.25f * s);
+			}
+			if (vx.x > vy.y && vx.x > vz.z)
+			{
+				s = (float)Math.Sqrt(1f + vx.x - vy.y - vz.z) * 2f;
+				return new Quaternion(0.25f * s, (vy.x + vx.y) / s, (vz.x + vx.z) / s, (vy.z - vz.y) / s);
+			}
+			if (vy.y > vz.z)
+			{
+				s = (float)Math.Sqrt(1f + vy.y - vx.x - vz.z) * 2f;
+				return new Quaternion((vy.x + vx.y) / s, 0.25f * s, (vz.y + vy.z) / s, (vz.x - vx.z) / s);
+			}
+			s = (float)Math.Sqrt(1f + vz.z - vx.x - vy.y) * 2f;
+			return new Quaternion((vz.x + vx.z) / s, (vz.y + vy.z) / s, 0.25f * s, (vx.y - vy.x) / s);
+		}
+
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			float d = Dot(a, b);
+			if (d < 0f)
+			{
+				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+				d = -d;
+			}
+			float ka = 1f - t, kb = t;
+			if (d < 0.9995f)
+			{
+				float fAngle = (float)Math.Acos(d), s = (float)Math.Sin(fAngle);
+				ka = (float)Math.Sin((1f - t) * fAngle) / s;
+				kb = (float)Math.Sin(t * fAngle) / s;
+			}
+			Quaternion q = new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb);
+			float n = (float)Math.Sqrt(Dot(q, q));
+			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+		}
+
+		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+		{
+			return Slerp(a, b, t);
+		}
+
+		public static Quaternion operator *(Quaternion a, Quaternion b)
+		{
+			return new Quaternion(
+				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+
+		public static Vector3 operator *(Quaternion q, Vector3 v)
+		{
+			Vector3 u = new Vector3(q.x, q.y, q.z);
+			Vector3 t = Vector3.Cross(u, v) * 2f;
+			return v + t * q.w + Vector3.Cross(u, t);
+		}
+
+		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
+		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
+
+		public override bool Equals(object o) { return o is Quaternion && this == (Quaternion)o; }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+}

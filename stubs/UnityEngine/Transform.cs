@@ -1,0 +1,268 @@
+// Stand-in for the Unity engine (UnityEngine.Transform): the scene tree with real positions, rotations and scales; on a blank placeholder a missing child is made on the spot.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum Space { World, Self }
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform m_kParent;
+		internal List<Transform> m_kChildren = new List<Transform>();
+		private Vector3 m_vLocalPosition = Vector3.zero;
+		private Quaternion m_qLocalRotation = Quaternion.identity;
+		private Vector3 m_vLocalScale = Vector3.one;
+
+		internal Transform()
+		{
+		}
+
+		public Vector3 localPosition { get { return m_vLocalPosition; } set { m_vLocalPosition = value; } }
+		public Quaternion localRotation { get { return m_qLocalRotation; } set { m_qLocalRotation = value; } }
+		public Vector3 localScale { get { return m_vLocalScale; } set { m_vLocalScale = value; } }
+
+		public Vector3 localEulerAngles
+		{
+			get { return m_qLocalRotation.eulerAngles; }
+			set { m_qLocalRotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 position
+		{
+			get { return m_kParent == null ? m_vLocalPosition : m_kParent.TransformPoint(m_vLocalPosition); }
+			set { m_vLocalPosition = m_kParent == null ? value : m_kParent.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return m_kParent == null ? m_qLocalRotation : m_kParent.rotation * m_qLocalRotation; }
+			set { m_qLocalRotation = m_kParent == null ? value : Quaternion.Inverse(m_kParent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return m_kParent == null ? m_vLocalScale : Vector3.Scale(m_kParent.lossyScale, m_vLocalScale); }
+		}
+
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 v = m_vLocalPosition + m_qLocalRotation * Vector3.Scale(m_vLocalScale, p);
+			return m_kParent == null ? v : m_kParent.TransformPoint(v);
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 v = m_kParent == null ? p : m_kParent.InverseTransformPoint(p);
+			v = Quaternion.Inverse(m_qLocalRotation) * (v - m_vLocalPosition);
+			return new Vector3(Div(v.x, m_vLocalScale.x), Div(v.y, m_vLocalScale.y), Div(v.z, m_vLocalScale.z));
+		}
+
+		private static float Div(float a, float b)
+		{
+			return b == 0f ? 0f : a / b;
+		}
+
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+		{
+			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+		}
+
+		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
+		{
+			Translate(new Vector3(x, y, z), relativeTo);
+		}
+
+		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
+		{
+			Quaternion q = Quaternion.Euler(eulerAngles);
+			if (relativeTo == Space.Self)
+				m_qLocalRotation = m_qLocalRotation * q;
+			else
+				rotation = q * rotation;
+		}
+
+		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self)
+		{
+			Rotate(new Vector3(x, y, z), relativeTo);
+		}
+
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+		{
+			if (relativeTo == Space.Self)
+				m_qLocalRotation = m_qLocalRotation * Quaternion.AngleAxis(angle, axis);
+			else
+				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+		}
+
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 d = worldPosition - position;
+			if (d != Vector3.zero)
+				rotation = Quaternion.LookRotation(d, worldUp);
+		}
+
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
+
+		public Transform parent
+		{
+			get { return m_kParent; }
+			set { SetParent(value, true); }
+		}
+
+		public void SetParent(Transform parent)
+		{
+			SetParent(parent, true);
+		}
+
+		public void SetParent(Transform parent, bool worldPositionStays)
+		{
+			Vector3 vPos = position, vScale = lossyScale;
+			Quaternion qRot = rotation;
+			Detach();
+			if (parent != null)
+				Attach(parent);
+			if (worldPositionStays)
+			{
+				position = vPos;
+				rotation = qRot;
+				Vector3 vParentScale = parent == null ? Vector3.one : parent.lossyScale;
+				m_vLocalScale = new Vector3(Div(vScale.x, vParentScale.x), Div(vScale.y, vParentScale.y), Div(vScale.z, vParentScale.z));
+			}
+			SyncTree();
+		}
+
+		public Transform root
+		{
+			get { return m_kParent == null ? this : m_kParent.root; }
+		}
+
+		public int childCount { get { return m_kChildren.Count; } }
+
+		public Transform GetChild(int index)
+		{
+			if (index >= m_kChildren.Count && index >= 0 && gameObject.IsBlank)
+				while (m_kChildren.Count <= index)
+					NewBlankChild("Child" + m_kChildren.Count);
+			return m_kChildren[index];
+		}
+
+		// a child by name, or a path "a/b/c" of names
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string sPart in name.Split('/'))
+			{
+				Transform kNext = null;
+				foreach (Transform c in t.m_kChildren)
+					if (c.gameObject.name == sPart)
+					{
+						kNext = c;
+						break;
+					}
+				if (kNext == null)
+				{
+					if (!t.gameObject.IsBlank)
+						return null;
+					kNext = t.NewBlankChild(sPart);
+				}
+				t = kNext;
+			}
+			return t;
+		}
+
+		public Transform FindChild(string name)
+		{
+			return Find(name);
+		}
+
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t.m_kParent)
+				if (t == parent)
+					return true;
+			return false;
+		}
+
+		public void DetachChildren()
+		{
+			foreach (Transform t in m_kChildren.ToArray())
+				t.parent = null;
+		}
+
+		public int GetSiblingIndex()
+		{
+			return m_kParent == null ? 0 : m_kParent.m_kChildren.IndexOf(this);
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return m_kChildren.ToArray().GetEnumerator();
+		}
+
+		private Transform NewBlankChild(string name)
+		{
+			GameObject kGo = new GameObject(name, true, true);
+			kGo.layer = gameObject.layer;
+			kGo.transform.Attach(this);
+			kGo.transform.SyncTree();
+			return kGo.transform;
+		}
+
+		internal void Attach(Transform parent)
+		{
+			m_kParent = parent;
+			parent.m_kChildren.Add(this);
+		}
+
+		internal void Detach()
+		{
+			if (m_kParent != null)
+				m_kParent.m_kChildren.Remove(this);
+			m_kParent = null;
+		}
+
+		internal void CopyLocal(Transform t)
+		{
+			m_vLocalPosition = t.m_vLocalPosition;
+			m_qLocalRotation = t.m_qLocalRotation;
+			m_vLocalScale = t.m_vLocalScale;
+		}
+
+		// brings the behaviours of this subtree in line with their active state (Awake, OnEnable, OnDisable)
+		internal void SyncTree()
+		{
+			foreach (Component c in gameObject.m_kComponents.ToArray())
+				if (c is Behaviour && !c.m_bDestroyed)
+					EngineLoop.Sync((Behaviour)c);
+			foreach (Transform t in m_kChildren.ToArray())
+				t.SyncTree();
+		}
+
+		internal override void DestroyComponent()
+		{
+		}
+	}
+}
