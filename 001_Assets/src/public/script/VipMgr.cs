@@ -2,7 +2,6 @@ using vallerel;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using AssemblyCSharp;
 public class VipMgr : Singleton<VipMgr>
 {
     VipTable mVipTable;
