@@ -1,0 +1,11 @@
+namespace AssemblyCSharp
+{
+    /// <summary>
+    /// NPC 出现的任务区间
+    /// </summary>
+    public class ActiveRange
+    {
+        public uint StartTaskID;
+        public uint EndTaskID;
+    }
+}
