@@ -1,7 +1,7 @@
 using UnityEngine;
 namespace AssemblyCSharp
 {
-    public class GlobalVars
+    public partial class GlobalVars
     {
         public static readonly uint TOWN_ID = 10001;
         public static readonly uint NOVICE_DUNGEON_ID = 990001;
