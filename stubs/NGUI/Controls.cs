@@ -1,5 +1,6 @@
 // Replacement of NGUI (UIButton, UIImageButton, UIToggle, UIInput, UISlider, UIScrollBar): controls hold their value and answer the click.
 using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
@@ -10,18 +11,7 @@ public class UIButton : MonoBehaviour
     public bool isEnabled
     {
         get { return enabled && NGUITools.IsColliderEnabled(this); }
-        set
-        {
-            Collider col = GetComponent<Collider>();
-            if (col != null)
-            {
-                col.enabled = value;
-            }
-            else
-            {
-                enabled = value;
-            }
-        }
+        set { NGUITools.SetColliderEnabled(this, value); }
     }
 
     private void OnClick()
@@ -38,6 +28,12 @@ public class UIImageButton : MonoBehaviour
     public string normalSprite;
     public string hoverSprite;
     public string disabledSprite;
+
+    public bool isEnabled
+    {
+        get { return enabled && NGUITools.IsColliderEnabled(this); }
+        set { NGUITools.SetColliderEnabled(this, value); }
+    }
 }
 
 public class UIToggle : MonoBehaviour
@@ -122,8 +118,14 @@ public class UIToggle : MonoBehaviour
         if (current == null)
         {
             current = this;
-            EventDelegate.Execute(onChange);
-            current = null;
+            try
+            {
+                EventDelegate.Execute(onChange);
+            }
+            finally
+            {
+                current = null;
+            }
         }
     }
 }
@@ -143,10 +145,22 @@ public class UIInput : MonoBehaviour
     public EventDelegate.Callback onSelected;
     public EventDelegate.Callback onDeselected;
 
+    // As typed: characters the validation refuses are dropped, and the text is cut at characterLimit.
     public string value
     {
         get { return m_sValue; }
-        set { m_sValue = value ?? ""; }
+        set
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in value ?? "")
+            {
+                if (validation == Validation.None || char.IsAsciiLetterOrDigit(c))
+                {
+                    sb.Append(c);
+                }
+            }
+            m_sValue = characterLimit > 0 && sb.Length > characterLimit ? sb.ToString(0, characterLimit) : sb.ToString();
+        }
     }
 
     public bool isSelected

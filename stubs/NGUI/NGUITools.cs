@@ -93,6 +93,20 @@ public static class NGUITools
         Collider col = comp.GetComponent<Collider>();
         return col == null || col.enabled;
     }
+
+    // Switches the collider (or, without one, the behaviour) so that UICamera reaches it or not.
+    internal static void SetColliderEnabled(Behaviour comp, bool value)
+    {
+        Collider col = comp.GetComponent<Collider>();
+        if (col != null)
+        {
+            col.enabled = value;
+        }
+        else
+        {
+            comp.enabled = value;
+        }
+    }
 }
 
 public static class NGUIMath
