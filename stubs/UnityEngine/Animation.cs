@@ -24,6 +24,11 @@ namespace UnityEngine
 		public float length { get { return clip == null ? 0f : clip.length; } }
 		public bool enabled { get { return m_fPlayedAt >= 0f; } set { m_fPlayedAt = value ? Time.time : -1f; } }
 
+		internal AnimationState Copy()
+		{
+			return (AnimationState)MemberwiseClone();
+		}
+
 		internal bool IsPlaying(WrapMode eDefault)
 		{
 			WrapMode eMode = wrapMode == WrapMode.Default ? eDefault : wrapMode;
@@ -34,9 +39,27 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		private List<AnimationState> m_kStates = new List<AnimationState>();
-		public AnimationClip clip;
+		private AnimationClip m_kClip;
 		public WrapMode wrapMode;
 		public bool playAutomatically = true;
+
+		// on a blank placeholder the default clip is blank, not missing
+		public AnimationClip clip
+		{
+			get
+			{
+				if (m_kClip == null && gameObject.IsBlank)
+					m_kClip = new AnimationClip { name = gameObject.name };
+				return m_kClip;
+			}
+			set { m_kClip = value; }
+		}
+
+		internal override void ResetCopy()
+		{
+			base.ResetCopy();
+			m_kStates = m_kStates.ConvertAll(s => s.Copy());
+		}
 
 		// a state by clip name; on a blank placeholder a missing one is made on the spot
 		public AnimationState this[string name]
@@ -154,6 +177,8 @@ namespace UnityEngine
 	public sealed class ParticleSystem : Component
 	{
 		public Color startColor = Color.white;
+		public float startSize = 1f;
+		public float startSpeed = 5f;
 		public float emissionRate = 10f;
 	}
 }

@@ -7,13 +7,25 @@ namespace UnityEngine
 
 	public static class Debug
 	{
+		private static bool s_bInCallback;
+
 		internal static void Write(LogType eType, object message, string sStack)
 		{
 			string s = message == null ? "Null" : message.ToString();
-			Console.Error.WriteLine(eType + ": " + s);
+			Console.Error.WriteLine(eType + ": " + s + (sStack == null ? "" : Environment.NewLine + sStack));
 			Application.LogCallback kCallback = Application.s_kLogCallback;
-			if (kCallback != null)
-				kCallback(s, sStack ?? "", eType);
+			if (kCallback != null && !s_bInCallback)
+			{
+				s_bInCallback = true;
+				try
+				{
+					kCallback(s, sStack ?? "", eType);
+				}
+				finally
+				{
+					s_bInCallback = false;
+				}
+			}
 		}
 
 		public static void Log(object message) { Write(LogType.Log, message, null); }

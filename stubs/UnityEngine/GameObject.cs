@@ -67,6 +67,12 @@ namespace UnityEngine
 			set { SetActive(value); }
 		}
 
+		// active, prefabs (assets) counted as active too
+		private bool ActiveInTree
+		{
+			get { return m_bActiveSelf && !m_bDestroyed && (m_kTransform.m_kParent == null || m_kTransform.m_kParent.gameObject.ActiveInTree); }
+		}
+
 		internal bool IsBlank
 		{
 			get { return m_bPlaceholder || (m_kTransform.m_kParent != null && m_kTransform.m_kParent.gameObject.IsBlank); }
@@ -168,7 +174,7 @@ namespace UnityEngine
 
 		private void Collect(List<Component> kList, Type type, bool includeInactive)
 		{
-			if (!includeInactive && !activeInHierarchy)
+			if (!includeInactive && !ActiveInTree)
 				return;
 			foreach (Component c in m_kComponents)
 				if (type.IsInstanceOfType(c))
@@ -187,7 +193,7 @@ namespace UnityEngine
 		{
 			List<T> kList = new List<T>();
 			for (Transform t = m_kTransform; t != null; t = t.m_kParent)
-				if (includeInactive || t.gameObject.activeInHierarchy)
+				if (includeInactive || t.gameObject.ActiveInTree)
 					foreach (Component c in t.gameObject.m_kComponents)
 						if (c is T)
 							kList.Add((T)(object)c);
@@ -244,8 +250,9 @@ namespace UnityEngine
 			string sFirst = name.TrimStart('/');
 			int nSlash = sFirst.IndexOf('/');
 			string sRoot = nSlash < 0 ? sFirst : sFirst.Substring(0, nSlash);
-			foreach (GameObject kGo in EngineLoop.s_kObjects.ToArray())
+			for (int i = 0; i < EngineLoop.s_kObjects.Count; i++)
 			{
+				GameObject kGo = EngineLoop.s_kObjects[i];
 				if (!kGo.activeInHierarchy)
 					continue;
 				if (nSlash < 0 && kGo.name == name)

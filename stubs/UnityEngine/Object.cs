@@ -65,6 +65,16 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
+			return Copy(original, false, Vector3.zero, Quaternion.identity);
+		}
+
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			return Copy(original, true, position, rotation);
+		}
+
+		private static Object Copy(Object original, bool bPlace, Vector3 position, Quaternion rotation)
+		{
 			if (IsNull(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject kGo = original as GameObject;
@@ -81,17 +91,13 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, Object> kPair in kMap)
 				if (kPair.Key is Component && !(kPair.Key is Transform))
 					Repoint(kPair.Value, kMap);
+			if (bPlace)
+			{
+				kClone.transform.position = position;
+				kClone.transform.rotation = rotation;
+			}
 			kClone.transform.SyncTree();
 			return kGo != null ? kClone : kMap[kComp];
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object kClone = Instantiate(original);
-			Transform kTrans = kClone is GameObject ? ((GameObject)kClone).transform : ((Component)kClone).transform;
-			kTrans.position = position;
-			kTrans.rotation = rotation;
-			return kClone;
 		}
 
 		// copies the objects and components, not yet woken

@@ -7,6 +7,12 @@ namespace UnityEngine
 		public bool isTrigger;
 
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+		public Vector3 ClosestPointOnBounds(Vector3 position)
+		{
+			Bounds b = bounds;
+			return Vector3.Max(b.min, Vector3.Min(b.max, position));
+		}
 	}
 
 	public sealed class BoxCollider : Collider
@@ -55,6 +61,7 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public Vector3 normal;
+		public Vector2 textureCoord2;
 		public float distance;
 		public Collider collider;
 

@@ -109,7 +109,7 @@ namespace UnityEngine
 		public Material(Material source)
 		{
 			shader = source.shader;
-			name = source.name;
+			name = source.name + " (Instance)";
 			renderQueue = source.renderQueue;
 			m_kProperties = new Dictionary<string, object>(source.m_kProperties);
 		}
@@ -124,11 +124,17 @@ namespace UnityEngine
 		public float GetFloat(string propertyName) { object o; return m_kProperties.TryGetValue(propertyName, out o) && o is float ? (float)o : 0f; }
 		public void SetTexture(string propertyName, Texture texture) { m_kProperties[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { object o; return m_kProperties.TryGetValue(propertyName, out o) ? o as Texture : null; }
+		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { m_kProperties["_MainTex_ST.scale"] = value; } }
+		public void SetTextureOffset(string propertyName, Vector2 offset) { m_kProperties[propertyName + "_ST.offset"] = offset; }
+		public Vector2 GetTextureOffset(string propertyName) { object o; return m_kProperties.TryGetValue(propertyName + "_ST.offset", out o) ? (Vector2)o : Vector2.zero; }
+		public Vector2 GetTextureScale(string propertyName) { object o; return m_kProperties.TryGetValue(propertyName + "_ST.scale", out o) ? (Vector2)o : Vector2.one; }
 	}
 
 	public class Renderer : Component
 	{
 		private Material[] m_aMaterials;
+		private bool m_bInstanced;
 		public bool enabled = true;
 
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -145,10 +151,23 @@ namespace UnityEngine
 			set { m_aMaterials = (Material[])value.Clone(); }
 		}
 
+		// this renderer's own copies of its materials, made on first use (as Unity does)
 		public Material[] materials
 		{
-			get { return sharedMaterials; }
-			set { sharedMaterials = value; }
+			get
+			{
+				if (!m_bInstanced)
+				{
+					m_aMaterials = System.Array.ConvertAll(sharedMaterials, m => m == null ? null : new Material(m));
+					m_bInstanced = true;
+				}
+				return (Material[])m_aMaterials.Clone();
+			}
+			set
+			{
+				sharedMaterials = value;
+				m_bInstanced = true;
+			}
 		}
 
 		public Material sharedMaterial
@@ -166,8 +185,14 @@ namespace UnityEngine
 
 		public Material material
 		{
-			get { return sharedMaterial; }
-			set { sharedMaterial = value; }
+			get { Material[] a = materials; return a.Length > 0 ? a[0] : null; }
+			set { sharedMaterial = value; m_bInstanced = true; }
+		}
+
+		internal override void ResetCopy()
+		{
+			base.ResetCopy();
+			m_bInstanced = false;
 		}
 	}
 

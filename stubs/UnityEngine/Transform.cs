@@ -173,7 +173,7 @@ namespace UnityEngine
 		public Transform Find(string name)
 		{
 			Transform t = this;
-			foreach (string sPart in name.Split('/'))
+			foreach (string sPart in name.Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries))
 			{
 				Transform kNext = null;
 				foreach (Transform c in t.m_kChildren)
