@@ -100,6 +100,7 @@ public static class HostScreen
             output.WriteLine("no such object: " + sPath);
             return;
         }
+        UICamera.selectedObject = kGo;
         kGo.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
     }
 
@@ -112,6 +113,8 @@ public static class HostScreen
             output.WriteLine("no input at: " + sPath);
             return;
         }
+        UICamera.selectedObject = kGo;
         kInput.value = sText;
+        kGo.SendMessage("OnInput", sText, SendMessageOptions.DontRequireReceiver);
     }
 }
