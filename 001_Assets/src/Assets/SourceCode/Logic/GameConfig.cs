@@ -5,8 +5,8 @@ namespace AssemblyCSharp
 
     public class GameConfig
     {
-        // the game server's address comes from a setting (this machine's server stand-in), not the fixed one
-        public static string SERVER_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") ?? "http://127.0.0.1:5080";
+        // the server list and the announcement come from a setting (a folder or address on this machine), not the fixed address
+        public static string SERVER_ADDRESS = Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") ?? ("file://" + Application.streamingAssetsPath);
         public static string ANNOUNCEMENT_LIST_ADDRESS = SERVER_ADDRESS + "/announcement.xml";
         public static string ASSET_PATH = ("jar:file://" + Application.dataPath + "!/assets/");
         public static string DABANG_ATLAS = "Atlas/DabangAtlas.zwres";
