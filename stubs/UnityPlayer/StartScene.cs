@@ -1,0 +1,44 @@
+// The host's copy of the start scene (the scene file itself is not in the repo): the GameObjects it holds
+// and the components the game's code expects to find on them, created as Unity would load them.
+using AssemblyCSharp;
+using UnityEngine;
+
+public static class StartScene
+{
+    public static void Build()
+    {
+        GameObject kClient = new GameObject("GameClient");
+        Child(kClient, "UI").AddComponent<UIRoot>();
+        GameObject kCameras = Child(kClient, "Camera");
+        Child(kCameras, "UICamera").AddComponent<Camera>();
+        Child(kCameras, "TownCamera").AddComponent<Camera>();
+        Child(kCameras, "DungeonCamera").AddComponent<Camera>();
+        kCameras.AddComponent<CameraMgr>();
+        kClient.AddComponent<ResMgr>();
+        kClient.AddComponent<UIMgr>();
+        kClient.AddComponent<SoundManager>();
+        kClient.AddComponent<ZWTimer>();
+        kClient.AddComponent<NetWorkMgr>();
+        kClient.AddComponent<GameClient>();
+
+        new GameObject("ResourceManager").AddComponent<ResourceManager>();
+        new GameObject("Atlas");
+        new GameObject("Debug Console");
+        new GameObject("GameWorld");
+
+        GameObject kLogo = new GameObject("UILogo");
+        GameObject kPanel = Child(Child(Child(kLogo, "Camera"), "UITips"), "Panel");
+        Child(kPanel, "Sprite_BlueTorch").AddComponent<UISprite>().spriteName = "BlueTorch";
+        Child(kPanel, "Sprite_Logo").AddComponent<UISprite>().spriteName = "Logo";
+        Child(kPanel, "Slider").AddComponent<UISlider>();
+        Child(kPanel, "Label").AddComponent<UILabel>();
+        kLogo.AddComponent<UILogo>();
+    }
+
+    private static GameObject Child(GameObject kParent, string sName)
+    {
+        GameObject kChild = new GameObject(sName);
+        kChild.transform.parent = kParent.transform;
+        return kChild;
+    }
+}
