@@ -4,7 +4,7 @@ using System.Xml;
 namespace AssemblyCSharp
 {
     /// <summary>
-    /// 系统开启等级表：&lt;System name="系统名（即下面的属性名）" level="开启等级" id="系统ID" /&gt;
+    /// 系统开启等级表：&lt;System ID="系统ID" Name="系统名（即下面的属性名）" OpenLevel="开启等级" /&gt;
     /// </summary>
     public class SystemOpenLevelTable : DataTableBase
     {
@@ -38,9 +38,9 @@ namespace AssemblyCSharp
                 {
                     continue;
                 }
-                uint uLevel = uint.Parse(element.GetAttribute("level"));
-                uint uID = uint.Parse(element.GetAttribute("id"));
-                m_kOpenInfoDict[element.GetAttribute("name")] = new SystemOpenInfo(uLevel, uID);
+                uint uLevel = uint.Parse(element.GetAttribute("OpenLevel"));
+                uint uID = uint.Parse(element.GetAttribute("ID"));
+                m_kOpenInfoDict[element.GetAttribute("Name")] = new SystemOpenInfo(uLevel, uID);
             }
         }
 

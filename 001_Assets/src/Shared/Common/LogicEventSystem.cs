@@ -93,7 +93,7 @@ namespace AssemblyCSharp
             logicEvent.Type = type;
             GameClient.Instance.StartCoroutine(PostLogicEventDelay(logicEvent));
         }
-        public void PostLogicEvent(LogicEventType type, uint para1, uint para2)
+        public void PostLogicEvent(LogicEventType type, uint para1, uint para2 = 0)
         {
             LogicEvent logicEvent = new LogicEvent();
             logicEvent.Type = type;

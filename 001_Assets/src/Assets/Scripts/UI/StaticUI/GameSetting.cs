@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 namespace AssemblyCSharp
@@ -18,8 +19,8 @@ namespace AssemblyCSharp
         /// </summary>
         public float SoundValue
         {
-            get { return PlayerPrefs.GetFloat(SOUND_VALUE, 1f); }
-            set { PlayerPrefs.SetFloat(SOUND_VALUE, value); }
+            get { return GetFloat(SOUND_VALUE); }
+            set { SetFloat(SOUND_VALUE, value); }
         }
 
         /// <summary>
@@ -27,8 +28,8 @@ namespace AssemblyCSharp
         /// </summary>
         public float MusicValue
         {
-            get { return PlayerPrefs.GetFloat(MUSIC_VALUE, 1f); }
-            set { PlayerPrefs.SetFloat(MUSIC_VALUE, value); }
+            get { return GetFloat(MUSIC_VALUE); }
+            set { SetFloat(MUSIC_VALUE, value); }
         }
 
         /// <summary>
@@ -55,6 +56,19 @@ namespace AssemblyCSharp
         {
             get { return PlayerPrefs.GetString(IGNORE_ANNOUNCEMENT, string.Empty); }
             set { PlayerPrefs.SetString(IGNORE_ANNOUNCEMENT, value); }
+        }
+
+        /// <summary>
+        /// 音量（0-1），未设置时为 1
+        /// </summary>
+        private static float GetFloat(string sKey)
+        {
+            return float.Parse(PlayerPrefs.GetString(sKey, "1"), CultureInfo.InvariantCulture);
+        }
+
+        private static void SetFloat(string sKey, float fValue)
+        {
+            PlayerPrefs.SetString(sKey, fValue.ToString(CultureInfo.InvariantCulture));
         }
     }
 }

@@ -6,8 +6,11 @@ namespace AssemblyCSharp
     public static class DrawingConstNumberTable
     {
         /// <summary>
-        /// 图纸的物品类型
+        /// 图纸的物品类型（物品的 itemtype）
         /// </summary>
-        public const int DrawingType = (int)ItemSort.ITEM_DRAWING;
+        public enum DrawingType
+        {
+            DRAWING = (int)ItemSort.ITEM_DRAWING,
+        }
     }
 }

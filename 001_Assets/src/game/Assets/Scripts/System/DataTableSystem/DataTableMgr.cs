@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace AssemblyCSharp
 {
-    public class DataTableMgr : Singleton<DataTableMgr>
+    public partial class DataTableMgr : Singleton<DataTableMgr>
     {
        private Dictionary<int, string>      m_DataTablePath;
        private Dictionary<int, DataTableBase> m_DataTableLib;
