@@ -41,7 +41,6 @@ namespace UnityEngine
 		private List<AnimationState> m_kStates = new List<AnimationState>();
 		private AnimationClip m_kClip;
 		public WrapMode wrapMode;
-		public bool playAutomatically = true;
 
 		// on a blank placeholder the default clip is blank, not missing
 		public AnimationClip clip
@@ -92,8 +91,6 @@ namespace UnityEngine
 			AnimationState s = m_kStates.Find(k => k.name == name);
 			return s == null ? null : s.clip;
 		}
-
-		public int GetClipCount() { return m_kStates.Count; }
 
 		public bool isPlaying { get { return m_kStates.Exists(s => s.IsPlaying(wrapMode)); } }
 

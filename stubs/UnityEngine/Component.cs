@@ -86,8 +86,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return m_bLive; } }
-
 		internal override void ResetCopy()
 		{
 			base.ResetCopy();
@@ -110,8 +108,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return EngineLoop.StartCoroutine(this, routine, null);
@@ -176,11 +172,6 @@ namespace UnityEngine
 		public bool IsInvoking(string methodName)
 		{
 			return EngineLoop.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

@@ -86,13 +86,6 @@ namespace UnityEngine
 			m_kTransform.SyncTree();
 		}
 
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in GetComponentsInChildren<Transform>(true))
-				t.gameObject.m_bActiveSelf = state;
-			m_kTransform.SyncTree();
-		}
-
 		public Component AddComponent(Type componentType)
 		{
 			if (typeof(Transform).IsAssignableFrom(componentType))

@@ -12,10 +12,6 @@ namespace UnityEngine
 		public float xMax { get { return x + width; } set { width = value - x; } }
 		public float yMax { get { return y + height; } set { height = value - y; } }
 		public float left { get { return x; } }
-		public float top { get { return y; } }
-
-		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
-		public bool Contains(Vector3 point) { return Contains((Vector2)point); }
 
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
@@ -36,15 +32,6 @@ namespace UnityEngine
 			extents = (max - min) * 0.5f;
 			center = min + extents;
 		}
-
-		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-
-		public bool Contains(Vector3 p)
-		{
-			Vector3 a = min, b = max;
-			return p.x >= a.x && p.y >= a.y && p.z >= a.z && p.x <= b.x && p.y <= b.y && p.z <= b.z;
-		}
 	}
 
 	public struct Ray
@@ -55,7 +42,6 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return m_vOrigin; } set { m_vOrigin = value; } }
 		public Vector3 direction { get { return m_vDirection; } set { m_vDirection = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return m_vOrigin + m_vDirection * distance; }
 	}
 
 	public struct Matrix4x4

@@ -19,7 +19,8 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { s_kValues[key] = value; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object o; return s_kValues.TryGetValue(key, out o) && o is int ? (int)o : defaultValue; }
-		public static bool HasKey(string key) { return s_kValues.ContainsKey(key); }
+		public static void SetFloat(string key, float value) { s_kValues[key] = value; }
+		public static float GetFloat(string key, float defaultValue) { object o; return s_kValues.TryGetValue(key, out o) && o is float ? (float)o : defaultValue; }
 		public static void DeleteKey(string key) { s_kValues.Remove(key); }
 		public static void DeleteAll() { s_kValues.Clear(); }
 	}
@@ -49,11 +50,12 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		private static int s_nLevel = 3;
 		public static int masterTextureLimit;
 
-		public static int GetQualityLevel() { return s_nLevel; }
-		public static void SetQualityLevel(int index) { s_nLevel = index; }
+		// nothing is drawn, so no level changes anything
+		public static void SetQualityLevel(int index)
+		{
+		}
 	}
 
 	public static class StaticBatchingUtility

@@ -32,11 +32,6 @@ namespace UnityEngine
 			return base.GetHashCode();
 		}
 
-		public int GetInstanceID()
-		{
-			return base.GetHashCode();
-		}
-
 		internal static bool IsNull(Object o)
 		{
 			return (object)o == null || o.m_bDestroyed;

@@ -70,67 +70,6 @@ namespace UnityEngine
 			return (float)Math.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg;
 		}
 
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
-		}
-
-		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-		{
-			Vector3 vz = forward.normalized;
-			if (vz == Vector3.zero)
-				return identity;
-			Vector3 vx = Vector3.Cross(upwards, vz).normalized;
-			if (vx == Vector3.zero)
-				vx = Vector3.Cross(Math.Abs(vz.y) < 0.9f ? Vector3.up : Vector3.right, vz).normalized;
-			Vector3 vy = Vector3.Cross(vz, vx);
-			// rotation matrix with columns vx, vy, vz
-			float t = vx.x + vy.y + vz.z, s;
-			if (t > 0f)
-			{
-				s = (float)Math.Sqrt(t + 1f) * 2f;
-				return new Quaternion((vy.z - vz.y) / s, (vz.x - vx.z) / s, (vx.y - vy.x) / s, 0.25f * s);
-			}
-			if (vx.x > vy.y && vx.x > vz.z)
-			{
-				s = (float)Math.Sqrt(1f + vx.x - vy.y - vz.z) * 2f;
-				return new Quaternion(0.25f * s, (vy.x + vx.y) / s, (vz.x + vx.z) / s, (vy.z - vz.y) / s);
-			}
-			if (vy.y > vz.z)
-			{
-				s = (float)Math.Sqrt(1f + vy.y - vx.x - vz.z) * 2f;
-				return new Quaternion((vy.x + vx.y) / s, 0.25f * s, (vz.y + vy.z) / s, (vz.x - vx.z) / s);
-			}
-			s = (float)Math.Sqrt(1f + vz.z - vx.x - vy.y) * 2f;
-			return new Quaternion((vz.x + vx.z) / s, (vz.y + vy.z) / s, 0.25f * s, (vx.y - vy.x) / s);
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float d = Dot(a, b);
-			if (d < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-				d = -d;
-			}
-			float ka = 1f - t, kb = t;
-			if (d < 0.9995f)
-			{
-				float fAngle = (float)Math.Acos(d), s = (float)Math.Sin(fAngle);
-				ka = (float)Math.Sin((1f - t) * fAngle) / s;
-				kb = (float)Math.Sin(t * fAngle) / s;
-			}
-			Quaternion q = new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb);
-			float n = (float)Math.Sqrt(Dot(q, q));
-			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			return Slerp(a, b, t);
-		}
-
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
 			return new Quaternion(

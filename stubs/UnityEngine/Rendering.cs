@@ -18,8 +18,6 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		private Color[] m_aPixels;
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
 		{
 		}
@@ -28,22 +26,12 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			m_aPixels = new Color[width * height];
 		}
 
+		// nothing is drawn: every pixel is blank
 		public Color GetPixel(int x, int y)
 		{
-			if (width <= 0 || height <= 0)
-				return Color.clear;
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
-			return m_aPixels[y * width + x];
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < width && y < height)
-				m_aPixels[y * width + x] = color;
+			return Color.clear;
 		}
 
 		// nothing is drawn: the pixels read from the screen are blank
@@ -236,14 +224,14 @@ namespace UnityEngine
 			}
 		}
 
-		public float pixelWidth { get { return rect.width * Screen.width; } }
-		public float pixelHeight { get { return rect.height * Screen.height; } }
-		public float aspect { get { return pixelHeight > 0f ? pixelWidth / pixelHeight : 1f; } }
+		private float pixelWidth { get { return rect.width * Screen.width; } }
+		private float pixelHeight { get { return rect.height * Screen.height; } }
+		private float aspect { get { return pixelHeight > 0f ? pixelWidth / pixelHeight : 1f; } }
 
 		// half the view's height at distance z
 		private float HalfHeight(float z)
 		{
-			return orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			return orthographic ? orthographicSize : z * (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
@@ -272,12 +260,12 @@ namespace UnityEngine
 			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
+		private Vector3 ViewportToScreenPoint(Vector3 position)
 		{
 			return new Vector3((rect.x + position.x * rect.width) * Screen.width, (rect.y + position.y * rect.height) * Screen.height, position.z);
 		}
 
-		public Vector3 ScreenToViewportPoint(Vector3 position)
+		private Vector3 ScreenToViewportPoint(Vector3 position)
 		{
 			return new Vector3((position.x / Screen.width - rect.x) / rect.width, (position.y / Screen.height - rect.y) / rect.height, position.z);
 		}

@@ -223,7 +223,7 @@ namespace UnityEngine
 		private string m_sFile;
 		private AssetBundle m_kAssetBundle;
 
-		public string url { get; private set; }
+		private string url { get; set; }
 		public string error { get; private set; }
 		public ThreadPriority threadPriority { get; set; }
 

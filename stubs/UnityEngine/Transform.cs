@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform m_kParent;
@@ -51,10 +49,6 @@ namespace UnityEngine
 			get { return m_kParent == null ? m_vLocalScale : Vector3.Scale(m_kParent.lossyScale, m_vLocalScale); }
 		}
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = m_vLocalPosition + m_qLocalRotation * Vector3.Scale(m_vLocalScale, p);
@@ -73,39 +67,9 @@ namespace UnityEngine
 			return b == 0f ? 0f : a / b;
 		}
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+		public void Rotate(Vector3 axis, float angle)
 		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self)
-				m_qLocalRotation = m_qLocalRotation * q;
-			else
-				rotation = q * rotation;
-		}
-
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			Rotate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self)
-				m_qLocalRotation = m_qLocalRotation * Quaternion.AngleAxis(angle, axis);
-			else
-				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+			m_qLocalRotation = m_qLocalRotation * Quaternion.AngleAxis(angle, axis);
 		}
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -115,42 +79,24 @@ namespace UnityEngine
 			rotation = q * rotation;
 		}
 
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 d = worldPosition - position;
-			if (d != Vector3.zero)
-				rotation = Quaternion.LookRotation(d, worldUp);
-		}
-
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-
 		public Transform parent
 		{
 			get { return m_kParent; }
-			set { SetParent(value, true); }
+			set { SetParent(value); }
 		}
 
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
-		}
-
-		public void SetParent(Transform parent, bool worldPositionStays)
+		// the world position, rotation and scale stay
+		private void SetParent(Transform parent)
 		{
 			Vector3 vPos = position, vScale = lossyScale;
 			Quaternion qRot = rotation;
 			Detach();
 			if (parent != null)
 				Attach(parent);
-			if (worldPositionStays)
-			{
-				position = vPos;
-				rotation = qRot;
-				Vector3 vParentScale = parent == null ? Vector3.one : parent.lossyScale;
-				m_vLocalScale = new Vector3(Div(vScale.x, vParentScale.x), Div(vScale.y, vParentScale.y), Div(vScale.z, vParentScale.z));
-			}
+			position = vPos;
+			rotation = qRot;
+			Vector3 vParentScale = parent == null ? Vector3.one : parent.lossyScale;
+			m_vLocalScale = new Vector3(Div(vScale.x, vParentScale.x), Div(vScale.y, vParentScale.y), Div(vScale.z, vParentScale.z));
 			SyncTree();
 		}
 
@@ -204,17 +150,6 @@ namespace UnityEngine
 				if (t == parent)
 					return true;
 			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform t in m_kChildren.ToArray())
-				t.parent = null;
-		}
-
-		public int GetSiblingIndex()
-		{
-			return m_kParent == null ? 0 : m_kParent.m_kChildren.IndexOf(this);
 		}
 
 		public IEnumerator GetEnumerator()
