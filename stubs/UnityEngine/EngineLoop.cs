@@ -69,12 +69,10 @@ namespace UnityEngine
 			s_kGuiPass = null;
 			s_ePhase = Phase.End;
 			RunCoroutines(Phase.End);
-			foreach (KeyValuePair<Object, float> kPair in s_kDestroyQueue.ToArray())
-				if (kPair.Value <= Time.time)
-				{
-					s_kDestroyQueue.Remove(kPair);
-					Object.DestroyNow(kPair.Key);
-				}
+			List<KeyValuePair<Object, float>> kDue = s_kDestroyQueue.FindAll(kPair => kPair.Value <= Time.time);
+			s_kDestroyQueue.RemoveAll(kPair => kPair.Value <= Time.time);
+			foreach (KeyValuePair<Object, float> kPair in kDue)
+				Object.DestroyNow(kPair.Key);
 			if (s_bLoadLevel)
 			{
 				s_bLoadLevel = false;

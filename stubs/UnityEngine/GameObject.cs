@@ -91,9 +91,8 @@ namespace UnityEngine
 			if (typeof(Transform).IsAssignableFrom(componentType))
 				return m_kTransform;
 			foreach (RequireComponent kReq in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new Type[] { kReq.m_Type0, kReq.m_Type1, kReq.m_Type2 })
-					if (t != null && GetComponent(t) == null)
-						AddComponent(t);
+				if (GetComponent(kReq.m_Type0) == null)
+					AddComponent(kReq.m_Type0);
 			Component kComp = (Component)Activator.CreateInstance(componentType, true);
 			kComp.m_kGameObject = this;
 			m_kComponents.Add(kComp);

@@ -108,10 +108,15 @@ namespace UnityEngine
 	public static class Resources
 	{
 		private static readonly string[] s_aExtensions = { "", ".txt", ".xml", ".bytes", ".zwres" };
+		private static Dictionary<string, Object> s_kLoaded = new Dictionary<string, Object>();
 
-		// streamingAssetsPath/Resources/path(.txt/.xml/.bytes/.zwres): a TextAsset; anything else a blank placeholder
+		// streamingAssetsPath/Resources/path(.txt/.xml/.bytes/.zwres): a TextAsset; anything else a blank placeholder; the same asset each time
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object o;
+			string sKey = path + "|" + systemTypeInstance.FullName;
+			if (s_kLoaded.TryGetValue(sKey, out o) && o != null)
+				return o;
 			string sBase = Path.Combine(Application.streamingAssetsPath, "Resources", path), sFile = null;
 			foreach (string sExt in s_aExtensions)
 				if (File.Exists(sBase + sExt))
@@ -119,7 +124,10 @@ namespace UnityEngine
 					sFile = sBase + sExt;
 					break;
 				}
-			return Assets.Load(sFile, Path.GetFileName(path), systemTypeInstance, true);
+			o = Assets.Load(sFile, Path.GetFileName(path), systemTypeInstance, true);
+			if (o != null)
+				s_kLoaded[sKey] = o;
+			return o;
 		}
 
 		public static Object Load(string path)
