@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Xml;
 using System;
 using System.Reflection;
-using ProtocolBuffer;
 
 namespace AssemblyCSharp
 {

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ZhuXianNetwork;
-using AlteBexProtoBuf;
-using ZhuXian.Attribute;
-using ZhuXian.CommandCenter;
-using ZhuXian.CommandCenter.Args;
 namespace AssemblyCSharp
 {
 	public class UIVip:UILogicBase

@@ -1,4 +1,3 @@
-using BehaviorTree;
 using System.Collections.Generic;
 using System;
 using System.Xml;

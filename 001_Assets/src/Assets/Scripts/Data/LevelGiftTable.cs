@@ -1,7 +1,6 @@
 using System.Xml;
 using System.Collections.Generic;
 using System;
-using TelneTro.Data.GiftTable;
 
 namespace AssemblyCSharp
 {

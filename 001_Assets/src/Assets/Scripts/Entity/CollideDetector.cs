@@ -1,5 +1,4 @@
 using UnityEngine;
-using tortevia_common;
 
 
 namespace AssemblyCSharp

@@ -1,6 +1,5 @@
 using System.Xml;
 using System;
-using TelneTro.Data.ItemConfigAsset;
 
 namespace AssemblyCSharp
 {

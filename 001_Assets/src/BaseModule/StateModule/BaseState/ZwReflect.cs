@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Reflection;
-using TorteviaProtocol;
-using Module.Log;
 using UnityEngine;
 
 namespace AssemblyCSharp

@@ -1,9 +1,5 @@
 namespace AssemblyCSharp
 {
-    using tortevia.common.proto;
-    using tortevia.common.proto.config;
-    using Entitas;
-    using global::proto;
     using System;
     using System.Collections;
     using System.Collections.Generic;

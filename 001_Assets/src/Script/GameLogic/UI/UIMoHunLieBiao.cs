@@ -1,6 +1,5 @@
 namespace AssemblyCSharp
 {
-    using Engine.Utility;
     using System;
     using System.Collections;
     using System.Collections.Generic;

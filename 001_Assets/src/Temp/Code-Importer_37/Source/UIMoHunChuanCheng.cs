@@ -2,12 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Module.Log;
-using ExitGames.Client.Photon;
-using GamePlayer;
-using ProtoTypeMagicGhost;
-using Games.Item;
-using Games.GlobleData;
 
 namespace AssemblyCSharp
 {

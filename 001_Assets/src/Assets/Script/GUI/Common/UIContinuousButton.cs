@@ -1,4 +1,4 @@
-using UnityEngine;using Sound;
+using UnityEngine;
 using System;
 
 namespace AssemblyCSharp

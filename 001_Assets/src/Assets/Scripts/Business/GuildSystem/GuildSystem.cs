@@ -1,20 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using tortevia.proto;
-using tortevia.share;
-using tortevia.clientregion;
-using tortevia.common;
-using tortevia.protocols;
-using Sunny.EventProc;
-using tortevia.share.Table;
-using tortevia.client;
-using tortevia.net;
-using tortevia.client.skill;
-using tortevia.utils;
-using tortevia.common.constants;
-using tortevia.common.context;
 using System;
-using GameFramwork.Common;
 
 namespace AssemblyCSharp
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameClientProxy;
 
 namespace AssemblyCSharp
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ProtoBuf;
-using ProtoObject.Command;
 
 namespace AssemblyCSharp
 {

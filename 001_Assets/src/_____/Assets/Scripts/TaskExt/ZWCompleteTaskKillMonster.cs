@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Engine;
-using Engine.Utility;
 
 namespace AssemblyCSharp
 {

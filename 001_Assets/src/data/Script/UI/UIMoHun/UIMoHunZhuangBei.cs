@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Module.Log;
-using Module.Pool;
-using GameCmd;
-using DataTable;
 
 namespace AssemblyCSharp
 {

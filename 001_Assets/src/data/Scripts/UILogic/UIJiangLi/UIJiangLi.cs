@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
-using ProtoTable;
 
 namespace AssemblyCSharp
 {

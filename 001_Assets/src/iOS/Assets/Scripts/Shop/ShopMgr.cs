@@ -7,10 +7,7 @@ using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
 using TorteVia_Mobile_NETLIB;
-using DataTable;
 using AssemblyCSharp;
-using InstanceSystem;
-using ManagerSystem;
 
 namespace AssemblyCSharp
 {

@@ -1,9 +1,5 @@
 using System;
 using UnityEngine;
-using ProtoTable;
-using Module.Log;
-using ClientService;
-using Protocol;
 
 
 namespace AssemblyCSharp

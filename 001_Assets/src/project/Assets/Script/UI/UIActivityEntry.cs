@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ProtoTable;
-using Module.Log;
-using ClientService;
-using Protocol;
 
 
 namespace AssemblyCSharp

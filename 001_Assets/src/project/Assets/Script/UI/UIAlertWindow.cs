@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using ClientService;
-using ProtoTable;
-using Module.Log;
 
 
 namespace AssemblyCSharp

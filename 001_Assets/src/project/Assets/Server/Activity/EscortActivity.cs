@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using vallerel;
 using TorteVia_Mobile_NETLIB;
-using Data;
 
 using UnityEngine;
 

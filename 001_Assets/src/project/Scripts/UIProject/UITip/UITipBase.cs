@@ -1,4 +1,3 @@
-using ZhuXian;
 
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 namespace AssemblyCSharp
 {
-    using KodeBase;
     using System;
     using System.Collections;
     using System.Collections.Generic;

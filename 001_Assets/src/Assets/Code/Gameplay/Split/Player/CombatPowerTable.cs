@@ -1,6 +1,5 @@
 namespace AssemblyCSharp
 {
-    using KodeBase;
     using System;
     using System.Collections.Generic;
     using System.Xml;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TelneTro.Data.MagicGhostConfig;
-using TelneTro.Data.MagicGhostConfig.PinZhi;
 
 namespace AssemblyCSharp
 {

@@ -1,8 +1,3 @@
-using Tortevia.CPP.Util;
-using GF.Unity.Common.Utility;
-using GF.Unity.Common.Data;
-using GF.Unity.Common.Event;
-using GF.Unity.Common.Utility.ChatSystem;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using GameClientCore;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
-using Client;
-using Games.MagicGhost;
 
 namespace AssemblyCSharp
 {

@@ -1,11 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
 using ProtoBuf;
 using vallerel;
-using IGGSDKCool;
-using Games.LevelSystem;
 
 namespace AssemblyCSharp
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using vallerel;
-using Data;
 
 namespace AssemblyCSharp
 {

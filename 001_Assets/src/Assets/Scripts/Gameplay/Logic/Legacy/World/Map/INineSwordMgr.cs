@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using vallerel;
-using u3d_rpg;
 using UnityEngine;
-using LuaInterface;
 
 namespace AssemblyCSharp
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using AssemblyCSharp;
-using AssemblyCSharp.BackGameCode;
 using vallerel;
 using TorteVia_Mobile_NETLIB;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
-using AssemblyCSharp.BackGameCode;
 using vallerel;
-using GySDK;
 
 
 namespace AssemblyCSharp

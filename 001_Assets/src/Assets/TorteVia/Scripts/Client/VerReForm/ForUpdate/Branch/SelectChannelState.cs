@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssemblyCSharp.BackGameCode;
 using vallerel;
 using TorteVia_Mobile_NETLIB;
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Mono.Xml;
-using GameCmd;
 
 namespace AssemblyCSharp
 {

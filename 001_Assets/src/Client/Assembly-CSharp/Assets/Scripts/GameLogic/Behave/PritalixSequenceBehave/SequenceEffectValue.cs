@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mono.Xml;
 
 namespace AssemblyCSharp
 {

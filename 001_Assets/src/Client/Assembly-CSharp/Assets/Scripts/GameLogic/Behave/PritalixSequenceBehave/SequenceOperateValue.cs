@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Mono.Xml;
-using GameCmd;
 
 namespace AssemblyCSharp
 {

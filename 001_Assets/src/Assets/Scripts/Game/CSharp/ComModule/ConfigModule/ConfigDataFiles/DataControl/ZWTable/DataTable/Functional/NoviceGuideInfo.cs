@@ -1,4 +1,3 @@
-using TorteviaProtocol;
 
 namespace AssemblyCSharp
 {
