@@ -1,0 +1,52 @@
+// The game server's plain stand-in: the in-memory state of an account, its roles and their bags.
+using System.Collections.Generic;
+using vallerel;
+
+namespace GameServerStandIn
+{
+    internal class Account
+    {
+        public string m_sName;                  // the account name; a quick login's is its guid, an SDK login's its user id
+        public string m_sPassword;              // null: no password (quick and SDK logins)
+        public uint m_uCookie;                  // given by the last login, checked by the game server
+        public List<Role> m_aRoles = new List<Role>();
+
+        public Role GetRole(ulong uRoleId)
+        {
+            return m_aRoles.Find(kRole => kRole.m_uGuid == uRoleId);
+        }
+
+        /// <summary>The role list of S2C_CtrlAccountLoginResult and S2C_ReturnSelectRoleStateResult.</summary>
+        public List<BaseRoleInfo> GetRoleInfos()
+        {
+            List<BaseRoleInfo> aInfos = new List<BaseRoleInfo>();
+            foreach (Role kRole in m_aRoles)
+            {
+                BaseRoleInfo kInfo = new BaseRoleInfo();
+                kInfo.uRoleID = kRole.m_uGuid;
+                kInfo.strRoleName = kRole.m_sName;
+                kInfo.uLevel = kRole.m_uLevel;
+                kInfo.uOccupation = kRole.m_uSchool;
+                aInfos.Add(kInfo);
+            }
+            return aInfos;
+        }
+    }
+
+    internal class Role
+    {
+        public ulong m_uGuid;
+        public string m_sName;
+        public uint m_uSchool;                  // the client's PlayerType: 0x65 fencer, 0x66 alchemist, 0x67 assassin
+        public uint m_uLevel = 1;
+        public uint m_uMoney;
+        public List<BagItem> m_aBag = new List<BagItem>();
+    }
+
+    internal class BagItem
+    {
+        public uint m_uItemId;                  // the item table's id
+        public ulong m_uGuid;
+        public uint m_uCount = 1;
+    }
+}

@@ -1,0 +1,129 @@
+// The game server's plain stand-in: the login, game, chat and HTTP servers on 127.0.0.1 and their state.
+using System.Collections.Generic;
+using System.Security.Cryptography;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// Starts the servers and holds their shared in-memory state (accounts, roles).
+    /// Tests: <c>GameServer kServer = GameServer.Start(settings);</c> read the ports, then <c>kServer.Stop()</c>.
+    /// </summary>
+    public class GameServer
+    {
+        public const string HOST = "127.0.0.1";
+
+        /// <summary>One request at a time: every handler, connection and disconnection runs under this lock.</summary>
+        internal readonly object m_kLock = new object();
+
+        internal readonly GameData m_kData;
+        internal readonly Dictionary<string, Account> m_kAccounts = new Dictionary<string, Account>();
+        internal readonly Dictionary<string, string> m_kSdkCookies = new Dictionary<string, string>();   // SDK user id, cookie
+
+        private ulong m_uNextGuid = 10000;
+        private uint m_uNextEntityId = 100000;
+
+        private readonly LoginServer m_kLoginServer;
+        private readonly ChannelServer m_kChannelServer;
+        private readonly ChatServer m_kChatServer;
+        private readonly HttpServer m_kHttpServer;
+
+        private GameServer(GameServerSettings kSettings)
+        {
+            m_kData = new GameData(kSettings.GetDataPath());
+            m_kLoginServer = new LoginServer(this);
+            m_kChannelServer = new ChannelServer(this);
+            m_kChatServer = new ChatServer(this);
+            m_kHttpServer = new HttpServer(this);
+        }
+
+        /// <summary>Listens on the settings' ports (0: a free one, then readable from the p_n*Port properties).</summary>
+        public static GameServer Start(GameServerSettings kSettings)
+        {
+            GameServer kServer = new GameServer(kSettings);
+            kServer.m_kLoginServer.Start(kSettings.p_nLoginPort);
+            kServer.m_kChannelServer.Start(kSettings.p_nGamePort);
+            kServer.m_kChatServer.Start(kSettings.p_nChatPort);
+            kServer.m_kHttpServer.Start(kSettings.p_nHttpPort);
+            return kServer;
+        }
+
+        public int p_nLoginPort
+        {
+            get { return m_kLoginServer.p_nPort; }
+        }
+
+        public int p_nGamePort
+        {
+            get { return m_kChannelServer.p_nPort; }
+        }
+
+        public int p_nChatPort
+        {
+            get { return m_kChatServer.p_nPort; }
+        }
+
+        public int p_nHttpPort
+        {
+            get { return m_kHttpServer.p_nPort; }
+        }
+
+        /// <summary>What the client's GameConfig addresses are built on (its GAME_SERVER_ADDRESS setting).</summary>
+        public string p_sHttpAddress
+        {
+            get { return "http://" + HOST + ":" + p_nHttpPort; }
+        }
+
+        /// <summary>Players on the game server (the channel's load in the login reply).</summary>
+        internal uint p_uPlayerCount
+        {
+            get { return m_kChannelServer.p_uPlayerCount; }
+        }
+
+        public void Stop()
+        {
+            m_kHttpServer.Stop();
+            m_kChatServer.Stop();
+            m_kChannelServer.Stop();
+            m_kLoginServer.Stop();
+        }
+
+        internal Account GetAccount(string sName)
+        {
+            Account kAccount;
+            m_kAccounts.TryGetValue(sName == null ? string.Empty : sName, out kAccount);
+            return kAccount;
+        }
+
+        internal Account CreateAccount(string sName, string sPassword)
+        {
+            Account kAccount = new Account();
+            kAccount.m_sName = sName;
+            kAccount.m_sPassword = sPassword;
+            m_kAccounts[sName] = kAccount;
+            return kAccount;
+        }
+
+        /// <summary>A new guid for an account, role or item.</summary>
+        internal ulong NewGuid()
+        {
+            return ++m_uNextGuid;
+        }
+
+        internal uint NewEntityId()
+        {
+            return ++m_uNextEntityId;
+        }
+
+        /// <summary>A non-zero random number for a login cookie.</summary>
+        internal static uint NewCookie()
+        {
+            uint uCookie;
+            do
+            {
+                uCookie = (uint)RandomNumberGenerator.GetInt32(int.MaxValue);
+            }
+            while (uCookie == 0);
+            return uCookie;
+        }
+    }
+}

@@ -1,0 +1,83 @@
+// The game server's plain stand-in: its settings (server.settings, plain key=value lines; a port of 0 = a free port).
+using System;
+using System.Globalization;
+using System.IO;
+
+namespace GameServerStandIn
+{
+    public class GameServerSettings
+    {
+        private const string STREAMING_ASSETS = "001_Assets/src/Assets/StreamingAssets";
+
+        public int p_nLoginPort { get; set; }
+        public int p_nGamePort { get; set; }
+        public int p_nChatPort { get; set; }
+        public int p_nHttpPort { get; set; }
+
+        /// <summary>The game's streaming-assets folder; null or empty: the repo's, found above the program.</summary>
+        public string p_sDataPath { get; set; }
+
+        /// <summary>Reads login_port, game_port, chat_port, http_port and data; '#' starts a comment line.</summary>
+        public static GameServerSettings Load(string sFile)
+        {
+            GameServerSettings kSettings = new GameServerSettings();
+            string sFolder = Path.GetDirectoryName(Path.GetFullPath(sFile));
+            foreach (string sRawLine in File.ReadAllLines(sFile))
+            {
+                string sLine = sRawLine.Trim();
+                int nEqual = sLine.IndexOf('=');
+                if (sLine.Length == 0 || sLine.StartsWith("#") || nEqual < 0)
+                {
+                    continue;
+                }
+                string sKey = sLine.Substring(0, nEqual).Trim();
+                string sValue = sLine.Substring(nEqual + 1).Trim();
+                switch (sKey)
+                {
+                    case "login_port":
+                        kSettings.p_nLoginPort = int.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "game_port":
+                        kSettings.p_nGamePort = int.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "chat_port":
+                        kSettings.p_nChatPort = int.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "http_port":
+                        kSettings.p_nHttpPort = int.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "data":
+                        kSettings.p_sDataPath = sValue.Length == 0 ? FindStreamingAssets(sFolder) : Path.GetFullPath(Path.Combine(sFolder, sValue));
+                        break;
+                    default:
+                        throw new FormatException(sFile + ": unknown setting " + sKey);
+                }
+            }
+            return kSettings;
+        }
+
+        /// <summary>The data folder to read: the one set, else the repo's found above the program.</summary>
+        internal string GetDataPath()
+        {
+            if (!string.IsNullOrEmpty(p_sDataPath))
+            {
+                return p_sDataPath;
+            }
+            string sFound = FindStreamingAssets(AppContext.BaseDirectory);
+            return sFound != null ? sFound : Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        }
+
+        private static string FindStreamingAssets(string sFrom)
+        {
+            for (DirectoryInfo kDir = new DirectoryInfo(sFrom); kDir != null; kDir = kDir.Parent)
+            {
+                string sPath = Path.Combine(kDir.FullName, STREAMING_ASSETS);
+                if (Directory.Exists(sPath))
+                {
+                    return sPath;
+                }
+            }
+            return null;
+        }
+    }
+}

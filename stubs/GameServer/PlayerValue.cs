@@ -1,0 +1,124 @@
+// The game server's plain stand-in: the self player's data blob (S2C_PlayerValue.player_value).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// Written in the order and format the client reads it: PlayerData.DeSerialize (AttributeSet), KitBag,
+    /// SkillSystem (SkillSet), TaskSystem (TaskSet).
+    /// </summary>
+    internal static class PlayerValue
+    {
+        private const byte ATTRIBUTE_SET = 1;   // AttributeSet.DeSerialize: any change but 2 (delete) sets the value
+        private const byte ITEM_ADD = 3;        // EChangedType.ECT_ADD: KitBag creates the item from its template
+
+        public static byte[] Write(GameData kData, Role kRole)
+        {
+            MemoryArchive kArchive = new MemoryArchive();
+            WriteAttributes(kArchive, kData, RoleAttributes(kRole));
+            WriteBag(kArchive, kData, kRole.m_aBag);
+            kArchive.SetUInt(0);                // skills (SkillSet): none
+            kArchive.SetUInt(0);                // TaskSet: completed tasks
+            kArchive.SetUInt(0);                // tasks in progress
+            kArchive.SetUInt(0);                // daily tasks
+            return kArchive.ToArray();
+        }
+
+        private static List<KeyValuePair<string, object>> RoleAttributes(Role kRole)
+        {
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            aAttributes.Add(new KeyValuePair<string, object>("name", kRole.m_sName));
+            aAttributes.Add(new KeyValuePair<string, object>("schooltype", kRole.m_uSchool));
+            aAttributes.Add(new KeyValuePair<string, object>("level", kRole.m_uLevel));
+            aAttributes.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            return aAttributes;
+        }
+
+        /// <summary>
+        /// KitBag.Deserialize: uint page count (none: the pages come with their items), uint item count, then per item
+        /// byte ECT_ADD, uint item id, ulong guid and the item's AttributeSet.
+        /// </summary>
+        private static void WriteBag(MemoryArchive kArchive, GameData kData, List<BagItem> aBag)
+        {
+            kArchive.SetUInt(0);
+            kArchive.SetUInt((uint)aBag.Count);
+            foreach (BagItem kItem in aBag)
+            {
+                kArchive.SetByte(ITEM_ADD);
+                kArchive.SetUInt(kItem.m_uItemId);
+                kArchive.SetULong(kItem.m_uGuid);
+                List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+                aAttributes.Add(new KeyValuePair<string, object>("itemcurcount", kItem.m_uCount));
+                WriteAttributes(kArchive, kData, aAttributes);
+            }
+        }
+
+        /// <summary>
+        /// AttributeSet.DeSerialize: uint count, then per attribute byte change, uint id and the value in the type the
+        /// attribute table gives (an attribute the table lacks is left out).
+        /// </summary>
+        private static void WriteAttributes(MemoryArchive kArchive, GameData kData, List<KeyValuePair<string, object>> aAttributes)
+        {
+            int nCountPosition = kArchive.p_nPosition;
+            uint uCount = 0;
+            kArchive.SetUInt(uCount);
+            foreach (KeyValuePair<string, object> kPair in aAttributes)
+            {
+                uint uId;
+                string sType;
+                if (!kData.GetAttribute(kPair.Key, out uId, out sType))
+                {
+                    Console.Error.WriteLine("GameServer: the attribute table has no " + kPair.Key + "; not sent");
+                    continue;
+                }
+                kArchive.SetByte(ATTRIBUTE_SET);
+                kArchive.SetUInt(uId);
+                WriteValue(kArchive, sType, kPair.Value);
+                uCount++;
+            }
+            int nEndPosition = kArchive.p_nPosition;
+            kArchive.p_nPosition = nCountPosition;
+            kArchive.SetUInt(uCount);
+            kArchive.p_nPosition = nEndPosition;
+        }
+
+        /// <summary>A value as Variable.DeSerialize reads the type named in the attribute table.</summary>
+        private static void WriteValue(MemoryArchive kArchive, string sType, object kValue)
+        {
+            CultureInfo kCulture = CultureInfo.InvariantCulture;
+            switch (sType.Trim().ToLowerInvariant())
+            {
+                case "bool":
+                case "boolean":
+                    kArchive.SetBool(Convert.ToBoolean(kValue, kCulture));
+                    break;
+                case "int":
+                case "int32":
+                    kArchive.SetInt(Convert.ToInt32(kValue, kCulture));
+                    break;
+                case "uint":
+                case "uint32":
+                    kArchive.SetUInt(Convert.ToUInt32(kValue, kCulture));
+                    break;
+                case "ulong":
+                case "uint64":
+                    kArchive.SetULong(Convert.ToUInt64(kValue, kCulture));
+                    break;
+                case "float":
+                case "single":
+                    kArchive.SetFloat(Convert.ToSingle(kValue, kCulture));
+                    break;
+                case "double":
+                    kArchive.SetDouble(Convert.ToDouble(kValue, kCulture));
+                    break;
+                case "string":
+                    kArchive.SetString(Convert.ToString(kValue, kCulture));
+                    break;
+                default:
+                    throw new FormatException("attribute type " + sType);
+            }
+        }
+    }
+}
