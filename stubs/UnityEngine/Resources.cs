@@ -223,9 +223,11 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
-	// reads files of the streaming-assets folder, done on the next frame; no network: an http(s) URL ends in an error
+	// reads files of the streaming-assets folder, done on the next frame; an http(s) URL is fetched for real
 	public sealed class WWW : AsyncOperation, IDisposable
 	{
+		private static readonly System.Net.Http.HttpClient s_kHttp = new System.Net.Http.HttpClient();
+		private System.Threading.Tasks.Task<byte[]> m_kDownload;
 		private int m_nFrame;
 		private byte[] m_aBytes;
 		private string m_sFile;
@@ -241,7 +243,7 @@ namespace UnityEngine
 			m_nFrame = Time.frameCount;
 			if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
-				error = "Couldn't resolve host name (no network in the stand-in): " + url;
+				m_kDownload = s_kHttp.GetByteArrayAsync(url);
 				return;
 			}
 			m_sFile = Assets.FileOf(url);
@@ -253,7 +255,23 @@ namespace UnityEngine
 		{
 		}
 
-		public override bool isDone { get { return Time.frameCount > m_nFrame; } }
+		public override bool isDone
+		{
+			get
+			{
+				if (m_kDownload == null)
+					return Time.frameCount > m_nFrame;
+				if (!m_kDownload.IsCompleted)
+					return false;
+				if (m_kDownload.IsFaulted || m_kDownload.IsCanceled)
+					error = m_kDownload.Exception != null ? m_kDownload.Exception.GetBaseException().Message : "cancelled";
+				else
+					m_aBytes = m_kDownload.Result;
+				m_kDownload = null;
+				m_nFrame = -1;
+				return true;
+			}
+		}
 		public override float progress { get { return isDone ? 1f : 0.5f; } }
 
 		public byte[] bytes { get { return m_aBytes ?? new byte[0]; } }
