@@ -1,0 +1,51 @@
+// Test helper: starts the game server stand-in on free loopback ports and the client host in a fresh load context
+// (the game keeps its state in statics, as Unity's scripts do), then drives the client with the host's commands.
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using GameServerStandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class GameRun : System.IDisposable
+{
+    private static readonly string[] GAME = { "UnityPlayer", "Assembly-CSharp", "UnityEngine", "NGUI", "NetLib", "Sdk" };
+
+    public GameServer Server { get; private set; }
+
+    public GameRun()
+    {
+        Server = GameServer.Start(new GameServerSettings());
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", Server.p_sHttpAddress);
+    }
+
+    // runs the client from its start through these commands (one a line) and returns what it printed
+    public string Play(string sCommands)
+    {
+        GameContext kContext = new GameContext();
+        Assembly kHost = kContext.LoadFromAssemblyName(new AssemblyName("UnityPlayer"));
+        StringWriter kOutput = new StringWriter();
+        kHost.GetType("UnityPlayer").GetMethod("Run").Invoke(null, new object[] { new StringReader(sCommands), kOutput });
+        kContext.Unload();
+        return kOutput.ToString();
+    }
+
+    public void Dispose()
+    {
+        Server.Stop();
+    }
+
+    private sealed class GameContext : AssemblyLoadContext
+    {
+        public GameContext() : base(true)
+        {
+        }
+
+        protected override Assembly Load(AssemblyName kName)
+        {
+            string sPath = Path.Combine(System.AppContext.BaseDirectory, kName.Name + ".dll");
+            return System.Array.IndexOf(GAME, kName.Name) >= 0 && File.Exists(sPath) ? LoadFromAssemblyPath(sPath) : null;
+        }
+    }
+}
