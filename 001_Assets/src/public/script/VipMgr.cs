@@ -1,4 +1,5 @@
 using vallerel;
+using AssemblyCSharp;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using AssemblyCSharp;
 using vallerel;
 
 public class XinFaMgr

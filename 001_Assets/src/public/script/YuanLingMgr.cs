@@ -1,5 +1,5 @@
 using UnityEngine;
-using Config.GameConfigCs;
+using AssemblyCSharp;
 using vallerel;
 using System;
 

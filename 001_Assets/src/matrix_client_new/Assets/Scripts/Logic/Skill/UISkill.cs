@@ -1,4 +1,5 @@
 using UnityEngine;
+using AssemblyCSharp;
 using System.Collections;
 using System.Collections.Generic;
 using System;
