@@ -26,7 +26,6 @@ namespace AssemblyCSharp
         public override void Init(GameObject panelParent, GameObject panel)
         {
             base.Init(panelParent, panel);
-            m_ID = BangPaiPages.Boss;
             m_kStringTable = Singleton<DataTableMgr>.Instance.GetDataTable<StringTable>(DataTableName.STRING_TABLE);
         }
 
