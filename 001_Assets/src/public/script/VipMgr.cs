@@ -3,6 +3,7 @@ using AssemblyCSharp;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using AssemblyCSharp;
 public class VipMgr : Singleton<VipMgr>
 {
     VipTable mVipTable;
