@@ -29,6 +29,7 @@ namespace AssemblyCSharp
 			}
 		}
 
+        protected PerformerObject m_kPerformerObject { get { return m_kEntityObject as PerformerObject; } }
         public PerformerObject p_kPerformerObject
         {
             get

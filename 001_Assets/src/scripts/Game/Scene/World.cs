@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace AssemblyCSharp
 {
-    public class World : IDisposable
+    public class World : WorldBase
     {
         const  float DELAY_CLOSE_LOADING_TIME      = 0.1f;
 

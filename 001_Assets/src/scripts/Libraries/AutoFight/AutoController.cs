@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PacketLockstep;
 namespace AssemblyCSharp
 {
 	public class AutoController

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using AssemblyCSharp;
 public class UISkill : UILogicBase
 {
     #region 枚举和构造

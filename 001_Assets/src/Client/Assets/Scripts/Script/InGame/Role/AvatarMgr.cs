@@ -99,7 +99,7 @@ namespace AssemblyCSharp
             GameClient.Instance.StartCoroutine(YieldChangeGear(gearId, level, onAvatarReady));
         }
 
-        public void HideGear(GearType hideGearType, Action<AvatarMgr> hideGearcallback)
+        public void HideGear(GearType hideGearType, Action<AvatarMgr> hideGearcallback = null)
         {
             if (m_curAvatarSet.ContainsKey(hideGearType))
             {
@@ -107,7 +107,7 @@ namespace AssemblyCSharp
             }
         }
 
-        public void ShowGear(GearType showGearType, Action<AvatarMgr> callback)
+        public void ShowGear(GearType showGearType, Action<AvatarMgr> callback = null)
         {
             if (m_curAvatarSet.ContainsKey(showGearType))
             {
