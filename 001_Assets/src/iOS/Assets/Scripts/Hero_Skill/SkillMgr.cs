@@ -1,12 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ManagerSystem;
 using System;
-using DataTable;
 using vallerel;
 using TorteVia_Mobile_NETLIB;
-using SkillSystem;
-using InstanceSystem;
 
 namespace AssemblyCSharp
 {
