@@ -3,6 +3,7 @@ using AssemblyCSharp;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using AssemblyCSharp;
 public class UISkill : UILogicBase
 {
     #region 枚举和构造
