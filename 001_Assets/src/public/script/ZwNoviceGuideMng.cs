@@ -125,7 +125,7 @@ namespace AssemblyCSharp
         /// <summary>
         /// 当前子任务完成，执行下一个子任务；sUIPath为子任务所在界面，界面不在时不推进
         /// </summary>
-        public void OnTaskOver(string sUIPath)
+        public void OnTaskOver(string sUIPath = "")
         {
             if (!m_bIsNoviceGuide)
             {

@@ -12,10 +12,10 @@ namespace AssemblyCSharp
 		public enum ActivityState
 		{
 			None	= 0,	//无效状态
-			Closed	= 1,	//活动关闭
-			Opening	= 2,	//活动开放，可以参加
-			Begin	= 3,	//活动开始
-			Open	= 4,	//活动进行中
+			Begin	= 1,	//活动开始
+			Open	= 2,	//活动进行中
+			Opening	= 3,	//活动开放，可以参加
+			Closed	= 4,	//活动关闭
 		}
 
 		private ActivityID		m_eActivityID;
