@@ -11,8 +11,7 @@ namespace AssemblyCSharp
         //进入限时副本的服务器时间
         public long m_EnterDungeonTime;
 
-        private HomeKeyType m_eHomeKeyType;
-        private bool m_bHomeKeyPressed = false;
+        private HomeKeyType m_eHomeKeyType = HomeKeyType.None;
         private long m_lPauseTime;
         private bool m_bIsRefreshWorld = false;
 
@@ -30,7 +29,6 @@ namespace AssemblyCSharp
         public void SetHomeKeyType(HomeKeyType eHomeKeyType)
         {
             m_eHomeKeyType = eHomeKeyType;
-            m_bHomeKeyPressed = true;
         }
 
         /// <summary>
@@ -38,12 +36,9 @@ namespace AssemblyCSharp
         /// </summary>
         public void CheckHomeKeyType()
         {
-            if (!m_bHomeKeyPressed)
-            {
-                return;
-            }
-            m_bHomeKeyPressed = false;
-            if (m_eHomeKeyType == HomeKeyType.Pause && GameClient.Instance.p_kWorld != null)
+            HomeKeyType eHomeKeyType = m_eHomeKeyType;
+            m_eHomeKeyType = HomeKeyType.None;
+            if (eHomeKeyType == HomeKeyType.Pause && GameClient.Instance.p_kWorld != null)
             {
                 m_bIsRefreshWorld = true;
                 DebugConsole.Log("暂停时间：" + m_lPauseTime);

@@ -313,37 +313,9 @@ public class KitBag
     #endregion
 
     #region 属性
-    /**
-     * 穿戴物品（角色身上那一页）的合成属性
-     */
-    public void GetCompoundAttribute(string attributeName, Variable variable)
+    private void AddPageCompoundAttribute(uint pageId, string attributeName, Variable variable)
     {
-        KitBagPage page = GetPage((uint)KitBagType.EQUIP_DISPLAY);
-        if (page == null)
-        {
-            return;
-        }
-        foreach (KeyValuePair<ulong, Item> pair in page.ItemDict)
-        {
-            Item item = pair.Value;
-            DynamicAttribute sortAttribute = item.GetAttribute("itemtype");
-            if (sortAttribute != null && (ItemSort)(int)sortAttribute.AttributeValue.AsUInt() == ItemSort.ITEM_MAGICGHOST)
-            {
-                item.GetMonsterCompoundAttribute(attributeName, variable);
-            }
-            else
-            {
-                item.GetCompoundAttribute(attributeName, variable);
-            }
-        }
-    }
-
-    /**
-     * 元神装备页的合成属性
-     */
-    public void GetGodPageCompoundAttribute(string attributeName, Variable variable)
-    {
-        KitBagPage page = GetPage(KitBagePageDefine.GODEQUIPMENT_KITBAG);
+        KitBagPage page = GetPage(pageId);
         if (page == null)
         {
             return;
@@ -352,6 +324,38 @@ public class KitBag
         {
             pair.Value.GetCompoundAttribute(attributeName, variable);
         }
+    }
+
+    /**
+     * 角色穿戴的合成属性：身上的装备、角色护体元灵，最后加上出战魔魂的百分比加成
+     */
+    public void GetCompoundAttribute(string attributeName, Variable variable)
+    {
+        AddPageCompoundAttribute((uint)ItemBagType.ROLE_EQUIP, attributeName, variable);
+        AddPageCompoundAttribute((uint)KitBagePageDefine.EQUIPMENT_KITBAG, attributeName, variable);
+
+        KitBagPage mgPage = GetPage(KitBagePageDefine.EQUIP_KITBAG);
+        if (mgPage == null)
+        {
+            return;
+        }
+        foreach (KeyValuePair<ulong, Item> pair in mgPage.ItemDict)
+        {
+            DynamicAttribute sortAttribute = pair.Value.GetAttribute("itemtype");
+            if (sortAttribute != null && (ItemSort)(int)sortAttribute.AttributeValue.AsUInt() == ItemSort.ITEM_MAGICGHOST)
+            {
+                pair.Value.GetMonsterCompoundAttribute(attributeName, variable);
+            }
+        }
+    }
+
+    /**
+     * 元神（化魔）穿戴的合成属性：元神装备、元神护体元灵
+     */
+    public void GetGodPageCompoundAttribute(string attributeName, Variable variable)
+    {
+        AddPageCompoundAttribute((uint)ItemBagType.MAHUN_EQUIP, attributeName, variable);
+        AddPageCompoundAttribute((uint)KitBagePageDefine.GODEQUIPMENT_KITBAG, attributeName, variable);
     }
     #endregion
 
