@@ -259,7 +259,7 @@ namespace AssemblyCSharp
 		
 		public void OnQuZhuClicked(GameObject btn)
 		{
-			 Client.GameClient.Instance.SelfPlayer.IMagicGhostMgr.RemoveMG(m_Index);
+			 GameClient.Instance.SelfPlayer.IMagicGhostMgr.RemoveMG(m_Index);
 		}
 				
 		public void OnCloseClicked(GameObject btn)
