@@ -85,7 +85,7 @@ namespace AssemblyCSharp
                         break;
                     }
 
-                    if (GameClient.Instance.p_eWorldType != BaseWorld.E_WorldType.E_MainCity)
+                    if (GameClient.Instance.p_eWorldType != WorldType.TOWN)
                     {
                         break;
                     }
