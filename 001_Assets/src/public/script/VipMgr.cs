@@ -1,7 +1,9 @@
 using vallerel;
+using AssemblyCSharp;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using AssemblyCSharp;
 public class VipMgr : Singleton<VipMgr>
 {
     VipTable mVipTable;

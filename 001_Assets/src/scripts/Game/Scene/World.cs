@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using ExitSceneEdgeLineType = AssemblyCSharp.EdgeLineType;
 
 namespace AssemblyCSharp
 {
-    public class World : IDisposable
+    public class World : WorldBase
     {
         const  float DELAY_CLOSE_LOADING_TIME      = 0.1f;
 

@@ -1,7 +1,9 @@
 using UnityEngine;
+using AssemblyCSharp;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using AssemblyCSharp;
 public class UISkill : UILogicBase
 {
     #region 枚举和构造
