@@ -2386,6 +2386,104 @@ namespace vallerel {
       { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
   }
 
+  [global::ProtoBuf.ProtoContract(Name=@"C2S_UseItem_Request")]
+  [global::System.Serializable]
+  public class C2S_UseItem_Request : pb::IExtensible {
+    public C2S_UseItem_Request() {}
+    
+    private ulong _uItemGuid;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uItemGuid", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public ulong uItemGuid {
+      get { return _uItemGuid; }
+      set { _uItemGuid = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"C2S_Exchange_Request")]
+  [global::System.Serializable]
+  public class C2S_Exchange_Request : pb::IExtensible {
+    public C2S_Exchange_Request() {}
+    
+    private uint _uItemID;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uItemID", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uItemID {
+      get { return _uItemID; }
+      set { _uItemID = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"C2S_ChatLogin_Request")]
+  [global::System.Serializable]
+  public class C2S_ChatLogin_Request : pb::IExtensible {
+    public C2S_ChatLogin_Request() {}
+    
+    private ulong _uPlayerGuid;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uPlayerGuid", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public ulong uPlayerGuid {
+      get { return _uPlayerGuid; }
+      set { _uPlayerGuid = value; }
+    }
+    private string _sPlayerName = "";
+    [global::ProtoBuf.ProtoMember(2, IsRequired = true, Name=@"sPlayerName", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sPlayerName {
+      get { return _sPlayerName; }
+      set { _sPlayerName = value; }
+    }
+    private uint _uPlayerType;
+    [global::ProtoBuf.ProtoMember(3, IsRequired = true, Name=@"uPlayerType", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uPlayerType {
+      get { return _uPlayerType; }
+      set { _uPlayerType = value; }
+    }
+    private string _sGuildName = "";
+    [global::ProtoBuf.ProtoMember(4, IsRequired = true, Name=@"sGuildName", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sGuildName {
+      get { return _sGuildName; }
+      set { _sGuildName = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"C2S_Chat_Request")]
+  [global::System.Serializable]
+  public class C2S_Chat_Request : pb::IExtensible {
+    public C2S_Chat_Request() {}
+    
+    private uint _uChatMode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uChatMode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uChatMode {
+      get { return _uChatMode; }
+      set { _uChatMode = value; }
+    }
+    private string _sToName = "";
+    [global::ProtoBuf.ProtoMember(2, IsRequired = true, Name=@"sToName", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sToName {
+      get { return _sToName; }
+      set { _sToName = value; }
+    }
+    private string _sWords = "";
+    [global::ProtoBuf.ProtoMember(3, IsRequired = true, Name=@"sWords", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sWords {
+      get { return _sWords; }
+      set { _sWords = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
   #endregion
   
 }

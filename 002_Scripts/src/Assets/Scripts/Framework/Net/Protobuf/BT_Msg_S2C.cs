@@ -2320,6 +2320,167 @@ namespace vallerel {
       { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
   }
 
+  [global::ProtoBuf.ProtoContract(Name=@"S2C_BuildEquipment_Respond")]
+  [global::System.Serializable]
+  public class S2C_BuildEquipment_Respond : pb::IExtensible {
+    public S2C_BuildEquipment_Respond() {}
+    
+    private uint _uRetCode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uRetCode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uRetCode {
+      get { return _uRetCode; }
+      set { _uRetCode = value; }
+    }
+    private ulong _uItemGuid;
+    [global::ProtoBuf.ProtoMember(2, IsRequired = true, Name=@"uItemGuid", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public ulong uItemGuid {
+      get { return _uItemGuid; }
+      set { _uItemGuid = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"S2C_OpenPacket_Respond")]
+  [global::System.Serializable]
+  public class S2C_OpenPacket_Respond : pb::IExtensible {
+    public S2C_OpenPacket_Respond() {}
+    
+    private uint _uRetCode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uRetCode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uRetCode {
+      get { return _uRetCode; }
+      set { _uRetCode = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"S2C_UseSkillBook_Respond")]
+  [global::System.Serializable]
+  public class S2C_UseSkillBook_Respond : pb::IExtensible {
+    public S2C_UseSkillBook_Respond() {}
+    
+    private uint _uRetCode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uRetCode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uRetCode {
+      get { return _uRetCode; }
+      set { _uRetCode = value; }
+    }
+    private uint _uSkillID;
+    [global::ProtoBuf.ProtoMember(2, IsRequired = true, Name=@"uSkillID", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uSkillID {
+      get { return _uSkillID; }
+      set { _uSkillID = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"S2C_UseSkillCanjuan_Respond")]
+  [global::System.Serializable]
+  public class S2C_UseSkillCanjuan_Respond : pb::IExtensible {
+    public S2C_UseSkillCanjuan_Respond() {}
+    
+    private uint _uRetCode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uRetCode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uRetCode {
+      get { return _uRetCode; }
+      set { _uRetCode = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"S2C_Exchange_Respond")]
+  [global::System.Serializable]
+  public class S2C_Exchange_Respond : pb::IExtensible {
+    public S2C_Exchange_Respond() {}
+    
+    private uint _uRetCode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uRetCode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uRetCode {
+      get { return _uRetCode; }
+      set { _uRetCode = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"S2C_Chat_Notify")]
+  [global::System.Serializable]
+  public class S2C_Chat_Notify : pb::IExtensible {
+    public S2C_Chat_Notify() {}
+    
+    private uint _uChatMode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uChatMode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uChatMode {
+      get { return _uChatMode; }
+      set { _uChatMode = value; }
+    }
+    private ulong _uFromGuid;
+    [global::ProtoBuf.ProtoMember(2, IsRequired = true, Name=@"uFromGuid", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public ulong uFromGuid {
+      get { return _uFromGuid; }
+      set { _uFromGuid = value; }
+    }
+    private string _sFromName = "";
+    [global::ProtoBuf.ProtoMember(3, IsRequired = true, Name=@"sFromName", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sFromName {
+      get { return _sFromName; }
+      set { _sFromName = value; }
+    }
+    private string _sToName = "";
+    [global::ProtoBuf.ProtoMember(4, IsRequired = true, Name=@"sToName", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sToName {
+      get { return _sToName; }
+      set { _sToName = value; }
+    }
+    private string _sWords = "";
+    [global::ProtoBuf.ProtoMember(5, IsRequired = true, Name=@"sWords", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sWords {
+      get { return _sWords; }
+      set { _sWords = value; }
+    }
+    private uint _uPlayerType;
+    [global::ProtoBuf.ProtoMember(6, IsRequired = true, Name=@"uPlayerType", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uPlayerType {
+      get { return _uPlayerType; }
+      set { _uPlayerType = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
+  [global::ProtoBuf.ProtoContract(Name=@"S2C_Chat_Respond")]
+  [global::System.Serializable]
+  public class S2C_Chat_Respond : pb::IExtensible {
+    public S2C_Chat_Respond() {}
+    
+    private uint _uRetCode;
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"uRetCode", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uRetCode {
+      get { return _uRetCode; }
+      set { _uRetCode = value; }
+    }
+    private global::ProtoBuf.IExtension extensionObject;
+
+    ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+      { return ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+
   #endregion
   
 }

@@ -1053,6 +1053,18 @@ namespace vallerel {
   public class GroupBossHarmInfo : pb::IExtensible {
     public GroupBossHarmInfo() {}
     
+    private string _sName = "";
+    [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"sName", DataFormat = global::ProtoBuf.DataFormat.Default)]
+    public string sName {
+      get { return _sName; }
+      set { _sName = value; }
+    }
+    private uint _uHarm;
+    [global::ProtoBuf.ProtoMember(2, IsRequired = true, Name=@"uHarm", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uHarm {
+      get { return _uHarm; }
+      set { _uHarm = value; }
+    }
     private global::ProtoBuf.IExtension extensionObject;
 
     ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
