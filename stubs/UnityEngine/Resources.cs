@@ -108,10 +108,15 @@ namespace UnityEngine
 	public static class Resources
 	{
 		private static readonly string[] s_aExtensions = { "", ".txt", ".xml", ".bytes", ".zwres" };
+		private static Dictionary<string, Object> s_kLoaded = new Dictionary<string, Object>();
 
-		// streamingAssetsPath/Resources/path(.txt/.xml/.bytes/.zwres): a TextAsset; anything else a blank placeholder
+		// streamingAssetsPath/Resources/path(.txt/.xml/.bytes/.zwres): a TextAsset; anything else a blank placeholder; the same asset each time
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object o;
+			string sKey = path + "|" + systemTypeInstance.FullName;
+			if (s_kLoaded.TryGetValue(sKey, out o) && o != null)
+				return o;
 			string sBase = Path.Combine(Application.streamingAssetsPath, "Resources", path), sFile = null;
 			foreach (string sExt in s_aExtensions)
 				if (File.Exists(sBase + sExt))
@@ -119,7 +124,10 @@ namespace UnityEngine
 					sFile = sBase + sExt;
 					break;
 				}
-			return Assets.Load(sFile, Path.GetFileName(path), systemTypeInstance, true);
+			o = Assets.Load(sFile, Path.GetFileName(path), systemTypeInstance, true);
+			if (o != null)
+				s_kLoaded[sKey] = o;
+			return o;
 		}
 
 		public static Object Load(string path)
@@ -215,15 +223,17 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
-	// reads files of the streaming-assets folder, done on the next frame; no network: an http(s) URL ends in an error
+	// reads files of the streaming-assets folder, done on the next frame; an http(s) URL is fetched for real
 	public sealed class WWW : AsyncOperation, IDisposable
 	{
+		private static readonly System.Net.Http.HttpClient s_kHttp = new System.Net.Http.HttpClient();
+		private System.Threading.Tasks.Task<byte[]> m_kDownload;
 		private int m_nFrame;
 		private byte[] m_aBytes;
 		private string m_sFile;
 		private AssetBundle m_kAssetBundle;
 
-		public string url { get; private set; }
+		private string url { get; set; }
 		public string error { get; private set; }
 		public ThreadPriority threadPriority { get; set; }
 
@@ -233,7 +243,7 @@ namespace UnityEngine
 			m_nFrame = Time.frameCount;
 			if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
-				error = "Couldn't resolve host name (no network in the stand-in): " + url;
+				m_kDownload = s_kHttp.GetByteArrayAsync(url);
 				return;
 			}
 			m_sFile = Assets.FileOf(url);
@@ -245,7 +255,23 @@ namespace UnityEngine
 		{
 		}
 
-		public override bool isDone { get { return Time.frameCount > m_nFrame; } }
+		public override bool isDone
+		{
+			get
+			{
+				if (m_kDownload == null)
+					return Time.frameCount > m_nFrame;
+				if (!m_kDownload.IsCompleted)
+					return false;
+				if (m_kDownload.IsFaulted || m_kDownload.IsCanceled)
+					error = m_kDownload.Exception != null ? m_kDownload.Exception.GetBaseException().Message : "cancelled";
+				else
+					m_aBytes = m_kDownload.Result;
+				m_kDownload = null;
+				m_nFrame = -1;
+				return true;
+			}
+		}
 		public override float progress { get { return isDone ? 1f : 0.5f; } }
 
 		public byte[] bytes { get { return m_aBytes ?? new byte[0]; } }

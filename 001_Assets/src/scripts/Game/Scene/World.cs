@@ -5,7 +5,7 @@ using ExitSceneEdgeLineType = AssemblyCSharp.EdgeLineType;
 
 namespace AssemblyCSharp
 {
-    public class World : IDisposable
+    public class World : WorldBase
     {
         const  float DELAY_CLOSE_LOADING_TIME      = 0.1f;
 

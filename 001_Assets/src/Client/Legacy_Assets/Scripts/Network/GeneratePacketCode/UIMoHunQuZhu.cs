@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
-using Client;
-using Games.MagicGhost;
 
 namespace AssemblyCSharp
 {
@@ -259,7 +256,7 @@ namespace AssemblyCSharp
 		
 		public void OnQuZhuClicked(GameObject btn)
 		{
-			 Client.GameClient.Instance.SelfPlayer.IMagicGhostMgr.RemoveMG(m_Index);
+			 GameClient.Instance.SelfPlayer.IMagicGhostMgr.RemoveMG(m_Index);
 		}
 				
 		public void OnCloseClicked(GameObject btn)
