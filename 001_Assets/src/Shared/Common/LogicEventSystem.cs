@@ -23,7 +23,7 @@ namespace AssemblyCSharp
 
             m_Events.Clear();
         }
-        public void FireLogicEvent(LogicEventType type, int para1, int para2)
+        public void FireLogicEvent(LogicEventType type, int para1, int para2 = 0)
         {
             LogicEvent logicEvent = new LogicEvent();
             logicEvent.Type = type;

@@ -31,7 +31,7 @@ namespace AssemblyCSharp
         /// </summary>
         public static bool IsToday(ulong ulTime_t)
         {
-            return BtDateTime.Time_tToDateTime((long)ulTime_t).Date == BtDateTime.GetNowDateTime().Date;
+            return BtDateTime.Time_tToDateTime(ulTime_t).Date == BtDateTime.GetNowDateTime().Date;
         }
     }
 }

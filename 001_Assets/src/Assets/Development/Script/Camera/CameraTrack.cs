@@ -4,7 +4,7 @@ using UnityEngine;
 namespace AssemblyCSharp
 {
     /// <summary>
-    /// 镜头轨迹：挂在镜头上，依次飞到轨迹的每个点（位置和朝向在飞行时间内插值），
+    /// 镜头轨迹：挂在镜头上，依次飞到轨迹的每个点（位置和欧拉角在飞行时间内插值），
     /// 一次模式播完后回调 OnPlayerFinished，否则从头重复
     /// </summary>
     public class CameraTrack : MonoBehaviour
@@ -15,7 +15,7 @@ namespace AssemblyCSharp
         private int m_nIndex;
         private float m_fFlyTime;
         private Vector3 m_kStartPos;
-        private Quaternion m_kStartRotation;
+        private Vector3 m_kStartRotation;
 
         public void SetCameraTrackData(CameraTrackData kTrackData)
         {
@@ -35,7 +35,7 @@ namespace AssemblyCSharp
             m_nIndex = nIndex;
             m_fFlyTime = 0f;
             m_kStartPos = transform.position;
-            m_kStartRotation = transform.rotation;
+            m_kStartRotation = transform.eulerAngles;
         }
 
         private void Update()
@@ -49,7 +49,7 @@ namespace AssemblyCSharp
             m_fFlyTime += Time.deltaTime;
             float t = kTrack.FlyTime > 0f ? Mathf.Clamp01(m_fFlyTime / kTrack.FlyTime) : 1f;
             transform.position = Vector3.Lerp(m_kStartPos, kTrack.EndPos, t);
-            transform.rotation = Quaternion.Slerp(m_kStartRotation, Quaternion.Euler(kTrack.EndRotation), t);
+            transform.eulerAngles = Vector3.Lerp(m_kStartRotation, kTrack.EndRotation, t);
             if (t < 1f)
             {
                 return;

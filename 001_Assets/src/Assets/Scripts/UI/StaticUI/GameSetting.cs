@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 
 namespace AssemblyCSharp
@@ -19,8 +18,8 @@ namespace AssemblyCSharp
         /// </summary>
         public float SoundValue
         {
-            get { return GetFloat(SOUND_VALUE); }
-            set { SetFloat(SOUND_VALUE, value); }
+            get { return PlayerPrefs.GetFloat(SOUND_VALUE, 1f); }
+            set { PlayerPrefs.SetFloat(SOUND_VALUE, value); }
         }
 
         /// <summary>
@@ -28,8 +27,8 @@ namespace AssemblyCSharp
         /// </summary>
         public float MusicValue
         {
-            get { return GetFloat(MUSIC_VALUE); }
-            set { SetFloat(MUSIC_VALUE, value); }
+            get { return PlayerPrefs.GetFloat(MUSIC_VALUE, 1f); }
+            set { PlayerPrefs.SetFloat(MUSIC_VALUE, value); }
         }
 
         /// <summary>
@@ -56,19 +55,6 @@ namespace AssemblyCSharp
         {
             get { return PlayerPrefs.GetString(IGNORE_ANNOUNCEMENT, string.Empty); }
             set { PlayerPrefs.SetString(IGNORE_ANNOUNCEMENT, value); }
-        }
-
-        /// <summary>
-        /// 音量（0-1），未设置时为 1
-        /// </summary>
-        private static float GetFloat(string sKey)
-        {
-            return float.Parse(PlayerPrefs.GetString(sKey, "1"), CultureInfo.InvariantCulture);
-        }
-
-        private static void SetFloat(string sKey, float fValue)
-        {
-            PlayerPrefs.SetString(sKey, fValue.ToString(CultureInfo.InvariantCulture));
         }
     }
 }
