@@ -49,12 +49,17 @@ namespace AssemblyCSharp
 
         public static DateTime GetNowDateTime()
         {
-            return Time_tToDateTime((ulong)GetNowTime_t());
+            return Time_tToDateTime(GetNowTime_t());
+        }
+
+        public static DateTime Time_tToDateTime(long lTime_t)
+        {
+            return EPOCH.AddSeconds(lTime_t).ToLocalTime();
         }
 
         public static DateTime Time_tToDateTime(ulong ulTime_t)
         {
-            return EPOCH.AddSeconds(ulTime_t).ToLocalTime();
+            return Time_tToDateTime((long)ulTime_t);
         }
 
         private static long LocalTime_t()
