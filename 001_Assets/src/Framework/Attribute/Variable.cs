@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 
-using TorteVia_Mobile_NETLIB;
-
 namespace AssemblyCSharp
 {
     /// <summary>
