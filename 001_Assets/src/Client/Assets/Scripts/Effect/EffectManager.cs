@@ -60,6 +60,10 @@ namespace AssemblyCSharp
 			if (kTemplate == null)
 			{
 				UnityEngine.Object kAsset = ResMgr.instance.LoadResourceFromBundle(sEffectName, string.Empty, true, typeof(GameObject));
+				if (kAsset == null)
+				{
+					kAsset = Resources.Load(sEffectName);
+				}
 				if (kAsset != null)
 				{
 					kTemplate = UnityEngine.Object.Instantiate(kAsset) as GameObject;

@@ -67,6 +67,10 @@ namespace AssemblyCSharp
 			{
 				kGameObject = CloneEntityGameObjectInstance();
 			}
+			if (kGameObject == null)
+			{
+				kGameObject = LoadModelFromResources();
+			}
 
 			if (kGameObject == null)
 			{
@@ -99,6 +103,22 @@ namespace AssemblyCSharp
 				return null;
 			}
 			return UnityEngine.Object.Instantiate(kModelBundle.mainAsset) as GameObject;
+		}
+
+		// 模型资源包没有加载时从Resources读取模型
+		private GameObject LoadModelFromResources()
+		{
+			EntityTemplate kEntityTemplate = m_kEntity.p_kEntityTemplate;
+			if (kEntityTemplate == null || string.IsNullOrEmpty(kEntityTemplate.m_sModelFile))
+			{
+				return null;
+			}
+			UnityEngine.Object kModel = Resources.Load(kEntityTemplate.m_sModelFile);
+			if (kModel == null)
+			{
+				return null;
+			}
+			return UnityEngine.Object.Instantiate(kModel) as GameObject;
 		}
 
 		// 复制 GameObjectTemplateSet/EntityGameObjectTemplateSet 下的实体模板实例
