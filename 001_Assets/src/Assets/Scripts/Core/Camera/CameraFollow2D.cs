@@ -191,7 +191,7 @@ namespace AssemblyCSharp
         }
 
         public void StartShakeCamera(float fRadius,
-                          float fDir, float fInitSpeed, uint uTimes, float fRadiusDamping, float fBoundAngle)
+                          float fDir, float fInitSpeed, uint uTimes, float fRadiusDamping, float fBoundAngle = 0f)
         {
             if ( m_bShakeCam)
             {
