@@ -399,7 +399,7 @@ namespace AssemblyCSharp
                             continue;
                         }
 
-                        float fSpeed = kGameObjectDefine.m_fSpeed * m_fSpeed;
+                        fSpeed = kGameObjectDefine.m_fSpeed * m_fSpeed;
                         GameObjectHelper.SetGameObjectAnimateSpeed(kGameObjectSet[i], fSpeed);
                     }
                 }
