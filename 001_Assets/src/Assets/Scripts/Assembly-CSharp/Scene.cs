@@ -200,7 +200,7 @@ namespace AssemblyCSharp
 		public bool m_bFixedUpatingEntity;
 		public Action m_dAfterFixedUpateEntity;
 
-		public Line Reset(XmlDocument kXmlDocument, MemoryArchive kSceneValueStream, bool bBeginSector)
+		public Line Reset(XmlDocument kXmlDocument, MemoryArchive kSceneValueStream, bool bBeginSector = false)
 		{
 			XmlElement kRootXmlElement = kXmlDocument.DocumentElement;
 

@@ -146,7 +146,7 @@ namespace AssemblyCSharp
 			if(((this as Monster) != null && ((Monster)this).p_eMonsterType != MonsterType.BOSS)
 				|| ((this as Player) != null && this != GameClient.Instance.SelfPlayer))
 			{
-				BeatingExplodeEffectTable oBeatingExplodeEffectTable = Singleton<DataTableMgr>.Instance.GetDataTable(DataTableName.BEATING_EXPLODE_EFFECT_TABLE) as BeatingExplodeEffectTable;
+				BeatingExplodeEffectTable oBeatingExplodeEffectTable = Singleton<DataTableMgr>.Instance.GetDataTable<BeatingExplodeEffectTable>(DataTableName.BEATING_EXPLODE_EFFECT_TABLE);
 				BeatingExplodeEffectValue oBeatingExplodeEffectValue = oBeatingExplodeEffectTable.GetDieExplodeEffect(m_eDamageType);
 				if(oBeatingExplodeEffectValue != null)
 				{
