@@ -26,6 +26,10 @@ namespace AssemblyCSharp
 		public void Init()
 		{
 			Transform kUITransform = GameClient.Transform.Find("UI");
+			if (kUITransform == null)
+			{
+				kUITransform = GameClient.Transform;
+			}
 			m_kRoot = kUITransform.Find(HEAD_BOARD_ROOT);
 			if (m_kRoot == null)
 			{
