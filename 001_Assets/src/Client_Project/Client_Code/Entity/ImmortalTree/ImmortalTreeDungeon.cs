@@ -1,34 +1,31 @@
 namespace AssemblyCSharp
 {
     /// <summary>
-    /// 仙树挑战副本中对手的仙树(金鸟): 中立的受击实体, 对手倒下后才显现
+    /// 掠夺副本中的摇钱树（金鸟）：对手玩家被击败前隐藏，出现后才能被攻击
     /// </summary>
-    public class ImmortalTreeDungeon : Beatener
+    public class ImmortalTreeDungeon : Monster
     {
         public ImmortalTreeDungeon(string sTemplate)
             : base(sTemplate)
         {
-            p_eAllianceType = AllianceType.NEUTRAL;
         }
 
-        public override void InitData()
-        {
-            Data = Singleton<MonsterDataFactory>.Instance.CreateMonsterData((uint)p_kEntityTemplate.m_nPropertySetID);
-            Data.m_kEntity = this;
-            RecoverHP();
-        }
-
+        /// <summary>
+        /// 隐藏模型并关闭碰撞，不能被攻击
+        /// </summary>
         public void Hide()
         {
             p_kEntityObject.p_bActive = false;
-            ShowHeadBoard(false);
+            p_kEntityObject.p_bColliderActive = false;
         }
 
+        /// <summary>
+        /// 显示模型并打开碰撞
+        /// </summary>
         public void Show()
         {
             p_kEntityObject.p_bActive = true;
-            ShowHeadBoard(true);
-            p_kPerformerController.PerformSequence("idle");
+            p_kEntityObject.p_bColliderActive = true;
         }
     }
 }
