@@ -3,7 +3,7 @@ namespace AssemblyCSharp
 	using System;
 	using UnityEngine;
 
-	public class OutGolw :MonoBehaviour {
+	public partial class OutGolw :MonoBehaviour {
 	#region MonoBehaviour
 		void Start () {
 		}
