@@ -45,7 +45,7 @@ namespace AssemblyCSharp
                 {
                     string sPath = sResource.Replace("/", @"\");
                     Transform kEffectSet = GameClient.Transform.Find("GameObjectTemplateSet/GenericTemplateSet");
-                    UnityEngine.Object kObject = ResMgr.instance.LoadResourceFromBundle(sResource, string.Empty, true);
+                    UnityEngine.Object kObject = ResMgr.instance.LoadResourceFromBundle(sResource, string.Empty, true, typeof(GameObject));
                     if (kObject == null)
                     {
                         Debug.LogError(string.Format("资源{0}不存在", sResource));
