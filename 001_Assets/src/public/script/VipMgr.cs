@@ -3,7 +3,6 @@ using AssemblyCSharp;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using AssemblyCSharp;
 public class VipMgr : Singleton<VipMgr>
 {
     VipTable mVipTable;
