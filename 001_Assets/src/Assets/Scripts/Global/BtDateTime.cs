@@ -57,6 +57,11 @@ namespace AssemblyCSharp
             return EPOCH.AddSeconds(lTime_t).ToLocalTime();
         }
 
+        public static DateTime Time_tToDateTime(ulong ulTime_t)
+        {
+            return Time_tToDateTime((long)ulTime_t);
+        }
+
         private static long LocalTime_t()
         {
             return (long)(DateTime.UtcNow - EPOCH).TotalSeconds;
