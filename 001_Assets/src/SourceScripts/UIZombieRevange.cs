@@ -22,7 +22,7 @@ namespace AssemblyCSharp
 		private ActivityGuChenNiXi m_kActivityGuChenNiXi;
 		void OnDestroy()
 		{
-			if(GameClient.Instance.m_kFuBenType == GameClient.FuBenType.COMMON)
+			if(GameClient.Instance.m_kFuBenType == FuBenType.COMMON)
 			{
 			m_kActivityGuChenNiXi.m_dZombieSurvive -= HandleZombieSurvive;
 			m_kActivityGuChenNiXi.m_dKillZombie -= HandleZombieLeftSizeChange;
@@ -34,7 +34,7 @@ namespace AssemblyCSharp
 		{
 			m_kRightArrow = GetNodeInUniqueLeafNodeName("Anchor_Right/Sprite_Jiantou");
 			m_kLeftArrow = GetNodeInUniqueLeafNodeName("Anchor_Left/Sprite_Jiantou");
-			if(GameClient.Instance.m_kFuBenType == GameClient.FuBenType.COMMON)
+			if(GameClient.Instance.m_kFuBenType == FuBenType.COMMON)
 			{
 			GetNodeInUniqueLeafNodeName("Sprite_Shengyu").gameObject.SetActive(true);
 			GetNodeInUniqueLeafNodeName("Sprite_Chuangru").gameObject.SetActive(true);
@@ -119,7 +119,7 @@ namespace AssemblyCSharp
 		void Update()
 		{
 			int curLayerArrowSize = 0;
-			if(GameClient.Instance.m_kFuBenType == GameClient.FuBenType.COMMON)
+			if(GameClient.Instance.m_kFuBenType == FuBenType.COMMON)
 			{
 				curLayerArrowSize = m_kActivityGuChenNiXi.m_kEntityRelativeToCameraRegionTypeTable[RelativeToCameraRegionType.LEFT].Count;
 			}
@@ -153,7 +153,7 @@ namespace AssemblyCSharp
 				}
 			}
 
-			if(GameClient.Instance.m_kFuBenType == GameClient.FuBenType.COMMON)
+			if(GameClient.Instance.m_kFuBenType == FuBenType.COMMON)
 			{
 				curLayerArrowSize = m_kActivityGuChenNiXi.m_kEntityRelativeToCameraRegionTypeTable[RelativeToCameraRegionType.RIGHT].Count;
 			}

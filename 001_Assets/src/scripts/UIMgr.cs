@@ -1163,6 +1163,11 @@ namespace AssemblyCSharp
             CallAlertWindow(notice, confirm, null, isSingleBtn);
         }
 
+        public void CallAlertWindow(string notice, System.Action confirm)
+        {
+            CallAlertWindow(notice, confirm, null, false);
+        }
+
         public void CallAlertWindow(string notice)
         {
             CallAlertWindow(notice, null, null, true);

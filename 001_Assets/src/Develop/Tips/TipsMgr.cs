@@ -575,7 +575,7 @@ namespace AssemblyCSharp
 
         //Param：Tips类型，物品信息，父体，显示窗体的按钮回调函数
         #region
-        public new void ShowTips(TipsType type, Item showitem, Transform obj, UIEventListener.VoidDelegate Fun1)
+        public new void ShowTips(TipsType type, Item showitem, Transform obj, UIEventListener.VoidDelegate Fun1 = null)
         {
             ShowTips(type, showitem, obj, Fun1, null, null);
         }

@@ -360,7 +360,7 @@ namespace AssemblyCSharp
 		return null;
 	}
 
-	public void UnLoadBundle(string bundleName, bool isValue)
+	public void UnLoadBundle(string bundleName, bool isValue = false)
 	{
 		ResAssetBundle bundle = null;
 		m_AssetBundlePool.TryGetValue (bundleName, out bundle);

@@ -192,7 +192,7 @@ namespace AssemblyCSharp
             }
             GameClient.Instance.p_kWorld.p_eGameStateType = GameStateType.DUNGEON_OVER;
             InputMgr.Instance.DisableCombatButtons();
-            UIMgr.instance.SendMessage<UIDungeonCombat>("HiteUIofPart", new object[0]);
+            UIMgr.instance.SendMessage<UIDungeonCombat>("HiteUIofPart");
             if (this.m_nSurviveZombieSize < LOSE_DUNGEON_TERM_SURVIVE_ZOMBIE_SIZE)
             {
                 GameClient.Instance.SelfPlayer.p_kPerformerObject.ClearAllSequenceGameObject();
@@ -223,7 +223,7 @@ namespace AssemblyCSharp
         private IEnumerator ShowLoseDungeonPanelInTime()
         {
             yield return new WaitForSeconds(0.5f);
-            UIMgr.instance.CreateAndSendMessage<UIFinishDungeon>("ZombieCounterLoseResult", new object[0]);
+            UIMgr.instance.CreateAndSendMessage<UIFinishDungeon>("ZombieCounterLoseResult");
         }
 
         public void OnMoveToTarget(uint uID)

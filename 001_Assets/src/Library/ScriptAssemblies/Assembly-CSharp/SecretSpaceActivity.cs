@@ -63,7 +63,7 @@ namespace AssemblyCSharp
                 this.m_aGenerateEntityPlace.Add(new Vector3(xMax, 0f, yMax));
                 List<SecretSpaceActivityGroup> collection = this.m_kSecretSpaceActivityTable.m_kSecretSpaceActivityGroupTable[this.m_nLevel];
                 this.m_aSecretSpaceActivityGroup.AddRange(collection);
-                UIMgr.instance.SendMessage<UIDungeonCombat>("ClearTime", new object[0]);
+                UIMgr.instance.SendMessage<UIDungeonCombat>("ClearTime");
                 GameClient.Instance.SelfPlayer.p_kEventCenter.m_dOnDie += new System.Action<Entity>(this.HandlePlayerDie);
                 GameClient.Instance.SelfPlayer.p_kEventCenter.m_dAlterLifeState += new System.Action<bool>(this.HandlePlayerLifeState);
                 UIMgr.instance.SendMessage<UIDungeonCombat, System.Action>("ShowActivityRule", (System.Action)(() => {
@@ -81,11 +81,11 @@ namespace AssemblyCSharp
                     this.m_dAfterRelive();
                     this.m_dAfterRelive = null;
                 }
-                UIMgr.instance.SendMessage<UIDungeonCombat>("ResumeTime", new object[0]);
+                UIMgr.instance.SendMessage<UIDungeonCombat>("ResumeTime");
             }
             else
             {
-                UIMgr.instance.SendMessage<UIDungeonCombat>("PauseTime", new object[0]);
+                UIMgr.instance.SendMessage<UIDungeonCombat>("PauseTime");
             }
         }
 
@@ -96,7 +96,7 @@ namespace AssemblyCSharp
         private void GenerateEnemyGroup()
         {
             UIMgr.instance.SendMessage<UIDungeonCombat,int>("NextWave",(int) (this.m_nWaveTimes + 1));
-            UIMgr.instance.SendMessage<UIDungeonCombat>("PauseTime", new object[0]);
+            UIMgr.instance.SendMessage<UIDungeonCombat>("PauseTime");
             if (this.m_aSecretSpaceActivityGroup.Count == 0)
             {
                 Debug.LogError("生成怪物异常");
@@ -235,7 +235,7 @@ namespace AssemblyCSharp
             }
             else
             {
-                UIMgr.instance.CreateAndSendMessage<UIFinishDungeon>("LoseActivity", new object[0]);
+                UIMgr.instance.CreateAndSendMessage<UIFinishDungeon>("LoseActivity");
             }
         }
 
@@ -245,8 +245,8 @@ namespace AssemblyCSharp
             {
                 this.m_bDungeonOver = true;
                 GameClient.Instance.p_kWorld.p_eGameStateType = GameStateType.DUNGEON_OVER;
-                UIMgr.instance.SendMessage<UIDungeonCombat>("HideTime", new object[0]);
-                UIMgr.instance.SendMessage<UIDungeonCombat>("HiteUIofPart", new object[0]);
+                UIMgr.instance.SendMessage<UIDungeonCombat>("HideTime");
+                UIMgr.instance.SendMessage<UIDungeonCombat>("HiteUIofPart");
                 InputMgr.Instance.DisableCombatButtons();
                 this.m_aSecretSpaceActivityGroup.Clear();
                 this.m_aEntityTemplate.Clear();

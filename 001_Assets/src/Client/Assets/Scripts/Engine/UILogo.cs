@@ -137,7 +137,7 @@ public class UILogo : MonoBehaviour
             {
                 ZwSdkFunc.ZwFinger();
                 //HotFix
-                GameClient.Instance.ClientFSM.GotoState((int)GameClient.EStageIdx.UpdateCheck);
+                GameClient.Instance.ClientFSM.GotoState((int)ClientState.ST_LOGIN);
                 m_IsOver = true;
             }
         }

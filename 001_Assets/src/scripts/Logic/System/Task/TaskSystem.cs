@@ -185,7 +185,7 @@ namespace AssemblyCSharp
 			return TaskDialogueType.Max;
 		}
 
-		public bool BeAbleTakeTask(uint uTaskID, List<Task> aAbleTakeTask)
+		public bool BeAbleTakeTask(uint uTaskID, List<Task> aAbleTakeTask = null)
 		{
 			if (aAbleTakeTask == null)
 			{
@@ -554,7 +554,7 @@ namespace AssemblyCSharp
 		{
 			List<uint> pretaskList = new List <uint>();
 			uint uMaxcompletedID = 0;
-            List<Task> taskCompletedList = TaskSet.CompletedTaskList;
+            List<CompletedTask> taskCompletedList = TaskSet.CompletedTaskList;
             for (int i = 0; i < taskCompletedList.Count; i++)
 			{
                 TaskTemplet completedTaskTempleate = Singleton<TaskFactory>.Instance.GetTaskTemplet(taskCompletedList[i].TaskId);

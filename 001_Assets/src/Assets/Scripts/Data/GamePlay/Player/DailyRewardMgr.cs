@@ -513,7 +513,7 @@ namespace AssemblyCSharp
 
 		public void OnSceneReady( bool bFirst )
 		{
-			if(GameClient.Instance.p_eWorldType == GameClient.WorldType.WT_MAIN && !QueriedDailyRewardList)					
+			if(GameClient.Instance.p_eWorldType == WorldType.TOWN && !QueriedDailyRewardList)					
 			{
 				QueryDailyReward();
 			}

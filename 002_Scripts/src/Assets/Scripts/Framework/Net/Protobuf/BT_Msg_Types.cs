@@ -90,6 +90,12 @@ namespace vallerel {
       get { return _uStoneResonanceLevel; }
       set { _uStoneResonanceLevel = value; }
     }
+    private uint _uGodRank;
+    [global::ProtoBuf.ProtoMember(7, IsRequired = true, Name=@"uGodRank", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+    public uint uGodRank {
+      get { return _uGodRank; }
+      set { _uGodRank = value; }
+    }
     private global::ProtoBuf.IExtension extensionObject;
 
     ProtoBuf.IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
