@@ -160,6 +160,11 @@ public class UIInput : MonoBehaviour
                 }
             }
             m_sValue = characterLimit > 0 && sb.Length > characterLimit ? sb.ToString(0, characterLimit) : sb.ToString();
+            Transform kLabel = transform.Find("Label");
+            if (kLabel != null)
+            {
+                kLabel.GetComponent<UILabel>().text = m_sValue;   // the input shows what was typed in its label
+            }
         }
     }
 

@@ -111,7 +111,16 @@ namespace UnityEngine
 			foreach (Component c in m_kComponents)
 				if (type.IsInstanceOfType(c))
 					return c;
-			return IsBlank && !m_bDestroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract ? AddComponent(type) : null;
+			return IsBlank && !m_bDestroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !HasScriptOfKind(type) ? AddComponent(type) : null;
+		}
+
+		// a placeholder holds what its prefab would: not a second script of a kind it already has (one sharing an abstract base)
+		private bool HasScriptOfKind(Type type)
+		{
+			for (Type kBase = type.BaseType; kBase != null; kBase = kBase.BaseType)
+				if (kBase.IsAbstract && kBase.Assembly != typeof(Component).Assembly && m_kComponents.Exists(c => kBase.IsInstanceOfType(c)))
+					return true;
+			return false;
 		}
 
 		public T GetComponent<T>()

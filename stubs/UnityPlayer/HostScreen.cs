@@ -47,7 +47,7 @@ public static class HostScreen
         UISlider kSlider = Existing<UISlider>(kGo);
         if (kSlider != null) return "slider=" + kSlider.value.ToString("0.##");
         UILabel kLabel = Existing<UILabel>(kGo);
-        if (kLabel != null && kLabel.text.Length > 0) return "label=\"" + kLabel.text.Replace("\n", "\\n") + "\"";
+        if (kLabel != null) return "label=\"" + kLabel.text.Replace("\n", "\\n") + "\"";
         UISprite kSprite = Existing<UISprite>(kGo);
         if (kSprite != null && !string.IsNullOrEmpty(kSprite.spriteName)) return "sprite=" + kSprite.spriteName;
         if (Existing<UIButton>(kGo) != null || Existing<UIEventListener>(kGo) != null) return "button";
@@ -107,7 +107,7 @@ public static class HostScreen
     public static void Type(TextWriter output, string sPath, string sText)
     {
         GameObject kGo = Find(sPath);
-        UIInput kInput = kGo != null ? Existing<UIInput>(kGo) : null;
+        UIInput kInput = kGo != null ? kGo.GetComponent<UIInput>() : null;   // a blank placeholder holds the input its prefab would
         if (kInput == null)
         {
             output.WriteLine("no input at: " + sPath);

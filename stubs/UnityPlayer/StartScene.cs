@@ -5,8 +5,17 @@ using UnityEngine;
 
 public static class StartScene
 {
+    // in the scene's order: the logo's script runs before GameClient's (it starts loading the tables first)
     public static void Build()
     {
+        GameObject kLogo = new GameObject("UILogo");
+        GameObject kPanel = Child(Child(Child(kLogo, "Camera"), "UITips"), "Panel");
+        Child(kPanel, "Sprite_BlueTorch").AddComponent<UISprite>().spriteName = "BlueTorch";
+        Child(kPanel, "Sprite_Logo").AddComponent<UISprite>().spriteName = "Logo";
+        Child(kPanel, "Slider").AddComponent<UISlider>();
+        Child(kPanel, "Label").AddComponent<UILabel>();
+        kLogo.AddComponent<UILogo>();
+
         GameObject kClient = new GameObject("GameClient");
         Child(kClient, "UI").AddComponent<UIRoot>();
         GameObject kCameras = Child(kClient, "Camera");
@@ -26,13 +35,6 @@ public static class StartScene
         new GameObject("Debug Console");
         new GameObject("GameWorld");
 
-        GameObject kLogo = new GameObject("UILogo");
-        GameObject kPanel = Child(Child(Child(kLogo, "Camera"), "UITips"), "Panel");
-        Child(kPanel, "Sprite_BlueTorch").AddComponent<UISprite>().spriteName = "BlueTorch";
-        Child(kPanel, "Sprite_Logo").AddComponent<UISprite>().spriteName = "Logo";
-        Child(kPanel, "Slider").AddComponent<UISlider>();
-        Child(kPanel, "Label").AddComponent<UILabel>();
-        kLogo.AddComponent<UILogo>();
     }
 
     private static GameObject Child(GameObject kParent, string sName)

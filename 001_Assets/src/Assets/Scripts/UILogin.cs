@@ -133,7 +133,7 @@ namespace AssemblyCSharp
             {
                 m_LoginPanel.gameObject.SetActive(true);
 
-                m_loginPanelTransform.gameObject.SetActive(false);
+                m_loginPanelTransform.gameObject.SetActive(string.IsNullOrEmpty(Singleton<GameInfo>.Instance.SDKMsg));
                 m_JiHuoMaTransform.gameObject.SetActive(false);
             }
             else
