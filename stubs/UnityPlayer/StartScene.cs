@@ -18,6 +18,13 @@ public static class StartScene
 
         GameObject kClient = new GameObject("GameClient");
         Child(kClient, "UI").AddComponent<UIRoot>();
+        Child(kClient, "Scene");
+        Child(kClient, "SceneEffectSet");
+        Child(kClient, "SequenceGameObjectSet");
+        GameObject kTemplates = Child(kClient, "GameObjectTemplateSet");
+        Child(kTemplates, "GenericTemplateSet");
+        Child(kTemplates, "EntityGameObjectTemplateSet");
+        Child(kTemplates, "EntitySceneEffectTemplateSet");
         GameObject kCameras = Child(kClient, "Camera");
         Child(kCameras, "UICamera").AddComponent<Camera>();
         Child(kCameras, "TownCamera").AddComponent<Camera>();

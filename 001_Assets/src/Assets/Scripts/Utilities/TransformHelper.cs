@@ -13,6 +13,12 @@ namespace AssemblyCSharp
         /// </summary>
         public static Transform GetNode(Transform kParent, string sName)
         {
+            // 整个子树中都没有时按名字取直接子节点(未载入的美术资源以空白占位, 其子节点此时才生成)
+            return FindInTree(kParent, sName) ?? kParent.Find(sName);
+        }
+
+        private static Transform FindInTree(Transform kParent, string sName)
+        {
             for (int i = 0; i < kParent.childCount; i++)
             {
                 Transform kChild = kParent.GetChild(i);
@@ -20,7 +26,7 @@ namespace AssemblyCSharp
                 {
                     return kChild;
                 }
-                Transform kFound = GetNode(kChild, sName);
+                Transform kFound = FindInTree(kChild, sName);
                 if (kFound != null)
                 {
                     return kFound;
