@@ -146,6 +146,7 @@ namespace GameServerStandIn
                 return;
             }
             object kRequest = NetFrame.Deserialize(kMethod.GetParameters()[1].ParameterType, kMsg.p_aBody);
+            Console.WriteLine(m_sName + " <- " + kMsg.p_sName);
             try
             {
                 kMethod.Invoke(this, new object[] { kSession, kRequest });

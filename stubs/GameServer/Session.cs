@@ -55,6 +55,7 @@ namespace GameServerStandIn
             try
             {
                 NetFrame.Write(m_kStream, sName, aBody);
+                Console.WriteLine("   -> " + sName);
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException)
             {

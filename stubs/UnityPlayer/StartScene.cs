@@ -19,6 +19,10 @@ public static class StartScene
         GameObject kClient = new GameObject("GameClient");
         Child(kClient, "UI").AddComponent<UIRoot>();
         Child(kClient, "Scene");
+        Child(kClient, "Player");
+        Child(kClient, "Effect");
+        Child(kClient, "PlaneRenderGameObjectSet");
+        Child(Child(kClient, "Light"), "PortraitLight").AddComponent<Light>();
         Child(kClient, "SceneEffectSet");
         Child(kClient, "SequenceGameObjectSet");
         GameObject kTemplates = Child(kClient, "GameObjectTemplateSet");

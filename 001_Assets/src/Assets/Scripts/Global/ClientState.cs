@@ -5,13 +5,14 @@ namespace AssemblyCSharp
     /// </summary>
     public enum ClientState
     {
+        // the decompiled states go to these by number: 0 login, 4 logining, 5 create role, 7 role logining
         ST_LOGIN = 0,
-        ST_LOGINSERVERING,
-        ST_SEL_CHANNEL,
-        ST_CHANNEL_CONNECTED,
-        ST_CREATE_ROLE,
-        ST_ROLE_LOGINING,
-        ST_GAME,
+        ST_SEL_CHANNEL = 2,
+        ST_LOGINSERVERING = 4,
+        ST_CREATE_ROLE = 5,
+        ST_CHANNEL_CONNECTED = 6,
+        ST_ROLE_LOGINING = 7,
+        ST_GAME = 8,
         Login = ST_LOGIN,
         SelectChannel = ST_SEL_CHANNEL,
         Channel = ST_CHANNEL_CONNECTED,
