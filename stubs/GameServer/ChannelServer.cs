@@ -11,7 +11,7 @@ namespace GameServerStandIn
     /// client builds, the other players in town, heartbeat, return to role choice, and the kick when the same account
     /// logs in again.
     /// </summary>
-    internal class ChannelServer : MessageServer
+    internal partial class ChannelServer : MessageServer
     {
         private const uint TOWN_ID = 10001;                 // GlobalVars.TOWN_ID
         private const uint KICK_RELOGIN = 2;                // KickReason.KR_RELOGIN

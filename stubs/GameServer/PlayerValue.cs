@@ -36,13 +36,23 @@ namespace GameServerStandIn
             return aAttributes;
         }
 
+        // the bag's pages (KitBagePageDefine 1-15: the bags, the equipment and the demon pages) and their cells
+        private static readonly uint[] BAG_PAGES = { 1, 2, 3, 4, 9, 10, 12 };
+        private const uint BAG_CELLS = 60;
+        private const uint EQUIP_CELLS = 12;
+
         /// <summary>
-        /// KitBag.Deserialize: uint page count (none: the pages come with their items), uint item count, then per item
-        /// byte ECT_ADD, uint item id, ulong guid and the item's AttributeSet.
+        /// KitBag.Deserialize: uint page count, then per page uint id and uint cell count; uint item count, then per
+        /// item byte ECT_ADD, uint item id, ulong guid and the item's AttributeSet.
         /// </summary>
         private static void WriteBag(MemoryArchive kArchive, GameData kData, List<BagItem> aBag)
         {
-            kArchive.SetUInt(0);
+            kArchive.SetUInt(15);
+            for (uint uPage = 1; uPage <= 15; uPage++)
+            {
+                kArchive.SetUInt(uPage);
+                kArchive.SetUInt(Array.IndexOf(BAG_PAGES, uPage) >= 0 ? BAG_CELLS : EQUIP_CELLS);
+            }
             kArchive.SetUInt((uint)aBag.Count);
             foreach (BagItem kItem in aBag)
             {

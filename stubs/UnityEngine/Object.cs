@@ -34,7 +34,8 @@ namespace UnityEngine
 
 		internal static bool IsNull(Object o)
 		{
-			return (object)o == null || o.m_bDestroyed;
+			// as in Unity, a component made with `new` (on no GameObject) has no engine object and equals null
+			return (object)o == null || o.m_bDestroyed || (o is Component && ((Component)o).m_kGameObject == null);
 		}
 
 		public static bool operator ==(Object a, Object b)

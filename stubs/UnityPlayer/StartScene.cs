@@ -31,8 +31,14 @@ public static class StartScene
         Child(kTemplates, "EntitySceneEffectTemplateSet");
         GameObject kCameras = Child(kClient, "Camera");
         Child(kCameras, "UICamera").AddComponent<Camera>();
-        Child(kCameras, "TownCamera").AddComponent<Camera>();
-        Child(kCameras, "DungeonCamera").AddComponent<Camera>();
+        GameObject kTownCamera = Child(kCameras, "TownCamera");
+        kTownCamera.AddComponent<Camera>();
+        kTownCamera.SetActive(false);   // the scene cameras wait for a world (CameraMgr activates them)
+        kTownCamera.AddComponent<CameraFollow2D>();
+        GameObject kDungeonCamera = Child(kCameras, "DungeonCamera");
+        kDungeonCamera.AddComponent<Camera>();
+        kDungeonCamera.SetActive(false);
+        kDungeonCamera.AddComponent<CameraFollow2D>();
         kCameras.AddComponent<CameraMgr>();
         kClient.AddComponent<ResMgr>();
         kClient.AddComponent<UIMgr>();
