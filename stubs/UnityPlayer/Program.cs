@@ -65,7 +65,7 @@ public static class UnityPlayer
         for (float t = 0f; t < fSeconds; t += FRAME)
         {
             EngineLoop.Step(FRAME);
-            Thread.Sleep(2);
+            Thread.Sleep(5);
         }
     }
 }

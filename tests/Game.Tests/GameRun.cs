@@ -12,6 +12,10 @@ public sealed class GameRun : System.IDisposable
 {
     private static readonly string[] GAME = { "UnityPlayer", "Assembly-CSharp", "UnityEngine", "NGUI", "NetLib", "Sdk" };
 
+    // from the start: log in as a new account, take the random name the create-role screen offers, enter the town
+    public const string TOWN = "wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
+        + "click Button_Sezi\nclick Button_Chuagjian\nwait 10\nclick Image Button_X\nwait 2\n";
+
     public GameServer Server { get; private set; }
 
     public GameRun()
