@@ -150,7 +150,7 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type)
 		{
 			Component[] a = GetComponentsInChildren(type, false);
-			return a.Length > 0 ? a[0] : null;
+			return a.Length > 0 ? a[0] : GetComponent(type);   // a blank placeholder holds it itself
 		}
 
 		public T GetComponentInChildren<T>()
