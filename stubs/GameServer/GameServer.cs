@@ -30,6 +30,7 @@ namespace GameServerStandIn
         private GameServer(GameServerSettings kSettings)
         {
             m_kData = new GameData(kSettings.GetDataPath());
+            p_uRoleLevel = kSettings.p_uRoleLevel;
             m_kLoginServer = new LoginServer(this);
             m_kChannelServer = new ChannelServer(this);
             m_kChatServer = new ChatServer(this);
@@ -72,6 +73,9 @@ namespace GameServerStandIn
         {
             get { return "http://" + HOST + ":" + p_nHttpPort; }
         }
+
+        /// <summary>The level a new role starts at (the setting role_level; tests may set it before the role is made).</summary>
+        public uint p_uRoleLevel { get; set; }
 
         /// <summary>Players on the game server (the channel's load in the login reply).</summary>
         internal uint p_uPlayerCount

@@ -183,7 +183,8 @@ namespace UnityEngine
 					ParameterInfo[] a = m.GetParameters();
 					if (a.Length == 0 && (kValue == null || !bOneParam))
 						return m;
-					if (a.Length == 1 && bOneParam && kOne == null && (kValue == null ? !a[0].ParameterType.IsValueType : a[0].ParameterType.IsInstanceOfType(kValue)))
+					if (a.Length == 1 && bOneParam && kOne == null && (kValue == null ? !a[0].ParameterType.IsValueType : a[0].ParameterType.IsInstanceOfType(kValue)
+						|| a[0].ParameterType.IsEnum && Enum.GetUnderlyingType(a[0].ParameterType) == kValue.GetType()))   // an enum takes its number
 						kOne = m;
 				}
 			return kOne;

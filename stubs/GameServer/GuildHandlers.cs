@@ -1,0 +1,616 @@
+// The game server's plain stand-in: the guilds (GuildMgr / GuildSystem's requests and the S2C_Group_* replies).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Xml;
+using vallerel;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// Guilds in memory: list, search, create, apply and the applications, posts, kick, leave, disband, upgrade, pray
+    /// and the prayer list, the notice, and the boss damage list (no boss fights here: it is empty). The rules' numbers
+    /// (create level, member count and upgrade cost per level, pray gains) come from GuildTables.zwres.
+    /// </summary>
+    internal partial class ChannelServer
+    {
+        private const string GUILD_TABLE = "DataTable/GameLogic/Global/GuildTables.zwres";
+        // GuildRetCode
+        private const uint GUILD_OK = 0;
+        private const uint GUILD_FAILURE = 1;
+        private const uint GUILD_NAME_EXIST = 3;
+        private const uint GUILD_LEVEL_LIMIT = 4;
+        private const uint GUILD_NAME_NOT_EXIST = 5;
+        private const uint GUILD_HAS_TEAM = 7;
+        private const uint GUILD_MEMBER_LIMIT = 8;
+        private const uint GUILD_ROLE_NOT_EXIST = 9;
+        private const uint GUILD_NO_RIGHT = 10;
+        private const uint GUILD_IS_LEADER = 11;
+        private const uint GUILD_NOT_EXIST = 12;
+        private const uint GUILD_REPEAT_APPLY = 13;
+        // GuildPost
+        private const uint POST_LEADER = 1;
+        private const uint POST_ASSISTANT = 2;
+        private const uint POST_NORMAL = 3;
+
+        private readonly List<GuildState> m_aGuilds = new List<GuildState>();
+        private GuildRules m_kGuildRules;
+
+        private void C2S_Group_Query_Info_Request(Session s, C2S_Group_Query_Info_Request msg)
+        {
+            S2C_Group_Query_Info_Respond kResult = new S2C_Group_Query_Info_Respond();
+            GuildState kGuild = GuildOf(s);
+            if (kGuild == null)
+            {
+                kResult.uRetCode = GUILD_NOT_EXIST;
+                s.Send(kResult);
+                return;
+            }
+            kResult.uRetCode = GUILD_OK;
+            kResult.groupInfo = GroupInfo(kGuild);
+            kResult.uCurHonor = kGuild.GetMember(s.m_kRole.m_uGuid).m_uHonor;
+            kResult.memberList.AddRange(Members(kGuild.m_aMembers));
+            s.Send(kResult);
+        }
+
+        private void C2S_Group_Query_Member_List_Request(Session s, C2S_Group_Query_Member_List_Request msg)
+        {
+            S2C_Group_Query_Member_List_Respond kResult = new S2C_Group_Query_Member_List_Respond();
+            GuildState kGuild = GuildOf(s);
+            kResult.uRetCode = kGuild == null ? GUILD_NOT_EXIST : GUILD_OK;
+            if (kGuild != null)
+            {
+                kResult.memberList.AddRange(Members(kGuild.m_aMembers));
+            }
+            s.Send(kResult);
+        }
+
+        /// <summary>Pages uPageFrom .. uPageTo - 1 of uPageSize guilds, by rank (level, then fortune).</summary>
+        private void C2S_Group_Query_List_Request(Session s, C2S_Group_Query_List_Request msg)
+        {
+            S2C_Group_Query_List_Respond kResult = new S2C_Group_Query_List_Respond();
+            List<GuildState> aRanked = RankedGuilds();
+            uint uSize = Math.Max(1u, msg.uPageSize);
+            kResult.uRetCode = GUILD_OK;
+            kResult.uPageCount = ((uint)aRanked.Count + uSize - 1) / uSize;
+            for (int i = (int)(msg.uPageFrom * uSize); i < aRanked.Count && i < msg.uPageTo * uSize; i++)
+            {
+                kResult.groupList.Add(GroupInfo(aRanked[i]));
+            }
+            s.Send(kResult);
+        }
+
+        private void C2S_Group_Search_Request(Session s, C2S_Group_Search_Request msg)
+        {
+            S2C_Group_Search_Respond kResult = new S2C_Group_Search_Respond();
+            GuildState kGuild = m_aGuilds.Find(kOne => kOne.m_sName == msg.sGroupName);
+            kResult.uRetCode = kGuild == null ? GUILD_NAME_NOT_EXIST : GUILD_OK;
+            if (kGuild != null)
+            {
+                kResult.groupInfo = GroupInfo(kGuild);
+            }
+            s.Send(kResult);
+        }
+
+        private void C2S_Group_Create_Request(Session s, C2S_Group_Create_Request msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            S2C_Group_Create_Respond kResult = new S2C_Group_Create_Respond();
+            string sName = msg.sGroupName == null ? string.Empty : msg.sGroupName.Trim();
+            kResult.sGroupName = sName;
+            if (GuildOf(s) != null)
+            {
+                kResult.uRetCode = GUILD_HAS_TEAM;
+            }
+            else if (s.m_kRole.m_uLevel < Rules().m_uCreateLevel)
+            {
+                kResult.uRetCode = GUILD_LEVEL_LIMIT;
+            }
+            else if (sName.Length == 0 || m_aGuilds.Exists(kOne => kOne.m_sName == sName))
+            {
+                kResult.uRetCode = GUILD_NAME_EXIST;
+            }
+            else
+            {
+                GuildState kGuild = new GuildState();
+                kGuild.m_uGuid = m_kServer.NewGuid();
+                kGuild.m_sName = sName;
+                kGuild.m_uLeaderId = s.m_kRole.m_uGuid;
+                kGuild.m_aMembers.Add(NewMember(s.m_kRole.m_uGuid, POST_LEADER));
+                m_aGuilds.Add(kGuild);
+                foreach (GuildState kOther in m_aGuilds)
+                {
+                    kOther.m_aApplicants.RemoveAll(kApplicant => kApplicant.m_uRoleId == s.m_kRole.m_uGuid);
+                }
+                kResult.uRetCode = GUILD_OK;
+                kResult.uGuid = kGuild.m_uGuid;
+            }
+            s.Send(kResult);
+        }
+
+        private void C2S_Group_Apply_Join_Request(Session s, C2S_Group_Apply_Join_Request msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            GuildState kGuild = m_aGuilds.Find(kOne => kOne.m_uGuid == msg.uGuid);
+            uint uRet = GUILD_OK;
+            if (kGuild == null)
+            {
+                uRet = GUILD_NOT_EXIST;
+            }
+            else if (GuildOf(s) != null)
+            {
+                uRet = GUILD_HAS_TEAM;
+            }
+            else if (s.m_kRole.m_uLevel < Rules().m_uJoinLevel)
+            {
+                uRet = GUILD_LEVEL_LIMIT;
+            }
+            else if (kGuild.GetApplicant(s.m_kRole.m_uGuid) != null)
+            {
+                uRet = GUILD_REPEAT_APPLY;
+            }
+            else
+            {
+                kGuild.m_aApplicants.Add(NewMember(s.m_kRole.m_uGuid, POST_NORMAL));
+            }
+            SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_APPLY_IN, uRet);
+        }
+
+        private void C2S_Get_Apply_Group_List_Request(Session s, C2S_Get_Apply_Group_List_Request msg)
+        {
+            S2C_Get_Apply_Group_List_Respond kResult = new S2C_Get_Apply_Group_List_Respond();
+            kResult.uRetCode = GUILD_OK;
+            foreach (GuildState kGuild in m_aGuilds)
+            {
+                if (s.m_kRole != null && kGuild.GetApplicant(s.m_kRole.m_uGuid) != null)
+                {
+                    kResult.memberList.Add(kGuild.m_uGuid);
+                }
+            }
+            s.Send(kResult);
+        }
+
+        private void C2S_Group_Query_Apply_List_Request(Session s, C2S_Group_Query_Apply_List_Request msg)
+        {
+            S2C_Group_Query_Apply_List_Respond kResult = new S2C_Group_Query_Apply_List_Respond();
+            GuildState kGuild = GuildOf(s);
+            kResult.uRetCode = kGuild == null ? GUILD_NOT_EXIST : GUILD_OK;
+            if (kGuild != null)
+            {
+                kResult.memberList.AddRange(Members(kGuild.m_aApplicants));
+            }
+            s.Send(kResult);
+        }
+
+        /// <summary>The leader or an assistant takes in or turns away one applicant; a role taken in leaves its other applications.</summary>
+        private void C2S_Group_Deal_With_Apply_Request(Session s, C2S_Group_Deal_With_Apply_Request msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            GuildMemberState kApplicant = kGuild == null ? null : kGuild.GetApplicant(msg.uGuid);
+            uint uRet = GUILD_OK;
+            if (kGuild == null || kGuild.GetMember(s.m_kRole.m_uGuid).m_uPost == POST_NORMAL)
+            {
+                uRet = GUILD_NO_RIGHT;
+            }
+            else if (kApplicant == null)
+            {
+                uRet = GUILD_ROLE_NOT_EXIST;
+            }
+            else if (!msg.bPassed)
+            {
+                kGuild.m_aApplicants.Remove(kApplicant);
+            }
+            else if (m_aGuilds.Exists(kOne => kOne.GetMember(msg.uGuid) != null))
+            {
+                kGuild.m_aApplicants.Remove(kApplicant);
+                uRet = GUILD_HAS_TEAM;
+            }
+            else if (kGuild.m_aMembers.Count >= Rules().MemberCount(kGuild.m_uLevel))
+            {
+                uRet = GUILD_MEMBER_LIMIT;
+            }
+            else
+            {
+                foreach (GuildState kOther in m_aGuilds)
+                {
+                    kOther.m_aApplicants.RemoveAll(kOne => kOne.m_uRoleId == msg.uGuid);
+                }
+                kApplicant.m_uTime = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                kGuild.m_aMembers.Add(kApplicant);
+                NotifyRole(msg.uGuid, kGuild.m_sName);
+            }
+            SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_AGREE_IN, uRet);
+        }
+
+        /// <summary>The leader names an assistant, makes one a member again, or hands the lead over (and becomes a member).</summary>
+        private void C2S_Group_Change_Member_Position_Request(Session s, C2S_Group_Change_Member_Position_Request msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            GuildMemberState kTarget = kGuild == null ? null : kGuild.GetMember(msg.uGuid);
+            uint uRet = GUILD_OK;
+            if (kGuild == null || kGuild.m_uLeaderId != s.m_kRole.m_uGuid)
+            {
+                uRet = GUILD_NO_RIGHT;
+            }
+            else if (kTarget == null || kTarget.m_uRoleId == s.m_kRole.m_uGuid
+                || msg.uPosition < POST_LEADER || msg.uPosition > POST_NORMAL)
+            {
+                uRet = GUILD_ROLE_NOT_EXIST;
+            }
+            else
+            {
+                kTarget.m_uPost = msg.uPosition;
+                if (msg.uPosition == POST_LEADER)
+                {
+                    kGuild.GetMember(s.m_kRole.m_uGuid).m_uPost = POST_NORMAL;
+                    kGuild.m_uLeaderId = kTarget.m_uRoleId;
+                }
+            }
+            SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_CHANGE_POST, uRet);
+        }
+
+        /// <summary>The leader or an assistant puts out an ordinary member.</summary>
+        private void C2S_Group_Kick_Out_Member_Request(Session s, C2S_Group_Kick_Out_Member_Request msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            GuildMemberState kTarget = kGuild == null ? null : kGuild.GetMember(msg.uGuid);
+            uint uRet = GUILD_OK;
+            if (kGuild == null || kGuild.GetMember(s.m_kRole.m_uGuid).m_uPost == POST_NORMAL)
+            {
+                uRet = GUILD_NO_RIGHT;
+            }
+            else if (kTarget == null)
+            {
+                uRet = GUILD_ROLE_NOT_EXIST;
+            }
+            else if (kTarget.m_uPost != POST_NORMAL)
+            {
+                uRet = GUILD_NO_RIGHT;
+            }
+            else
+            {
+                kGuild.m_aMembers.Remove(kTarget);
+                NotifyRole(msg.uGuid, kGuild.m_sName);
+            }
+            SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_KICK_MEMBER, uRet);
+        }
+
+        /// <summary>Upgrade (the fortune pays the level's cost), disband (the leader), leave (not the leader).</summary>
+        private void C2S_Group_Normal_Opt_Request(Session s, C2S_Group_Normal_Opt_Request msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            GuildMemberState kSelf = kGuild == null ? null : kGuild.GetMember(s.m_kRole.m_uGuid);
+            switch (msg.uTYPE)
+            {
+                case vallerel.C2S_Group_Normal_Opt_Request.OPTYPE.GROUP_UPGRADE:
+                    {
+                        uint uRet = GUILD_OK;
+                        uint uCost = Rules().UpgradeCost(kGuild == null ? 0 : kGuild.m_uLevel);
+                        if (kSelf == null || kSelf.m_uPost == POST_NORMAL)
+                        {
+                            uRet = GUILD_NO_RIGHT;
+                        }
+                        else if (!Rules().HasLevel(kGuild.m_uLevel + 1) || kGuild.m_uFortune < uCost)
+                        {
+                            uRet = GUILD_FAILURE;
+                        }
+                        else
+                        {
+                            kGuild.m_uFortune -= uCost;
+                            kGuild.m_uLevel++;
+                        }
+                        SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_UPGRADE, uRet);
+                        break;
+                    }
+                case vallerel.C2S_Group_Normal_Opt_Request.OPTYPE.GROUPMAGIC_UPGRADE:
+                    SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_UPGRADE_MAGICCARD, GUILD_FAILURE);
+                    break;
+                case vallerel.C2S_Group_Normal_Opt_Request.OPTYPE.GROUP_DISBAND:
+                    if (kSelf == null || kSelf.m_uPost != POST_LEADER)
+                    {
+                        SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_DISBAND, GUILD_NO_RIGHT);
+                        break;
+                    }
+                    m_aGuilds.Remove(kGuild);
+                    SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_DISBAND, GUILD_OK);
+                    foreach (GuildMemberState kMember in kGuild.m_aMembers)
+                    {
+                        if (kMember != kSelf)
+                        {
+                            NotifyRole(kMember.m_uRoleId, kGuild.m_sName);
+                        }
+                    }
+                    break;
+                case vallerel.C2S_Group_Normal_Opt_Request.OPTYPE.GROUP_LEAVE:
+                    if (kSelf == null)
+                    {
+                        SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_LEAVE, GUILD_NOT_EXIST);
+                        break;
+                    }
+                    if (kSelf.m_uPost == POST_LEADER)
+                    {
+                        SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_LEAVE, GUILD_IS_LEADER);
+                        break;
+                    }
+                    kGuild.m_aMembers.Remove(kSelf);
+                    SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_LEAVE, GUILD_OK);
+                    break;
+            }
+        }
+
+        /// <summary>Once a day: the guild's fortune and the member's contribution grow by the table's amounts.</summary>
+        private void C2S_Group_Pray_Request(Session s, C2S_Group_Pray_Request msg)
+        {
+            S2C_Group_Pray_Respond kResult = new S2C_Group_Pray_Respond();
+            GuildState kGuild = GuildOf(s);
+            GuildMemberState kSelf = kGuild == null ? null : kGuild.GetMember(s.m_kRole.m_uGuid);
+            DateTimeOffset kNow = DateTimeOffset.UtcNow;
+            if (kSelf == null || (kSelf.m_uLastPray != 0
+                && DateTimeOffset.FromUnixTimeSeconds((long)kSelf.m_uLastPray).ToLocalTime().Date == kNow.ToLocalTime().Date))
+            {
+                kResult.uRetCode = GUILD_FAILURE;
+                s.Send(kResult);
+                return;
+            }
+            kSelf.m_uLastPray = (ulong)kNow.ToUnixTimeSeconds();
+            kSelf.m_uHonor += Rules().m_uPrayContribute;
+            kGuild.m_uFortune += Rules().m_uPrayTreasure;
+            kGuild.m_aPrayers.Add(new KeyValuePair<string, ulong>(s.m_kRole.m_sName, kSelf.m_uLastPray));
+            kResult.uRetCode = GUILD_OK;
+            s.Send(kResult);
+        }
+
+        private void C2S_Group_Pray_List_Request(Session s, C2S_Group_Pray_List_Request msg)
+        {
+            S2C_Group_Pray_List_Respond kResult = new S2C_Group_Pray_List_Respond();
+            GuildState kGuild = GuildOf(s);
+            kResult.uRetCode = kGuild == null ? GUILD_NOT_EXIST : GUILD_OK;
+            if (kGuild != null)
+            {
+                foreach (KeyValuePair<string, ulong> kPrayer in kGuild.m_aPrayers)
+                {
+                    S2C_Group_Pray_List_Respond.PrayInfo kInfo = new S2C_Group_Pray_List_Respond.PrayInfo();
+                    kInfo.sName = kPrayer.Key;
+                    kInfo.uTime = kPrayer.Value;
+                    kResult.prayList.Add(kInfo);
+                }
+            }
+            s.Send(kResult);
+        }
+
+        /// <summary>The leader or an assistant sets the notice; the other members online see it.</summary>
+        private void C2S_Group_Change_Declare(Session s, C2S_Group_Change_Declare msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            if (kGuild == null || kGuild.GetMember(s.m_kRole.m_uGuid).m_uPost == POST_NORMAL)
+            {
+                SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_CHANGE_NOTICE, GUILD_NO_RIGHT);
+                return;
+            }
+            kGuild.m_sDeclare = msg.sDeclare == null ? string.Empty : msg.sDeclare;
+            SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_CHANGE_NOTICE, GUILD_OK);
+            S2C_Group_Broadcast_Notice kNotice = new S2C_Group_Broadcast_Notice();
+            kNotice.sNotice = kGuild.m_sDeclare;
+            foreach (Session kOther in m_aSessions.ToArray())
+            {
+                if (kOther != s && kOther.m_kRole != null && kGuild.GetMember(kOther.m_kRole.m_uGuid) != null)
+                {
+                    kOther.Send(kNotice);
+                }
+            }
+        }
+
+        /// <summary>No boss fights here: nobody has hit the guild boss.</summary>
+        private void C2S_GroupBoss_HarmInfo_Request(Session s, C2S_GroupBoss_HarmInfo_Request msg)
+        {
+            S2C_GroupBoss_HarmInfo_Respond kResult = new S2C_GroupBoss_HarmInfo_Respond();
+            kResult.uKillBossName = string.Empty;
+            s.Send(kResult);
+        }
+
+        private void SendOpt(Session s, S2C_Group_Opt_Respond.OPTYPE eType, uint uRetCode)
+        {
+            S2C_Group_Opt_Respond kResult = new S2C_Group_Opt_Respond();
+            kResult.uTYPE = eType;
+            kResult.uRetCode = uRetCode;
+            s.Send(kResult);
+        }
+
+        /// <summary>A role whose guild changed (taken in, put out, disbanded) hears of it if it is online.</summary>
+        private void NotifyRole(ulong uRoleId, string sGuildName)
+        {
+            foreach (Session kOther in m_aSessions.ToArray())
+            {
+                if (kOther.m_kRole != null && kOther.m_kRole.m_uGuid == uRoleId)
+                {
+                    S2C_GroupMember_OptResult_Notice kNotice = new S2C_GroupMember_OptResult_Notice();
+                    kNotice.sNotice = sGuildName;
+                    kOther.Send(kNotice);
+                }
+            }
+        }
+
+        private GuildState GuildOf(Session s)
+        {
+            return s.m_kRole == null ? null : m_aGuilds.Find(kGuild => kGuild.GetMember(s.m_kRole.m_uGuid) != null);
+        }
+
+        private List<GuildState> RankedGuilds()
+        {
+            List<GuildState> aRanked = new List<GuildState>(m_aGuilds);
+            aRanked.Sort((kA, kB) => kA.m_uLevel != kB.m_uLevel ? kB.m_uLevel.CompareTo(kA.m_uLevel) : kB.m_uFortune.CompareTo(kA.m_uFortune));
+            return aRanked;
+        }
+
+        private GroupInfo GroupInfo(GuildState kGuild)
+        {
+            GroupInfo kInfo = new GroupInfo();
+            kInfo.uGuid = kGuild.m_uGuid;
+            kInfo.sName = kGuild.m_sName;
+            kInfo.uLevel = kGuild.m_uLevel;
+            kInfo.uFortune = kGuild.m_uFortune;
+            kInfo.sDeclare = kGuild.m_sDeclare;
+            Role kLeader = FindRole(kGuild.m_uLeaderId);
+            kInfo.sLeaderName = kLeader == null ? string.Empty : kLeader.m_sName;
+            kInfo.uLeaderId = kGuild.m_uLeaderId;
+            kInfo.uCurMemberCount = (uint)kGuild.m_aMembers.Count;
+            kInfo.uRank = (uint)RankedGuilds().IndexOf(kGuild) + 1;
+            return kInfo;
+        }
+
+        private List<GropuMember> Members(List<GuildMemberState> aMembers)
+        {
+            List<GropuMember> aList = new List<GropuMember>();
+            foreach (GuildMemberState kMember in aMembers)
+            {
+                Role kRole = FindRole(kMember.m_uRoleId);
+                if (kRole == null)
+                {
+                    continue;
+                }
+                GropuMember kInfo = new GropuMember();
+                kInfo.sName = kRole.m_sName;
+                kInfo.uGuid = kRole.m_uGuid;
+                kInfo.uTime = kMember.m_uTime;
+                kInfo.uState = m_aSessions.Exists(kOne => kOne.m_kRole == kRole && !kOne.p_bClosed) ? 1u : 0u;
+                kInfo.uLevel = kRole.m_uLevel;
+                kInfo.uPosition = kMember.m_uPost;
+                kInfo.uOccupation = kRole.m_uSchool;
+                kInfo.uAllHonor = kMember.m_uHonor;
+                aList.Add(kInfo);
+            }
+            return aList;
+        }
+
+        private Role FindRole(ulong uRoleId)
+        {
+            foreach (Account kAccount in m_kServer.m_kAccounts.Values)
+            {
+                Role kRole = kAccount.GetRole(uRoleId);
+                if (kRole != null)
+                {
+                    return kRole;
+                }
+            }
+            return null;
+        }
+
+        private static GuildMemberState NewMember(ulong uRoleId, uint uPost)
+        {
+            GuildMemberState kMember = new GuildMemberState();
+            kMember.m_uRoleId = uRoleId;
+            kMember.m_uPost = uPost;
+            kMember.m_uTime = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return kMember;
+        }
+
+        private GuildRules Rules()
+        {
+            if (m_kGuildRules == null)
+            {
+                m_kGuildRules = new GuildRules(m_kServer.m_kData.Load(GUILD_TABLE));
+            }
+            return m_kGuildRules;
+        }
+
+        private class GuildState
+        {
+            public ulong m_uGuid;
+            public string m_sName;
+            public uint m_uLevel = 1;
+            public uint m_uFortune;
+            public string m_sDeclare = string.Empty;
+            public ulong m_uLeaderId;
+            public List<GuildMemberState> m_aMembers = new List<GuildMemberState>();
+            public List<GuildMemberState> m_aApplicants = new List<GuildMemberState>();
+            public List<KeyValuePair<string, ulong>> m_aPrayers = new List<KeyValuePair<string, ulong>>();    // name, time
+
+            public GuildMemberState GetMember(ulong uRoleId)
+            {
+                return m_aMembers.Find(kMember => kMember.m_uRoleId == uRoleId);
+            }
+
+            public GuildMemberState GetApplicant(ulong uRoleId)
+            {
+                return m_aApplicants.Find(kMember => kMember.m_uRoleId == uRoleId);
+            }
+        }
+
+        private class GuildMemberState
+        {
+            public ulong m_uRoleId;
+            public uint m_uPost;
+            public ulong m_uTime;                   // joined (an applicant: applied)
+            public uint m_uHonor;                   // contribution
+            public ulong m_uLastPray;               // unix seconds; 0: never
+        }
+
+        /// <summary>GuildTables.zwres: GuildConfigs (CreateLevel, JionLevel, PrayTreasure, PrayContribute) and GuildLevels.</summary>
+        private class GuildRules
+        {
+            public uint m_uCreateLevel;
+            public uint m_uJoinLevel;
+            public uint m_uPrayTreasure;
+            public uint m_uPrayContribute;
+            private readonly Dictionary<uint, KeyValuePair<uint, uint>> m_kLevels = new Dictionary<uint, KeyValuePair<uint, uint>>();   // level: cost, members
+
+            public GuildRules(XmlDocument kTable)
+            {
+                if (kTable == null)
+                {
+                    return;
+                }
+                XmlElement kConfigs = kTable.DocumentElement["GuildConfigs"];
+                if (kConfigs != null)
+                {
+                    m_uCreateLevel = Number(kConfigs["CreateLevel"]);
+                    m_uJoinLevel = Number(kConfigs["JionLevel"]);
+                    m_uPrayTreasure = Number(kConfigs["PrayTreasure"]);
+                    m_uPrayContribute = Number(kConfigs["PrayContribute"]);
+                }
+                XmlElement kLevels = kTable.DocumentElement["GuildLevels"];
+                if (kLevels != null)
+                {
+                    foreach (XmlNode kNode in kLevels.ChildNodes)
+                    {
+                        XmlElement kLevel = kNode as XmlElement;
+                        if (kLevel != null && kLevel.Name == "property")
+                        {
+                            m_kLevels[uint.Parse(kLevel.GetAttribute("Level"), CultureInfo.InvariantCulture)] = new KeyValuePair<uint, uint>(
+                                uint.Parse(kLevel.GetAttribute("Treasure"), CultureInfo.InvariantCulture),
+                                uint.Parse(kLevel.GetAttribute("MemberCount"), CultureInfo.InvariantCulture));
+                        }
+                    }
+                }
+            }
+
+            public bool HasLevel(uint uLevel)
+            {
+                return m_kLevels.ContainsKey(uLevel);
+            }
+
+            public uint UpgradeCost(uint uLevel)
+            {
+                KeyValuePair<uint, uint> kLevel;
+                return m_kLevels.TryGetValue(uLevel, out kLevel) ? kLevel.Key : uint.MaxValue;
+            }
+
+            public uint MemberCount(uint uLevel)
+            {
+                KeyValuePair<uint, uint> kLevel;
+                return m_kLevels.TryGetValue(uLevel, out kLevel) ? kLevel.Value : 0;
+            }
+
+            private static uint Number(XmlElement kElement)
+            {
+                return kElement == null ? 0 : uint.Parse(kElement.InnerText.Trim(), CultureInfo.InvariantCulture);
+            }
+        }
+    }
+}
