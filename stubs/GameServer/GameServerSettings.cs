@@ -13,7 +13,8 @@ namespace GameServerStandIn
         public int p_nGamePort { get; set; }
         public int p_nChatPort { get; set; }
         public int p_nHttpPort { get; set; }
-        public uint p_uRoleLevel { get; set; } = 1;     // the level a new role starts at
+        /// <summary>The level a new role starts at (role_level; 1 when not set).</summary>
+        public uint p_uRoleLevel { get; set; } = 1;
 
         /// <summary>The game's streaming-assets folder; null or empty: the repo's, found above the program.</summary>
         public string p_sDataPath { get; set; }
