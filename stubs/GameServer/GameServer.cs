@@ -40,6 +40,7 @@ namespace GameServerStandIn
         public static GameServer Start(GameServerSettings kSettings)
         {
             GameServer kServer = new GameServer(kSettings);
+            kServer.p_uNewRoleLevel = kSettings.p_uRoleLevel;
             kServer.m_kLoginServer.Start(kSettings.p_nLoginPort);
             kServer.m_kChannelServer.Start(kSettings.p_nGamePort);
             kServer.m_kChatServer.Start(kSettings.p_nChatPort);
@@ -78,6 +79,9 @@ namespace GameServerStandIn
         {
             get { return m_kChannelServer.p_uPlayerCount; }
         }
+
+        /// <summary>The level a new role starts at (the setting role_level; 1 by default).</summary>
+        public uint p_uNewRoleLevel { get; set; } = 1;
 
         public void Stop()
         {

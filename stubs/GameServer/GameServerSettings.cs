@@ -13,11 +13,12 @@ namespace GameServerStandIn
         public int p_nGamePort { get; set; }
         public int p_nChatPort { get; set; }
         public int p_nHttpPort { get; set; }
+        public uint p_uRoleLevel { get; set; } = 1;     // the level a new role starts at
 
         /// <summary>The game's streaming-assets folder; null or empty: the repo's, found above the program.</summary>
         public string p_sDataPath { get; set; }
 
-        /// <summary>Reads login_port, game_port, chat_port, http_port and data; '#' starts a comment line.</summary>
+        /// <summary>Reads login_port, game_port, chat_port, http_port, role_level and data; '#' starts a comment line.</summary>
         public static GameServerSettings Load(string sFile)
         {
             GameServerSettings kSettings = new GameServerSettings();
@@ -45,6 +46,9 @@ namespace GameServerStandIn
                         break;
                     case "http_port":
                         kSettings.p_nHttpPort = int.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "role_level":
+                        kSettings.p_uRoleLevel = uint.Parse(sValue, CultureInfo.InvariantCulture);
                         break;
                     case "data":
                         kSettings.p_sDataPath = sValue.Length == 0 ? FindStreamingAssets(sFolder) : Path.GetFullPath(Path.Combine(sFolder, sValue));
