@@ -41,6 +41,12 @@ namespace GameServerStandIn
         public uint m_uLevel = 1;
         public uint m_uMoney;
         public List<BagItem> m_aBag = new List<BagItem>();
+        public uint m_uExp;
+        public uint m_uSilver = 200;            // the town's stamina purchase spends it
+        public uint m_uTire = 100;
+        public uint m_uBuyTireTimes;
+        public List<uint> m_aTakenTasks = new List<uint>();
+        public List<uint> m_aDoneTasks = new List<uint>();
     }
 
     internal class BagItem

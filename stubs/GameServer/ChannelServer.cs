@@ -217,7 +217,7 @@ namespace GameServerStandIn
             kResult.result = S2C_PlayerLoginGameResult.Type.SUCCESS;
             kResult.cookie_id = s.m_kAccount.m_uCookie;
             kResult.self_player_value = new S2C_PlayerValue();
-            kResult.self_player_value.player_value = PlayerValue.Write(m_kServer.m_kData, kRole);
+            kResult.self_player_value.player_value = PlayerValue.Write(m_kServer.m_kData, kRole, kArchive => WriteRoleTasks(kArchive, kRole));
             kResult.self_player_value.player_type = kRole.m_uSchool;
             kResult.self_player_value.player_guid = kRole.m_uGuid;
             s.Send(kResult);

@@ -81,6 +81,12 @@ namespace GameServerStandIn
             }
         }
 
+        /// <summary>The streaming-assets folder it reads.</summary>
+        public string p_sPath
+        {
+            get { return m_sPath; }
+        }
+
         /// <summary>The attribute table's id and value type of a named attribute; false when the table has none.</summary>
         public bool GetAttribute(string sName, out uint uId, out string sType)
         {

@@ -14,15 +14,13 @@ namespace GameServerStandIn
         private const byte ATTRIBUTE_SET = 1;   // AttributeSet.DeSerialize: any change but 2 (delete) sets the value
         private const byte ITEM_ADD = 3;        // EChangedType.ECT_ADD: KitBag creates the item from its template
 
-        public static byte[] Write(GameData kData, Role kRole)
+        public static byte[] Write(GameData kData, Role kRole, Action<MemoryArchive> dWriteTasks)
         {
             MemoryArchive kArchive = new MemoryArchive();
             WriteAttributes(kArchive, kData, RoleAttributes(kRole));
             WriteBag(kArchive, kData, kRole.m_aBag);
             kArchive.SetUInt(0);                // skills (SkillSet): none
-            kArchive.SetUInt(0);                // TaskSet: completed tasks
-            kArchive.SetUInt(0);                // tasks in progress
-            kArchive.SetUInt(0);                // daily tasks
+            dWriteTasks(kArchive);              // TaskSet: completed tasks, tasks in progress, daily tasks
             return kArchive.ToArray();
         }
 
@@ -33,6 +31,10 @@ namespace GameServerStandIn
             aAttributes.Add(new KeyValuePair<string, object>("schooltype", kRole.m_uSchool));
             aAttributes.Add(new KeyValuePair<string, object>("level", kRole.m_uLevel));
             aAttributes.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            aAttributes.Add(new KeyValuePair<string, object>("exp", kRole.m_uExp));
+            aAttributes.Add(new KeyValuePair<string, object>("silver", kRole.m_uSilver));
+            aAttributes.Add(new KeyValuePair<string, object>("tire", kRole.m_uTire));
+            aAttributes.Add(new KeyValuePair<string, object>("buytiretimes", kRole.m_uBuyTireTimes));
             return aAttributes;
         }
 
@@ -69,7 +71,7 @@ namespace GameServerStandIn
         /// AttributeSet.DeSerialize: uint count, then per attribute byte change, uint id and the value in the type the
         /// attribute table gives (an attribute the table lacks is left out).
         /// </summary>
-        private static void WriteAttributes(MemoryArchive kArchive, GameData kData, List<KeyValuePair<string, object>> aAttributes)
+        internal static void WriteAttributes(MemoryArchive kArchive, GameData kData, List<KeyValuePair<string, object>> aAttributes)
         {
             int nCountPosition = kArchive.p_nPosition;
             uint uCount = 0;

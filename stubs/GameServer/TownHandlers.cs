@@ -1,0 +1,290 @@
+// The game server's plain stand-in: the town's requests (quests, stamina purchase), computed from the role's state
+// and the quest table the client also reads (DataTable/DynamicProperties/tasksList.zwres).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Xml;
+using vallerel;
+
+namespace GameServerStandIn
+{
+    internal class TaskInfo
+    {
+        public uint m_uId;
+        public string m_sType;                                  // TT_MAIN, TT_BRANCH, TT_DAILY ...
+        public uint m_uLevel;                                   // take: level limit (type 1)
+        public uint m_uPretask;                                 // take: pre-task (type 2)
+        public List<uint> m_aCompleteTypes = new List<uint>();  // complete conditions' types, in the table's order
+        public uint m_uExp;                                     // award type 1
+        public uint m_uMoney;                                   // award type 3
+    }
+
+    /// <summary>Take, submit and give up quests, daily quest stars, and the stamina purchase.</summary>
+    internal partial class ChannelServer
+    {
+        private const string TASK_TABLE = "DataTable/DynamicProperties/tasksList.zwres";
+        private const string NPC_STORE_TABLE = "DataTable/GameLogic/Client/NPCStore.zwres";
+        private const string VIP_TABLE = "DataTable/GameLogic/Global/VIPconfig.zwres";
+        private const uint COMPLETE_CLIENT_TASK = 5;            // MainTaskCompleteConditions.ClientTask: met once taken
+        private const uint EXP_PER_LEVEL = 100;                 // a level each 100 exp
+        private const uint TIRE_PER_PURCHASE = 50;
+        private const uint MAX_DAILY_STAR = 5;
+
+        private Dictionary<uint, TaskInfo> m_kTasks;
+        private readonly Random m_kStarRandom = new Random();
+
+        private void C2S_TakeTask(Session s, C2S_TakeTask msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            Role kRole = s.m_kRole;
+            TaskInfo kTask = GetTask(msg.uTaskID);
+            bool bTake = kTask != null && !kRole.m_aTakenTasks.Contains(kTask.m_uId) && !kRole.m_aDoneTasks.Contains(kTask.m_uId)
+                && kRole.m_uLevel >= kTask.m_uLevel && (kTask.m_uPretask == 0 || kRole.m_aDoneTasks.Contains(kTask.m_uPretask));
+            if (bTake)
+            {
+                kRole.m_aTakenTasks.Add(kTask.m_uId);
+            }
+            S2C_TakeTask kResult = new S2C_TakeTask();
+            kResult.uTaskID = msg.uTaskID;
+            kResult.bCanTake = bTake;
+            s.Send(kResult);
+        }
+
+        /// <summary>A taken quest whose goals the server can see as met (talk quests) is handed in: exp, levels and money.</summary>
+        private void C2S_SubmitTask(Session s, C2S_SubmitTask msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            Role kRole = s.m_kRole;
+            TaskInfo kTask = GetTask(msg.uTaskID);
+            bool bSubmit = kTask != null && kRole.m_aTakenTasks.Contains(kTask.m_uId)
+                && kTask.m_aCompleteTypes.TrueForAll(uType => uType == COMPLETE_CLIENT_TASK);
+            S2C_SubmitTask kResult = new S2C_SubmitTask();
+            kResult.uTaskID = msg.uTaskID;
+            kResult.bSubmit = bSubmit;
+            s.Send(kResult);
+            if (!bSubmit)
+            {
+                return;
+            }
+            kRole.m_aTakenTasks.Remove(kTask.m_uId);
+            kRole.m_aDoneTasks.Add(kTask.m_uId);
+            kRole.m_uExp += kTask.m_uExp;
+            while (kRole.m_uExp >= EXP_PER_LEVEL)
+            {
+                kRole.m_uExp -= EXP_PER_LEVEL;
+                kRole.m_uLevel++;
+            }
+            kRole.m_uMoney += kTask.m_uMoney;
+            SendRoleSync(s, "exp", kRole.m_uExp, "money", kRole.m_uMoney, "level", kRole.m_uLevel);
+        }
+
+        private void C2S_GiveupTask(Session s, C2S_GiveupTask msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            S2C_GiveupTask kResult = new S2C_GiveupTask();
+            kResult.uTaskID = msg.uTaskID;
+            kResult.bGiveup = s.m_kRole.m_aTakenTasks.Remove(msg.uTaskID);
+            s.Send(kResult);
+        }
+
+        private void C2S_RefreshDaliyTaskStar(Session s, C2S_RefreshDaliyTaskStar msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            S2C_RefreshDaliyTaskStar kResult = new S2C_RefreshDaliyTaskStar();
+            kResult.uStar = (uint)m_kStarRandom.Next(1, (int)MAX_DAILY_STAR + 1);
+            s.Send(kResult);
+        }
+
+        /// <summary>
+        /// Stamina for silver: the price of this purchase from the NPC store's BuyTireTable, within the VIP level's daily
+        /// count; a refused purchase changes nothing.
+        /// </summary>
+        private void C2S_BuyTire_Request(Session s, C2S_BuyTire_Request msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            Role kRole = s.m_kRole;
+            uint uPrice = TirePrice(kRole.m_uBuyTireTimes);
+            if (kRole.m_uBuyTireTimes >= BuyTireLimit() || uPrice == uint.MaxValue || kRole.m_uSilver < uPrice)
+            {
+                Console.Error.WriteLine("GameServer game: stamina purchase refused (" + kRole.m_uBuyTireTimes + " bought, " + kRole.m_uSilver + " silver)");
+                return;
+            }
+            kRole.m_uSilver -= uPrice;
+            kRole.m_uTire += TIRE_PER_PURCHASE;
+            kRole.m_uBuyTireTimes++;
+            SendRoleSync(s, "silver", kRole.m_uSilver, "tire", kRole.m_uTire, "buytiretimes", kRole.m_uBuyTireTimes);
+        }
+
+        /// <summary>
+        /// S2C_SyncPlayerInfo as PlayerData.SyncData reads it: the changed attributes, then no bag pages or items, no
+        /// skills and no daily quests.
+        /// </summary>
+        private void SendRoleSync(Session s, params object[] aNamesAndValues)
+        {
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            for (int i = 0; i + 1 < aNamesAndValues.Length; i += 2)
+            {
+                aAttributes.Add(new KeyValuePair<string, object>((string)aNamesAndValues[i], aNamesAndValues[i + 1]));
+            }
+            MemoryArchive kArchive = new MemoryArchive();
+            PlayerValue.WriteAttributes(kArchive, m_kServer.m_kData, aAttributes);
+            kArchive.SetUInt(0);
+            kArchive.SetUInt(0);
+            kArchive.SetUInt(0);
+            kArchive.SetUInt(0);
+            S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
+            kSync.playerinfo = kArchive.ToArray();
+            s.Send(kSync);
+        }
+
+        /// <summary>The role's quests as TaskSet.DeSerialize reads them (done, taken with each goal's state, daily).</summary>
+        internal void WriteRoleTasks(MemoryArchive kArchive, Role kRole)
+        {
+            kArchive.SetUInt((uint)kRole.m_aDoneTasks.Count);
+            foreach (uint uId in kRole.m_aDoneTasks)
+            {
+                kArchive.SetUInt(uId);
+            }
+            kArchive.SetUInt((uint)kRole.m_aTakenTasks.Count);
+            foreach (uint uId in kRole.m_aTakenTasks)
+            {
+                List<uint> aTypes = GetTask(uId).m_aCompleteTypes;
+                kArchive.SetUInt(uId);
+                kArchive.SetUInt((uint)aTypes.Count);
+                foreach (uint uType in aTypes)
+                {
+                    kArchive.SetUInt(uType);
+                    if (uType != COMPLETE_CLIENT_TASK)
+                    {
+                        kArchive.SetUInt(0);            // a counted goal: nothing counted yet
+                    }
+                }
+            }
+            kArchive.SetUInt(0);
+        }
+
+        private TaskInfo GetTask(uint uId)
+        {
+            if (m_kTasks == null)
+            {
+                m_kTasks = new Dictionary<uint, TaskInfo>();
+                XmlDocument kTable = LoadTownTable(TASK_TABLE);
+                foreach (XmlNode kNode in kTable == null ? new List<XmlNode>() : ToList(kTable.DocumentElement.ChildNodes))
+                {
+                    XmlElement kElement = kNode as XmlElement;
+                    if (kElement == null || kElement.Name != "task")
+                    {
+                        continue;
+                    }
+                    TaskInfo kTask = new TaskInfo();
+                    kTask.m_uId = ParseUInt(kElement.GetAttribute("id"));
+                    kTask.m_sType = kElement.GetAttribute("type");
+                    foreach (XmlNode kChildNode in kElement.ChildNodes)
+                    {
+                        XmlElement kChild = kChildNode as XmlElement;
+                        if (kChild == null)
+                        {
+                            continue;
+                        }
+                        uint uType = ParseUInt(kChild.GetAttribute("type"));
+                        if (kChild.Name == "take" && uType == 1)
+                        {
+                            kTask.m_uLevel = ParseUInt(kChild.GetAttribute("level"));
+                        }
+                        else if (kChild.Name == "take" && uType == 2)
+                        {
+                            kTask.m_uPretask = ParseUInt(kChild.GetAttribute("pretask"));
+                        }
+                        else if (kChild.Name == "complete")
+                        {
+                            kTask.m_aCompleteTypes.Add(uType);
+                        }
+                        else if (kChild.Name == "award" && uType == 1)
+                        {
+                            kTask.m_uExp += ParseUInt(kChild.GetAttribute("exp"));
+                        }
+                        else if (kChild.Name == "award" && uType == 3)
+                        {
+                            kTask.m_uMoney += ParseUInt(kChild.GetAttribute("money"));
+                        }
+                    }
+                    m_kTasks[kTask.m_uId] = kTask;
+                }
+            }
+            TaskInfo kFound;
+            m_kTasks.TryGetValue(uId, out kFound);
+            return kFound;
+        }
+
+        /// <summary>NPCStoreTable.GetBuyTireConsume: the first row whose BuyTimes is above the purchases made.</summary>
+        private uint TirePrice(uint uBought)
+        {
+            XmlDocument kTable = LoadTownTable(NPC_STORE_TABLE);
+            XmlNodeList aRows = kTable == null ? null : kTable.SelectNodes("/NPCStroe/BuyTireTable/Tire");
+            if (aRows != null)
+            {
+                foreach (XmlElement kRow in aRows)
+                {
+                    if (uBought < ParseUInt(kRow.GetAttribute("BuyTimes")))
+                    {
+                        return ParseUInt(kRow.GetAttribute("Consume"));
+                    }
+                }
+            }
+            return uint.MaxValue;
+        }
+
+        /// <summary>VipTable.GetBuyHpLimit for VIP level 0 (the stand-in's roles never pay, so stay at 0).</summary>
+        private uint BuyTireLimit()
+        {
+            XmlDocument kTable = LoadTownTable(VIP_TABLE);
+            XmlElement kRow = kTable == null ? null : kTable.SelectSingleNode("/VIPconfig/Vip[@level='0']") as XmlElement;
+            return kRow == null ? 0 : ParseUInt(kRow.GetAttribute("buyHp"));
+        }
+
+        private XmlDocument LoadTownTable(string sRelativePath)
+        {
+            string sFile = Path.Combine(m_kServer.m_kData.p_sPath, sRelativePath);
+            if (!File.Exists(sFile))
+            {
+                Console.Error.WriteLine("GameServer: no data file " + sFile);
+                return null;
+            }
+            XmlDocument kDocument = new XmlDocument();
+            kDocument.XmlResolver = null;
+            kDocument.Load(sFile);
+            return kDocument;
+        }
+
+        private static List<XmlNode> ToList(XmlNodeList aNodes)
+        {
+            List<XmlNode> aList = new List<XmlNode>();
+            foreach (XmlNode kNode in aNodes)
+            {
+                aList.Add(kNode);
+            }
+            return aList;
+        }
+
+        private static uint ParseUInt(string sValue)
+        {
+            return string.IsNullOrEmpty(sValue) ? 0 : uint.Parse(sValue, CultureInfo.InvariantCulture);
+        }
+    }
+}
