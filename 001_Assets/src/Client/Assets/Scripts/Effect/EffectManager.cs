@@ -49,7 +49,7 @@ namespace AssemblyCSharp
 		private Dictionary<string, GameObject> m_kEffectTemplateTable = new Dictionary<string, GameObject>();
 
 		/// <summary>
-		/// 实例化特效模板(模板放在GameObjectTemplateSet/GenericTemplateSet下)
+		/// 实例化特效模板(模板放在GameClient/Effect下)
 		/// </summary>
 		/// <param name="sEffectName">特效资源</param>
 		/// <param name="bActive">模板是否激活</param>
@@ -73,7 +73,7 @@ namespace AssemblyCSharp
 					kTemplate = new GameObject();
 				}
 				kTemplate.name = Path.GetFileNameWithoutExtension(sEffectName) + "(Clone)";
-				kTemplate.transform.parent = GameClient.Transform.Find("GameObjectTemplateSet/GenericTemplateSet");
+				kTemplate.transform.parent = GameClient.Transform.Find("Effect");     // UINpcDialogue, UISelectDungeonPanel find them there
 				m_kEffectTemplateTable[sEffectName] = kTemplate;
 			}
 			kTemplate.SetActive(bActive);
