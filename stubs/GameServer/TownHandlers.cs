@@ -13,8 +13,8 @@ namespace GameServerStandIn
     {
         public uint m_uId;
         public string m_sType;                                  // TT_MAIN, TT_BRANCH, TT_DAILY ...
-        public uint m_uLevel;                                   // take: level limit (type 1)
-        public uint m_uPretask;                                 // take: pre-task (type 2)
+        public uint m_uLevel;                                   // take: level limit (type 2)
+        public uint m_uPretask;                                 // take: pre-task (type 1)
         public List<uint> m_aCompleteTypes = new List<uint>();  // complete conditions' types, in the table's order
         public uint m_uExp;                                     // award type 1
         public uint m_uMoney;                                   // award type 3
@@ -203,11 +203,11 @@ namespace GameServerStandIn
                             continue;
                         }
                         uint uType = ParseUInt(kChild.GetAttribute("type"));
-                        if (kChild.Name == "take" && uType == 1)
+                        if (kChild.Name == "take" && uType == 2)
                         {
                             kTask.m_uLevel = ParseUInt(kChild.GetAttribute("level"));
                         }
-                        else if (kChild.Name == "take" && uType == 2)
+                        else if (kChild.Name == "take" && uType == 1)
                         {
                             kTask.m_uPretask = ParseUInt(kChild.GetAttribute("pretask"));
                         }

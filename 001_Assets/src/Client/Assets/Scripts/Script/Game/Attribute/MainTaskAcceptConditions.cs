@@ -5,8 +5,8 @@ namespace AssemblyCSharp
     /// </summary>
     public enum MainTaskAcceptConditions
     {
-        Takelevellimit = 1,
-        Takepretask,
+        Takepretask = 1,                // TaskSystem.GetNextInactiveTask reads type 1 as the pre-task
+        Takelevellimit,
         Takeopposedtask,
         Takeplayertype,
     }
