@@ -41,6 +41,8 @@ namespace GameServerStandIn
         public uint m_uLevel = 1;
         public uint m_uMoney;
         public List<BagItem> m_aBag = new List<BagItem>();
+        public List<ulong> m_aFriends = new List<ulong>();          // the roles it added as friends
+        public List<Mail_Info> m_aMails = new List<Mail_Info>();
     }
 
     internal class BagItem

@@ -103,6 +103,7 @@ namespace GameServerStandIn
             kNewRole.m_sName = sName;
             kNewRole.m_uSchool = msg.uOccupation;
             s.m_kAccount.m_aRoles.Add(kNewRole);
+            SendWelcomeMails(kNewRole);
             kResult.uRetCode = RESULT_SUCCESS;
             kResult.uRoleID = kNewRole.m_uGuid;
             s.Send(kResult);

@@ -87,6 +87,21 @@ namespace GameServerStandIn
             m_kLoginServer.Stop();
         }
 
+        /// <summary>Chat in town: both roles are in the same scene of the same world.</summary>
+        internal bool IsInSameScene(ulong uRoleId, ulong uOtherRoleId)
+        {
+            return m_kChannelServer.IsInSameScene(uRoleId, uOtherRoleId);
+        }
+
+        /// <summary>Tests: a role's level as its quests and dungeons would have raised it (seen at its next login).</summary>
+        public void SetRoleLevel(string sRoleName, uint uLevel)
+        {
+            lock (m_kLock)
+            {
+                m_kChannelServer.FindRole(sRoleName).m_uLevel = uLevel;
+            }
+        }
+
         internal Account GetAccount(string sName)
         {
             Account kAccount;

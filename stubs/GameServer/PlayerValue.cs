@@ -69,7 +69,7 @@ namespace GameServerStandIn
         /// AttributeSet.DeSerialize: uint count, then per attribute byte change, uint id and the value in the type the
         /// attribute table gives (an attribute the table lacks is left out).
         /// </summary>
-        private static void WriteAttributes(MemoryArchive kArchive, GameData kData, List<KeyValuePair<string, object>> aAttributes)
+        internal static void WriteAttributes(MemoryArchive kArchive, GameData kData, List<KeyValuePair<string, object>> aAttributes)
         {
             int nCountPosition = kArchive.p_nPosition;
             uint uCount = 0;
