@@ -809,7 +809,7 @@ namespace AssemblyCSharp
 			for (int i = 0; i < checkedChannel.MessageContent.Count; i++)
 			{
 				int num = (checkedChannel.MessageContent.Count <= this.MAXENTRIES) ? 0 : (checkedChannel.MessageContent.Count - this.MAXENTRIES);
-				ChatMgr.ChannelInfo.MsgContent msgContent = checkedChannel.MessageContent[num + checkedChannel.MessageContent.Count - (i + 1)];
+				ChatMgr.ChannelInfo.MsgContent msgContent = checkedChannel.MessageContent[checkedChannel.MessageContent.Count - (i + 1)];
 				string[] array = msgContent.Words.Split(new char[]
 				{
 					'\r'
