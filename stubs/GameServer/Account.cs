@@ -47,6 +47,8 @@ namespace GameServerStandIn
         public uint m_uBuyTireTimes;
         public List<uint> m_aTakenTasks = new List<uint>();
         public List<uint> m_aDoneTasks = new List<uint>();
+        public List<ulong> m_aFriends = new List<ulong>();          // the roles it added as friends
+        public List<Mail_Info> m_aMails = new List<Mail_Info>();
     }
 
     internal class BagItem

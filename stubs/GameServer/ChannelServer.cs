@@ -104,6 +104,7 @@ namespace GameServerStandIn
             kNewRole.m_uSchool = msg.uOccupation;
             kNewRole.m_uLevel = m_kServer.p_uNewRoleLevel;
             s.m_kAccount.m_aRoles.Add(kNewRole);
+            SendWelcomeMails(kNewRole);
             kResult.uRetCode = RESULT_SUCCESS;
             kResult.uRoleID = kNewRole.m_uGuid;
             s.Send(kResult);
