@@ -41,6 +41,7 @@ namespace GameServerStandIn
         public uint m_uLevel = 1;
         public uint m_uMoney;
         public List<BagItem> m_aBag = new List<BagItem>();
+        public Dictionary<string, object> m_kValues = new Dictionary<string, object>();  // other attributes by name (silver, gold, rewards ...)
     }
 
     internal class BagItem

@@ -135,7 +135,7 @@ namespace GameServerStandIn
             m_kWorlds[kWorld.m_uId] = kWorld;
         }
 
-        private XmlDocument Load(string sRelativePath)
+        internal XmlDocument Load(string sRelativePath)
         {
             string sFile = Path.Combine(m_sPath, sRelativePath);
             if (!File.Exists(sFile))

@@ -33,6 +33,7 @@ namespace GameServerStandIn
             aAttributes.Add(new KeyValuePair<string, object>("schooltype", kRole.m_uSchool));
             aAttributes.Add(new KeyValuePair<string, object>("level", kRole.m_uLevel));
             aAttributes.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            aAttributes.AddRange(kRole.m_kValues);
             return aAttributes;
         }
 
@@ -69,7 +70,7 @@ namespace GameServerStandIn
         /// AttributeSet.DeSerialize: uint count, then per attribute byte change, uint id and the value in the type the
         /// attribute table gives (an attribute the table lacks is left out).
         /// </summary>
-        private static void WriteAttributes(MemoryArchive kArchive, GameData kData, List<KeyValuePair<string, object>> aAttributes)
+        internal static void WriteAttributes(MemoryArchive kArchive, GameData kData, List<KeyValuePair<string, object>> aAttributes)
         {
             int nCountPosition = kArchive.p_nPosition;
             uint uCount = 0;

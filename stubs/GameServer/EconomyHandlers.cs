@@ -1,0 +1,289 @@
+// The game server's plain stand-in: the economy (shop, rewards, VIP gifts, serial codes). Recharge is not here:
+// nothing is ever paid, so gold and VIP only come from what an account already holds.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Xml;
+using vallerel;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// Shop purchases priced by ShopItems.zwres, the 7-day sign-in and its rewards from DailyRewardTable.zwres, VIP
+    /// gifts from VIPconfig.zwres (only up to the role's VIP level, each once) and serial codes (none is valid).
+    /// Changes reach the client as S2C_SyncPlayerInfo (PlayerData.SyncData: attributes, bag, skills, daily tasks).
+    /// </summary>
+    internal partial class ChannelServer
+    {
+        private const string SHOP_TABLE = "DataTable/GameLogic/Global/ShopItems.zwres";
+        private const string DAILY_REWARD_TABLE = "DataTable/GameLogic/Global/DailyRewardTable.zwres";
+        private const string VIP_TABLE = "DataTable/GameLogic/Global/VIPconfig.zwres";
+        private const uint MONEY_GOLD = 1;                  // ShopItems moneytype: gold only
+        private const uint MONEY_SILVER = 2;                // silver, then gold for the rest
+        private const byte ITEM_CHANGED = 1;                // EChangedType.ECT_CHANGED
+        private const byte ITEM_ADD = 3;                    // EChangedType.ECT_ADD
+        private const uint SERIAL_CODE_FAIL = 1;            // UIJiangLi: KEY_EXCHANGE_FAIL
+
+        private void C2S_Buy_ShopItem_Request(Session s, C2S_Buy_ShopItem_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            S2C_Buy_ShopItem_Respond kResult = new S2C_Buy_ShopItem_Respond();
+            kResult.uRetCode = RESULT_FAILURE;
+            XmlElement kRow = ShopRow(msg.uItemID);
+            uint uCount = Math.Max(msg.uCount, 1u);
+            if (kRow != null && Value(kRole, "viplevel") >= UInt(kRow, "viplevellimit") && kRole.m_uLevel >= UInt(kRow, "rolelevellimit"))
+            {
+                uint uPrice = (uint)Math.Floor(float.Parse(kRow.GetAttribute("presentprice"), CultureInfo.InvariantCulture) * uCount);
+                uint uGold = Value(kRole, "gold");
+                uint uSilver = UInt(kRow, "moneytype") == MONEY_SILVER ? Value(kRole, "silver") : 0;
+                if (uPrice <= uGold + uSilver)
+                {
+                    uint uFromSilver = Math.Min(uSilver, uPrice);
+                    List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+                    if (uFromSilver > 0)
+                    {
+                        aChanged.Add(SetValue(kRole, "silver", uSilver - uFromSilver));
+                    }
+                    if (uPrice > uFromSilver)
+                    {
+                        aChanged.Add(SetValue(kRole, "gold", uGold - (uPrice - uFromSilver)));
+                    }
+                    List<BagItem> aItems = new List<BagItem>();
+                    List<byte> aChanges = new List<byte>();
+                    GiveItem(kRole, msg.uItemID, uCount, aItems, aChanges);
+                    kResult.uRetCode = RESULT_SUCCESS;
+                    s.Send(kResult);
+                    SyncPlayer(s, aChanged, aItems, aChanges);
+                    return;
+                }
+            }
+            s.Send(kResult);
+        }
+
+        /// <summary>The reward page: the 7 days of the sign-in and the VIP daily rewards, from the reward table.</summary>
+        private void C2S_RequestRewardUIData(Session s, C2S_RequestRewardUIData msg)
+        {
+            S2C_RequestRewardUIDataResult kResult = new S2C_RequestRewardUIDataResult();
+            kResult.reward_page_type = msg.reward_page_type;
+            if (msg.reward_page_type == REWARD_PAGE_TYPE.REWARD_PAGE_DAILY_LOGINREWARD)
+            {
+                kResult.daily_reward.AddRange(RewardLists("DailyReward", "ConsecutiveDayCount", "count"));
+                kResult.vip_daily_reward.AddRange(RewardLists("VIPDailyReward", "VipLevel", "level"));
+            }
+            s.Send(kResult);
+        }
+
+        /// <summary>The 7-day sign-in (once a day, the next day's rewards) and VIP gifts (up to the role's VIP level, once each).</summary>
+        private void C2S_GetReward(Session s, C2S_GetReward msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            List<BagItem> aItems = new List<BagItem>();
+            List<byte> aChanges = new List<byte>();
+            if (msg.reward_option == REWARD_OPTION.REWARD_OPTION_WEEK)
+            {
+                ulong uLast = kRole.m_kValues.ContainsKey("weeksignlasttime") ? (ulong)kRole.m_kValues["weeksignlasttime"] : 0;
+                int nTimes = kRole.m_kValues.ContainsKey("weeksigntimes") ? (int)kRole.m_kValues["weeksigntimes"] : 0;
+                DateTime kLast = DateTimeOffset.FromUnixTimeSeconds((long)uLast).LocalDateTime;
+                Reward_List kDay = RewardLists("DailyReward", "ConsecutiveDayCount", "count").Find(kList => kList.index == nTimes + 1);
+                if ((uLast != 0 && kLast.Date == DateTime.Now.Date) || kDay == null)
+                {
+                    Console.Error.WriteLine("GameServer game: sign-in refused (signed today or no day " + (nTimes + 1) + ")");
+                    return;
+                }
+                GiveRewards(kRole, kDay.reward_item, aChanged, aItems, aChanges);
+                aChanged.Add(SetValue(kRole, "weeksigntimes", nTimes + 1));
+                aChanged.Add(SetValue(kRole, "weeksignlasttime", (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
+            }
+            else if (msg.reward_option == REWARD_OPTION.OPTION_VIP)
+            {
+                int nGifts = kRole.m_kValues.ContainsKey("vipgift") ? (int)kRole.m_kValues["vipgift"] : 0;
+                XmlElement kVip = VipRow(msg.param);
+                if (msg.param < 1 || msg.param > Value(kRole, "viplevel") || (nGifts >> ((int)msg.param - 1)) % 2 == 1 || kVip == null)
+                {
+                    Console.Error.WriteLine("GameServer game: VIP gift " + msg.param + " refused (VIP level " + Value(kRole, "viplevel") + ")");
+                    return;
+                }
+                foreach (XmlNode kNode in kVip.ChildNodes)
+                {
+                    XmlElement kGift = kNode as XmlElement;
+                    if (kGift != null && kGift.Name == "Gift")
+                    {
+                        GiveItem(kRole, UInt(kGift, "id"), UInt(kGift, "count"), aItems, aChanges);
+                    }
+                }
+                aChanged.Add(SetValue(kRole, "vipgift", nGifts | (1 << ((int)msg.param - 1))));
+            }
+            else
+            {
+                Console.Error.WriteLine("GameServer game: reward option " + msg.reward_option + " is not given here");
+                return;
+            }
+            SyncPlayer(s, aChanged, aItems, aChanges);
+        }
+
+        /// <summary>The stand-in knows no serial codes: each one is refused.</summary>
+        private void C2S_Use_Serialcode_Request(Session s, C2S_Use_Serialcode_Request msg)
+        {
+            S2C_Use_Serialcode_Respond kResult = new S2C_Use_Serialcode_Respond();
+            kResult.uRetCode = SERIAL_CODE_FAIL;
+            s.Send(kResult);
+        }
+
+        private void GiveRewards(Role kRole, List<Reward_Item> aRewards, List<KeyValuePair<string, object>> aChanged, List<BagItem> aItems, List<byte> aChanges)
+        {
+            foreach (Reward_Item kReward in aRewards)
+            {
+                string sName = kReward.reward_type == REWARD_TYPE.REWARD_SILVER ? "silver"
+                    : kReward.reward_type == REWARD_TYPE.REWARD_SKILLPOINT ? "skillpoint" : null;
+                if (kReward.reward_type == REWARD_TYPE.REWARD_ITEM)
+                {
+                    GiveItem(kRole, kReward.value, Math.Max(kReward.count, 1u), aItems, aChanges);
+                }
+                else if (kReward.reward_type == REWARD_TYPE.REWARD_MONEY)
+                {
+                    kRole.m_uMoney += kReward.value;
+                    aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+                }
+                else if (sName != null)
+                {
+                    aChanged.Add(SetValue(kRole, sName, Value(kRole, sName) + kReward.value));
+                }
+            }
+        }
+
+        /// <summary>Adds to the item's stack in the bag, or a new stack.</summary>
+        private void GiveItem(Role kRole, uint uItemId, uint uCount, List<BagItem> aItems, List<byte> aChanges)
+        {
+            BagItem kItem = kRole.m_aBag.Find(kBagItem => kBagItem.m_uItemId == uItemId);
+            if (kItem != null)
+            {
+                kItem.m_uCount += uCount;
+                if (!aItems.Contains(kItem))
+                {
+                    aItems.Add(kItem);
+                    aChanges.Add(ITEM_CHANGED);
+                }
+                return;
+            }
+            kItem = new BagItem();
+            kItem.m_uItemId = uItemId;
+            kItem.m_uGuid = m_kServer.NewGuid();
+            kItem.m_uCount = uCount;
+            kRole.m_aBag.Add(kItem);
+            aItems.Add(kItem);
+            aChanges.Add(ITEM_ADD);
+        }
+
+        /// <summary>S2C_SyncPlayerInfo: the changed attributes, no new pages, the changed items, no skills, no daily tasks.</summary>
+        private void SyncPlayer(Session s, List<KeyValuePair<string, object>> aChanged, List<BagItem> aItems, List<byte> aChanges)
+        {
+            MemoryArchive kArchive = new MemoryArchive();
+            PlayerValue.WriteAttributes(kArchive, m_kServer.m_kData, aChanged);
+            kArchive.SetUInt(0);
+            kArchive.SetUInt((uint)aItems.Count);
+            for (int i = 0; i < aItems.Count; i++)
+            {
+                kArchive.SetByte(aChanges[i]);
+                kArchive.SetUInt(aItems[i].m_uItemId);
+                kArchive.SetULong(aItems[i].m_uGuid);
+                List<KeyValuePair<string, object>> aCount = new List<KeyValuePair<string, object>>();
+                aCount.Add(new KeyValuePair<string, object>("itemcurcount", aItems[i].m_uCount));
+                PlayerValue.WriteAttributes(kArchive, m_kServer.m_kData, aCount);
+            }
+            kArchive.SetUInt(0);
+            kArchive.SetUInt(0);
+            S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
+            kSync.playerinfo = kArchive.ToArray();
+            s.Send(kSync);
+        }
+
+        private static uint Value(Role kRole, string sName)
+        {
+            object kValue;
+            return kRole.m_kValues.TryGetValue(sName, out kValue) ? Convert.ToUInt32(kValue, CultureInfo.InvariantCulture) : 0;
+        }
+
+        private static KeyValuePair<string, object> SetValue(Role kRole, string sName, object kValue)
+        {
+            kRole.m_kValues[sName] = kValue;
+            return new KeyValuePair<string, object>(sName, kValue);
+        }
+
+        private static uint UInt(XmlElement kElement, string sAttribute)
+        {
+            string sValue = kElement.GetAttribute(sAttribute);
+            return sValue.Length == 0 ? 0 : uint.Parse(sValue, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The shop table's row of an item (ShopItemsTable: Item type=... / ItemInfo itemID=...).</summary>
+        private XmlElement ShopRow(uint uItemId)
+        {
+            XmlDocument kTable = m_kServer.m_kData.Load(SHOP_TABLE);
+            if (kTable == null)
+            {
+                return null;
+            }
+            foreach (XmlNode kNode in kTable.DocumentElement.SelectNodes("Item/ItemInfo"))
+            {
+                XmlElement kRow = (XmlElement)kNode;
+                if (UInt(kRow, "itemID") == uItemId)
+                {
+                    return kRow;
+                }
+            }
+            return null;
+        }
+
+        private XmlElement VipRow(uint uLevel)
+        {
+            XmlDocument kTable = m_kServer.m_kData.Load(VIP_TABLE);
+            if (kTable == null)
+            {
+                return null;
+            }
+            foreach (XmlNode kNode in kTable.DocumentElement.SelectNodes("Vip"))
+            {
+                if (UInt((XmlElement)kNode, "level") == uLevel)
+                {
+                    return (XmlElement)kNode;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>DailyRewardTable's lists of a section, e.g. DailyReward/ConsecutiveDayCount count=n, each Award awardtype= value=.</summary>
+        private List<Reward_List> RewardLists(string sSection, string sEntry, string sKey)
+        {
+            List<Reward_List> aLists = new List<Reward_List>();
+            XmlDocument kTable = m_kServer.m_kData.Load(DAILY_REWARD_TABLE);
+            if (kTable == null)
+            {
+                return aLists;
+            }
+            foreach (XmlNode kNode in kTable.DocumentElement.SelectNodes(sSection + "/" + sEntry))
+            {
+                Reward_List kList = new Reward_List();
+                kList.index = UInt((XmlElement)kNode, sKey);
+                foreach (XmlNode kAwardNode in kNode.SelectNodes("Award"))
+                {
+                    Reward_Item kItem = new Reward_Item();
+                    kItem.reward_type = (REWARD_TYPE)UInt((XmlElement)kAwardNode, "awardtype");
+                    kItem.value = UInt((XmlElement)kAwardNode, "value");
+                    kItem.count = 1;
+                    kList.reward_item.Add(kItem);
+                }
+                aLists.Add(kList);
+            }
+            return aLists;
+        }
+    }
+}
