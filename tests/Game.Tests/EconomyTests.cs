@@ -1,0 +1,62 @@
+// Jobs 14-17: shop, recharge and VIP, rewards, from the town HUD (UICity) through the server stand-in.
+using Xunit;
+
+public class EconomyTests
+{
+    // log in, create a role and reach the town; close the announcement (GameRun.TOWN once it lands on main)
+    private const string TOWN = "wait 4\ntype Object_1/Input eve\ntype Object_2/Input secret\nclick Button_DengLu\nwait 5\n"
+        + "type UICreateRole/Camera/Anchor/Panel/Input Eve\nclick Button_Chuagjian\nwait 6\nclick Image Button_X\nwait 1\n";
+    private const string SIGN_IN = "click Image Button_5\nwait 2\nclick Panel_Qiandaojiangli/GameObject1/Image Button\nwait 1\n";
+    private const string SILVER = "GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=";
+
+    [Fact]
+    public void The_first_sign_in_gives_the_days_silver_and_item_once()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + SIGN_IN + "click Panel_Qiandaojiangli/GameObject1/Image Button\nwait 1\nshow\nquit");
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"200\"", sScreen);
+            Assert.Contains("Panel_Qiandaojiangli/GameObject1/Image Button/Label label=\"已领取\"", sScreen);
+            Assert.Contains("Panel_Qiandaojiangli/GameObject2/Image Button/Label label=\"未达成\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void The_shop_sells_for_silver_and_the_server_takes_the_price()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + SIGN_IN + "click UIJiangLi/Camera/Anchor/Panel_Di/Image Button\nwait 1\nclick Image Button_6\nwait 2\n"
+                + "click GameObject_1/GameObject_1/20001\nwait 1\nclick Panel_Tishi/Button_GouMai\nwait 1\nshow\nquit");
+            Assert.Contains("UIShop/Camera/Anchor/Panel_Di/" + SILVER + "\"150\"", sScreen);
+            Assert.DoesNotContain("20004", sScreen);           // VIP 1 only
+        }
+    }
+
+    [Fact]
+    public void The_shop_refuses_a_gold_item_without_gold()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_6\nwait 2\nclick GameObject_1/GameObject_3/20003\nwait 1\n"
+                + "click Panel_Tishi/Button_GouMai\nwait 0.1\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"金元宝不足\"", sScreen);
+            Assert.Contains("GameObject_Jinyuanbao/Sprite_Jinbi_Di/Label label=\"0\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void Recharge_stays_unpaid_and_the_vip_gift_stays_unclaimed()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_Chongzhi\nwait 2\nclick Panel_VIPlibao/GameObject1/Button\nwait 0.1\nshow\n"
+                + "click Panel_Shang/Sprite_Di/Button\nwait 2\nclick UIVip/Camera/Anchor/Panel_Libao/Button\nwait 1\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"充值系统暂未开放。\"", sScreen);
+            Assert.Contains("UIRecharge/Camera/Anchor/Panel_Di/GameObject_Jinyuanbao/Sprite_Jinbi_Di/Label label=\"0\"", sScreen);
+            Assert.Contains("UIVip/Camera/Anchor/Panel_Shang/Sprite_Di/Sprite_Vip/Label label=\"0\"", sScreen);
+            Assert.Contains("UIVip/Camera/Anchor/Panel_Libao/Toggle2/Background/Sprite sprite=item_20004", sScreen);
+            Assert.DoesNotContain("获得", sScreen);
+        }
+    }
+}
