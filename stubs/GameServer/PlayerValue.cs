@@ -35,6 +35,7 @@ namespace GameServerStandIn
             aAttributes.Add(new KeyValuePair<string, object>("silver", kRole.m_uSilver));
             aAttributes.Add(new KeyValuePair<string, object>("tire", kRole.m_uTire));
             aAttributes.Add(new KeyValuePair<string, object>("buytiretimes", kRole.m_uBuyTireTimes));
+            aAttributes.AddRange(kRole.m_kValues);
             return aAttributes;
         }
 
