@@ -40,6 +40,7 @@ namespace GameServerStandIn
         public uint m_uSchool;                  // the client's PlayerType: 0x65 fencer, 0x66 alchemist, 0x67 assassin
         public uint m_uLevel = 1;
         public uint m_uMoney;
+        public uint m_uExp;                     // the whole experience gained (levelUpConfig sums it per level)
         public List<BagItem> m_aBag = new List<BagItem>();
     }
 
@@ -48,5 +49,7 @@ namespace GameServerStandIn
         public uint m_uItemId;                  // the item table's id
         public ulong m_uGuid;
         public uint m_uCount = 1;
+        public uint m_uPage = 1;                // KitBagePageDefine / ItemBagType: 1 the bag, 2 the gem bag, 5 worn
+        public Dictionary<string, object> m_kAttributes = new Dictionary<string, object>();   // the item's own values
     }
 }

@@ -102,6 +102,7 @@ namespace GameServerStandIn
             kNewRole.m_uGuid = m_kServer.NewGuid();
             kNewRole.m_sName = sName;
             kNewRole.m_uSchool = msg.uOccupation;
+            GiveFirstItems(kNewRole);
             s.m_kAccount.m_aRoles.Add(kNewRole);
             kResult.uRetCode = RESULT_SUCCESS;
             kResult.uRoleID = kNewRole.m_uGuid;

@@ -88,6 +88,12 @@ namespace GameServerStandIn
             return m_kAttributeIds.TryGetValue(sName, out uId) && m_kAttributeTypes.TryGetValue(sName, out sType);
         }
 
+        /// <summary>The streaming-assets folder it reads.</summary>
+        public string p_sPath
+        {
+            get { return m_sPath; }
+        }
+
         public WorldInfo GetWorld(uint uWorldId)
         {
             WorldInfo kWorld;

@@ -12,7 +12,9 @@ namespace GameServerStandIn
     internal static class PlayerValue
     {
         private const byte ATTRIBUTE_SET = 1;   // AttributeSet.DeSerialize: any change but 2 (delete) sets the value
-        private const byte ITEM_ADD = 3;        // EChangedType.ECT_ADD: KitBag creates the item from its template
+        public const byte ITEM_CHANGED = 1;     // EChangedType.ECT_CHANGED: the item's values change
+        public const byte ITEM_DELETE = 2;      // EChangedType.ECT_DELETE
+        public const byte ITEM_ADD = 3;         // EChangedType.ECT_ADD: KitBag creates the item from its template
 
         public static byte[] Write(GameData kData, Role kRole)
         {
@@ -33,6 +35,7 @@ namespace GameServerStandIn
             aAttributes.Add(new KeyValuePair<string, object>("schooltype", kRole.m_uSchool));
             aAttributes.Add(new KeyValuePair<string, object>("level", kRole.m_uLevel));
             aAttributes.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            aAttributes.Add(new KeyValuePair<string, object>("exp", kRole.m_uExp));
             return aAttributes;
         }
 
@@ -56,13 +59,47 @@ namespace GameServerStandIn
             kArchive.SetUInt((uint)aBag.Count);
             foreach (BagItem kItem in aBag)
             {
-                kArchive.SetByte(ITEM_ADD);
-                kArchive.SetUInt(kItem.m_uItemId);
-                kArchive.SetULong(kItem.m_uGuid);
-                List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
-                aAttributes.Add(new KeyValuePair<string, object>("itemcurcount", kItem.m_uCount));
-                WriteAttributes(kArchive, kData, aAttributes);
+                WriteItem(kArchive, kData, ITEM_ADD, kItem);
             }
+        }
+
+        /// <summary>An item's change: byte change, uint item id, ulong guid, then (but for a delete) its AttributeSet.</summary>
+        private static void WriteItem(MemoryArchive kArchive, GameData kData, byte uChange, BagItem kItem)
+        {
+            kArchive.SetByte(uChange);
+            kArchive.SetUInt(kItem.m_uItemId);
+            kArchive.SetULong(kItem.m_uGuid);
+            if (uChange == ITEM_DELETE)
+            {
+                return;
+            }
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            aAttributes.Add(new KeyValuePair<string, object>("itemcurcount", kItem.m_uCount));
+            aAttributes.Add(new KeyValuePair<string, object>("itempgid", kItem.m_uPage));
+            foreach (KeyValuePair<string, object> kPair in kItem.m_kAttributes)
+            {
+                aAttributes.Add(kPair);
+            }
+            WriteAttributes(kArchive, kData, aAttributes);
+        }
+
+        /// <summary>
+        /// S2C_SyncPlayerInfo.playerinfo (PlayerData.SyncData): the changed attributes, no page, the changed items
+        /// (ITEM_CHANGED, ITEM_DELETE or ITEM_ADD with the item), no skill and no daily task.
+        /// </summary>
+        public static byte[] WriteSync(GameData kData, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems)
+        {
+            MemoryArchive kArchive = new MemoryArchive();
+            WriteAttributes(kArchive, kData, aAttributes);
+            kArchive.SetUInt(0);
+            kArchive.SetUInt((uint)aItems.Count);
+            foreach (KeyValuePair<byte, BagItem> kPair in aItems)
+            {
+                WriteItem(kArchive, kData, kPair.Key, kPair.Value);
+            }
+            kArchive.SetUInt(0);
+            kArchive.SetUInt(0);
+            return kArchive.ToArray();
         }
 
         /// <summary>
