@@ -103,6 +103,7 @@ namespace GameServerStandIn
             kNewRole.m_sName = sName;
             kNewRole.m_uSchool = msg.uOccupation;
             kNewRole.m_uLevel = m_kServer.p_uNewRoleLevel;
+            GiveFirstItems(kNewRole);
             s.m_kAccount.m_aRoles.Add(kNewRole);
             SendWelcomeMails(kNewRole);
             kResult.uRetCode = RESULT_SUCCESS;
