@@ -42,7 +42,6 @@ namespace GameServerStandIn
         public uint m_uMoney;
         public uint m_uExp;                     // the whole experience gained (levelUpConfig sums it per level)
         public List<BagItem> m_aBag = new List<BagItem>();
-        public uint m_uExp;
         public uint m_uSilver = 200;            // the town's stamina purchase spends it
         public uint m_uTire = 100;
         public uint m_uBuyTireTimes;

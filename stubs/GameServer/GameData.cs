@@ -95,10 +95,6 @@ namespace GameServerStandIn
         }
 
         /// <summary>The streaming-assets folder it reads.</summary>
-        public string p_sPath
-        {
-            get { return m_sPath; }
-        }
 
         public WorldInfo GetWorld(uint uWorldId)
         {

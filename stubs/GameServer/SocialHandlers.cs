@@ -21,7 +21,6 @@ namespace GameServerStandIn
         private const uint FRIEND_COUNT_LIMIT = 5;
         private const int MAX_FRIENDS = 50;             // UIFriend's count label: n/50
         private const int RANKING_SIZE = 10;            // UIPaiHangBang shows ten rows
-        private const byte ITEM_ADD = 3;                // EChangedType.ECT_ADD
 
         /// <summary>The new role's mails: a letter, and two with an item (items.zwres) to take.</summary>
         private void SendWelcomeMails(Role kRole)
@@ -331,19 +330,6 @@ namespace GameServerStandIn
             foreach (Account kAccount in m_kServer.m_kAccounts.Values)
             {
                 Role kRole = kAccount.m_aRoles.Find(kOne => kOne.m_sName == sName);
-                if (kRole != null)
-                {
-                    return kRole;
-                }
-            }
-            return null;
-        }
-
-        private Role FindRole(ulong uRoleId)
-        {
-            foreach (Account kAccount in m_kServer.m_kAccounts.Values)
-            {
-                Role kRole = kAccount.GetRole(uRoleId);
                 if (kRole != null)
                 {
                     return kRole;

@@ -25,7 +25,6 @@ namespace GameServerStandIn
     {
         private const string TASK_TABLE = "DataTable/DynamicProperties/tasksList.zwres";
         private const string NPC_STORE_TABLE = "DataTable/GameLogic/Client/NPCStore.zwres";
-        private const string VIP_TABLE = "DataTable/GameLogic/Global/VIPconfig.zwres";
         private const uint COMPLETE_CLIENT_TASK = 5;            // MainTaskCompleteConditions.ClientTask: met once taken
         private const uint EXP_PER_LEVEL = 100;                 // a level each 100 exp
         private const uint TIRE_PER_PURCHASE = 50;
