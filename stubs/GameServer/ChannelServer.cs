@@ -103,9 +103,9 @@ namespace GameServerStandIn
             kNewRole.m_sName = sName;
             kNewRole.m_uSchool = msg.uOccupation;
             kNewRole.m_uLevel = m_kServer.p_uNewRoleLevel;
-            SendWelcomeMails(kNewRole);
-            s.m_kAccount.m_aRoles.Add(kNewRole);
             GiveFirstItems(kNewRole);
+            s.m_kAccount.m_aRoles.Add(kNewRole);
+            SendWelcomeMails(kNewRole);
             kResult.uRetCode = RESULT_SUCCESS;
             kResult.uRoleID = kNewRole.m_uGuid;
             s.Send(kResult);

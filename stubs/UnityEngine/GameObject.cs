@@ -150,13 +150,27 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type)
 		{
 			Component[] a = GetComponentsInChildren(type, false);
-			return a.Length > 0 ? a[0] : GetComponent(type);   // a blank placeholder holds it itself
+			return a.Length > 0 ? a[0] : BlankHolder(type);
+		}
+
+		// none found: the first blank placeholder (missing art) of the subtree holds it, as the art would
+		private Component BlankHolder(Type type)
+		{
+			if (IsBlank)
+				return GetComponent(type);
+			foreach (Transform kChild in m_kTransform.m_kChildren)
+			{
+				Component c = kChild.gameObject.activeSelf ? kChild.gameObject.BlankHolder(type) : null;
+				if (c != null)
+					return c;
+			}
+			return null;
 		}
 
 		public T GetComponentInChildren<T>()
 		{
-			T[] a = GetComponentsInChildren<T>(false);
-			return a.Length > 0 ? a[0] : default(T);
+			object c = GetComponentInChildren(typeof(T));
+			return c is T ? (T)c : default(T);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)

@@ -37,9 +37,9 @@ public class SocialTests
     {
         using (GameRun kRun = new GameRun())
         {
-            string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10003\nwait 0.5\n"
+            string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10007\nwait 0.5\n"
                 + "click ImageButton_Receive\nwait 0.5\nshow\nquit");
-            Assert.Contains("Panel_MailList/10004/Background/Label_Title label=\"体力补给\"", s);
+            Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"体力补给\"", s);
             Assert.Contains("MailContent/Label_FuJianMingCheng label=\"回春丹\"", s);
             Assert.Contains("ImageButton_Receive/Label label=\"已领取\"", s);
             Assert.Contains("Label_Notice label=\"获得[ffffff]回春丹[-] x5\"", s);
@@ -51,10 +51,10 @@ public class SocialTests
     {
         using (GameRun kRun = new GameRun())
         {
-            string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10004\nwait 0.5\n"
+            string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10008\nwait 0.5\n"
                 + "click ImageButton_Delete\nwait 0.5\nshow\nquit");
             Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"邮件中还有附件，请先领取。\"", s);
-            Assert.Contains("Panel_MailList/10004/Background/Label_Title label=\"体力补给\"", s);
+            Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"体力补给\"", s);
         }
     }
 }
