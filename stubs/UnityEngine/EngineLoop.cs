@@ -79,9 +79,14 @@ namespace UnityEngine
 				foreach (GameObject kGo in Roots)
 					if (!kGo.m_bDontDestroyOnLoad)
 						Object.DestroyNow(kGo);
+				if (LevelLoaded != null)
+					LevelLoaded(Application.loadedLevelName);
 			}
 			s_ePhase = Phase.Update;
 		}
+
+		// the host builds what the loaded level holds (the scene files are not in the repo)
+		public static event Action<string> LevelLoaded;
 
 		// the scene's root GameObjects, in creation order
 		public static IList<GameObject> Roots

@@ -51,6 +51,7 @@ public static class StartScene
         new GameObject("Atlas");
         new GameObject("Debug Console");
         new GameObject("GameWorld");
+        EngineLoop.LevelLoaded += delegate { new GameObject("GameWorld"); };   // each level holds its GameWorld
 
     }
 

@@ -1,0 +1,56 @@
+// Jobs 2-5: log in, choose a channel and a role, create a role, enter the world.
+using Xunit;
+
+public class SessionTests
+{
+    private const string LOGIN = "wait 5\ntype Object_1/Input alice\ntype Object_2/Input {0}\nclick Button_DengLu\nwait 8\n";
+
+    [Fact]
+    public void A_new_account_creates_a_role_and_enters_the_town()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string s = kRun.Play(GameRun.TOWN + "show\nquit");
+            Assert.Matches("UIHeadBoard/Player/Name label=\"Lv.1  \\w+\"", s);
+            Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/Image Button_Touxiang/Background/Sprite_Di/Label label=\"1\"", s);
+        }
+    }
+
+    [Fact]
+    public void The_next_login_lists_the_role_and_deleting_it_empties_the_list()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Play(GameRun.TOWN + "quit");
+            string s = kRun.Play(string.Format(LOGIN, "secret") + "show\nclick Button_Shanchu\nwait 1\nshow\n"
+                + "click Button_QueDingLeft\nwait 3\nshow\nquit");
+            Assert.Contains("UISelectRole/Camera/Anchor/Panel/Sprite_Dengjidi/Label label=\"1\"", s);
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"确定要删除该角色吗？\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("UIAlertWindow"));
+            Assert.DoesNotContain("Sprite_Mingzidi/Label", sAfter);
+        }
+    }
+
+    [Fact]
+    public void A_wrong_password_is_refused_with_the_string_table_message()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Play(string.Format(LOGIN, "secret") + "quit");
+            string s = kRun.Play(string.Format(LOGIN, "wrong") + "show\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"密码错误\"", s);
+            Assert.DoesNotContain("UISelectRole", s);
+        }
+    }
+
+    [Fact]
+    public void An_empty_role_name_is_refused()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string s = kRun.Play(string.Format(LOGIN, "secret") + "click Button_Chuagjian\nwait 1\nshow\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"请输入角色名\"", s);
+            Assert.DoesNotContain("UICity", s);
+        }
+    }
+}
