@@ -95,6 +95,11 @@ public static class HostScreen
     public static void Click(TextWriter output, string sPath)
     {
         GameObject kGo = Find(sPath);
+        if (kGo == null && EngineLoop.GuiControls.Contains("Button: " + sPath))
+        {
+            EngineLoop.ClickGui(sPath);   // the button the last OnGUI pass drew with that text
+            return;
+        }
         if (kGo == null)
         {
             output.WriteLine("no such object: " + sPath);
@@ -102,6 +107,19 @@ public static class HostScreen
         }
         UICamera.selectedObject = kGo;
         kGo.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+    }
+
+    // what a developer does in the editor: adds a script of the game by its class name to a scene object
+    public static void Attach(TextWriter output, string sType, string sPath)
+    {
+        System.Type kType = System.Array.Find(typeof(GameClient).Assembly.GetTypes(), t => t.Name == sType || t.FullName == sType);
+        GameObject kGo = Find(sPath);
+        if (kType == null || kGo == null || !typeof(MonoBehaviour).IsAssignableFrom(kType))
+        {
+            output.WriteLine("cannot attach " + sType + " to " + sPath);
+            return;
+        }
+        kGo.AddComponent(kType);
     }
 
     public static void Type(TextWriter output, string sPath, string sText)

@@ -1,6 +1,6 @@
 // The host: does the Unity player's part and no more. It creates what the start scene holds (GameClient and
 // the managers the code expects to find), runs the frame loop, and reads commands from standard input:
-// show | click PATH | type PATH TEXT | wait SECONDS | quit
+// show | click PATH | type PATH TEXT | wait SECONDS | quit, and the editor's part: attach TYPE [PATH]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +46,10 @@ public static class UnityPlayer
                     HostScreen.Click(output, sLine.Substring(6).Trim());
                     Frames(FRAME);
                     break;
+                case "attach":
+                    HostScreen.Attach(output, aPart[1], aPart.Length > 2 ? aPart[2] : "Debug Console");
+                    Frames(FRAME);
+                    break;
                 case "type":
                     HostScreen.Type(output, aPart[1], aPart.Length > 2 ? aPart[2] : "");
                     Frames(FRAME);
@@ -65,7 +69,7 @@ public static class UnityPlayer
         for (float t = 0f; t < fSeconds; t += FRAME)
         {
             EngineLoop.Step(FRAME);
-            Thread.Sleep(5);
+            Thread.Sleep(10);
         }
     }
 }
