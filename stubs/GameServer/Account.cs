@@ -49,6 +49,7 @@ namespace GameServerStandIn
         public List<uint> m_aDoneTasks = new List<uint>();
         public List<ulong> m_aFriends = new List<ulong>();          // the roles it added as friends
         public List<Mail_Info> m_aMails = new List<Mail_Info>();
+        public List<RoleSkill> m_aSkills = new List<RoleSkill>();   // the skills it has (PowersHandlers)
         public Dictionary<string, object> m_kValues = new Dictionary<string, object>();  // other attributes by name (silver, gold, rewards ...)
     }
 

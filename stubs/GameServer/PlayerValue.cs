@@ -7,7 +7,7 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// Written in the order and format the client reads it: PlayerData.DeSerialize (AttributeSet), KitBag,
-    /// SkillSystem (SkillSet), TaskSystem (TaskSet).
+    /// SkillSystem (SkillSet: the role's skills), TaskSystem (TaskSet).
     /// </summary>
     internal static class PlayerValue
     {
@@ -21,7 +21,7 @@ namespace GameServerStandIn
             MemoryArchive kArchive = new MemoryArchive();
             WriteAttributes(kArchive, kData, RoleAttributes(kRole));
             WriteBag(kArchive, kData, kRole.m_aBag);
-            kArchive.SetUInt(0);                // skills (SkillSet): none
+            ChannelServer.WriteSkills(kArchive, kData, ChannelServer.AllSkills(kRole));   // skills (SkillSet)
             dWriteTasks(kArchive);              // TaskSet: completed tasks, tasks in progress, daily tasks
             return kArchive.ToArray();
         }

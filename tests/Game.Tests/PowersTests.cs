@@ -31,4 +31,44 @@ public class PowersTests
             Assert.DoesNotContain("UISkill/", s);
         }
     }
+
+    // the skill window at level 30: the school's skills up to that level, each at level 1; 破军斩 (11002) picked
+    private const string SKILLS = "click Panel_Bottom/Panel_Bottom/Image Button_Zuo2\nwait 1\nclick Panel_Zhudongjineng/GameObject_2/11002\nwait 1\n";
+    private const string UPGRADE = "click Panel_Yeqian/GameObject_Xia/Image Button\n";
+
+    [Fact]
+    public void A_skill_is_raised_a_level_for_its_money()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 30;
+            // an experience pill sold from the bag pays the 10 gold that level 2 costs
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\nclick Grid/10003\nwait 1\nclick Panel_normal/Button2\nwait 1\n"
+                + "click Button_QueDingLeft\nwait 1\nclick UICharacter/Camera/Anchor/Button_Close\nwait 1\n" + SKILLS + "show\n"
+                + UPGRADE + "wait 1\nshow\nclick Panel_Yeqian/GameObject_Yeqian/Toggle2\nwait 1\nshow\nquit");
+            int nAfter = s.IndexOf("Panel_Zhudongjineng/GameObject_2/Sprite_Di/Label_Jinengdengji label=\"Lv.2\"");
+            Assert.True(nAfter > 0);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_2/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s.Substring(0, nAfter));
+            Assert.Contains("Panel_Zhudongjineng/GameObject_9/Sprite_Di/Label_Jinengdengji label=\"Lv.0\"", s);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_Di4/GameObject1/11001/Sprite_Icon sprite=skill_11001", s);
+            string sAfter = s.Substring(nAfter);
+            Assert.Contains("GameObject_Xia/Sprite_Jinbi/Label label=\"20\"", sAfter);
+            Assert.Contains("Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"0\"", sAfter);
+            Assert.Contains("GameObject_Shang/Label_3/Label_Baifenzhi label=\"110%攻击力\"", sAfter);
+            Assert.Contains("Panel_Beidongjineng/GameObject_Beidongjineng/GameObject_1/19001", sAfter);
+        }
+    }
+
+    [Fact]
+    public void Without_the_money_a_skill_stays_at_its_level()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 30;
+            string s = kRun.Play(GameRun.TOWN + SKILLS + UPGRADE + "show\nwait 1\nshow\nquit");
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice", s);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_2/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
+            Assert.DoesNotContain("Label_Jinengdengji label=\"Lv.2\"", s);
+        }
+    }
 }
