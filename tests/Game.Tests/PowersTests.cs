@@ -14,8 +14,8 @@ public class PowersTests
         {
             kRun.Server.p_uNewRoleLevel = 5;
             string s = kRun.Play(TOWN + "click Panel_Bottom/Panel_Bottom/Image Button_Zuo2\nwait 1\nshow\nquit");
-            Assert.Contains("UISkill/Camera/Anchor/Panel_Zhudongjineng/GameObject_1/Toggle toggle=", s);
-            Assert.Contains("UISkill/Camera/Anchor/Panel_Zhudongjineng/GameObject_Di4/GameObject1/Toggle_1 toggle=", s);
+            Assert.Contains("UISkill/Camera/Anchor/Panel_Zhudongjineng/GameObject_1/11001 toggle=", s);
+            Assert.Contains("UISkill/Camera/Anchor/Panel_Zhudongjineng/GameObject_Di4/GameObject1/11001 toggle=", s);
             Assert.Contains("UISkill/Camera/Anchor/Panel_Yeqian/GameObject_Yeqian/Toggle1 toggle=", s);
         }
     }
