@@ -1,4 +1,4 @@
-// Jobs 18 and 22: the bag's items (pages, tips, use, sell) and the combat power, from the town.
+// Jobs 18, 19 and 22: the bag's items (pages, tips, use, sell), the equipment window and the combat power, from the town.
 using Xunit;
 
 public class GrowthTests
@@ -24,7 +24,7 @@ public class GrowthTests
             Assert.Contains("Panel_normal/Button1/Label label=\"使用\"", s);
             Assert.Contains("Panel_Info/Label_Level label=\"5\"", s);
             Assert.Contains("Grid/10003/Label_Count label=\"3\"", s);
-            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"10\"", s);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"5010\"", s);
         }
     }
 
@@ -49,6 +49,68 @@ public class GrowthTests
             Assert.Contains("Panel_Info/Label_phyatk label=\"80\"", s);
             Assert.Contains("Panel_Info/Label_ZhanLi label=\"313\"", s);
             Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/Label_Zhali label=\"313\"", s);
+        }
+    }
+    // the town's strengthen button (level 3 opens it, 16 the baptize tabs); a new role has 5000 money
+    private const string QIANGHUA = "click Image Button_Zuo3\nwait 2\n";
+    private const string QH = "UIQiangHua/Camera/Anchor/";
+
+    [Fact]
+    public void Strengthening_the_sword_spends_money_raises_its_attack_and_pops_up_the_combat_power_rise()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 16;
+            string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click Panel_Qianghua/Image Button_Qianghua\nwait 1\nshow\nwait 3\n"
+                + "click Panel_Qianghua/Image Button_Yijian1ianghua\nwait 3\nshow\nquit");
+            int nOneKey = s.LastIndexOf(QH + "Panel_Qianghua/Label_Zhuangbeidengji1");
+            Assert.Contains(QH + "Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁1级\"", s.Substring(0, nOneKey));
+            Assert.Contains(QH + "Panel_Qianghua/Sprite_Dikuang1/Label_Shanbi1 label=\"+33\"", s);
+            Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"4900\"", s);
+            Assert.Contains("UICombatPower/Camera/Anchor/Panel/AddPanel(Clone)/AddLabel label=\"1\"", s);
+            Assert.Contains(QH + "Panel_Di/Sprite_Zhandouli/Label label=\"314\"", s);
+            // one key: levels 2 to 9 cost 4400 of the 4900, the tenth would cost 1000 more
+            Assert.Contains(QH + "Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁9级\"", s.Substring(nOneKey));
+            Assert.Contains(QH + "Panel_Qianghua/Sprite_Dikuang1/Label_Shanbi1 label=\"+57\"", s);
+            Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"500\"", s);
+            Assert.Contains(QH + "Panel_Di/Sprite_Zhandouli/Label label=\"326\"", s);
+        }
+    }
+
+    [Fact]
+    public void Strengthening_past_the_role_level_is_refused()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 3;
+            string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click Panel_Qianghua/Image Button_Yijian1ianghua\nwait 3\n"
+                + "click Panel_Qianghua/Image Button_Qianghua\nshow\nquit");
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"强化等级不能超过角色等级\"", s);
+            Assert.Contains(QH + "Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁3级\"", s);
+            Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"4400\"", s);
+        }
+    }
+
+    [Fact]
+    public void A_baptize_hole_opens_rolls_again_and_refines_until_its_attribute_is_full()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 16;
+            string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click GameObject_Yeqian/Toggle2\nclick Attribute1/active1\nwait 1\n"
+                + "click Attribute1/unlock1\nshow\nclick GameObject_Yeqian/Toggle3\nclick Image ButtonJinglian\nwait 1\nshow\n"
+                + "click GameObject_Yeqian/Toggle2\nclick Image Button_Xilian\nwait 1\nclick GameObject_Yeqian/Toggle3\nclick Image ButtonJinglian\nshow\nquit");
+            string[] aShows = s.Split("UICombatPower/Camera/Anchor/Panel/AddPanel/AddLabel");
+            // the first hole opens free with the first roll; one open hole is not locked
+            Assert.Contains(QH + "Panel_Xilian/Sprite_Dikuang1/Attribute1/Label_AttributeModify label=\"[ffffff]+5\"", aShows[1]);
+            Assert.Contains("Label_Notice label=\"至少保留一条未锁定的属性\"", aShows[1]);
+            // refined for 10 silver: a fifth of its maximum (20) more
+            Assert.Contains(QH + "Panel_Xilian/Jinglian/Toggle1/Background/Label_AttributeModify label=\"[ffffff]+9\"", aShows[2]);
+            Assert.Contains(QH + "Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=\"190\"", aShows[2]);
+            // baptized for 100 money: the next roll is a full life bonus, which no refining raises
+            Assert.Contains(QH + "Panel_Xilian/Jinglian/Toggle1/Background/Label_AttributeName label=\"[a67ad2]生命上限:\"", aShows[3]);
+            Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"4900\"", aShows[3]);
+            Assert.Contains("Label_Notice label=\"属性已满。\"", aShows[3]);
         }
     }
 }

@@ -320,6 +320,8 @@ namespace AssemblyCSharp
         /// <param name="kGameobject"></param>
         private void OnYeQianClick(GameObject kGameObject)
         {
+            m_kPanelQiangHua.gameObject.SetActive(kGameObject.name == "Toggle1");
+            m_kPanelXiLian.gameObject.SetActive(kGameObject.name != "Toggle1");
             if (m_kShuaXin != null)
             {
                 m_kShuaXin.gameObject.SetActive(false);
