@@ -26,7 +26,7 @@ namespace GameServerStandIn
             { 110100101, 1, PAGE_WORN },                    // a sword, worn
             { 110200101, 5, PAGE_BAG },                     // experience pills
             { 110200102, 1, PAGE_BAG },                     // a big experience pill (level 10)
-            { 110300101, 2, PAGE_GEM },                     // gems
+            { 110300101, 3, PAGE_GEM },                     // gems (three craft the next level)
         };
 
         private const uint FIRST_MONEY = 5000;              // a new role's first money (strengthening spends it)
@@ -81,6 +81,10 @@ namespace GameServerStandIn
             List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
             aItems.Add(TakeOne(s.m_kRole, kItem));
             SendSync(s, aAttributes, aItems);
+            if (kItem.m_uPage == PAGE_GEM)
+            {
+                s.Send("vallerel.S2C_Sell_Stone_Respond", new byte[0]);
+            }
         }
 
         private BagItem FindItem(Session s, ulong uGuid)

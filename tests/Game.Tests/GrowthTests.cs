@@ -113,4 +113,47 @@ public class GrowthTests
             Assert.Contains("Label_Notice label=\"属性已满。\"", aShows[3]);
         }
     }
+    // the town's gem button (level 12 opens it); the gem window lists the worn sword and the three first gems (10005)
+    private const string GEMS = "click Image Button_Zuo5\nwait 2\n";
+    private const string GEM = "UIGem/Camera/Anchor/";
+
+    [Fact]
+    public void A_gem_is_inlaid_removed_crafted_and_sold_and_a_socket_opened()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(GameRun.TOWN + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\nshow\n"
+                + "click Panel_Kong/Kong1\nclick Button_XieXia\nwait 0.3\nshow\nclick Panel_Beibao/Grid/10005\nclick Button_HeCheng\nwait 0.3\nshow\n"
+                + "click Panel_Beibao/Grid/10010\nclick Button_ChuShou\nwait 0.3\nclick Button_QueDingLeft\nwait 0.3\nshow\n"
+                + "click Panel_Kong/Kong3\nwait 0.3\nclick Button_QueDingLeft\nwait 0.3\nshow\nquit");
+            string[] aShows = s.Split("UIHeadBoardRoot/UIHeadBoard/Player/Name");     // each show begins so
+            Assert.Contains(GEM + "Panel_Kong/Kong1/Label label=\"一级红宝石\"", aShows[1]);
+            Assert.Contains(GEM + "Panel_Beibao/Grid/10005/Label_Count label=\"2\"", aShows[1]);
+            Assert.Contains("Label_Notice label=\"镶嵌成功\"", aShows[1]);
+            Assert.Contains(GEM + "Panel_Kong/Kong1/Label label=\"\"", aShows[2]);
+            Assert.Contains(GEM + "Panel_Beibao/Grid/10005/Label_Count label=\"3\"", aShows[2]);
+            // three first-level gems craft one of the second level (its gain notice follows the craft's)
+            Assert.Contains("Label_Notice label=\"获得[16be52]二级红宝石[-] x1\"", aShows[3]);
+            Assert.DoesNotContain("Panel_Beibao/Grid/10005", aShows[3]);
+            Assert.Contains(GEM + "Panel_Beibao/Grid/10010/Label_Count label=\"1\"", aShows[3]);
+            Assert.Contains("Label_Notice label=\"出售成功\"", aShows[4]);
+            Assert.DoesNotContain("Panel_Beibao/Grid/10010", aShows[4]);
+            // the third socket opens for 20 silver (no gold)
+            Assert.Contains("Label_Notice label=\"开孔成功\"", aShows[5]);
+        }
+    }
+
+    [Fact]
+    public void A_second_gem_of_a_kind_is_not_inlaid_in_one_item()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(GameRun.TOWN + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\n"
+                + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"该装备已镶嵌同类宝石\"", s);
+            Assert.Contains(GEM + "Panel_Beibao/Grid/10005/Label_Count label=\"2\"", s);
+        }
+    }
 }
