@@ -47,6 +47,7 @@ namespace GameServerStandIn
         public uint m_uBuyTireTimes;
         public List<uint> m_aTakenTasks = new List<uint>();
         public List<uint> m_aDoneTasks = new List<uint>();
+        public List<DailyTask> m_aDailyTasks = new List<DailyTask>();   // today's daily quests (TownHandlers)
         public List<ulong> m_aFriends = new List<ulong>();          // the roles it added as friends
         public List<Mail_Info> m_aMails = new List<Mail_Info>();
         public Dictionary<string, object> m_kValues = new Dictionary<string, object>();  // other attributes by name (silver, gold, rewards ...)

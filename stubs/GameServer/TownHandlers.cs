@@ -1,5 +1,5 @@
-// The game server's plain stand-in: the town's requests (quests, stamina purchase), computed from the role's state
-// and the quest table the client also reads (DataTable/DynamicProperties/tasksList.zwres).
+// The game server's plain stand-in: the town's requests (quests, daily quests, stamina purchase), computed from the
+// role's state and the tables the client also reads (tasksList.zwres, DaliyTaskRandomTable.zwres).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,10 +20,21 @@ namespace GameServerStandIn
         public uint m_uMoney;                                   // award type 3
     }
 
+    /// <summary>A daily quest of the role: DaliyTaskState 0 not taken, 1 taken, 2 done, 3 given up; its star (1-5).</summary>
+    internal class DailyTask
+    {
+        public uint m_uTaskId;
+        public uint m_uState;
+        public uint m_uStar = 1;
+    }
+
     /// <summary>Take, submit and give up quests, daily quest stars, and the stamina purchase.</summary>
     internal partial class ChannelServer
     {
         private const string TASK_TABLE = "DataTable/DynamicProperties/tasksList.zwres";
+        private const string DAILY_TASK_TABLE = "DataTable/GameLogic/Global/DaliyTaskRandomTable.zwres";
+        private const string OPEN_LEVEL_TABLE = "DataTable/GameLogic/Global/SystemOpenLevelTable.zwres";
+        private const uint DAILY_NOT_TAKEN = 0, DAILY_TAKEN = 1, DAILY_DONE = 2, DAILY_GIVEN_UP = 3;
         private const string NPC_STORE_TABLE = "DataTable/GameLogic/Client/NPCStore.zwres";
         private const uint COMPLETE_CLIENT_TASK = 5;            // MainTaskCompleteConditions.ClientTask: met once taken
         private const uint EXP_PER_LEVEL = 100;                 // a level each 100 exp
@@ -31,7 +42,6 @@ namespace GameServerStandIn
         private const uint MAX_DAILY_STAR = 5;
 
         private Dictionary<uint, TaskInfo> m_kTasks;
-        private readonly Random m_kStarRandom = new Random();
 
         private void C2S_TakeTask(Session s, C2S_TakeTask msg)
         {
@@ -43,9 +53,20 @@ namespace GameServerStandIn
             TaskInfo kTask = GetTask(msg.uTaskID);
             bool bTake = kTask != null && !kRole.m_aTakenTasks.Contains(kTask.m_uId) && !kRole.m_aDoneTasks.Contains(kTask.m_uId)
                 && kRole.m_uLevel >= kTask.m_uLevel && (kTask.m_uPretask == 0 || kRole.m_aDoneTasks.Contains(kTask.m_uPretask));
+            DailyTask kDaily = GetDaily(kRole, msg.uTaskID);
+            if (kTask != null && kTask.m_sType == "TT_DAILY")
+            {
+                // one daily quest at a time, each once a day
+                bTake = bTake && kDaily != null && kDaily.m_uState == DAILY_NOT_TAKEN
+                    && DailyTasks(kRole).TrueForAll(kOther => kOther.m_uState != DAILY_TAKEN);
+            }
             if (bTake)
             {
                 kRole.m_aTakenTasks.Add(kTask.m_uId);
+                if (kDaily != null)
+                {
+                    kDaily.m_uState = DAILY_TAKEN;
+                }
             }
             S2C_TakeTask kResult = new S2C_TakeTask();
             kResult.uTaskID = msg.uTaskID;
@@ -62,8 +83,10 @@ namespace GameServerStandIn
             }
             Role kRole = s.m_kRole;
             TaskInfo kTask = GetTask(msg.uTaskID);
-            bool bSubmit = kTask != null && kRole.m_aTakenTasks.Contains(kTask.m_uId)
-                && kTask.m_aCompleteTypes.TrueForAll(uType => uType == COMPLETE_CLIENT_TASK);
+            DailyTask kDaily = GetDaily(kRole, msg.uTaskID);
+            uint uSpeedCost = msg.bSpeedFinsh && kDaily != null ? DailyTaskCost("SpeedFinsh") : 0;
+            bool bSubmit = kTask != null && kRole.m_aTakenTasks.Contains(kTask.m_uId) && kRole.m_uSilver >= uSpeedCost
+                && (kTask.m_aCompleteTypes.TrueForAll(uType => uType == COMPLETE_CLIENT_TASK) || uSpeedCost > 0);
             S2C_SubmitTask kResult = new S2C_SubmitTask();
             kResult.uTaskID = msg.uTaskID;
             kResult.bSubmit = bSubmit;
@@ -73,15 +96,26 @@ namespace GameServerStandIn
                 return;
             }
             kRole.m_aTakenTasks.Remove(kTask.m_uId);
-            kRole.m_aDoneTasks.Add(kTask.m_uId);
-            kRole.m_uExp += kTask.m_uExp;
+            uint uExp = kTask.m_uExp, uMoney = kTask.m_uMoney;
+            if (kDaily != null)
+            {
+                // a daily quest: quick finish paid in silver; the award of the role's level times the star's multiple
+                kDaily.m_uState = DAILY_DONE;
+                kRole.m_uSilver -= uSpeedCost;
+                DailyAward(kRole.m_uLevel, kDaily.m_uStar, out uExp, out uMoney);
+            }
+            else
+            {
+                kRole.m_aDoneTasks.Add(kTask.m_uId);
+            }
+            kRole.m_uExp += uExp;
             while (kRole.m_uExp >= EXP_PER_LEVEL)
             {
                 kRole.m_uExp -= EXP_PER_LEVEL;
                 kRole.m_uLevel++;
             }
-            kRole.m_uMoney += kTask.m_uMoney;
-            SendRoleSync(s, "exp", kRole.m_uExp, "money", kRole.m_uMoney, "level", kRole.m_uLevel);
+            kRole.m_uMoney += uMoney;
+            SendRoleSync(s, "exp", kRole.m_uExp, "money", kRole.m_uMoney, "level", kRole.m_uLevel, "silver", kRole.m_uSilver);
         }
 
         private void C2S_GiveupTask(Session s, C2S_GiveupTask msg)
@@ -93,6 +127,11 @@ namespace GameServerStandIn
             S2C_GiveupTask kResult = new S2C_GiveupTask();
             kResult.uTaskID = msg.uTaskID;
             kResult.bGiveup = s.m_kRole.m_aTakenTasks.Remove(msg.uTaskID);
+            DailyTask kDaily = GetDaily(s.m_kRole, msg.uTaskID);
+            if (kResult.bGiveup && kDaily != null)
+            {
+                kDaily.m_uState = DAILY_GIVEN_UP;
+            }
             s.Send(kResult);
         }
 
@@ -102,9 +141,22 @@ namespace GameServerStandIn
             {
                 return;
             }
+            // a taken daily quest's star is drawn again for silver: one more star each time, up to five
+            Role kRole = s.m_kRole;
+            DailyTask kDaily = GetDaily(kRole, msg.uTaskID);
+            uint uCost = DailyTaskCost("RefreshStar");
             S2C_RefreshDaliyTaskStar kResult = new S2C_RefreshDaliyTaskStar();
-            kResult.uStar = (uint)m_kStarRandom.Next(1, (int)MAX_DAILY_STAR + 1);
+            if (kDaily == null || kDaily.m_uState != DAILY_TAKEN || kDaily.m_uStar >= MAX_DAILY_STAR || kRole.m_uSilver < uCost)
+            {
+                kResult.uStar = kDaily == null ? 0 : kDaily.m_uStar;
+                s.Send(kResult);
+                return;
+            }
+            kRole.m_uSilver -= uCost;
+            kDaily.m_uStar++;
+            kResult.uStar = kDaily.m_uStar;
             s.Send(kResult);
+            SendRoleSync(s, "silver", kRole.m_uSilver);
         }
 
         /// <summary>
@@ -132,7 +184,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// S2C_SyncPlayerInfo as PlayerData.SyncData reads it: the changed attributes, then no bag pages or items, no
-        /// skills and no daily quests.
+        /// skills, then the daily quests.
         /// </summary>
         private void SendRoleSync(Session s, params object[] aNamesAndValues)
         {
@@ -146,7 +198,7 @@ namespace GameServerStandIn
             kArchive.SetUInt(0);
             kArchive.SetUInt(0);
             kArchive.SetUInt(0);
-            kArchive.SetUInt(0);
+            WriteDailyTasks(kArchive, s.m_kRole);
             S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
             kSync.playerinfo = kArchive.ToArray();
             s.Send(kSync);
@@ -175,7 +227,77 @@ namespace GameServerStandIn
                     }
                 }
             }
-            kArchive.SetUInt(0);
+            WriteDailyTasks(kArchive, kRole);
+        }
+
+        /// <summary>TaskSet.DeserializeDailyTask: the count, then each daily quest's id, state and star.</summary>
+        private void WriteDailyTasks(MemoryArchive kArchive, Role kRole)
+        {
+            List<DailyTask> aDaily = DailyTasks(kRole);
+            kArchive.SetUInt((uint)aDaily.Count);
+            foreach (DailyTask kDaily in aDaily)
+            {
+                kArchive.SetUInt(kDaily.m_uTaskId);
+                kArchive.SetUInt(kDaily.m_uState);
+                kArchive.SetUInt(kDaily.m_uStar);
+            }
+        }
+
+        /// <summary>The role's daily quests: every TT_DAILY quest of the table once the role reaches MeiRiRenWuOpenInfo's level.</summary>
+        private List<DailyTask> DailyTasks(Role kRole)
+        {
+            if (kRole.m_aDailyTasks.Count == 0)
+            {
+                XmlDocument kTable = LoadTownTable(OPEN_LEVEL_TABLE);
+                XmlElement kRow = kTable == null ? null : kTable.SelectSingleNode("//System[@Name='MeiRiRenWuOpenInfo']") as XmlElement;
+                if (kRow != null && kRole.m_uLevel >= ParseUInt(kRow.GetAttribute("OpenLevel")))
+                {
+                    GetTask(0);
+                    foreach (TaskInfo kTask in m_kTasks.Values)
+                    {
+                        if (kTask.m_sType == "TT_DAILY")
+                        {
+                            DailyTask kDaily = new DailyTask();
+                            kDaily.m_uTaskId = kTask.m_uId;
+                            kRole.m_aDailyTasks.Add(kDaily);
+                        }
+                    }
+                }
+            }
+            return kRole.m_aDailyTasks;
+        }
+
+        private DailyTask GetDaily(Role kRole, uint uTaskId)
+        {
+            return DailyTasks(kRole).Find(kDaily => kDaily.m_uTaskId == uTaskId);
+        }
+
+        /// <summary>DaliyTaskRandomTable: the silver a star refresh (RefreshStar) or a quick finish (SpeedFinsh) costs.</summary>
+        private uint DailyTaskCost(string sName)
+        {
+            XmlDocument kTable = LoadTownTable(DAILY_TASK_TABLE);
+            XmlElement kCost = kTable == null ? null : kTable.SelectSingleNode("/DaliyTaskRandomTable/" + sName + "/Cost") as XmlElement;
+            return kCost == null ? uint.MaxValue : ParseUInt(kCost.GetAttribute("silver"));
+        }
+
+        /// <summary>DaliyTaskRandomTable: the level's daily award times the star's multiples.</summary>
+        private void DailyAward(uint uLevel, uint uStar, out uint uExp, out uint uMoney)
+        {
+            uExp = 0;
+            uMoney = 0;
+            XmlDocument kTable = LoadTownTable(DAILY_TASK_TABLE);
+            if (kTable == null)
+            {
+                return;
+            }
+            XmlElement kAward = kTable.SelectSingleNode("//DailyTaskAward/Award[@playerlv='" + uLevel + "']") as XmlElement;
+            XmlElement kStar = kTable.SelectSingleNode("//AwardStarmultiple/AwardStar[@star='" + uStar + "']") as XmlElement;
+            if (kAward == null || kStar == null)
+            {
+                return;
+            }
+            uExp = (uint)Math.Round(ParseUInt(kAward.GetAttribute("exp")) * double.Parse(kStar.GetAttribute("expmultiple"), CultureInfo.InvariantCulture));
+            uMoney = (uint)Math.Round(ParseUInt(kAward.GetAttribute("money")) * double.Parse(kStar.GetAttribute("moneymultiple"), CultureInfo.InvariantCulture));
         }
 
         private TaskInfo GetTask(uint uId)

@@ -1,11 +1,11 @@
-// Jobs 6-7: the town HUD (stamina purchase, buttons unlocked by level, quest navigation) and the NPC quests.
+// Jobs 6-7: the town HUD (stamina purchase, buttons unlocked by level, quest navigation), the NPC quests and the
+// daily quests of UIQuest.
 using Xunit;
 
 public class TownTests
 {
-    // log in, create a role, enter the town and close the announcement (GameRun.TOWN once the lead lands it)
-    private const string TOWN = "wait 4\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 4\n"
-        + "type UICreateRole/Camera/Anchor/Panel/Input Alice\nclick Button_Chuagjian\nwait 6\nclick Image Button_X\nwait 1\n";
+    private const string TOWN = GameRun.TOWN;
+    private const string QUEST = "GameClient/UI/UIQuest/Camera/Anchor/";
     private const string STAMINA = "GameObject_Tili/Sprite_Jinbi_Di/";
 
     [Fact]
@@ -31,8 +31,44 @@ public class TownTests
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/1001 label=\"[ef7a11][主线]拜见掌柜(可接)[-]\"", sScreen);
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/2001 label=\"[ffffff][支线]城外杂事(可接)[-]\"", sScreen);
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/1001 label=\"[ef7a11][主线]拜见掌柜(可提交)[-]\"", sScreen);
-            Assert.Contains("Player/Name label=\"Lv.2  Alice\"", sScreen);
+            Assert.Contains("Player/Name label=\"Lv.2  ", sScreen);
             Assert.Contains("Panel_Bottom/Panel_Bottom/Image Button_Zuo2 button", sScreen);
+        }
+    }
+
+    [Fact]
+    public void A_daily_quest_is_taken_its_star_raised_and_quickly_finished_for_silver_with_the_star_s_award()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 5;
+            string sScreen = kRun.Play(TOWN + "click Anchor_Youshang/Panel/Image Button_2\nwait 1\nshow\nclick Image Button_Jiequ\nwait 1\n"
+                + "click Image Button_Shuaxin\nwait 1\nclick Image Button_Shuaxin\nwait 1\nshow\nclick Image Button_Kuaisu\nwait 1\nshow\nquit");
+            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"赠送好友体力(0/2)\"", sScreen);
+            Assert.Contains(QUEST + "Panel_You/GameObject2/Sprite_Jinbi/Label1 label=\"1000\"", sScreen);
+            Assert.Contains(QUEST + "Panel_You/GameObject2/Sprite_Jinbi/Label2 label=\"x1.5\"", sScreen);
+            Assert.Contains(QUEST + "Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"160\"", sScreen);
+            Assert.Contains(QUEST + "Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"60\"", sScreen);
+            Assert.Contains(QUEST + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1500\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void A_quick_finish_without_enough_silver_is_refused_and_the_daily_quest_can_be_given_up()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 5;
+            string sScreen = kRun.Play(TOWN + "click Anchor_Youshang/Panel/Image Button_2\nwait 1\nclick Image Button_Jiequ\nwait 1\n"
+                + "click Image Button_Kuaisu\nwait 1\nclick Panel_Yijie1/3002\nclick Image Button_Jiequ\nwait 1\nclick Image Button_Shuaxin\nwait 1\n"
+                + "click Image Button_Kuaisu\nwait 1\nshow\nclick Button_QueDingCenter\nclick Image Button_Fangqi\nwait 1\nclick Panel_Yijie1/3002\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"元宝不足\"", aScreens[1]);
+            Assert.Contains(QUEST + "Panel_You/GameObject2/Image Button_Fangqi button", aScreens[1]);
+            Assert.Contains(QUEST + "Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"80\"", aScreens[2]);
+            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"收取好友体力(0/1)\"", aScreens[2]);
+            Assert.DoesNotContain("Image Button_Fangqi", aScreens[2]);
+            Assert.DoesNotContain("Image Button_Jiequ", aScreens[2]);
         }
     }
 }

@@ -710,9 +710,9 @@ public struct TargetItemInfo {
 }
 
 public enum TaskAwardType {
-	AWARD_MONEY,
-	AWARD_ITEM,
-	AWARD_EXP,
+	AWARD_MONEY = 3,
+	AWARD_ITEM = 2,
+	AWARD_EXP = 1,
 }
 
 public enum TaskDialogueType {
