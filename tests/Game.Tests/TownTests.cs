@@ -1,5 +1,5 @@
-// Jobs 6-7: the town HUD (stamina purchase, buttons unlocked by level, quest navigation), the NPC quests and the
-// daily quests of UIQuest.
+// Jobs 6-8: the town HUD (stamina purchase, buttons unlocked by level, quest navigation), the NPC quests, the
+// daily quests of UIQuest and the novice guide.
 using Xunit;
 
 public class TownTests
@@ -69,6 +69,21 @@ public class TownTests
             Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"收取好友体力(0/1)\"", aScreens[2]);
             Assert.DoesNotContain("Image Button_Fangqi", aScreens[2]);
             Assert.DoesNotContain("Image Button_Jiequ", aScreens[2]);
+        }
+    }
+
+    [Fact]
+    public void The_novice_guide_to_the_next_quest_hides_the_npc_shortcut_until_the_quest_window_is_opened()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sHandIn = "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n";
+            string sScreen = kRun.Play(TOWN + sHandIn + sHandIn + "wait 2\nshow\nclick Image Button_Zuo4\nwait 2\n"
+                + "click UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Contains("label=\"Lv.2  ", aScreens[1]);
+            Assert.DoesNotContain("Anchor_Youshang/Panel/Btn_DialogueNpc button", aScreens[1]);
+            Assert.Contains("Anchor_Youshang/Panel/Btn_DialogueNpc button", aScreens[2]);
         }
     }
 }
