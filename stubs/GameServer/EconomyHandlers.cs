@@ -23,6 +23,9 @@ namespace GameServerStandIn
         private const byte ITEM_CHANGED = 1;                // EChangedType.ECT_CHANGED
         private const byte ITEM_ADD = 3;                    // EChangedType.ECT_ADD
         private const uint SERIAL_CODE_FAIL = 1;            // UIJiangLi: KEY_EXCHANGE_FAIL
+        private const uint QUICK_BUY_MONEY = 1;             // QuickBuyType: MONEY, SKILLPOINT, ZHENYUAN
+        private const uint QUICK_BUY_SKILLPOINT = 2;
+        private const uint QUICK_BUY_ZHENYUAN = 7;
 
         private void C2S_Buy_ShopItem_Request(Session s, C2S_Buy_ShopItem_Request msg)
         {
@@ -130,6 +133,79 @@ namespace GameServerStandIn
             SyncPlayer(s, aChanged, aItems, aChanges);
         }
 
+        /// <summary>The shop's exchange pages (NPCStore.zwres ExchangeTable): the target item for its material from the bag.</summary>
+        private void C2S_Exchange_Request(Session s, C2S_Exchange_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            S2C_Exchange_Respond kResult = new S2C_Exchange_Respond();
+            kResult.uRetCode = RESULT_FAILURE;
+            XmlElement kMaterial = StoreRow("ExchangeTable/Page/Target[@TargetItemID='" + msg.uItemID + "']/Material");
+            BagItem kOwned = kMaterial == null ? null : kRole.m_aBag.Find(kItem => kItem.m_uItemId == UInt(kMaterial, "MaterialItemID") && kItem.m_uPage == 1);
+            if (kOwned == null || kOwned.m_uCount < UInt(kMaterial, "Count"))
+            {
+                s.Send(kResult);
+                return;
+            }
+            List<BagItem> aItems = new List<BagItem>();
+            List<byte> aChanges = new List<byte>();
+            kOwned.m_uCount -= UInt(kMaterial, "Count");
+            aItems.Add(kOwned);
+            aChanges.Add(kOwned.m_uCount > 0 ? ITEM_CHANGED : PlayerValue.ITEM_DELETE);
+            if (kOwned.m_uCount == 0)
+            {
+                kRole.m_aBag.Remove(kOwned);
+            }
+            GiveItem(kRole, msg.uItemID, 1, aItems, aChanges);
+            kResult.uRetCode = RESULT_SUCCESS;
+            s.Send(kResult);
+            SyncPlayer(s, new List<KeyValuePair<string, object>>(), aItems, aChanges);
+        }
+
+        /// <summary>Quick buy (NPCStore.zwres QuickBuyTable): money, skill points or true energy, else BuyType's item, for gold or silver.</summary>
+        private void C2S_QuickBuy_Request(Session s, C2S_QuickBuy_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            XmlElement kRow = StoreRow("QuickBuyTable/SubType[@Type='" + msg.uType + "']/ItemInfo[@Order='" + msg.uOrder + "']");
+            if (kRole == null || kRow == null)
+            {
+                return;
+            }
+            uint uPrice = UInt(kRow, "Price");
+            uint uGold = Value(kRole, "gold");
+            uint uSilver = UInt(kRow, "MoneyType") == MONEY_SILVER ? Value(kRole, "silver") : 0;
+            if (uPrice > uGold + uSilver)
+            {
+                Console.Error.WriteLine("GameServer game: quick buy " + msg.uType + "/" + msg.uOrder + " refused (price " + uPrice + ")");
+                return;
+            }
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            uint uFromSilver = Math.Min(uSilver, uPrice);
+            if (uFromSilver > 0)
+            {
+                aChanged.Add(SetValue(kRole, "silver", uSilver - uFromSilver));
+            }
+            if (uPrice > uFromSilver)
+            {
+                aChanged.Add(SetValue(kRole, "gold", uGold - (uPrice - uFromSilver)));
+            }
+            List<BagItem> aItems = new List<BagItem>();
+            List<byte> aChanges = new List<byte>();
+            string sName = msg.uType == QUICK_BUY_MONEY ? "money" : msg.uType == QUICK_BUY_SKILLPOINT ? "skillpoint" : msg.uType == QUICK_BUY_ZHENYUAN ? "curmp" : null;
+            if (sName != null)
+            {
+                aChanged.Add(SetValue(kRole, sName, Value(kRole, sName) + UInt(kRow, "Count")));
+            }
+            else
+            {
+                GiveItem(kRole, UInt(kRow, "BuyType"), UInt(kRow, "Count"), aItems, aChanges);
+            }
+            SyncPlayer(s, aChanged, aItems, aChanges);
+        }
+
         /// <summary>The stand-in knows no serial codes: each one is refused.</summary>
         private void C2S_Use_Serialcode_Request(Session s, C2S_Use_Serialcode_Request msg)
         {
@@ -150,8 +226,7 @@ namespace GameServerStandIn
                 }
                 else if (kReward.reward_type == REWARD_TYPE.REWARD_MONEY)
                 {
-                    kRole.m_uMoney += kReward.value;
-                    aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+                    aChanged.Add(SetValue(kRole, "money", kRole.m_uMoney + kReward.value));
                 }
                 else if (sName != null)
                 {
@@ -183,37 +258,36 @@ namespace GameServerStandIn
             aChanges.Add(ITEM_ADD);
         }
 
-        /// <summary>S2C_SyncPlayerInfo: the changed attributes, no new pages, the changed items, no skills, no daily tasks.</summary>
+        /// <summary>S2C_SyncPlayerInfo: the changed attributes and the changed, added or deleted items (PlayerValue.WriteSync).</summary>
         private void SyncPlayer(Session s, List<KeyValuePair<string, object>> aChanged, List<BagItem> aItems, List<byte> aChanges)
         {
-            MemoryArchive kArchive = new MemoryArchive();
-            PlayerValue.WriteAttributes(kArchive, m_kServer.m_kData, aChanged);
-            kArchive.SetUInt(0);
-            kArchive.SetUInt((uint)aItems.Count);
+            List<KeyValuePair<byte, BagItem>> aPairs = new List<KeyValuePair<byte, BagItem>>();
             for (int i = 0; i < aItems.Count; i++)
             {
-                kArchive.SetByte(aChanges[i]);
-                kArchive.SetUInt(aItems[i].m_uItemId);
-                kArchive.SetULong(aItems[i].m_uGuid);
-                List<KeyValuePair<string, object>> aCount = new List<KeyValuePair<string, object>>();
-                aCount.Add(new KeyValuePair<string, object>("itemcurcount", aItems[i].m_uCount));
-                PlayerValue.WriteAttributes(kArchive, m_kServer.m_kData, aCount);
+                aPairs.Add(new KeyValuePair<byte, BagItem>(aChanges[i], aItems[i]));
             }
-            kArchive.SetUInt(0);
-            kArchive.SetUInt(0);
-            S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
-            kSync.playerinfo = kArchive.ToArray();
-            s.Send(kSync);
+            SendSync(s, aChanged, aPairs);
         }
 
         private static uint Value(Role kRole, string sName)
         {
+            if (sName == "silver" || sName == "money")
+            {
+                return sName == "silver" ? kRole.m_uSilver : kRole.m_uMoney;   // the role's own fields
+            }
             object kValue;
             return kRole.m_kValues.TryGetValue(sName, out kValue) ? Convert.ToUInt32(kValue, CultureInfo.InvariantCulture) : 0;
         }
 
         private static KeyValuePair<string, object> SetValue(Role kRole, string sName, object kValue)
         {
+            if (sName == "silver" || sName == "money")
+            {
+                uint uValue = Convert.ToUInt32(kValue, CultureInfo.InvariantCulture);
+                kRole.m_uSilver = sName == "silver" ? uValue : kRole.m_uSilver;
+                kRole.m_uMoney = sName == "money" ? uValue : kRole.m_uMoney;
+                return new KeyValuePair<string, object>(sName, uValue);
+            }
             kRole.m_kValues[sName] = kValue;
             return new KeyValuePair<string, object>(sName, kValue);
         }
@@ -241,6 +315,13 @@ namespace GameServerStandIn
                 }
             }
             return null;
+        }
+
+        /// <summary>The first element of NPCStore.zwres at this path under its root, or null.</summary>
+        private XmlElement StoreRow(string sPath)
+        {
+            XmlDocument kTable = m_kServer.m_kData.Load(NPC_STORE_TABLE);
+            return kTable == null ? null : kTable.DocumentElement.SelectSingleNode(sPath) as XmlElement;
         }
 
         private XmlElement VipRow(uint uLevel)

@@ -148,6 +148,12 @@ public class UICenterOnChild : MonoBehaviour
         Recenter();
     }
 
+    // as NGUI's: the children a prefab holds are there by Start
+    protected void Start()
+    {
+        Recenter();
+    }
+
     // Centres on the active child nearest to the panel's centre.
     public void Recenter()
     {
