@@ -49,7 +49,10 @@ namespace GameServerStandIn
         public List<uint> m_aDoneTasks = new List<uint>();
         public List<ulong> m_aFriends = new List<ulong>();          // the roles it added as friends
         public List<Mail_Info> m_aMails = new List<Mail_Info>();
-        public Dictionary<string, object> m_kValues = new Dictionary<string, object>();  // other attributes by name (silver, gold, rewards ...)
+        public Dictionary<string, object> m_kValues = new Dictionary<string, object>  // other attributes by name (gold, rewards ...)
+        {
+            { "tirerewardrecord", "0:0" },      // the stamina rewards of noon and evening, none taken (DailyRewardMgr splits it at ':')
+        };
     }
 
     internal class BagItem

@@ -23,6 +23,7 @@ namespace GameServerStandIn
         private const byte ITEM_CHANGED = 1;                // EChangedType.ECT_CHANGED
         private const byte ITEM_ADD = 3;                    // EChangedType.ECT_ADD
         private const uint SERIAL_CODE_FAIL = 1;            // UIJiangLi: KEY_EXCHANGE_FAIL
+        private const uint TIRE_REWARD = 50;                // UIJiangLiMeirijiangli.SetTiLiJiangLi shows 50
         private const uint QUICK_BUY_MONEY = 1;             // QuickBuyType: MONEY, SKILLPOINT, ZHENYUAN
         private const uint QUICK_BUY_SKILLPOINT = 2;
         private const uint QUICK_BUY_ZHENYUAN = 7;
@@ -125,12 +126,57 @@ namespace GameServerStandIn
                 }
                 aChanged.Add(SetValue(kRole, "vipgift", nGifts | (1 << ((int)msg.param - 1))));
             }
+            else if (msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN || msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD
+                || (msg.reward_option == REWARD_OPTION.REWARD_OPTION_VIP_LOGIN && msg.param == 0))
+            {
+                // once a day: the everyday rewards, the title level's rewards, the VIP level's daily rewards (VIP 1 and up)
+                string sState = msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN ? "dailyrewardstate"
+                    : msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD ? "titlerewardstate" : "viprewardstate";
+                List<Reward_List> aLists = msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN ? RewardLists(".", "EveryDayReward", "count")
+                    : msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD ? RewardLists("TitleReward", "TitleLevel", "level")
+                    : RewardLists("VIPDailyReward", "VipLevel", "level");
+                uint uLevel = msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD ? Value(kRole, "titlelv") : Value(kRole, "viplevel");
+                Reward_List kRewards = aLists.Find(kList => kList.index == (msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN ? 0 : uLevel));
+                bool bVipLevelOk = msg.reward_option != REWARD_OPTION.REWARD_OPTION_VIP_LOGIN || uLevel > 0;
+                if (Value(kRole, sState) == 1 || kRewards == null || !bVipLevelOk)
+                {
+                    Console.Error.WriteLine("GameServer game: " + sState + " reward refused (taken today or none for this level)");
+                    return;
+                }
+                GiveRewards(kRole, kRewards.reward_item, aChanged, aItems, aChanges);
+                aChanged.Add(SetValue(kRole, sState, 1u));
+            }
             else
             {
                 Console.Error.WriteLine("GameServer game: reward option " + msg.reward_option + " is not given here");
                 return;
             }
             SyncPlayer(s, aChanged, aItems, aChanges);
+        }
+
+        /// <summary>The stamina reward at noon (12-14h) and in the evening (18-20h), each once: tirerewardrecord "noon:evening".</summary>
+        private void C2S_Receive_TireReward_Request(Session s, C2S_Receive_TireReward_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            int nHour = DateTime.Now.Hour;
+            int nSlot = nHour >= 12 && nHour < 14 ? 0 : nHour >= 18 && nHour < 20 ? 1 : -1;
+            object kRecord;
+            string[] aRecord = (kRole.m_kValues.TryGetValue("tirerewardrecord", out kRecord) ? (string)kRecord : "0:0").Split(':');
+            if (nSlot < 0 || aRecord.Length < 2 || aRecord[nSlot] != "0")
+            {
+                Console.Error.WriteLine("GameServer game: stamina reward refused (not its hour or taken)");
+                return;
+            }
+            aRecord[nSlot] = "1";
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            kRole.m_uTire += TIRE_REWARD;
+            aChanged.Add(new KeyValuePair<string, object>("tire", kRole.m_uTire));
+            aChanged.Add(SetValue(kRole, "tirerewardrecord", string.Join(":", aRecord)));
+            SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
         }
 
         /// <summary>The shop's exchange pages (NPCStore.zwres ExchangeTable): the target item for its material from the bag.</summary>

@@ -3,9 +3,7 @@ using Xunit;
 
 public class EconomyTests
 {
-    // log in, create a role and reach the town; close the announcement (GameRun.TOWN once it lands on main)
-    private const string TOWN = "wait 4\ntype Object_1/Input eve\ntype Object_2/Input secret\nclick Button_DengLu\nwait 5\n"
-        + "type UICreateRole/Camera/Anchor/Panel/Input Eve\nclick Button_Chuagjian\nwait 6\nclick Image Button_X\nwait 1\n";
+    private const string TOWN = GameRun.TOWN;
     private const string SIGN_IN = "click Image Button_5\nwait 2\nclick Panel_Qiandaojiangli/GameObject1/Image Button\nwait 1\n";
     private const string SILVER = "GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=";
 
@@ -15,7 +13,7 @@ public class EconomyTests
         using (GameRun kRun = new GameRun())
         {
             string sScreen = kRun.Play(TOWN + SIGN_IN + "click Panel_Qiandaojiangli/GameObject1/Image Button\nwait 1\nshow\nquit");
-            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"200\"", sScreen);
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"400\"", sScreen);           // 200 to start, 200 the first day
             Assert.Contains("Panel_Qiandaojiangli/GameObject1/Image Button/Label label=\"已领取\"", sScreen);
             Assert.Contains("Panel_Qiandaojiangli/GameObject2/Image Button/Label label=\"未达成\"", sScreen);
         }
@@ -28,7 +26,7 @@ public class EconomyTests
         {
             string sScreen = kRun.Play(TOWN + SIGN_IN + "click UIJiangLi/Camera/Anchor/Panel_Di/Image Button\nwait 1\nclick Image Button_6\nwait 2\n"
                 + "click GameObject_1/GameObject_1/20001\nwait 1\nclick Panel_Tishi/Button_GouMai\nwait 1\nshow\nquit");
-            Assert.Contains("UIShop/Camera/Anchor/Panel_Di/" + SILVER + "\"150\"", sScreen);
+            Assert.Contains("UIShop/Camera/Anchor/Panel_Di/" + SILVER + "\"350\"", sScreen);
             Assert.DoesNotContain("20004", sScreen);           // VIP 1 only
         }
     }
@@ -57,6 +55,69 @@ public class EconomyTests
             Assert.Contains("UIVip/Camera/Anchor/Panel_Shang/Sprite_Di/Sprite_Vip/Label label=\"0\"", sScreen);
             Assert.Contains("UIVip/Camera/Anchor/Panel_Libao/Toggle2/Background/Sprite sprite=item_20004", sScreen);
             Assert.DoesNotContain("获得", sScreen);
+        }
+    }
+
+    [Fact]
+    public void The_shop_exchange_page_trades_a_bought_pill_for_a_charm()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_6\nwait 2\nclick GameObject_1/GameObject_1/20001\nwait 1\nclick Panel_Tishi/Button_GouMai\nwait 1\n"
+                + "click Toggle4\nwait 1\nshow\nclick GameObject_1/GameObject_1/20005\nwait 1\nclick Panel_Duihuanerji/Button_GouMai\nwait 0.5\nshow\nquit");
+            Assert.Contains("GameObject_1/GameObject_1/Label_1 label=\"[ffffff]1[-]/1\"", sScreen);
+            Assert.Contains("GameObject_1/GameObject_1/Label_1 label=\"[ff0000]0[-]/1\"", sScreen);
+            Assert.Contains("GameObject_1/GameObject_2/20006/Background/Label label=\"[a67ad2]聚宝盆\"", sScreen);
+            Assert.Contains("Label_Notice label=\"购买成功\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void The_shop_exchange_page_refuses_without_enough_material()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_6\nwait 2\nclick Toggle4\nwait 1\nclick GameObject_1/GameObject_2/20006\nwait 1\n"
+                + "click Panel_Duihuanerji/Button_GouMai\nwait 0.1\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"材料不足\"", sScreen);
+            Assert.Contains("GameObject_1/GameObject_2/Label_1 label=\"[ff0000]0[-]/3\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void Quick_buy_from_the_town_s_money_button_turns_silver_into_money()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click GameObject_Jinbi/Sprite_Jinbi_Di/Image Button\nwait 1\nclick GameObject_1/1\nwait 0.5\n"
+                + "click Button_QueDingLeft\nwait 1\nshow\nquit");
+            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"10000\"", sScreen);
+            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=\"150\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void Quick_buy_refuses_a_gold_offer_without_gold()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click GameObject_Jinbi/Sprite_Jinbi_Di/Image Button\nwait 1\nclick GameObject_2/2\nwait 0.5\n"
+                + "click Button_QueDingLeft\nwait 0.1\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"金元宝不足\"", sScreen);
+            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"0\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void The_daily_reward_page_gives_the_everyday_reward_once()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_5\nwait 2\nclick Toggle2\nwait 1\nclick Panel_Meirijiangli/GameObject1/Image Button\nwait 1\nshow\nquit");
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1000\"", sScreen);
+            Assert.Contains("Panel_Meirijiangli/GameObject1/Image Button/Label label=\"已领取\"", sScreen);
+            Assert.Contains("Panel_Meirijiangli/GameObject1/Sprite_Di/Sprite2 sprite=item_20002", sScreen);
+            Assert.Contains("Panel_Meirijiangli/GameObject2/Image Button/Label label=\"未达成\"", sScreen);   // title reward: level 8
         }
     }
 }
