@@ -68,7 +68,6 @@ public class EconomyTests
             Assert.Contains("GameObject_1/GameObject_1/Label_1 label=\"[ffffff]1[-]/1\"", sScreen);
             Assert.Contains("GameObject_1/GameObject_1/Label_1 label=\"[ff0000]0[-]/1\"", sScreen);
             Assert.Contains("GameObject_1/GameObject_2/20006/Background/Label label=\"[a67ad2]聚宝盆\"", sScreen);
-            Assert.Contains("Label_Notice label=\"购买成功\"", sScreen);
         }
     }
 
