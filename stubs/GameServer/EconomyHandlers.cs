@@ -23,6 +23,10 @@ namespace GameServerStandIn
         private const byte ITEM_CHANGED = 1;                // EChangedType.ECT_CHANGED
         private const byte ITEM_ADD = 3;                    // EChangedType.ECT_ADD
         private const uint SERIAL_CODE_FAIL = 1;            // UIJiangLi: KEY_EXCHANGE_FAIL
+        private const uint TIRE_REWARD = 50;                // UIJiangLiMeirijiangli.SetTiLiJiangLi shows 50
+        private const uint QUICK_BUY_MONEY = 1;             // QuickBuyType: MONEY, SKILLPOINT, ZHENYUAN
+        private const uint QUICK_BUY_SKILLPOINT = 2;
+        private const uint QUICK_BUY_ZHENYUAN = 7;
 
         private void C2S_Buy_ShopItem_Request(Session s, C2S_Buy_ShopItem_Request msg)
         {
@@ -122,10 +126,128 @@ namespace GameServerStandIn
                 }
                 aChanged.Add(SetValue(kRole, "vipgift", nGifts | (1 << ((int)msg.param - 1))));
             }
+            else if (msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN || msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD
+                || (msg.reward_option == REWARD_OPTION.REWARD_OPTION_VIP_LOGIN && msg.param == 0))
+            {
+                // once a day: the everyday rewards, the title level's rewards, the VIP level's daily rewards (VIP 1 and up)
+                string sState = msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN ? "dailyrewardstate"
+                    : msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD ? "titlerewardstate" : "viprewardstate";
+                List<Reward_List> aLists = msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN ? RewardLists(".", "EveryDayReward", "count")
+                    : msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD ? RewardLists("TitleReward", "TitleLevel", "level")
+                    : RewardLists("VIPDailyReward", "VipLevel", "level");
+                uint uLevel = msg.reward_option == REWARD_OPTION.REWARD_OPTION_NOBILITY_REWARD ? Value(kRole, "titlelv") : Value(kRole, "viplevel");
+                Reward_List kRewards = aLists.Find(kList => kList.index == (msg.reward_option == REWARD_OPTION.REWARD_OPTION_DAILY_LOGIN ? 0 : uLevel));
+                bool bVipLevelOk = msg.reward_option != REWARD_OPTION.REWARD_OPTION_VIP_LOGIN || uLevel > 0;
+                if (Value(kRole, sState) == 1 || kRewards == null || !bVipLevelOk)
+                {
+                    Console.Error.WriteLine("GameServer game: " + sState + " reward refused (taken today or none for this level)");
+                    return;
+                }
+                GiveRewards(kRole, kRewards.reward_item, aChanged, aItems, aChanges);
+                aChanged.Add(SetValue(kRole, sState, 1u));
+            }
             else
             {
                 Console.Error.WriteLine("GameServer game: reward option " + msg.reward_option + " is not given here");
                 return;
+            }
+            SyncPlayer(s, aChanged, aItems, aChanges);
+        }
+
+        /// <summary>The stamina reward at noon (12-14h) and in the evening (18-20h), each once: tirerewardrecord "noon:evening".</summary>
+        private void C2S_Receive_TireReward_Request(Session s, C2S_Receive_TireReward_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            int nHour = DateTime.Now.Hour;
+            int nSlot = nHour >= 12 && nHour < 14 ? 0 : nHour >= 18 && nHour < 20 ? 1 : -1;
+            object kRecord;
+            string[] aRecord = (kRole.m_kValues.TryGetValue("tirerewardrecord", out kRecord) ? (string)kRecord : "0:0").Split(':');
+            if (nSlot < 0 || aRecord.Length < 2 || aRecord[nSlot] != "0")
+            {
+                Console.Error.WriteLine("GameServer game: stamina reward refused (not its hour or taken)");
+                return;
+            }
+            aRecord[nSlot] = "1";
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            kRole.m_uTire += TIRE_REWARD;
+            aChanged.Add(new KeyValuePair<string, object>("tire", kRole.m_uTire));
+            aChanged.Add(SetValue(kRole, "tirerewardrecord", string.Join(":", aRecord)));
+            SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
+        }
+
+        /// <summary>The shop's exchange pages (NPCStore.zwres ExchangeTable): the target item for its material from the bag.</summary>
+        private void C2S_Exchange_Request(Session s, C2S_Exchange_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            S2C_Exchange_Respond kResult = new S2C_Exchange_Respond();
+            kResult.uRetCode = RESULT_FAILURE;
+            XmlElement kMaterial = StoreRow("ExchangeTable/Page/Target[@TargetItemID='" + msg.uItemID + "']/Material");
+            BagItem kOwned = kMaterial == null ? null : kRole.m_aBag.Find(kItem => kItem.m_uItemId == UInt(kMaterial, "MaterialItemID") && kItem.m_uPage == 1);
+            if (kOwned == null || kOwned.m_uCount < UInt(kMaterial, "Count"))
+            {
+                s.Send(kResult);
+                return;
+            }
+            List<BagItem> aItems = new List<BagItem>();
+            List<byte> aChanges = new List<byte>();
+            kOwned.m_uCount -= UInt(kMaterial, "Count");
+            aItems.Add(kOwned);
+            aChanges.Add(kOwned.m_uCount > 0 ? ITEM_CHANGED : PlayerValue.ITEM_DELETE);
+            if (kOwned.m_uCount == 0)
+            {
+                kRole.m_aBag.Remove(kOwned);
+            }
+            GiveItem(kRole, msg.uItemID, 1, aItems, aChanges);
+            kResult.uRetCode = RESULT_SUCCESS;
+            s.Send(kResult);
+            SyncPlayer(s, new List<KeyValuePair<string, object>>(), aItems, aChanges);
+        }
+
+        /// <summary>Quick buy (NPCStore.zwres QuickBuyTable): money, skill points or true energy, else BuyType's item, for gold or silver.</summary>
+        private void C2S_QuickBuy_Request(Session s, C2S_QuickBuy_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            XmlElement kRow = StoreRow("QuickBuyTable/SubType[@Type='" + msg.uType + "']/ItemInfo[@Order='" + msg.uOrder + "']");
+            if (kRole == null || kRow == null)
+            {
+                return;
+            }
+            uint uPrice = UInt(kRow, "Price");
+            uint uGold = Value(kRole, "gold");
+            uint uSilver = UInt(kRow, "MoneyType") == MONEY_SILVER ? Value(kRole, "silver") : 0;
+            if (uPrice > uGold + uSilver)
+            {
+                Console.Error.WriteLine("GameServer game: quick buy " + msg.uType + "/" + msg.uOrder + " refused (price " + uPrice + ")");
+                return;
+            }
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            uint uFromSilver = Math.Min(uSilver, uPrice);
+            if (uFromSilver > 0)
+            {
+                aChanged.Add(SetValue(kRole, "silver", uSilver - uFromSilver));
+            }
+            if (uPrice > uFromSilver)
+            {
+                aChanged.Add(SetValue(kRole, "gold", uGold - (uPrice - uFromSilver)));
+            }
+            List<BagItem> aItems = new List<BagItem>();
+            List<byte> aChanges = new List<byte>();
+            string sName = msg.uType == QUICK_BUY_MONEY ? "money" : msg.uType == QUICK_BUY_SKILLPOINT ? "skillpoint" : msg.uType == QUICK_BUY_ZHENYUAN ? "curmp" : null;
+            if (sName != null)
+            {
+                aChanged.Add(SetValue(kRole, sName, Value(kRole, sName) + UInt(kRow, "Count")));
+            }
+            else
+            {
+                GiveItem(kRole, UInt(kRow, "BuyType"), UInt(kRow, "Count"), aItems, aChanges);
             }
             SyncPlayer(s, aChanged, aItems, aChanges);
         }
@@ -150,8 +272,7 @@ namespace GameServerStandIn
                 }
                 else if (kReward.reward_type == REWARD_TYPE.REWARD_MONEY)
                 {
-                    kRole.m_uMoney += kReward.value;
-                    aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+                    aChanged.Add(SetValue(kRole, "money", kRole.m_uMoney + kReward.value));
                 }
                 else if (sName != null)
                 {
@@ -183,37 +304,36 @@ namespace GameServerStandIn
             aChanges.Add(ITEM_ADD);
         }
 
-        /// <summary>S2C_SyncPlayerInfo: the changed attributes, no new pages, the changed items, no skills, no daily tasks.</summary>
+        /// <summary>S2C_SyncPlayerInfo: the changed attributes and the changed, added or deleted items (PlayerValue.WriteSync).</summary>
         private void SyncPlayer(Session s, List<KeyValuePair<string, object>> aChanged, List<BagItem> aItems, List<byte> aChanges)
         {
-            MemoryArchive kArchive = new MemoryArchive();
-            PlayerValue.WriteAttributes(kArchive, m_kServer.m_kData, aChanged);
-            kArchive.SetUInt(0);
-            kArchive.SetUInt((uint)aItems.Count);
+            List<KeyValuePair<byte, BagItem>> aPairs = new List<KeyValuePair<byte, BagItem>>();
             for (int i = 0; i < aItems.Count; i++)
             {
-                kArchive.SetByte(aChanges[i]);
-                kArchive.SetUInt(aItems[i].m_uItemId);
-                kArchive.SetULong(aItems[i].m_uGuid);
-                List<KeyValuePair<string, object>> aCount = new List<KeyValuePair<string, object>>();
-                aCount.Add(new KeyValuePair<string, object>("itemcurcount", aItems[i].m_uCount));
-                PlayerValue.WriteAttributes(kArchive, m_kServer.m_kData, aCount);
+                aPairs.Add(new KeyValuePair<byte, BagItem>(aChanges[i], aItems[i]));
             }
-            kArchive.SetUInt(0);
-            kArchive.SetUInt(0);
-            S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
-            kSync.playerinfo = kArchive.ToArray();
-            s.Send(kSync);
+            SendSync(s, aChanged, aPairs);
         }
 
         private static uint Value(Role kRole, string sName)
         {
+            if (sName == "silver" || sName == "money")
+            {
+                return sName == "silver" ? kRole.m_uSilver : kRole.m_uMoney;   // the role's own fields
+            }
             object kValue;
             return kRole.m_kValues.TryGetValue(sName, out kValue) ? Convert.ToUInt32(kValue, CultureInfo.InvariantCulture) : 0;
         }
 
         private static KeyValuePair<string, object> SetValue(Role kRole, string sName, object kValue)
         {
+            if (sName == "silver" || sName == "money")
+            {
+                uint uValue = Convert.ToUInt32(kValue, CultureInfo.InvariantCulture);
+                kRole.m_uSilver = sName == "silver" ? uValue : kRole.m_uSilver;
+                kRole.m_uMoney = sName == "money" ? uValue : kRole.m_uMoney;
+                return new KeyValuePair<string, object>(sName, uValue);
+            }
             kRole.m_kValues[sName] = kValue;
             return new KeyValuePair<string, object>(sName, kValue);
         }
@@ -241,6 +361,13 @@ namespace GameServerStandIn
                 }
             }
             return null;
+        }
+
+        /// <summary>The first element of NPCStore.zwres at this path under its root, or null.</summary>
+        private XmlElement StoreRow(string sPath)
+        {
+            XmlDocument kTable = m_kServer.m_kData.Load(NPC_STORE_TABLE);
+            return kTable == null ? null : kTable.DocumentElement.SelectSingleNode(sPath) as XmlElement;
         }
 
         private XmlElement VipRow(uint uLevel)
