@@ -91,8 +91,8 @@ namespace AssemblyCSharp
             if (clickedObject == null || mgItem == null)
                 return;
 
-            m_Button.SetActive(btnType == TipsButtonType.Btn_FangRu);
-            m_TipsPanel.FindChild("Sprite_Di/Button_Xiexia").gameObject.SetActive(btnType == TipsButtonType.Btn_XieXia);
+            m_Button.SetActive(btnType == TipsButtonType.Btn_FangRu || btnType == TipsButtonType.Show_Fangxia);
+            m_TipsPanel.FindChild("Sprite_Di/Button_Xiexia").gameObject.SetActive(btnType == TipsButtonType.Btn_XieXia || btnType == TipsButtonType.Show_Fangxia);
             m_TipsPanel.FindChild("Sprite_Di/Button_Fenjie").gameObject.SetActive(btnType == TipsButtonType.Btn_FenJie);
 
             ClearTipsLabelInfo();

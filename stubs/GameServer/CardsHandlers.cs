@@ -1,0 +1,58 @@
+// The game server's plain stand-in: magic ghosts (MoHun) and demon cards (HuaMo).
+using System;
+using System.Collections.Generic;
+using vallerel;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// Magic ghosts live on the magic ghost page (3); the worn one on the equipment page (8). Every change goes back
+    /// as S2C_SyncPlayerInfo, as the client's care events wait for it.
+    /// </summary>
+    internal partial class ChannelServer
+    {
+        private const uint PAGE_MAGIC_GHOST = 3;            // KitBagePageDefine.MOHUN_KITBAG
+        private const uint PAGE_EQUIP = 8;                  // KitBagePageDefine.EQUIP_KITBAG
+        private const uint ITEM_TYPE_MAGIC_GHOST = 17;      // ItemSort.ITEM_MAGICGHOST
+
+        /// <summary>Wears the magic ghost; the one worn before goes back to the magic ghost page.</summary>
+        private void C2S_Equipment_Magic_Request(Session s, C2S_Equipment_Magic_Request msg)
+        {
+            BagItem kItem = FindItem(s, msg.uMagicGuid);
+            if (kItem == null || ItemValue(kItem.m_uItemId, "itemtype") != ITEM_TYPE_MAGIC_GHOST || kItem.m_uPage != PAGE_MAGIC_GHOST)
+            {
+                Console.Error.WriteLine("GameServer game: no magic ghost " + msg.uMagicGuid + " to wear");
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            BagItem kWorn = WornMagicGhost(s.m_kRole);
+            if (kWorn != null)
+            {
+                kWorn.m_uPage = PAGE_MAGIC_GHOST;
+                aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kWorn));
+            }
+            kItem.m_uPage = PAGE_EQUIP;
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kItem));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
+        /// <summary>Takes off the worn magic ghost.</summary>
+        private void C2S_TearDown_Magic_Request(Session s, C2S_TearDown_Magic_Request msg)
+        {
+            BagItem kWorn = s.m_kRole == null ? null : WornMagicGhost(s.m_kRole);
+            if (kWorn == null)
+            {
+                return;
+            }
+            kWorn.m_uPage = PAGE_MAGIC_GHOST;
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kWorn));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
+        private BagItem WornMagicGhost(Role kRole)
+        {
+            return kRole.m_aBag.Find(kItem => kItem.m_uPage == PAGE_EQUIP && ItemValue(kItem.m_uItemId, "itemtype") == ITEM_TYPE_MAGIC_GHOST);
+        }
+    }
+}
