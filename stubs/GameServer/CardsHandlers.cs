@@ -50,6 +50,39 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
         }
 
+        private const uint DEMON_CARD = 150100001;          // the demon card a draw gives (GodTable's HuamoArrayTable)
+        private const uint DEMON_FREE_DRAWS = 1;            // VIPconfig's buyIHuaMo at VIP level 0
+        private const uint DEMON_DRAW_SILVER = 20;          // GodTable's HuamoRefreshConsumeSilver
+
+        /// <summary>Draws a demon card to challenge: free while draws are left, then for silver.</summary>
+        private void C2S_RefreshHuamo_Request(Session s, C2S_RefreshHuamo_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            uint uDraws = RoleValue(kRole, "mgfragmenttimes");
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            if (uDraws >= DEMON_FREE_DRAWS)
+            {
+                if (kRole.m_uSilver < DEMON_DRAW_SILVER)
+                {
+                    Console.Error.WriteLine("GameServer game: not enough silver to draw a demon card");
+                    return;
+                }
+                kRole.m_uSilver -= DEMON_DRAW_SILVER;
+                aAttributes.Add(new KeyValuePair<string, object>("silver", kRole.m_uSilver));
+            }
+            kRole.m_kValues["mgfragmenttimes"] = uDraws + 1;
+            kRole.m_kValues["huamochallenge"] = DEMON_CARD;
+            aAttributes.Add(new KeyValuePair<string, object>("mgfragmenttimes", uDraws + 1));
+            aAttributes.Add(new KeyValuePair<string, object>("huamochallenge", DEMON_CARD));
+            SendSync(s, aAttributes, new List<KeyValuePair<byte, BagItem>>());
+        }
+
+        private static uint RoleValue(Role kRole, string sName)
+        {
+            object oValue;
+            return kRole.m_kValues.TryGetValue(sName, out oValue) ? Convert.ToUInt32(oValue) : 0;
+        }
+
         private BagItem WornMagicGhost(Role kRole)
         {
             return kRole.m_aBag.Find(kItem => kItem.m_uPage == PAGE_EQUIP && ItemValue(kItem.m_uItemId, "itemtype") == ITEM_TYPE_MAGIC_GHOST);

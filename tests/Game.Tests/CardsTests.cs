@@ -3,9 +3,9 @@ using Xunit;
 
 public class CardsTests
 {
-    // log in, create a role and close the announcement (GameRun.TOWN once the lead has landed it)
-    private const string TOWN = "wait 4\ntype Object_1/Input cards\ntype Object_2/Input secret\nclick Button_DengLu\nwait 4\n"
-        + "type UICreateRole/Camera/Anchor/Panel/Input cards\nclick Button_Chuagjian\nwait 6\nclick Panel_Di/Image Button_X\nwait 1\n";
+    private const string TOWN = GameRun.TOWN;
+    // the magic ghost window, and the list of the role's magic ghosts from the equip page's boss slot
+    private const string GHOST_LIST = "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_ZhuangBei/Sprite_Touxiang/GameObject\nwait 1\n";
 
     [Fact]
     public void The_FengMo_button_opens_the_magic_ghost_window_on_its_equip_page()
@@ -29,6 +29,57 @@ public class CardsTests
             Assert.Contains("no such object: Panel_Center/Image Button_Zhong5", s);
             Assert.Contains("UICity/Camera/Anchor_Youxia/Panel_Bottom/Panel_Bottom/Image Button_Zuo1 button", s);
             Assert.DoesNotContain("UIMoHun/", s);
+        }
+    }
+
+    [Fact]
+    public void A_magic_ghost_picked_from_the_list_is_worn_and_its_values_shown_on_the_equip_page()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + GHOST_LIST + "click Panel_Kapai/GameObject/GameObject_1/GameObject_1\nwait 1\n"
+                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_Yeqain/Toggle_2\nclick Panel_Yeqain/Toggle_1\nwait 1\nshow\nquit");
+            Assert.Contains("Panel_ZhuangBei/Sprite_Touxiang/GameObject/Label_Name label=\"九尾狐\"", s);
+            Assert.Contains("Panel_ZhuangBei/Sprite_Di/Label_1/Label label=\"50\"", s);
+            Assert.Contains("Panel_ZhuangBei/Sprite_Di/Label_7/Label label=\"300\"", s);
+        }
+    }
+
+    [Fact]
+    public void Taking_off_a_magic_ghost_when_none_is_worn_is_refused()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + GHOST_LIST + "click Panel_Kapai/GameObject/GameObject_1/GameObject_2\nwait 1\n"
+                + "click Panel_TongyongTips/Sprite_Di/Button_Xiexia\nwait 0.5\nshow\nquit");
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"请先装备魔魂！\"", s);
+            Assert.DoesNotContain("Panel_ZhuangBei/Sprite_Touxiang/GameObject/Label_Name", s);
+        }
+    }
+
+    [Fact]
+    public void A_free_draw_in_the_HuaMo_window_shows_the_demon_card_to_challenge()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Tiaozhan/Image Button_Chouqu\nwait 3\nshow\nquit");
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/Label_1 label=\"本次游戏剩余抽取次数0次\"", s);
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/GameObject_Kapai/Label_Mingzi label=\"血魔\"", s);
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/Image Button_Tiaozhan button", s);
+        }
+    }
+
+    [Fact]
+    public void Below_the_open_level_the_town_shows_no_HuaMo_button()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 1\nshow\nquit");
+            Assert.Contains("no such object: Image Button_Huamo", s);
+            Assert.DoesNotContain("UIHuaMo/", s);
         }
     }
 }
