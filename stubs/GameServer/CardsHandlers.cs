@@ -15,6 +15,21 @@ namespace GameServerStandIn
         private const uint PAGE_EQUIP = 8;                  // KitBagePageDefine.EQUIP_KITBAG
         private const uint ITEM_TYPE_MAGIC_GHOST = 17;      // ItemSort.ITEM_MAGICGHOST
 
+        private static readonly uint[] FIRST_MAGIC_GHOSTS = { 170100001, 170100002 };
+
+        /// <summary>A new role's start values: two magic ghosts on their page (after its welcome mails).</summary>
+        private void GiveFirstMagicGhosts(Role kRole)
+        {
+            foreach (uint uItemId in FIRST_MAGIC_GHOSTS)
+            {
+                BagItem kItem = new BagItem();
+                kItem.m_uItemId = uItemId;
+                kItem.m_uGuid = m_kServer.NewGuid();
+                kItem.m_uPage = PAGE_MAGIC_GHOST;
+                kRole.m_aBag.Add(kItem);
+            }
+        }
+
         /// <summary>Wears the magic ghost; the one worn before goes back to the magic ghost page.</summary>
         private void C2S_Equipment_Magic_Request(Session s, C2S_Equipment_Magic_Request msg)
         {

@@ -106,6 +106,7 @@ namespace GameServerStandIn
             GiveFirstItems(kNewRole);
             s.m_kAccount.m_aRoles.Add(kNewRole);
             SendWelcomeMails(kNewRole);
+            GiveFirstMagicGhosts(kNewRole);
             kResult.uRetCode = RESULT_SUCCESS;
             kResult.uRoleID = kNewRole.m_uGuid;
             s.Send(kResult);

@@ -27,8 +27,6 @@ namespace GameServerStandIn
             { 110200101, 5, PAGE_BAG },                     // experience pills
             { 110200102, 1, PAGE_BAG },                     // a big experience pill (level 10)
             { 110300101, 2, PAGE_GEM },                     // gems
-            { 170100001, 1, 3 },                            // magic ghosts (KitBagePageDefine.MOHUN_KITBAG)
-            { 170100002, 1, 3 },
         };
 
         private Dictionary<uint, Dictionary<string, string>> m_kItemTable;
