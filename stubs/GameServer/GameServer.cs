@@ -97,15 +97,6 @@ namespace GameServerStandIn
             return m_kChannelServer.IsInSameScene(uRoleId, uOtherRoleId);
         }
 
-        /// <summary>Tests: a role's level as its quests and dungeons would have raised it (seen at its next login).</summary>
-        public void SetRoleLevel(string sRoleName, uint uLevel)
-        {
-            lock (m_kLock)
-            {
-                m_kChannelServer.FindRole(sRoleName).m_uLevel = uLevel;
-            }
-        }
-
         internal Account GetAccount(string sName)
         {
             Account kAccount;

@@ -279,7 +279,7 @@ namespace AssemblyCSharp
 			}
 
 			
-			for (int i=0;i<nearPlayerCount;i++){ 
+			for (int i=0;i<nearPlayerCount && i<m_NearPlayerToggle.Length;i++){ 
 				UILabel label_jiaojuesemingcheng2 = m_NearPlayerToggle[i].transform.FindChild("Background/Label_Jiaosemingcheng").GetComponent<UILabel>();
 				UILabel label_jiaolv2	 = m_NearPlayerToggle[i].transform.FindChild("Background/Label_Lv").GetComponent<UILabel>();
 				UISprite sprite_jiaobanhead2 = m_NearPlayerToggle[i].transform.FindChild("Background/Sprite_Touxiangdi").GetComponent<UISprite>();

@@ -123,11 +123,11 @@ namespace AssemblyCSharp
 		
 
 			m_kDiBanPanel.FindChild("Sprite_DiBan_XianShi/Label_Chenghao").GetComponent<UILabel>().text = 
-				m_sStringTable.GetString ("RANKING_0" + kRankingMsgData.m_uRankingID);
+				m_sStringTable.GetString ("RANKING_0" + (uint)kRankingMsgData.m_uRankingID);
 			m_kDiBanPanel.FindChild("Sprite_DiBan_XianShi/Label_Chenghao2").GetComponent<UILabel>().text = 
-				m_sStringTable.GetString ("RANKING_Two_0" + kRankingMsgData.m_uRankingID);
+				m_sStringTable.GetString ("RANKING_Two_0" + (uint)kRankingMsgData.m_uRankingID);
 			m_kDiBanPanel.FindChild("Sprite_DiBan_XianShi/Label_WoDeXX").GetComponent<UILabel>().text = 
-				m_sStringTable.GetString ("RANKING_STTRIBUTE_0" + kRankingMsgData.m_uRankingID);
+				m_sStringTable.GetString ("RANKING_STTRIBUTE_0" + (uint)kRankingMsgData.m_uRankingID);
 			m_kDiBanPanel.FindChild("Sprite_DiBan_XianShi/Label_XX").GetComponent<UILabel>().text = 
 				GetSelfAttribute((int)kRankingMsgData.m_uRankingID).ToString();
 
