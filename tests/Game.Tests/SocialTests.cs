@@ -51,7 +51,7 @@ public class SocialTests
         using (GameRun kRun = new GameRun())
         {
             string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10007\nwait 0.5\n"
-                + "click ImageButton_Receive\nwait 1.5\nshow\nquit");
+                + "click ImageButton_Receive\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.6\nshow\nquit");
             Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"体力补给\"", s);
             Assert.Contains("MailContent/Label_FuJianMingCheng label=\"回春丹\"", s);
             Assert.Contains("ImageButton_Receive/Label label=\"已领取\"", s);
