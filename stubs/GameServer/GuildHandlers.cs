@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
+using TorteVia_Mobile_NETLIB;
 using vallerel;
 
 namespace GameServerStandIn
@@ -32,6 +33,8 @@ namespace GameServerStandIn
         private const uint POST_LEADER = 1;
         private const uint POST_ASSISTANT = 2;
         private const uint POST_NORMAL = 3;
+        private const ulong BOSS_OPEN_SECONDS = 1800;
+        private const string BOSS_TABLE = "DataTable/GameLogic/Global/GroupBossTable.zwres";
 
         private readonly List<GuildState> m_aGuilds = new List<GuildState>();
         private GuildRules m_kGuildRules;
@@ -65,7 +68,7 @@ namespace GameServerStandIn
             s.Send(kResult);
         }
 
-        /// <summary>Pages uPageFrom .. uPageTo - 1 of uPageSize guilds, by rank (level, then fortune).</summary>
+        /// <summary>Pages uPageFrom .. uPageTo - 1 (the first page is 1) of uPageSize guilds, by rank (level, then fortune).</summary>
         private void C2S_Group_Query_List_Request(Session s, C2S_Group_Query_List_Request msg)
         {
             S2C_Group_Query_List_Respond kResult = new S2C_Group_Query_List_Respond();
@@ -73,7 +76,9 @@ namespace GameServerStandIn
             uint uSize = Math.Max(1u, msg.uPageSize);
             kResult.uRetCode = GUILD_OK;
             kResult.uPageCount = ((uint)aRanked.Count + uSize - 1) / uSize;
-            for (int i = (int)(msg.uPageFrom * uSize); i < aRanked.Count && i < msg.uPageTo * uSize; i++)
+            long nFrom = ((long)Math.Max(1u, msg.uPageFrom) - 1) * uSize;
+            long nTo = ((long)Math.Max(1u, msg.uPageTo) - 1) * uSize;
+            for (int i = (int)nFrom; i < aRanked.Count && i < nTo; i++)
             {
                 kResult.groupList.Add(GroupInfo(aRanked[i]));
             }
@@ -309,8 +314,26 @@ namespace GameServerStandIn
                         break;
                     }
                 case vallerel.C2S_Group_Normal_Opt_Request.OPTYPE.GROUPMAGIC_UPGRADE:
-                    SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_UPGRADE_MAGICCARD, GUILD_FAILURE);
-                    break;
+                    {
+                        // the guild's magic ghost: up to its guild level's MGLevel, the fortune pays its level's cost
+                        uint uRet = GUILD_OK;
+                        uint uCost = kGuild == null ? uint.MaxValue : Rules().MGUpgradeCost(kGuild.m_uMGLevel);
+                        if (kSelf == null || kSelf.m_uPost == POST_NORMAL)
+                        {
+                            uRet = GUILD_NO_RIGHT;
+                        }
+                        else if (kGuild.m_uMGLevel >= Rules().MGMaxLevel(kGuild.m_uLevel) || kGuild.m_uFortune < uCost)
+                        {
+                            uRet = GUILD_FAILURE;
+                        }
+                        else
+                        {
+                            kGuild.m_uFortune -= uCost;
+                            kGuild.m_uMGLevel++;
+                        }
+                        SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_UPGRADE_MAGICCARD, uRet);
+                        break;
+                    }
                 case vallerel.C2S_Group_Normal_Opt_Request.OPTYPE.GROUP_DISBAND:
                     if (kSelf == null || kSelf.m_uPost != POST_LEADER)
                     {
@@ -414,6 +437,53 @@ namespace GameServerStandIn
             s.Send(kResult);
         }
 
+        /// <summary>The boss's remaining life (a frame the client registers by this name, read as S2C_Enter_GroupBoss_Dungeon_Respond).</summary>
+        private void C2S_Get_GroupBoss_RemainHp(Session s, C2S_Get_GroupBoss_RemainHp msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            S2C_Enter_GroupBoss_Dungeon_Respond kResult = new S2C_Enter_GroupBoss_Dungeon_Respond();
+            kResult.uRemainHp = kGuild == null ? 0 : BossRemainHp(kGuild);
+            s.Send("vallerel.S2C_Get_GroupBoss_RemainHp_Respond", NetFrame.Serialize(kResult));
+        }
+
+        /// <summary>The leader opens the boss of a guild of level 2 or more, for 30 minutes, with its full life.</summary>
+        private void C2S_Open_GroupBoss_Request(Session s, C2S_Open_GroupBoss_Request msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            uint uRet = GUILD_OK;
+            if (kGuild == null || kGuild.m_uLeaderId != s.m_kRole.m_uGuid)
+            {
+                uRet = GUILD_NO_RIGHT;
+            }
+            else if (kGuild.m_uLevel < 2 || BossOpen(kGuild))
+            {
+                uRet = GUILD_FAILURE;
+            }
+            else
+            {
+                kGuild.m_uBossOpenTime = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                kGuild.m_uBossHarm = 0;
+            }
+            SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_GROUPBOSS_OPEN, uRet);
+        }
+
+        private static bool BossOpen(GuildState kGuild)
+        {
+            return kGuild.m_uBossOpenTime != 0 && (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds() < kGuild.m_uBossOpenTime + BOSS_OPEN_SECONDS;
+        }
+
+        private uint BossRemainHp(GuildState kGuild)
+        {
+            uint uHp = Rules().BossHp(BossLevel(kGuild));
+            return uHp > kGuild.m_uBossHarm ? uHp - kGuild.m_uBossHarm : 0;
+        }
+
+        // the boss's level: the guild's level less one (a level-1 guild has none)
+        private static uint BossLevel(GuildState kGuild)
+        {
+            return kGuild.m_uLevel > 1 ? kGuild.m_uLevel - 1 : 0;
+        }
+
         private void SendOpt(Session s, S2C_Group_Opt_Respond.OPTYPE eType, uint uRetCode)
         {
             S2C_Group_Opt_Respond kResult = new S2C_Group_Opt_Respond();
@@ -444,7 +514,8 @@ namespace GameServerStandIn
         private List<GuildState> RankedGuilds()
         {
             List<GuildState> aRanked = new List<GuildState>(m_aGuilds);
-            aRanked.Sort((kA, kB) => kA.m_uLevel != kB.m_uLevel ? kB.m_uLevel.CompareTo(kA.m_uLevel) : kB.m_uFortune.CompareTo(kA.m_uFortune));
+            aRanked.Sort((kA, kB) => kA.m_uLevel != kB.m_uLevel ? kB.m_uLevel.CompareTo(kA.m_uLevel)
+                : kA.m_uFortune != kB.m_uFortune ? kB.m_uFortune.CompareTo(kA.m_uFortune) : kA.m_uGuid.CompareTo(kB.m_uGuid));
             return aRanked;
         }
 
@@ -461,6 +532,11 @@ namespace GameServerStandIn
             kInfo.uLeaderId = kGuild.m_uLeaderId;
             kInfo.uCurMemberCount = (uint)kGuild.m_aMembers.Count;
             kInfo.uRank = (uint)RankedGuilds().IndexOf(kGuild) + 1;
+            kInfo.uMonsterLevel = kGuild.m_uMGLevel;
+            kInfo.uGroupBossLevel = BossLevel(kGuild);
+            kInfo.uGroupBossRemainHp = BossRemainHp(kGuild);
+            kInfo.uGroupBossState = BossOpen(kGuild) ? vallerel.GroupInfo.GroupBossState.STATE_ING : vallerel.GroupInfo.GroupBossState.STATE_DEAD;
+            kInfo.tOpenGroupBossTime = kGuild.m_uBossOpenTime;
             return kInfo;
         }
 
@@ -478,7 +554,17 @@ namespace GameServerStandIn
                 kInfo.sName = kRole.m_sName;
                 kInfo.uGuid = kRole.m_uGuid;
                 kInfo.uTime = kMember.m_uTime;
-                kInfo.uState = m_aSessions.Exists(kOne => kOne.m_kRole == kRole && !kOne.p_bClosed) ? 1u : 0u;
+                // uState: seconds offline (0: online), since the guild last saw the member online
+                ulong uNow = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                if (m_aSessions.Exists(kOne => kOne.m_kRole == kRole && !kOne.p_bClosed))
+                {
+                    kMember.m_uLastSeen = uNow;
+                    kInfo.uState = 0;
+                }
+                else
+                {
+                    kInfo.uState = Math.Max(1, uNow - Math.Min(uNow, Math.Max(kMember.m_uLastSeen, kMember.m_uTime)));
+                }
                 kInfo.uLevel = kRole.m_uLevel;
                 kInfo.uPosition = kMember.m_uPost;
                 kInfo.uOccupation = kRole.m_uSchool;
@@ -514,7 +600,7 @@ namespace GameServerStandIn
         {
             if (m_kGuildRules == null)
             {
-                m_kGuildRules = new GuildRules(m_kServer.m_kData.Load(GUILD_TABLE));
+                m_kGuildRules = new GuildRules(m_kServer.m_kData.Load(GUILD_TABLE), m_kServer.m_kData.Load(BOSS_TABLE));
             }
             return m_kGuildRules;
         }
@@ -527,6 +613,9 @@ namespace GameServerStandIn
             public uint m_uFortune;
             public string m_sDeclare = string.Empty;
             public ulong m_uLeaderId;
+            public uint m_uMGLevel = 1;                 // the guild's magic ghost
+            public ulong m_uBossOpenTime;               // unix seconds; 0: never opened
+            public uint m_uBossHarm;                    // the harm done to the boss since it opened
             public List<GuildMemberState> m_aMembers = new List<GuildMemberState>();
             public List<GuildMemberState> m_aApplicants = new List<GuildMemberState>();
             public List<KeyValuePair<string, ulong>> m_aPrayers = new List<KeyValuePair<string, ulong>>();    // name, time
@@ -549,9 +638,11 @@ namespace GameServerStandIn
             public ulong m_uTime;                   // joined (an applicant: applied)
             public uint m_uHonor;                   // contribution
             public ulong m_uLastPray;               // unix seconds; 0: never
+            public ulong m_uLastSeen;               // unix seconds the member was last seen online
         }
 
-        /// <summary>GuildTables.zwres: GuildConfigs (CreateLevel, JionLevel, PrayTreasure, PrayContribute) and GuildLevels.</summary>
+        /// <summary>GuildTables.zwres: GuildConfigs (CreateLevel, JionLevel, PrayTreasure, PrayContribute), GuildLevels and
+        /// MGLevelConfig; GroupBossTable.zwres: each boss level's BossHp.</summary>
         private class GuildRules
         {
             public uint m_uCreateLevel;
@@ -559,9 +650,36 @@ namespace GameServerStandIn
             public uint m_uPrayTreasure;
             public uint m_uPrayContribute;
             private readonly Dictionary<uint, KeyValuePair<uint, uint>> m_kLevels = new Dictionary<uint, KeyValuePair<uint, uint>>();   // level: cost, members
+            private readonly Dictionary<uint, uint> m_kMGMaxLevels = new Dictionary<uint, uint>();      // guild level: its magic ghost's top level
+            private readonly Dictionary<uint, uint> m_kMGCosts = new Dictionary<uint, uint>();          // magic ghost level: upgrade cost
+            private readonly Dictionary<uint, uint> m_kBossHps = new Dictionary<uint, uint>();          // boss level: life
 
-            public GuildRules(XmlDocument kTable)
+            public GuildRules(XmlDocument kTable, XmlDocument kBossTable)
             {
+                if (kBossTable != null && kBossTable.DocumentElement["GroupBossLevelTable"] != null)
+                {
+                    foreach (XmlNode kNode in kBossTable.DocumentElement["GroupBossLevelTable"].ChildNodes)
+                    {
+                        XmlElement kLevel = kNode as XmlElement;
+                        if (kLevel != null && kLevel["BossHp"] != null)
+                        {
+                            m_kBossHps[uint.Parse(kLevel.GetAttribute("Level"), CultureInfo.InvariantCulture)] = Number(kLevel["BossHp"]);
+                        }
+                    }
+                }
+                XmlElement kMGLevels = kTable == null ? null : kTable.DocumentElement["MGLevelConfig"];
+                if (kMGLevels != null)
+                {
+                    foreach (XmlNode kNode in kMGLevels.ChildNodes)
+                    {
+                        XmlElement kLevel = kNode as XmlElement;
+                        if (kLevel != null && kLevel.Name == "property")
+                        {
+                            m_kMGCosts[uint.Parse(kLevel.GetAttribute("Level"), CultureInfo.InvariantCulture)] =
+                                uint.Parse(kLevel.GetAttribute("Treasure"), CultureInfo.InvariantCulture);
+                        }
+                    }
+                }
                 if (kTable == null)
                 {
                     return;
@@ -582,6 +700,8 @@ namespace GameServerStandIn
                         XmlElement kLevel = kNode as XmlElement;
                         if (kLevel != null && kLevel.Name == "property")
                         {
+                            m_kMGMaxLevels[uint.Parse(kLevel.GetAttribute("Level"), CultureInfo.InvariantCulture)] =
+                                uint.Parse(kLevel.GetAttribute("MGLevel"), CultureInfo.InvariantCulture);
                             m_kLevels[uint.Parse(kLevel.GetAttribute("Level"), CultureInfo.InvariantCulture)] = new KeyValuePair<uint, uint>(
                                 uint.Parse(kLevel.GetAttribute("Treasure"), CultureInfo.InvariantCulture),
                                 uint.Parse(kLevel.GetAttribute("MemberCount"), CultureInfo.InvariantCulture));
@@ -599,6 +719,24 @@ namespace GameServerStandIn
             {
                 KeyValuePair<uint, uint> kLevel;
                 return m_kLevels.TryGetValue(uLevel, out kLevel) ? kLevel.Key : uint.MaxValue;
+            }
+
+            public uint MGMaxLevel(uint uGuildLevel)
+            {
+                uint uMax;
+                return m_kMGMaxLevels.TryGetValue(uGuildLevel, out uMax) ? uMax : 0;
+            }
+
+            public uint MGUpgradeCost(uint uMGLevel)
+            {
+                uint uCost;
+                return m_kMGCosts.TryGetValue(uMGLevel, out uCost) ? uCost : uint.MaxValue;
+            }
+
+            public uint BossHp(uint uBossLevel)
+            {
+                uint uHp;
+                return m_kBossHps.TryGetValue(uBossLevel, out uHp) ? uHp : 0;
             }
 
             public uint MemberCount(uint uLevel)
