@@ -3,9 +3,10 @@ using Xunit;
 
 public class DungeonTests
 {
-    // quests 1001 and 1002 taken and handed in, then the dungeon quest 1003 taken from the master
+    // quests 1001 and 1002 taken and handed in (the guide after 1001 asks for a look at the quests), then the dungeon quest 1003 taken
     private const string QUESTS = "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
         + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 4\n"
+        + "click Image Button_Zuo4\nwait 2\nclick UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"   // the novice guide's step
         + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 2\n"
         + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 4\n"
         + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 2\n";
