@@ -229,6 +229,7 @@ namespace GameServerStandIn
             kTime.lSrDataTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             s.Send(kTime);
             s.Send(new S2C_SyncGameInfo());
+            SendActivitySwitch(s);
             EnterWorld(s, TOWN_ID);
         }
 

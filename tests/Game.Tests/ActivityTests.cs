@@ -1,0 +1,51 @@
+// Job 33: the activities, from UICity's buttons: the activity hub (UIActivity) and an activity's entry (UIActivityEntry),
+// and Sleepy Dudu (UISleepyDudu): a hunt, its countdown, and its reward taken.
+using Xunit;
+
+public class ActivityTests
+{
+    [Fact]
+    public void Sleepy_Dudu_hunts_at_the_golden_cave_and_brings_its_coins_home()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Button1\nwait 1\nclick GameObject3/Toggle1\n"
+                + "click GameObject3/Button\nwait 0.5\nshow\nwait 4\nclick Anchor_Youshang/Panel/Button2\nwait 1\nshow\n"
+                + "click GameObject2/Button\nwait 1\nshow\nquit");
+            Assert.Contains("Anchor_Youshang/Panel/Button3/Background/Sprite_Dudu sprite=zw_hd_dd_jinjiao", sScreen);
+            Assert.Contains("GameObject2/Sprite_Di1/Label_Wupin label=\"铜币x500\"", sScreen);
+            Assert.Contains("GameObject2/Label1 label=\"嘟嘟从金角洞带回了铜币\"", sScreen);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"500\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void A_hunt_needs_a_place()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Button1\nwait 1\nclick GameObject3/Button\n"
+                + "wait 0.3\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"请选择一个寻宝地点！\"", sScreen);
+            Assert.Contains("UISleepyDudu/Camera/Anchor/Panel/GameObject3/Button", sScreen);
+        }
+    }
+
+    [Fact]
+    public void The_escort_entry_shows_its_levels_and_refuses_the_one_above_the_role()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Image Button_3\nwait 1\n"
+                + "click UIActivity/Camera/Anchor/Panel/GameObject3\nwait 1\nclick UIActivityEntry/GameObject2/Button\nwait 0.3\nshow\nquit");
+            Assert.Contains("UIActivityEntry/Sprite_Biaoti sprite=Escort", sScreen);
+            Assert.Contains("UIActivityEntry/Panel/Label2/Label label=\"3\"", sScreen);
+            Assert.Contains("UIActivityEntry/GameObject1/Sprite_Zhou/Label2 label=\"20级\"", sScreen);
+            Assert.Contains("UIActivityEntry/GameObject2/Sprite_Huangdi/Sprite_Toumingdi/Label label=\"护送镖车到达终点\"", sScreen);
+            Assert.Contains("Label_Notice label=\"您的等级不足\"", sScreen);
+        }
+    }
+}
