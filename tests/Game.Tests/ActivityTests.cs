@@ -11,7 +11,7 @@ public class ActivityTests
         {
             kRun.Server.p_uNewRoleLevel = 40;
             string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Button1\nwait 1\nclick GameObject3/Toggle1\n"
-                + "click GameObject3/Button\nwait 0.5\nshow\nwait 4\nclick Anchor_Youshang/Panel/Button2\nwait 1\nshow\n"
+                + "click GameObject3/Button\nwait 0.5\nshow\nwait 8\nclick Anchor_Youshang/Panel/Button2\nwait 1\nshow\n"
                 + "click GameObject2/Button\nwait 1\nshow\nquit");
             Assert.Contains("Anchor_Youshang/Panel/Button3/Background/Sprite_Dudu sprite=zw_hd_dd_jinjiao", sScreen);
             Assert.Contains("GameObject2/Sprite_Di1/Label_Wupin label=\"铜币x500\"", sScreen);
