@@ -41,6 +41,7 @@ namespace GameServerStandIn
                 }
                 RoleSkill kNew = new RoleSkill();
                 kNew.m_uId = uId;
+                kNew.m_uPos = SkillValue(kSkill, "skillpos");   // the base skill's own position (past the slots)
                 for (uint uPos = 1; uPos <= SKILL_SLOTS && SkillValue(kSkill, "skilltype") != SKILL_PASSIVE && kNew.m_uPos == 0; uPos++)
                 {
                     kNew.m_uPos = kRole.m_aSkills.Exists(kHas => kHas.m_uPos == uPos) ? 0 : uPos;
