@@ -56,6 +56,7 @@ namespace UnityEngine
 				s_nFixedCount++;
 				s_ePhase = Phase.Fixed;
 				Broadcast("FixedUpdate");
+				TriggerContacts.Step(Roots);
 				RunCoroutines(Phase.Fixed);
 			}
 			s_ePhase = Phase.Update;
