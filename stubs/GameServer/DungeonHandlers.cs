@@ -44,6 +44,9 @@ namespace GameServerStandIn
                 return;
             }
             m_kDungeonKills.Remove(s);
+            S2C_TerminateEnemy kLast = new S2C_TerminateEnemy();   // the last enemy: the client's world turns to the dungeon's end
+            kLast.entity_id = msg.entity_id;
+            s.Send(kLast);
             S2C_DungeonFinsh kFinish = new S2C_DungeonFinsh();
             kFinish.SourceOfDungeon = DUNGEON_STARS;
             kFinish.DungeonMoney = DUNGEON_MONEY_PER_KILL * (uint)kKills.Count;

@@ -26,4 +26,19 @@ public class DungeonTests
             Assert.Contains(PANEL + "Label_ShuLiang label=\"0/6\"", sScreen);
         }
     }
+
+    [Fact]
+    public void Auto_battle_kills_the_dungeon_s_bandits_and_the_won_dungeon_shows_its_money_and_cards()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            // into 20101 from the chapter's enter button; the auto-battle toggle fights the two 10101 bandits
+            string sScreen = kRun.Play(GameRun.TOWN + QUESTS + "click Btn_FuBen\nwait 8\nclick Btn_FuBen\nwait 4\n"
+                + "click UISelectDungeonPanel/Image Button_JinRu\nwait 6\nshow\nclick Panel_TuoGuan/Toggle\nwait 20\nshow\nquit");
+            Assert.Contains("UISkillButton/Camera/Anchor/Panel/11000/Background sprite=skill_11000", sScreen);
+            Assert.Contains("UIDungeonCombat/Camera/Anchor_Right/Panel_UICombo/LianJiPanel/Label_ComboNum label=", sScreen);
+            Assert.Contains("Sprite_ChengGong/GameObject1/Label1 label=\"20\"", sScreen);
+            Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel_Fanpai/GameObject_MianFeiPai/Object_Pai1 button", sScreen);
+        }
+    }
 }
