@@ -41,6 +41,7 @@ namespace GameServerStandIn
         {
             GameServer kServer = new GameServer(kSettings);
             kServer.p_uNewRoleLevel = kSettings.p_uRoleLevel;
+            kServer.p_uNewRoleMoney = kSettings.p_uRoleMoney;
             kServer.m_kLoginServer.Start(kSettings.p_nLoginPort);
             kServer.m_kChannelServer.Start(kSettings.p_nGamePort);
             kServer.m_kChatServer.Start(kSettings.p_nChatPort);
@@ -82,6 +83,9 @@ namespace GameServerStandIn
 
         /// <summary>The level a new role starts at (the setting role_level; 1 by default).</summary>
         public uint p_uNewRoleLevel { get; set; } = 1;
+
+        /// <summary>The money a new role starts with (the setting role_money; 0 by default).</summary>
+        public uint p_uNewRoleMoney { get; set; }
 
         public void Stop()
         {

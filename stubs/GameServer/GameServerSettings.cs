@@ -16,6 +16,9 @@ namespace GameServerStandIn
         /// <summary>The level a new role starts at (role_level; 1 when not set).</summary>
         public uint p_uRoleLevel { get; set; } = 1;
 
+        /// <summary>The money a new role starts with (role_money; 0 when not set).</summary>
+        public uint p_uRoleMoney { get; set; }
+
         /// <summary>The game's streaming-assets folder; null or empty: the repo's, found above the program.</summary>
         public string p_sDataPath { get; set; }
 
@@ -47,6 +50,9 @@ namespace GameServerStandIn
                         break;
                     case "http_port":
                         kSettings.p_nHttpPort = int.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "role_money":
+                        kSettings.p_uRoleMoney = uint.Parse(sValue, CultureInfo.InvariantCulture);
                         break;
                     case "role_level":
                         kSettings.p_uRoleLevel = uint.Parse(sValue, CultureInfo.InvariantCulture);

@@ -29,14 +29,13 @@ namespace GameServerStandIn
             { 110300101, 3, PAGE_GEM },                     // gems (three craft the next level)
         };
 
-        private const uint FIRST_MONEY = 5000;              // a new role's first money (strengthening spends it)
 
         private Dictionary<uint, Dictionary<string, string>> m_kItemTable;
         private List<uint> m_aLevelExperience;              // [level - 1]: the experience from the level before
 
         private void GiveFirstItems(Role kRole)
         {
-            kRole.m_uMoney = FIRST_MONEY;
+            kRole.m_uMoney = m_kServer.p_uNewRoleMoney;
             for (int i = 0; i < FIRST_ITEMS.GetLength(0); i++)
             {
                 BagItem kItem = new BagItem();

@@ -24,7 +24,7 @@ public class GrowthTests
             Assert.Contains("Panel_normal/Button1/Label label=\"使用\"", s);
             Assert.Contains("Panel_Info/Label_Level label=\"5\"", s);
             Assert.Contains("Grid/10003/Label_Count label=\"3\"", s);
-            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"5010\"", s);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"10\"", s);
         }
     }
 
@@ -61,6 +61,7 @@ public class GrowthTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 16;
+            kRun.Server.p_uNewRoleMoney = 5000;
             string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click Panel_Qianghua/Image Button_Qianghua\nwait 1\nshow\nwait 3\n"
                 + "click Panel_Qianghua/Image Button_Yijian1ianghua\nwait 3\nshow\nquit");
             int nOneKey = s.LastIndexOf(QH + "Panel_Qianghua/Label_Zhuangbeidengji1");
@@ -83,6 +84,7 @@ public class GrowthTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 3;
+            kRun.Server.p_uNewRoleMoney = 5000;
             string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click Panel_Qianghua/Image Button_Yijian1ianghua\nwait 3\n"
                 + "click Panel_Qianghua/Image Button_Qianghua\nshow\nquit");
             Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"强化等级不能超过角色等级\"", s);
@@ -97,6 +99,7 @@ public class GrowthTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 16;
+            kRun.Server.p_uNewRoleMoney = 5000;
             string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click GameObject_Yeqian/Toggle2\nclick Attribute1/active1\nwait 1\n"
                 + "click Attribute1/unlock1\nshow\nclick GameObject_Yeqian/Toggle3\nclick Image ButtonJinglian\nwait 1\nshow\n"
                 + "click GameObject_Yeqian/Toggle2\nclick Image Button_Xilian\nwait 1\nclick GameObject_Yeqian/Toggle3\nclick Image ButtonJinglian\nshow\nquit");
@@ -123,6 +126,7 @@ public class GrowthTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 12;
+            kRun.Server.p_uNewRoleMoney = 5000;
             string s = kRun.Play(GameRun.TOWN + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\nshow\n"
                 + "click Panel_Kong/Kong1\nclick Button_XieXia\nwait 0.3\nshow\nclick Panel_Beibao/Grid/10005\nclick Button_HeCheng\nwait 0.3\nshow\n"
                 + "click Panel_Beibao/Grid/10010\nclick Button_ChuShou\nwait 0.3\nclick Button_QueDingLeft\nwait 0.3\nshow\n"
@@ -150,6 +154,7 @@ public class GrowthTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 12;
+            kRun.Server.p_uNewRoleMoney = 5000;
             string s = kRun.Play(GameRun.TOWN + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\n"
                 + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nshow\nquit");
             Assert.Contains("Label_Notice label=\"该装备已镶嵌同类宝石\"", s);

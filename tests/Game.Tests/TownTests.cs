@@ -49,7 +49,7 @@ public class TownTests
             Assert.Contains(QUEST + "Panel_You/GameObject2/Sprite_Jinbi/Label2 label=\"x1.5\"", sScreen);
             Assert.Contains(QUEST + "Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"160\"", sScreen);
             Assert.Contains(QUEST + "Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"60\"", sScreen);
-            Assert.Contains(QUEST + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"6500\"", sScreen);
+            Assert.Contains(QUEST + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1500\"", sScreen);
         }
     }
 
