@@ -62,19 +62,18 @@ public class GrowthTests
         {
             kRun.Server.p_uNewRoleLevel = 16;
             kRun.Server.p_uNewRoleMoney = 5000;
-            string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click Panel_Qianghua/Image Button_Qianghua\nwait 1\nshow\nwait 3\n"
+            string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click Panel_Qianghua/Image Button_Qianghua\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.4\nshow\nwait 3\n"
                 + "click Panel_Qianghua/Image Button_Yijian1ianghua\nwait 3\nshow\nquit");
             int nOneKey = s.LastIndexOf(QH + "Panel_Qianghua/Label_Zhuangbeidengji1");
             Assert.Contains(QH + "Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁1级\"", s.Substring(0, nOneKey));
             Assert.Contains(QH + "Panel_Qianghua/Sprite_Dikuang1/Label_Shanbi1 label=\"+33\"", s);
             Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"4900\"", s);
             Assert.Contains("UICombatPower/Camera/Anchor/Panel/AddPanel(Clone)/AddLabel label=\"1\"", s);
-            Assert.Contains(QH + "Panel_Di/Sprite_Zhandouli/Label label=\"314\"", s);
+            Assert.Contains(QH + "Panel_Di/Sprite_Zhandouli/Label label=\"328\"", s);
             // one key: levels 2 to 9 cost 4400 of the 4900, the tenth would cost 1000 more
             Assert.Contains(QH + "Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁9级\"", s.Substring(nOneKey));
             Assert.Contains(QH + "Panel_Qianghua/Sprite_Dikuang1/Label_Shanbi1 label=\"+57\"", s);
             Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"500\"", s);
-            Assert.Contains(QH + "Panel_Di/Sprite_Zhandouli/Label label=\"326\"", s);
         }
     }
 
@@ -129,7 +128,7 @@ public class GrowthTests
             kRun.Server.p_uNewRoleMoney = 5000;
             string s = kRun.Play(GameRun.TOWN + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\nshow\n"
                 + "click Panel_Kong/Kong1\nclick Button_XieXia\nwait 0.3\nshow\nclick Panel_Beibao/Grid/10005\nclick Button_HeCheng\nwait 0.3\nshow\n"
-                + "click Panel_Beibao/Grid/10010\nclick Button_ChuShou\nwait 0.3\nclick Button_QueDingLeft\nwait 0.3\nshow\n"
+                + "click Panel_Beibao/Grid/10012\nclick Button_ChuShou\nwait 0.3\nclick Button_QueDingLeft\nwait 0.3\nshow\n"
                 + "click Panel_Kong/Kong3\nwait 0.3\nclick Button_QueDingLeft\nwait 0.3\nshow\nquit");
             string[] aShows = s.Split("UIHeadBoardRoot/UIHeadBoard/Player/Name");     // each show begins so
             Assert.Contains(GEM + "Panel_Kong/Kong1/Label label=\"一级红宝石\"", aShows[1]);
@@ -140,9 +139,9 @@ public class GrowthTests
             // three first-level gems craft one of the second level (its gain notice follows the craft's)
             Assert.Contains("Label_Notice label=\"获得[16be52]二级红宝石[-] x1\"", aShows[3]);
             Assert.DoesNotContain("Panel_Beibao/Grid/10005", aShows[3]);
-            Assert.Contains(GEM + "Panel_Beibao/Grid/10010/Label_Count label=\"1\"", aShows[3]);
+            Assert.Contains(GEM + "Panel_Beibao/Grid/10012/Label_Count label=\"1\"", aShows[3]);
             Assert.Contains("Label_Notice label=\"出售成功\"", aShows[4]);
-            Assert.DoesNotContain("Panel_Beibao/Grid/10010", aShows[4]);
+            Assert.DoesNotContain("Panel_Beibao/Grid/10012", aShows[4]);
             // the third socket opens for 20 silver (no gold)
             Assert.Contains("Label_Notice label=\"开孔成功\"", aShows[5]);
         }

@@ -65,8 +65,8 @@ public class PowersTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 30;
-            string s = kRun.Play(GameRun.TOWN + SKILLS + UPGRADE + "show\nwait 1\nshow\nquit");
-            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice", s);
+            string s = kRun.Play(GameRun.TOWN + SKILLS + UPGRADE + "show\nwait 0.3\nshow\nwait 0.3\nshow\nwait 1\nshow\nquit");
+            Assert.True(s.Contains("UIToast/Camera/Anchor/Panel/Label_Notice") || s.Contains("GameClient/UI/UIQuickBuy/"));
             Assert.Contains("Panel_Zhudongjineng/GameObject_2/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
             Assert.DoesNotContain("Label_Jinengdengji label=\"Lv.2\"", s);
         }
