@@ -41,6 +41,7 @@ namespace GameServerStandIn
         {
             GameServer kServer = new GameServer(kSettings);
             kServer.p_uNewRoleLevel = kSettings.p_uRoleLevel;
+            kServer.p_bNewRoleDrawings = kSettings.p_bRoleDrawings;
             kServer.m_kLoginServer.Start(kSettings.p_nLoginPort);
             kServer.m_kChannelServer.Start(kSettings.p_nGamePort);
             kServer.m_kChatServer.Start(kSettings.p_nChatPort);
@@ -82,6 +83,9 @@ namespace GameServerStandIn
 
         /// <summary>The level a new role starts at (the setting role_level; 1 by default).</summary>
         public uint p_uNewRoleLevel { get; set; } = 1;
+
+        /// <summary>New roles also get a drawing and its materials (the setting role_drawings=1; the stand-in drops none).</summary>
+        public bool p_bNewRoleDrawings { get; set; }
 
         public void Stop()
         {

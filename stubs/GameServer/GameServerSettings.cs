@@ -16,6 +16,9 @@ namespace GameServerStandIn
         /// <summary>The level a new role starts at (role_level; 1 when not set).</summary>
         public uint p_uRoleLevel { get; set; } = 1;
 
+        /// <summary>New roles also get a drawing and its materials (role_drawings=1).</summary>
+        public bool p_bRoleDrawings { get; set; }
+
         /// <summary>The game's streaming-assets folder; null or empty: the repo's, found above the program.</summary>
         public string p_sDataPath { get; set; }
 
@@ -50,6 +53,9 @@ namespace GameServerStandIn
                         break;
                     case "role_level":
                         kSettings.p_uRoleLevel = uint.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "role_drawings":
+                        kSettings.p_bRoleDrawings = sValue == "1";
                         break;
                     case "data":
                         kSettings.p_sDataPath = sValue.Length == 0 ? FindStreamingAssets(sFolder) : Path.GetFullPath(Path.Combine(sFolder, sValue));

@@ -46,6 +46,10 @@ namespace GameServerStandIn
                 kItem.m_uPage = FIRST_ITEMS[i, 2];
                 kRole.m_aBag.Add(kItem);
             }
+            if (m_kServer.p_bNewRoleDrawings)
+            {
+                GiveDrawings(kRole);
+            }
         }
 
         /// <summary>An experience pill: one fewer, its experience gained and the levels it reaches.</summary>
@@ -54,6 +58,11 @@ namespace GameServerStandIn
             BagItem kItem = FindItem(s, msg.uItemGuid);
             if (kItem == null)
             {
+                return;
+            }
+            if (ItemValue(kItem.m_uItemId, "itemtype") == ITEM_DRAWING)
+            {
+                BuildFromDrawing(s, kItem);
                 return;
             }
             uint uExp = ItemValue(kItem.m_uItemId, "itemexp");

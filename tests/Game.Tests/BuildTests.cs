@@ -1,0 +1,39 @@
+// Job 21: building equipment from a drawing (UIBuildEquipment), from the bag's drawing tips.
+using Xunit;
+
+public class BuildTests
+{
+    // the bag, then the drawing's tips and its build button (the setting role_drawings gives the drawing: guid 10006)
+    private const string DRAWING = "click Image Button_Zuo1\nwait 1\nclick Grid/10006\nwait 1\nclick Panel_normal/Button1\nwait 1\n";
+    private const string BE = "UIBuildEquipment/Camera/Anchor/";
+
+    [Fact]
+    public void Building_the_drawing_spends_the_sword_and_materials_and_gives_the_new_sword()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_bNewRoleDrawings = true;
+            string s = kRun.Play(GameRun.TOWN + DRAWING + "show\nclick Button_Hecheng\nwait 1\nshow\nquit");
+            int nBuilt = s.LastIndexOf(BE + "Panel/Button_Hecheng");  // the second show follows the last of the build screen
+            Assert.Contains(BE + "Panel/Sprite/Label1 label=\"[3f8ac7]玄铁剑\"", s);
+            Assert.Contains(BE + "Panel_Liebiao/Toggle1/Label1 label=\"[16be52]青锋剑\"", s);
+            Assert.Contains(BE + "Panel_Liebiao/20101/Label1 label=\"[16be52]玄铁\"", s);
+            Assert.Contains(BE + "Panel_Liebiao/20102/Label2 label=\"3\"", s);
+            Assert.True(nBuilt > 0);
+            Assert.Contains("UIGetItemWindow/Camera/Anchor/Panel/Label_TiShi1 label=\"[3f8ac7]玄铁剑\"", s.Substring(nBuilt));
+            Assert.Contains("UIGetItemWindow/Camera/Anchor/Panel/Sprite_Di5 sprite=Icon_Jian_2", s.Substring(nBuilt));
+        }
+    }
+
+    [Fact]
+    public void Going_to_a_material_dungeon_not_yet_cleared_says_it_is_not_open()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_bNewRoleDrawings = true;
+            string s = kRun.Play(GameRun.TOWN + DRAWING + "click Panel_Liebiao/20101\nclick Button_Qiangwang\nshow\nquit");
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"副本尚未开启\"", s);
+            Assert.DoesNotContain("UISelectDungeonPanel", s);
+        }
+    }
+}
