@@ -42,6 +42,7 @@ namespace GameServerStandIn
             GameServer kServer = new GameServer(kSettings);
             kServer.p_uNewRoleLevel = kSettings.p_uRoleLevel;
             kServer.p_uNewRoleMoney = kSettings.p_uRoleMoney;
+            kServer.p_bNewRoleDrawings = kSettings.p_bRoleDrawings;
             kServer.m_kLoginServer.Start(kSettings.p_nLoginPort);
             kServer.m_kChannelServer.Start(kSettings.p_nGamePort);
             kServer.m_kChatServer.Start(kSettings.p_nChatPort);
@@ -86,6 +87,8 @@ namespace GameServerStandIn
 
         /// <summary>The money a new role starts with (the setting role_money; 0 by default).</summary>
         public uint p_uNewRoleMoney { get; set; }
+        /// <summary>New roles also get a drawing and its materials (the setting role_drawings=1; the stand-in drops none).</summary>
+        public bool p_bNewRoleDrawings { get; set; }
 
         public void Stop()
         {
