@@ -1,5 +1,5 @@
 // Jobs 6-8: the town HUD (stamina purchase, buttons unlocked by level, quest navigation), the NPC quests, the
-// daily quests of UIQuest and the novice guide.
+// daily quests of UIQuest, the novice guide and the town cut-scene.
 using Xunit;
 
 public class TownTests
@@ -84,6 +84,28 @@ public class TownTests
             Assert.Contains("label=\"Lv.2  ", aScreens[1]);
             Assert.DoesNotContain("Anchor_Youshang/Panel/Btn_DialogueNpc button", aScreens[1]);
             Assert.Contains("Anchor_Youshang/Panel/Btn_DialogueNpc button", aScreens[2]);
+        }
+    }
+
+    [Fact]
+    public void Logging_in_again_with_the_letter_quest_in_progress_plays_the_town_cut_scene_clicked_through_to_the_novice_panel()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sTake = "click Btn_DialogueNpc\nwait 3\nclick Panel/{0}\nclick Label_NextPage1\nwait 3\n";
+            string sFirst = kRun.Play(TOWN + string.Format(sTake, 1001) + string.Format(sTake, 1001)
+                + "click Image Button_Zuo4\nwait 2\nclick UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\n" + string.Format(sTake, 1002) + "show\nquit");
+            string sScreen = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
+                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 1\nshow\nclick Sp_DialogBox\nwait 1\nshow\n"
+                + "click Sp_DialogBox\nwait 1\nshow\nclick Btn_Close\nwait 1\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.DoesNotContain("UISceneDialogue/Pan_DuiHuaKuang", sFirst);
+            Assert.Contains("UISceneDialogue/Pan_DuiHuaKuang/Dialogue_NPC/Lab_NPCName label=\"掌柜\"", aScreens[1]);
+            Assert.Contains("UISceneDialogue/Pan_DuiHuaKuang/Dialogue_NPC/Lab_Dialogue label=\"信已封好，路上切莫拆看。\"", aScreens[1]);
+            Assert.Contains("UISceneDialogue/Pan_DuiHuaKuang/Dialogue_Player/Lab_Dialogue label=\"掌柜放心，我这就回师父那里。\"", aScreens[2]);
+            Assert.DoesNotContain("UINovice", aScreens[2]);
+            Assert.Contains("UINovice/Camera/Anchor/Button_Close/Btn_Close button", aScreens[3]);
+            Assert.DoesNotContain("UINovice", aScreens[4]);
         }
     }
 }

@@ -170,6 +170,7 @@ namespace AssemblyCSharp
             listUI = new List<System.Type>();
             listUI.Add(typeof(TipsMgr));
             listUI.Add(typeof(UICity));
+            listUI.Add(typeof(UISceneDialogue));
             m_kOpenUITable[WorldType.TOWN] = listUI;
 
             listUI = new List<System.Type>();
