@@ -37,4 +37,50 @@ public class ConsoleTests
             System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
         }
     }
+    [Fact]
+    public void The_effect_setting_console_spawns_its_test_monster_and_the_property_console_steps_to_it()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string s = kRun.Play(GameRun.TOWN + "attach EffectSettingConsole\nwait 0.5\nclick 确定\nwait 1\n"
+                + "attach EntityPropertyConsole\nwait 0.3\nclick 下一个\nwait 0.3\nshow\nclick 玩家\nwait 0.3\nshow\nquit");
+            string[] aShow = s.Replace("\r", "").Split("GUI Window: 实体属性列表");
+            Assert.Contains("GUI Label: hpmax(生命上限):500", aShow[aShow.Length - 2]);
+            Assert.Contains("GUI Label: hpmax(生命上限):1000", aShow[aShow.Length - 1]);
+        }
+    }
+
+    [Fact]
+    public void The_effect_test_console_loads_an_explode_effect_and_instantiates_it()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string s = kRun.Play(GameRun.TOWN + "attach EffectTestConsole\nwait 0.5\nclick WWW方式\nwait 1\nshow\n"
+                + "click 实例化方式\nwait 2.5\nshow\nquit");
+            Assert.Contains("GUI Button: 实例化方式", s);
+            Assert.Contains("GUI Button: 重新显示方式", s);
+        }
+    }
+
+    [Fact]
+    public void The_voice_console_plays_the_recorded_voice_and_skips_a_missing_file()
+    {
+        string sData = Path.Combine(Path.GetTempPath(), "voice-" + System.Guid.NewGuid().ToString("N"));
+        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", sData);
+        try
+        {
+            using (GameRun kRun = new GameRun())
+            {
+                string s = kRun.Play(GameRun.TOWN + "attach RecordVoiceConsole\nwait 0.5\nclick Attack\nwait 0.2\n"
+                    + "click Play\nwait 0.2\nshow\nclick Begin\nwait 0.5\nclick End\nwait 0.2\nclick Play\nwait 0.2\nshow\nquit");
+                // Play draws the voice label after it: both passes (no file, then the recorded file) ended normally
+                Assert.Equal(2, s.Split("GUI Label: Voice:Attack").Length - 1);
+                Assert.Equal(12, new FileInfo(Path.Combine(sData + "_Data", "Voice", "Attack.WaveFile")).Length);
+            }
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
+        }
+    }
 }
