@@ -51,6 +51,7 @@ namespace GameServerStandIn
         public List<ulong> m_aFriends = new List<ulong>();          // the roles it added as friends
         public List<Mail_Info> m_aMails = new List<Mail_Info>();
         public List<RoleSkill> m_aSkills = new List<RoleSkill>();   // the skills it has (PowersHandlers)
+        public List<string> m_aSerialCodes = new List<string>();    // the serial codes it redeemed (EconomyHandlers)
         public Dictionary<string, object> m_kValues = new Dictionary<string, object>  // other attributes by name (gold, rewards ...)
         {
             { "tirerewardrecord", "0:0" },      // the stamina rewards of noon and evening, none taken (DailyRewardMgr splits it at ':')

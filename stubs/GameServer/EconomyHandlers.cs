@@ -10,7 +10,8 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// Shop purchases priced by ShopItems.zwres, the 7-day sign-in and its rewards from DailyRewardTable.zwres, VIP
-    /// gifts from VIPconfig.zwres (only up to the role's VIP level, each once) and serial codes (none is valid).
+    /// gifts from VIPconfig.zwres (only up to the role's VIP level, each once), level gifts from GiftTable.zwres and
+    /// serial codes (SERIAL_CODES, each once per role).
     /// Changes reach the client as S2C_SyncPlayerInfo (PlayerData.SyncData: attributes, bag, skills, daily tasks).
     /// </summary>
     internal partial class ChannelServer
@@ -23,6 +24,15 @@ namespace GameServerStandIn
         private const byte ITEM_CHANGED = 1;                // EChangedType.ECT_CHANGED
         private const byte ITEM_ADD = 3;                    // EChangedType.ECT_ADD
         private const uint SERIAL_CODE_FAIL = 1;            // UIJiangLi: KEY_EXCHANGE_FAIL
+        private const uint SERIAL_CODE_USED = 2;            // KEY_SAME_REGCODE
+        private static readonly string[] SERIAL_CODES = { "WELCOME2015", "VALLEREL888" };   // the codes the server knows
+        private static readonly uint[] SERIAL_CODE_SILVER = { 100, 50 };
+        private static readonly uint[] SERIAL_CODE_ITEM = { 20002, 20001 };
+        private const string GIFT_TABLE = "DataTable/GameLogic/Global/GiftTable.zwres";
+        private const uint GIFT_MONEY = 1;                  // PacketAwardType: MONEY, SILVER, SKILLPOINT, TIRE, else an item id
+        private const uint GIFT_SILVER = 2;
+        private const uint GIFT_SKILLPOINT = 3;
+        private const uint GIFT_TIRE = 4;
         private const uint TIRE_REWARD = 50;                // UIJiangLiMeirijiangli.SetTiLiJiangLi shows 50
         private const uint QUICK_BUY_MONEY = 1;             // QuickBuyType: MONEY, SKILLPOINT, ZHENYUAN
         private const uint QUICK_BUY_SKILLPOINT = 2;
@@ -252,12 +262,67 @@ namespace GameServerStandIn
             SyncPlayer(s, aChanged, aItems, aChanges);
         }
 
-        /// <summary>The stand-in knows no serial codes: each one is refused.</summary>
+        /// <summary>Serial codes: one of SERIAL_CODES gives its silver and item, once per role; any other is refused.</summary>
         private void C2S_Use_Serialcode_Request(Session s, C2S_Use_Serialcode_Request msg)
         {
+            Role kRole = s.m_kRole;
             S2C_Use_Serialcode_Respond kResult = new S2C_Use_Serialcode_Respond();
-            kResult.uRetCode = SERIAL_CODE_FAIL;
+            string sCode = (msg.sSerialCodeValue ?? "").ToUpperInvariant();
+            int nCode = Array.IndexOf(SERIAL_CODES, sCode);
+            kResult.uRetCode = kRole == null || nCode < 0 ? SERIAL_CODE_FAIL : kRole.m_aSerialCodes.Contains(sCode) ? SERIAL_CODE_USED : RESULT_SUCCESS;
             s.Send(kResult);
+            if (kResult.uRetCode != RESULT_SUCCESS)
+            {
+                return;
+            }
+            kRole.m_aSerialCodes.Add(sCode);
+            List<BagItem> aItems = new List<BagItem>();
+            List<byte> aChanges = new List<byte>();
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(SetValue(kRole, "silver", kRole.m_uSilver + SERIAL_CODE_SILVER[nCode]));
+            GiveItem(kRole, SERIAL_CODE_ITEM[nCode], 1, aItems, aChanges);
+            SyncPlayer(s, aChanged, aItems, aChanges);
+        }
+
+        /// <summary>Level gifts (GiftTable.zwres Gift Level=): each once, only at or above its level; giftrewardrecord "1,5,..".</summary>
+        private void C2S_OpenGift_Request(Session s, C2S_OpenGift_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            XmlDocument kTable = m_kServer.m_kData.Load(GIFT_TABLE);
+            XmlElement kGift = kTable == null ? null : kTable.DocumentElement.SelectSingleNode("Gift[@Level='" + msg.uLevel + "']") as XmlElement;
+            object kRecord;
+            string sRecord = kRole != null && kRole.m_kValues.TryGetValue("giftrewardrecord", out kRecord) ? (string)kRecord : "";
+            List<string> aTaken = new List<string>(sRecord.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            if (kRole == null || kGift == null || msg.uLevel > kRole.m_uLevel || aTaken.Contains(msg.uLevel.ToString(CultureInfo.InvariantCulture)))
+            {
+                Console.Error.WriteLine("GameServer game: level gift " + msg.uLevel + " refused (no such gift, above the role's level or taken)");
+                return;
+            }
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            List<BagItem> aItems = new List<BagItem>();
+            List<byte> aChanges = new List<byte>();
+            foreach (XmlNode kNode in kGift.SelectNodes("Award"))
+            {
+                uint uType = UInt((XmlElement)kNode, "Type");
+                uint uCount = UInt((XmlElement)kNode, "Count");
+                string sName = uType == GIFT_MONEY ? "money" : uType == GIFT_SILVER ? "silver" : uType == GIFT_SKILLPOINT ? "skillpoint" : null;
+                if (uType == GIFT_TIRE)
+                {
+                    kRole.m_uTire += uCount;
+                    aChanged.Add(new KeyValuePair<string, object>("tire", kRole.m_uTire));
+                }
+                else if (sName != null)
+                {
+                    aChanged.Add(SetValue(kRole, sName, Value(kRole, sName) + uCount));
+                }
+                else
+                {
+                    GiveItem(kRole, uType, uCount, aItems, aChanges);
+                }
+            }
+            aTaken.Add(msg.uLevel.ToString(CultureInfo.InvariantCulture));
+            aChanged.Add(SetValue(kRole, "giftrewardrecord", string.Join(",", aTaken)));
+            SyncPlayer(s, aChanged, aItems, aChanges);
         }
 
         private void GiveRewards(Role kRole, List<Reward_Item> aRewards, List<KeyValuePair<string, object>> aChanged, List<BagItem> aItems, List<byte> aChanges)
