@@ -90,7 +90,7 @@ public class EconomyTests
         {
             string sScreen = kRun.Play(TOWN + "click GameObject_Jinbi/Sprite_Jinbi_Di/Image Button\nwait 1\nclick GameObject_1/1\nwait 0.5\n"
                 + "click Button_QueDingLeft\nwait 1\nshow\nquit");
-            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"15000\"", sScreen);
+            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"10000\"", sScreen);
             Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=\"150\"", sScreen);
         }
     }
@@ -103,7 +103,7 @@ public class EconomyTests
             string sScreen = kRun.Play(TOWN + "click GameObject_Jinbi/Sprite_Jinbi_Di/Image Button\nwait 1\nclick GameObject_2/2\nwait 0.5\n"
                 + "click Button_QueDingLeft\nwait 0.1\nshow\nquit");
             Assert.Contains("Label_Notice label=\"金元宝不足\"", sScreen);
-            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"5000\"", sScreen);
+            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"0\"", sScreen);
         }
     }
 
@@ -113,7 +113,7 @@ public class EconomyTests
         using (GameRun kRun = new GameRun())
         {
             string sScreen = kRun.Play(TOWN + "click Image Button_5\nwait 2\nclick Toggle2\nwait 1\nclick Panel_Meirijiangli/GameObject1/Image Button\nwait 1\nshow\nquit");
-            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"6000\"", sScreen);
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1000\"", sScreen);
             Assert.Contains("Panel_Meirijiangli/GameObject1/Image Button/Label label=\"已领取\"", sScreen);
             Assert.Contains("Panel_Meirijiangli/GameObject1/Sprite_Di/Sprite2 sprite=item_20002", sScreen);
             Assert.Contains("Panel_Meirijiangli/GameObject2/Image Button/Label label=\"未达成\"", sScreen);   // title reward: level 8
@@ -127,7 +127,7 @@ public class EconomyTests
         {
             string sScreen = kRun.Play(TOWN + "click Image Button_5\nwait 2\nclick Toggle3\nwait 1\nclick Panel_Dengji/1/Image Button\nwait 1\n"
                 + "click Panel_Dengji/5/Image Button\nwait 0.5\nshow\nquit");
-            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"5500\"", sScreen);
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"500\"", sScreen);
             Assert.Contains("Panel_Dengji/1/Image Button/Label label=\"已领取\"", sScreen);
             Assert.Contains("Panel_Dengji/5/Image Button/Label label=\"未达成\"", sScreen);
             Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"200\"", sScreen);    // the level 5 gift's silver not given
