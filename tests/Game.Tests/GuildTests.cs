@@ -8,10 +8,10 @@ public class GuildTests
     // a role of this account back in the town (the role list's start button)
     private const string BACK = "wait 5\ntype Object_1/Input {0}\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
         + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\n";
-    // on a fresh server: alice's role is 10001, the first guild 10009, bob's role 10010, carol's 10018
+    // on a fresh server: alice's role is 10001 (its first items, mails and magic ghosts follow), the first guild 10011, bob's role 10012, carol's 10022
     private const string CREATE = "click Panel_LieBiao/Left/CreateBtn\ntype Panel_Create/Input_Name {0}\nclick Panel_Create/CreateBtn\nwait 2\n";
-    private const string APPLY = "click Panel_LieBiao/Table/Toggle_10009\nclick Panel_LieBiao/Left/JoinBtn\nwait 0.3\n";
-    private const string APPROVE = "click Panel_QiFu/ApplyMgrBtn\nwait 1\nclick ApplyList/Toggle_10010\nclick Panel_GuanLi/Sprite_Di/AcceptBtn\nwait 1\n";
+    private const string APPLY = "click Panel_LieBiao/Table/Toggle_10011\nclick Panel_LieBiao/Left/JoinBtn\nwait 0.3\n";
+    private const string APPROVE = "click Panel_QiFu/ApplyMgrBtn\nwait 1\nclick ApplyList/Toggle_10012\nclick Panel_GuanLi/Sprite_Di/AcceptBtn\nwait 1\n";
     private const string UPGRADE = "click Panel_QiFu/Qifu\nwait 1\nclick Panel_QiFu/UpgradeBtn\nwait 0.5\nclick Button_QueDingLeft\nwait 1\n";
 
     private static string Town(string sAccount)
@@ -106,13 +106,13 @@ public class GuildTests
             Assert.Contains("Label_Notice label=\"申请已提交\"", sApply);
             Assert.Contains("Label_Notice label=\"该帮派已申请过！\"", After(sApply, "Panel_YeQian"));
             string sScreen = kRun.Play(Back("alice") + GUILD + "click Panel_QiFu/ApplyMgrBtn\nwait 1\nshow\n"
-                + "click ApplyList/Toggle_10010\nclick Panel_GuanLi/Sprite_Di/AcceptBtn\nwait 1\nshow\nquit");
+                + "click ApplyList/Toggle_10012\nclick Panel_GuanLi/Sprite_Di/AcceptBtn\nwait 1\nshow\nquit");
             string sApplications = sScreen.Substring(0, sScreen.IndexOf("Panel_YeQian"));
-            Assert.Contains("Panel_GuanLi/ApplyList/Toggle_10010/Background/Label_DengJi label=\"Lv.20\"", sScreen);
+            Assert.Contains("Panel_GuanLi/ApplyList/Toggle_10012/Background/Label_DengJi label=\"Lv.20\"", sScreen);
             string sAfter = After(sScreen, "Panel_Di/Label_Renshu");
             Assert.Contains("Label_Renshu label=\"人数：2/20\"", sAfter);
-            Assert.Contains("Panel_MemberList/Table/Toggle_10010/Label_ZhiWei label=\"帮众\"", sAfter);
-            Assert.DoesNotContain("Panel_GuanLi/ApplyList/Toggle_10010", sAfter);
+            Assert.Contains("Panel_MemberList/Table/Toggle_10012/Label_ZhiWei label=\"帮众\"", sAfter);
+            Assert.DoesNotContain("Panel_GuanLi/ApplyList/Toggle_10012", sAfter);
         }
     }
 
@@ -137,14 +137,14 @@ public class GuildTests
             kRun.Server.p_uNewRoleLevel = 20;
             AliceTakesInBob(kRun);
             kRun.Play(Town("carol") + GUILD + APPLY + "quit");
-            string sScreen = kRun.Play(Back("alice") + GUILD + APPROVE.Replace("10010", "10018")
-                + "click Panel_MemberList/Table/Toggle_10010\nwait 0.3\nshow\nclick Panel_Tishi1/Image Button5\nwait 1\nshow\n"
-                + "click Panel_MemberList/Table/Toggle_10018\nwait 0.3\nclick Panel_Tishi1/Image Button4\nwait 1\nshow\nquit");
+            string sScreen = kRun.Play(Back("alice") + GUILD + APPROVE.Replace("10012", "10022")
+                + "click Panel_MemberList/Table/Toggle_10012\nwait 0.3\nshow\nclick Panel_Tishi1/Image Button5\nwait 1\nshow\n"
+                + "click Panel_MemberList/Table/Toggle_10022\nwait 0.3\nclick Panel_Tishi1/Image Button4\nwait 1\nshow\nquit");
             Assert.Contains("Panel_Tishi1/Image Button5/Label label=\"任命\"", sScreen);
             string sAfter = After(sScreen, "Panel_Di/Label_Renshu");
             Assert.Contains("Label_Renshu label=\"人数：2/20\"", sAfter);
-            Assert.Contains("Toggle_10010/Label_ZhiWei label=\"副帮主\"", sAfter);
-            Assert.DoesNotContain("Toggle_10018", sAfter);
+            Assert.Contains("Toggle_10012/Label_ZhiWei label=\"副帮主\"", sAfter);
+            Assert.DoesNotContain("Toggle_10022", sAfter);
         }
     }
 
@@ -155,8 +155,8 @@ public class GuildTests
         {
             kRun.Server.p_uNewRoleLevel = 20;
             AliceTakesInBob(kRun);
-            string sScreen = kRun.Play(Back("alice") + GUILD + "click Panel_MemberList/Table/Toggle_10010\nwait 0.3\n"
-                + "click Panel_Tishi1/Image Button5\nwait 1\nclick Panel_MemberList/Table/Toggle_10010\nwait 0.3\n"
+            string sScreen = kRun.Play(Back("alice") + GUILD + "click Panel_MemberList/Table/Toggle_10012\nwait 0.3\n"
+                + "click Panel_Tishi1/Image Button5\nwait 1\nclick Panel_MemberList/Table/Toggle_10012\nwait 0.3\n"
                 + "click Panel_Tishi1/Image Button4\nwait 0.3\nshow\nquit");
             Assert.Contains("Label_Notice label=\"不能驱逐副帮主，请先解除其职位\"", sScreen);
             Assert.Contains("Label_Renshu label=\"人数：2/20\"", sScreen);
@@ -175,7 +175,7 @@ public class GuildTests
             Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"确定退出帮派吗？\"", sScreen);
             string sAfter = After(sScreen, "UIBangPai/Camera/Anchor/Panel_Di/Image Button");
             Assert.Contains("Panel_LieBiao/Left/CreateBtn", sAfter);
-            Assert.Contains("Panel_LieBiao/Table/Toggle_10009/Label_RenShu label=\"1/20\"", sAfter);
+            Assert.Contains("Panel_LieBiao/Table/Toggle_10011/Label_RenShu label=\"1/20\"", sAfter);
         }
     }
 

@@ -66,7 +66,7 @@ public class PowersTests
         {
             kRun.Server.p_uNewRoleLevel = 30;
             string s = kRun.Play(GameRun.TOWN + SKILLS + UPGRADE + "show\nwait 0.3\nshow\nwait 0.3\nshow\nwait 1\nshow\nquit");
-            Assert.True(s.Contains("UIToast/Camera/Anchor/Panel/Label_Notice") || s.Contains("GameClient/UI/UIQuickBuy/"));
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"金币不足，是否快速购买？\"", s);
             Assert.Contains("Panel_Zhudongjineng/GameObject_2/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
             Assert.DoesNotContain("Label_Jinengdengji label=\"Lv.2\"", s);
         }
