@@ -16,7 +16,8 @@ public class GuildTests
 
     private static string Town(string sAccount)
     {
-        return GameRun.TOWN.Replace("alice", sAccount);
+        // the account's own role name: random names of several roles on one server may meet
+        return GameRun.TOWN.Replace("alice", sAccount).Replace("click Button_Sezi\n", "type UICreateRole/Camera/Anchor/Panel/Input " + sAccount + "\n");
     }
 
     private static string Back(string sAccount)
