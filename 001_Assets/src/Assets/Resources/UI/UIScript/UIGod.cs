@@ -363,7 +363,7 @@ namespace AssemblyCSharp
             this.m_Item = GameClient.Instance.SelfPlayer.PlayerDemonMgr.CurrentDemon;
             levelLabel.text = godLevel.ToString();
             string labelColorValue = LabelColorType.GetLabelColorValue((LabelColor) ((int) godRank));
-            nameLabel.text = labelColorValue + this.m_Item.GetAttribute("name").AttributeValue.AsString();
+            nameLabel.text = labelColorValue + (this.m_Item == null ? string.Empty : this.m_Item.GetAttribute("name").AttributeValue.AsString());
             peerlessLabel.text = peerless.ToString();
             strengthLabel.text = strength.ToString();
             qualityLabel.text = qualityText;
@@ -485,7 +485,7 @@ namespace AssemblyCSharp
 
         private string GetQualityColor(uint num)
         {
-            string color = null;
+            string color = LabelColorType.WHITE;
             if ((50 <= num) && (num < 60))
             {
                 color = LabelColorType.BLUE;
