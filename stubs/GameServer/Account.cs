@@ -55,6 +55,7 @@ namespace GameServerStandIn
         public Dictionary<string, object> m_kValues = new Dictionary<string, object>  // other attributes by name (gold, rewards ...)
         {
             { "tirerewardrecord", "0:0" },      // the stamina rewards of noon and evening, none taken (DailyRewardMgr splits it at ':')
+            { "spicellcount", 8u },             // the spirit bag's open cells (UIYuanLing: the cells past the 8th cost silver)
             { "menpracticerecord", "1:1:1,0,100;2:1:1,0,100;3:1:1,0,100;4:1:1,0,100;5:1:1,0,100;6:1:1,0,100;7:1:1,0,100;8:1:1,0,100;9:1:1,0,100;10:1:1,0,100;11:1:1,0,100;12:1:1,0,100" },   // the 12 mental charts at their first point (MentalHandlers)
         };
     }

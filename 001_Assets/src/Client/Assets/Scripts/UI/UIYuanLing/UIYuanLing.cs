@@ -1319,6 +1319,7 @@ namespace AssemblyCSharp
                 return;
             }
             go.GetComponent<UIToggle>().value = true;
+            m_currentClickGuid = ulong.Parse(go.name);
             Item item = m_selfPlayer.Data.KitBagSys.GetItem(ulong.Parse(go.name));
 
             TipsMgr.instance.ShowTips(TipsType.SpriteDown, item, go.transform, OnYuanLingTear);
@@ -1354,6 +1355,7 @@ namespace AssemblyCSharp
                     return;
                 }
                 go.GetComponent<UIToggle>().value = true;
+                m_currentClickGuid = ulong.Parse(go.name);
                 Item item = m_selfPlayer.Data.KitBagSys.GetItem(ulong.Parse(go.name));
 
                 if (IsLockYuanLing(ulong.Parse(go.name)))
@@ -2465,7 +2467,7 @@ namespace AssemblyCSharp
             }
 
             // 检测物品信息
-            KitBagPage KB = m_selfPlayer.Data.KitBagSys.GetPage((uint)KitBagePageDefine.ORNAMENT_KITBAG);
+            KitBagPage KB = m_selfPlayer.Data.KitBagSys.GetPage((uint)KitBagePageDefine.YUANLING_KITBAG);
 
             // 将所有的加锁的图案去掉后重画
             for (int i = 0; i < m_YLBagCell.Length; i++)
