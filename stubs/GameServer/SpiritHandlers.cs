@@ -24,11 +24,13 @@ namespace GameServerStandIn
         private const uint SPIRIT_ALTARS = 5;
         private const int SPIRIT_WHITE = 1;                 // ItemColor: white ones are only sold
         private const int SPIRIT_FRAGMENT = 9;              // ItemColor.SPIRIT_FRAGMENT
+        private const uint INGOT_STAR_SILVER = 200;         // UIYuanLing's price on the fourth altar
+        private const uint INGOT_STAR_ALTAR = 4;            // the spibutton bit it lights
         private static readonly int[] SPIRIT_THINGS = { 6, 7, 8 };  // ItemColor GOLDEN, PINK, RED: things to devour, not worn
         private const ulong SPIRIT_GUID_BASE = 1000000000;  // UIYuanLing takes a cell named by fewer than 6 characters for a cell, not a spirit
         private static readonly uint[] SPIRIT_EQUIP_PAGES = { 0, 11, 14, 13 };   // by UIYuanLing's EquipType 1-3
         // each summon takes the next of these (spirit items of the item table)
-        private static readonly uint[] SPIRIT_DRAWS = { 140200001, 140100001, 140300001, 140200002, 140100001, 140400001, 140300002, 140700001 };
+        private static readonly uint[] SPIRIT_DRAWS = { 140200001, 140100001, 140300001, 140200002, 140100001, 140400001, 140300002, 140700001, 140900001 };
 
         private uint m_uSpiritRolls;
 
@@ -36,14 +38,157 @@ namespace GameServerStandIn
         private void C2S_ArriveSririt_Request(Session s, C2S_ArriveSririt_Request msg)
         {
             Role kRole = s.m_kRole;
-            uint uType = msg.MessagerType;
-            XmlElement kAltar = kRole == null ? null : SpiritRow("ArriveSpiritConsumeTable/Messager[@Type='" + uType + "']");
+            BagItem kSpirit = kRole == null ? null : Summon(kRole, msg.MessagerType);
+            if (kSpirit == null)
+            {
+                Console.Error.WriteLine("GameServer game: no summon at altar " + msg.MessagerType);
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kSpirit));
+            SendSync(s, SummonValues(kRole), aItems);
+            s.Send("vallerel.S2C_ArriveSririt_Respond", new byte[0]);
+        }
+
+        /// <summary>Summons at the highest lit altar until the money or the cache runs out; each spirit with the altars lit after it.</summary>
+        private void C2S_OneKey_ArriveSririt_Request(Session s, C2S_OneKey_ArriveSririt_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            List<SpiritInfo> aSpirits = new List<SpiritInfo>();
+            BagItem kSpirit;
+            while ((kSpirit = Summon(kRole, HighestAltar(Value(kRole, "spibutton")))) != null)
+            {
+                aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kSpirit));
+                SpiritInfo kInfo = new SpiritInfo();
+                kInfo.MessagerType = Value(kRole, "spibutton");   // UIYuanLing lights the altars by it
+                kInfo.SpiritGuid = kSpirit.m_uGuid;
+                aSpirits.Add(kInfo);
+            }
+            SendSync(s, SummonValues(kRole), aItems);
+            if (FreeSpiritCell(kRole, PAGE_SPIRIT_CACHE, SPIRIT_CACHE_CELLS) == 0)
+            {
+                S2C_OneKey_ArriveSririt_Full_Respond kFull = new S2C_OneKey_ArriveSririt_Full_Respond();
+                kFull.spiritlist.AddRange(aSpirits);
+                s.Send(kFull);
+                return;
+            }
+            S2C_OneKey_ArriveSririt_MoneyNotEnough_Respond kPoor = new S2C_OneKey_ArriveSririt_MoneyNotEnough_Respond();
+            kPoor.spiritlist.AddRange(aSpirits);
+            s.Send(kPoor);
+        }
+
+        /// <summary>The white spirits of the cache are sold; the others close up.</summary>
+        private void C2S_OneKey_SellSpirit_Request(Session s, C2S_OneKey_SellSpirit_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            List<BagItem> aWhite = kRole == null ? new List<BagItem>()
+                : kRole.m_aBag.FindAll(kHas => kHas.m_uPage == PAGE_SPIRIT_CACHE && (int)ItemValue(kHas.m_uItemId, "itemcolor") == SPIRIT_WHITE);
+            if (aWhite.Count == 0)
+            {
+                Console.Error.WriteLine("GameServer game: no white spirit to sell");
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            foreach (BagItem kSpirit in aWhite)
+            {
+                kRole.m_uMoney += ItemValue(kSpirit.m_uItemId, "itemprice");
+                kRole.m_aBag.Remove(kSpirit);
+                aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_DELETE, kSpirit));
+            }
+            CloseUpCache(kRole, aItems);
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            SendSync(s, aChanged, aItems);
+        }
+
+        /// <summary>The spirits of the cache that are not white go to the bag while it has room; the rest close up.</summary>
+        private void C2S_OneKey_PickUpSpirit_Request(Session s, C2S_OneKey_PickUpSpirit_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            List<BagItem> aPicked = kRole == null ? new List<BagItem>()
+                : kRole.m_aBag.FindAll(kHas => kHas.m_uPage == PAGE_SPIRIT_CACHE && (int)ItemValue(kHas.m_uItemId, "itemcolor") != SPIRIT_WHITE);
+            aPicked.Sort((kA, kB) => SpiritCell(kA, "itemindex").CompareTo(SpiritCell(kB, "itemindex")));
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            foreach (BagItem kSpirit in aPicked)
+            {
+                uint uCell = FreeSpiritCell(kRole, PAGE_SPIRIT, SpiritBagCells(kRole));
+                if (uCell == 0)
+                {
+                    break;
+                }
+                kSpirit.m_uPage = PAGE_SPIRIT;
+                kSpirit.m_kAttributes["itemindex"] = uCell;
+                aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kSpirit));
+            }
+            if (aItems.Count == 0)
+            {
+                Console.Error.WriteLine("GameServer game: no spirit picked");
+                return;
+            }
+            CloseUpCache(kRole, aItems);
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
+        /// <summary>Lights the fourth altar for silver (gold first).</summary>
+        private void C2S_IngotStar_Request(Session s, C2S_IngotStar_Request msg)
+        {
+            Role kRole = s.m_kRole;
             uint uLit = kRole == null ? 0 : Value(kRole, "spibutton");
-            uint uCell = kRole == null ? 0 : FreeSpiritCell(kRole, PAGE_SPIRIT_CACHE, SPIRIT_CACHE_CELLS);
+            if (kRole == null || (uLit & INGOT_STAR_ALTAR) != 0 || RoleGold(kRole) + kRole.m_uSilver < INGOT_STAR_SILVER)
+            {
+                Console.Error.WriteLine("GameServer game: the fourth altar is not lit");
+                return;
+            }
+            PayGold(kRole, INGOT_STAR_SILVER);
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(new KeyValuePair<string, object>("silver", kRole.m_uSilver));
+            aChanged.Add(new KeyValuePair<string, object>("gold", RoleGold(kRole)));
+            aChanged.Add(SetValue(kRole, "spibutton", uLit | INGOT_STAR_ALTAR));
+            SendSync(s, aChanged, new List<KeyValuePair<byte, BagItem>>());
+        }
+
+        /// <summary>A spirit of SpiritMap's FragmentTable for its fragments, into the spirit bag.</summary>
+        private void C2S_Fragment_Exchange_Request(Session s, C2S_Fragment_Exchange_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            XmlElement kRow = kRole == null ? null : SpiritRow("FragmentTable/Spirit[@ItemID='" + msg.SpiritID + "']");
+            uint uCell = kRole == null ? 0 : FreeSpiritCell(kRole, PAGE_SPIRIT, SpiritBagCells(kRole));
+            if (kRow == null || uCell == 0 || Value(kRole, "fragment") < UInt(kRow, "ConsumeFragment"))
+            {
+                Console.Error.WriteLine("GameServer game: no spirit " + msg.SpiritID + " for fragments");
+                return;
+            }
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(SetValue(kRole, "fragment", Value(kRole, "fragment") - UInt(kRow, "ConsumeFragment")));
+            BagItem kSpirit = new BagItem();
+            kSpirit.m_uItemId = msg.SpiritID;
+            kSpirit.m_uGuid = SPIRIT_GUID_BASE + m_kServer.NewGuid();
+            kSpirit.m_uPage = PAGE_SPIRIT;
+            kSpirit.m_kAttributes["itemindex"] = uCell;
+            kSpirit.m_kAttributes["level"] = 1u;
+            kSpirit.m_kAttributes["itemexp"] = 0u;
+            kSpirit.m_kAttributes["itemlockstate"] = false;
+            kSpirit.m_kAttributes["spiritindex"] = 0u;
+            kRole.m_aBag.Add(kSpirit);
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kSpirit));
+            SendSync(s, aChanged, aItems);
+        }
+
+        /// <summary>A summon at altar uType (lit, the cache not full, the money there): the new spirit in the cache, or null.</summary>
+        private BagItem Summon(Role kRole, uint uType)
+        {
+            XmlElement kAltar = SpiritRow("ArriveSpiritConsumeTable/Messager[@Type='" + uType + "']");
+            uint uLit = Value(kRole, "spibutton");
+            uint uCell = FreeSpiritCell(kRole, PAGE_SPIRIT_CACHE, SPIRIT_CACHE_CELLS);
             if (kAltar == null || (uType > 1 && (uLit & (1u << (int)(uType - 2))) == 0) || uCell == 0 || kRole.m_uMoney < UInt(kAltar, "ConsumeMoney"))
             {
-                Console.Error.WriteLine("GameServer game: no summon at altar " + uType);
-                return;
+                return null;
             }
             kRole.m_uMoney -= UInt(kAltar, "ConsumeMoney");
             uint uRoll = m_uSpiritRolls++;
@@ -55,6 +200,7 @@ namespace GameServerStandIn
             {
                 uLit |= 1u << (int)(uType - 1);
             }
+            SetValue(kRole, "spibutton", uLit);
             BagItem kSpirit = new BagItem();
             kSpirit.m_uItemId = SPIRIT_DRAWS[(uRoll + uType - 1) % SPIRIT_DRAWS.Length];
             kSpirit.m_uGuid = SPIRIT_GUID_BASE + m_kServer.NewGuid();
@@ -65,13 +211,41 @@ namespace GameServerStandIn
             kSpirit.m_kAttributes["itemlockstate"] = false;
             kSpirit.m_kAttributes["spiritindex"] = 0u;
             kRole.m_aBag.Add(kSpirit);
+            return kSpirit;
+        }
+
+        /// <summary>The highest altar lit (1 when only the first is).</summary>
+        private static uint HighestAltar(uint uLit)
+        {
+            uint uType = 1;
+            for (uint i = 2; i <= SPIRIT_ALTARS; i++)
+            {
+                uType = (uLit & (1u << (int)(i - 2))) != 0 ? i : uType;
+            }
+            return uType;
+        }
+
+        private static List<KeyValuePair<string, object>> SummonValues(Role kRole)
+        {
             List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
             aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
-            aChanged.Add(SetValue(kRole, "spibutton", uLit));
-            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
-            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kSpirit));
-            SendSync(s, aChanged, aItems);
-            s.Send("vallerel.S2C_ArriveSririt_Respond", new byte[0]);
+            aChanged.Add(new KeyValuePair<string, object>("spibutton", Value(kRole, "spibutton")));
+            return aChanged;
+        }
+
+        /// <summary>The cache's spirits take the cells 1, 2 ... in their order (UIYuanLing moves them up so).</summary>
+        private static void CloseUpCache(Role kRole, List<KeyValuePair<byte, BagItem>> aItems)
+        {
+            List<BagItem> aLeft = kRole.m_aBag.FindAll(kHas => kHas.m_uPage == PAGE_SPIRIT_CACHE);
+            aLeft.Sort((kA, kB) => SpiritCell(kA, "itemindex").CompareTo(SpiritCell(kB, "itemindex")));
+            for (int i = 0; i < aLeft.Count; i++)
+            {
+                if (SpiritCell(aLeft[i], "itemindex") != (uint)(i + 1))
+                {
+                    aLeft[i].m_kAttributes["itemindex"] = (uint)(i + 1);
+                    aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, aLeft[i]));
+                }
+            }
         }
 
         /// <summary>A spirit of the cache clicked: a white one is sold, a fragment counted, any other goes to the spirit bag.</summary>
