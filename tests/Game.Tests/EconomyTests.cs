@@ -157,4 +157,28 @@ public class EconomyTests
             Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"300\"", sScreen);
         }
     }
+
+    [Fact]
+    public void The_title_page_gives_the_title_s_reward_once()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_5\nwait 2\nclick Toggle4\nwait 1\nclick Panel_Touxianjiangli/Image Button\nwait 1\n"
+                + "click Panel_Touxianjiangli/Image Button\nwait 1\nshow\nquit");
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"300\"", sScreen);      // 200 to start, 100 for title 0, once
+            Assert.Contains("Panel_Touxianjiangli/Image Button/Label label=\"已领取\"", sScreen);
+        }
+    }
+
+    [Fact]
+    public void The_vip_daily_reward_stays_shut_at_vip_0()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_5\nwait 2\nclick Toggle2\nwait 1\nclick Panel_Meirijiangli/GameObject3/Image Button\nwait 1\nshow\nquit");
+            Assert.Contains("Panel_Meirijiangli/GameObject3/Image Button/Label label=\"未达成\"", sScreen);
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"200\"", sScreen);
+            Assert.DoesNotContain("获得", sScreen);
+        }
+    }
 }
