@@ -122,6 +122,23 @@ public static class HostScreen
         kGo.AddComponent(kType);
     }
 
+    // NGUI's camera on a drag from FROM released over TO: press, drag start, a move, drag end, release, then OnDrop(FROM) on TO
+    public static void Drag(TextWriter output, string sFrom, string sTo)
+    {
+        GameObject kFrom = Find(sFrom), kTo = Find(sTo);
+        if (kFrom == null || kTo == null)
+        {
+            output.WriteLine("no such object: " + (kFrom == null ? sFrom : sTo));
+            return;
+        }
+        kFrom.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnDrag", new Vector2(1f, 1f), SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        kTo.SendMessage("OnDrop", kFrom, SendMessageOptions.DontRequireReceiver);
+    }
+
     public static void Type(TextWriter output, string sPath, string sText)
     {
         GameObject kGo = Find(sPath);

@@ -50,6 +50,11 @@ public static class UnityPlayer
                     HostScreen.Attach(output, aPart[1], aPart.Length > 2 ? aPart[2] : "Debug Console");
                     Frames(FRAME);
                     break;
+                case "drag":
+                    string[] aDrag = sLine.Substring(5).Trim().Split(new char[] { ' ' }, 2);
+                    HostScreen.Drag(output, aDrag[0], aDrag.Length > 1 ? aDrag[1].Trim() : "");
+                    Frames(FRAME);
+                    break;
                 case "type":
                     HostScreen.Type(output, aPart[1], aPart.Length > 2 ? aPart[2] : "");
                     Frames(FRAME);

@@ -71,4 +71,44 @@ public class PowersTests
             Assert.DoesNotContain("Label_Jinengdengji label=\"Lv.2\"", s);
         }
     }
+
+    // the skill window at level 30: the first four skills stand in the four slots (the server's first free slot for each)
+    private const string SKILL_WINDOW = "click Panel_Bottom/Panel_Bottom/Image Button_Zuo2\nwait 1\n";
+    private const string REOPEN = "click UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\n" + SKILL_WINDOW;
+
+    [Fact]
+    public void A_skill_dragged_onto_a_slot_takes_it_and_one_dragged_off_leaves_its_slot()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 30;
+            // 战神怒 (11005) onto the second slot (破军斩 there), then the first slot's 横扫千军 dragged off; the window
+            // opened again shows the slots as the server keeps them
+            string s = kRun.Play(GameRun.TOWN + SKILL_WINDOW + "drag Panel_Zhudongjineng/GameObject_5/11005 GameObject_Di4/GameObject2/11002\nwait 1\nshow\n"
+                + "drag GameObject_Di4/GameObject1/11001 Panel_Zhudongjineng/GameObject_9/11009\nwait 1\n" + REOPEN + "show\nquit");
+            int nReopened = s.LastIndexOf("UIHeadBoard/Player/Name");
+            string sFirst = s.Substring(0, nReopened), sAfter = s.Substring(nReopened);
+            Assert.Contains("GameObject_Di4/GameObject2/11005/Sprite_Icon sprite=skill_11005", sFirst);
+            Assert.Contains("GameObject_Di4/GameObject1/11001/Sprite_Icon sprite=skill_11001", sFirst);
+            Assert.Contains("GameObject_Di4/GameObject1/Toggle_1 toggle=", sAfter);
+            Assert.Contains("GameObject_Di4/GameObject2/11005/Sprite_Icon sprite=skill_11005", sAfter);
+            Assert.Contains("GameObject_Di4/GameObject3/11003/Sprite_Icon sprite=skill_11003", sAfter);
+            Assert.DoesNotContain("GameObject_Di4/GameObject2/11002", sAfter);
+        }
+    }
+
+    [Fact]
+    public void A_skill_not_learned_yet_is_not_put_in_a_slot()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 30;
+            // 万剑归宗 (11009) is still at Lv.0
+            string s = kRun.Play(GameRun.TOWN + SKILL_WINDOW + "drag Panel_Zhudongjineng/GameObject_9/11009 GameObject_Di4/GameObject4/11004\nwait 0.5\n"
+                + REOPEN + "show\nquit");
+            Assert.Contains("Panel_Zhudongjineng/GameObject_9/Sprite_Di/Label_Jinengdengji label=\"Lv.0\"", s);
+            Assert.Contains("GameObject_Di4/GameObject4/11004/Sprite_Icon sprite=skill_11004", s);
+            Assert.DoesNotContain("GameObject_Di4/GameObject4/11009", s);
+        }
+    }
 }
