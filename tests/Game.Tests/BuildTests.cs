@@ -36,4 +36,24 @@ public class BuildTests
             Assert.DoesNotContain("UISelectDungeonPanel", s);
         }
     }
+
+    [Fact]
+    public void Going_to_the_material_dungeon_of_the_quest_in_hand_opens_its_chapter_at_that_dungeon()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_bNewRoleDrawings = true;
+            // quests 1001 and 1002 handed in, the dungeon quest 1003 (dungeon 20101) taken
+            string sQuests = "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 4\n"
+                + "click Image Button_Zuo4\nwait 2\nclick UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 4\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 2\n";
+            string s = kRun.Play(GameRun.TOWN + sQuests + DRAWING + "click Panel_Liebiao/20101\nclick Button_Qiangwang\nwait 2\nshow\nquit");
+            Assert.DoesNotContain("副本尚未开启", s);
+            Assert.Contains("UISelectDungeonPanel/Label_Zhangjie label=\"第一章 长安城郊\"", s);
+            Assert.Contains("UISelectDungeonPanel/Panel_LieBiao1/Button20101 toggle=on", s);
+        }
+    }
 }

@@ -108,4 +108,30 @@ public class TownTests
             Assert.DoesNotContain("UINovice", aScreens[4]);
         }
     }
+
+    // quests 1001 and 1002 handed in (with the guide's look at the quests), then the dungeon quest 1003 taken
+    private const string DUNGEON_QUEST = "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 4\n"
+        + "click Image Button_Zuo4\nwait 2\nclick UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 2\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 4\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 2\n";
+
+    [Fact]
+    public void The_portal_button_walks_onto_the_town_gate_whose_dungeon_choice_enters_the_dungeon()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            // one click: the player walks to the gate (UITeleGate at 15,0) and stepping on it opens the gate's UI
+            string sScreen = kRun.Play(TOWN + DUNGEON_QUEST + "show\nclick Btn_FuBen\nwait 8\nshow\n"
+                + "click UISelectDungeonPanel/Image Button_JinRu\nwait 6\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Contains("Anchor_Youshang/Panel/Btn_FuBen/Label label=\"城郊古道\"", aScreens[1]);
+            Assert.DoesNotContain("UISelectDungeonPanel", aScreens[1]);
+            Assert.Contains("UISelectDungeonPanel/Label_Zhangjie label=\"第一章 长安城郊\"", aScreens[2]);
+            Assert.Contains("UISelectDungeonPanel/Panel_LieBiao1/Button20101 toggle=on", aScreens[2]);
+            Assert.Contains("UISkillButton/Camera/Anchor/Panel/11000/Background sprite=skill_11000", aScreens[3]);
+            Assert.DoesNotContain("UICity", aScreens[3]);
+        }
+    }
 }
