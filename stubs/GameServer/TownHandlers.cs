@@ -16,6 +16,7 @@ namespace GameServerStandIn
         public uint m_uLevel;                                   // take: level limit (type 2)
         public uint m_uPretask;                                 // take: pre-task (type 1)
         public List<uint> m_aCompleteTypes = new List<uint>();  // complete conditions' types, in the table's order
+        public List<uint> m_aCompleteDungeons = new List<uint>();   // each condition's dungeonid (0 for none), in the same order
         public uint m_uExp;                                     // award type 1
         public uint m_uMoney;                                   // award type 3
     }
@@ -37,6 +38,7 @@ namespace GameServerStandIn
         private const uint DAILY_NOT_TAKEN = 0, DAILY_TAKEN = 1, DAILY_DONE = 2, DAILY_GIVEN_UP = 3;
         private const string NPC_STORE_TABLE = "DataTable/GameLogic/Client/NPCStore.zwres";
         private const uint COMPLETE_CLIENT_TASK = 5;            // MainTaskCompleteConditions.ClientTask: met once taken
+        private const uint COMPLETE_KILL_MONSTER = 2;           // ZWCompleteTaskKillMonster: met when its dungeon is cleared
         private const uint EXP_PER_LEVEL = 100;                 // a level each 100 exp
         private const uint TIRE_PER_PURCHASE = 50;
         private const uint MAX_DAILY_STAR = 5;
@@ -86,7 +88,7 @@ namespace GameServerStandIn
             DailyTask kDaily = GetDaily(kRole, msg.uTaskID);
             uint uSpeedCost = msg.bSpeedFinsh && kDaily != null ? DailyTaskCost("SpeedFinsh") : 0;
             bool bSubmit = kTask != null && kRole.m_aTakenTasks.Contains(kTask.m_uId) && kRole.m_uSilver >= uSpeedCost
-                && (kTask.m_aCompleteTypes.TrueForAll(uType => uType == COMPLETE_CLIENT_TASK) || uSpeedCost > 0);
+                && (GoalsMet(kRole, kTask) || uSpeedCost > 0);
             S2C_SubmitTask kResult = new S2C_SubmitTask();
             kResult.uTaskID = msg.uTaskID;
             kResult.bSubmit = bSubmit;
@@ -116,6 +118,26 @@ namespace GameServerStandIn
             }
             kRole.m_uMoney += uMoney;
             SendRoleSync(s, "exp", kRole.m_uExp, "money", kRole.m_uMoney, "level", kRole.m_uLevel, "silver", kRole.m_uSilver);
+        }
+
+        /// <summary>
+        /// Each goal met: a client goal once taken; a dungeon's kill goal once the role cleared that dungeon (its stars in
+        /// "dungeonevaluate": the stand-in counts no kills, and a won dungeon had every monster of its last scene killed).
+        /// </summary>
+        private static bool GoalsMet(Role kRole, TaskInfo kTask)
+        {
+            object kEvaluate;
+            string sCleared = "," + (kRole.m_kValues.TryGetValue("dungeonevaluate", out kEvaluate) ? kEvaluate : "");
+            for (int i = 0; i < kTask.m_aCompleteTypes.Count; i++)
+            {
+                uint uDungeon = kTask.m_aCompleteDungeons[i];
+                if (kTask.m_aCompleteTypes[i] != COMPLETE_CLIENT_TASK && (kTask.m_aCompleteTypes[i] != COMPLETE_KILL_MONSTER
+                    || uDungeon == 0 || !sCleared.Contains("," + uDungeon.ToString(CultureInfo.InvariantCulture) + ":")))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         private void C2S_GiveupTask(Session s, C2S_GiveupTask msg)
@@ -335,6 +357,7 @@ namespace GameServerStandIn
                         else if (kChild.Name == "complete")
                         {
                             kTask.m_aCompleteTypes.Add(uType);
+                            kTask.m_aCompleteDungeons.Add(kChild.HasAttribute("dungeonid") ? ParseUInt(kChild.GetAttribute("dungeonid")) : 0);
                         }
                         else if (kChild.Name == "award" && uType == 1)
                         {

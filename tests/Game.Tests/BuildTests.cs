@@ -56,4 +56,27 @@ public class BuildTests
             Assert.Contains("UISelectDungeonPanel/Panel_LieBiao1/Button20101 toggle=on", s);
         }
     }
+
+    [Fact(Skip = "needs the dungeon's stars in \"dungeonevaluate\" on a win (DungeonHandlers of branch s13)")]
+    public void Going_to_a_cleared_material_dungeon_after_its_quest_is_handed_in_opens_its_chapter_with_its_stars()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_bNewRoleDrawings = true;
+            // quests 1001 and 1002 handed in, the dungeon quest 1003 taken; 20101 won by auto-battle, back in town 1003 handed in
+            string sQuests = "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 4\n"
+                + "click Image Button_Zuo4\nwait 2\nclick UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 4\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 2\n";
+            string sWin = "click Btn_FuBen\nwait 8\nclick UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 20\n"
+                + "click Button_Huicheng\nwait 8\nclick Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 4\n";
+            string s = kRun.Play(GameRun.TOWN + sQuests + sWin + DRAWING + "click Panel_Liebiao/20101\nclick Button_Qiangwang\nwait 2\nshow\nquit");
+            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.5  ", s);
+            Assert.DoesNotContain("副本尚未开启", s);
+            Assert.Contains("UISelectDungeonPanel/Label_Zhangjie label=\"第一章 长安城郊\"", s);
+            Assert.Contains("UISelectDungeonPanel/Panel_LieBiao1/Button20101/Sprite_Kong1 sprite=zw_xs_xingxingshiti", s);
+        }
+    }
 }
