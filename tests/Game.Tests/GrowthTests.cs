@@ -160,4 +160,19 @@ public class GrowthTests
             Assert.Contains(GEM + "Panel_Beibao/Grid/10005/Label_Count label=\"2\"", s);
         }
     }
+
+    [Fact]
+    public void Gem_resonance_asks_its_price_in_money_and_gold_and_without_the_gold_is_refused()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            kRun.Server.p_uNewRoleMoney = 5000;
+            // the worn sword's three sockets to level-6 gems: the closed second for 50000 money, each 96 gold, the third 20 more
+            string s = kRun.Play(GameRun.TOWN + GEMS + "click Button_GongMing\nwait 0.3\nshow\nclick Button_QueDingLeft\nwait 1\nshow\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"共鸣花费（金币/元宝） 50000/308\"", s);
+            Assert.DoesNotContain("共鸣成功", s);
+            Assert.Contains(GEM + "Panel_GongMing/Label_Level label=\"0\"", s.Substring(s.LastIndexOf("UIHeadBoard/Player/Name")));
+        }
+    }
 }
