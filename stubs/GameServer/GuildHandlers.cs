@@ -10,7 +10,8 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// Guilds in memory: list, search, create, apply and the applications, posts, kick, leave, disband, upgrade, pray
-    /// and the prayer list, the notice, and the boss damage list (no boss fights here: it is empty). The rules' numbers
+    /// and the prayer list, the notice, the boss (open, enter its dungeon: the client fights, the server adds up each
+    /// member's reported harm) and its damage list. The rules' numbers
     /// (create level, member count and upgrade cost per level, pray gains) come from GuildTables.zwres.
     /// </summary>
     internal partial class ChannelServer
@@ -35,6 +36,7 @@ namespace GameServerStandIn
         private const uint POST_NORMAL = 3;
         private const ulong BOSS_OPEN_SECONDS = 1800;
         private const string BOSS_TABLE = "DataTable/GameLogic/Global/GroupBossTable.zwres";
+        private const uint BOSS_DUNGEON_ID = 999994;            // GlobalVars.GUILD_BOSS_DUNGEON_ID
 
         private readonly List<GuildState> m_aGuilds = new List<GuildState>();
         private GuildRules m_kGuildRules;
@@ -429,12 +431,81 @@ namespace GameServerStandIn
             }
         }
 
-        /// <summary>No boss fights here: nobody has hit the guild boss.</summary>
+        /// <summary>The boss's damage list: each member's harm since the boss opened, most first; the role's rank and harm
+        /// (0: none); the name of the member whose harm finished it.</summary>
         private void C2S_GroupBoss_HarmInfo_Request(Session s, C2S_GroupBoss_HarmInfo_Request msg)
         {
             S2C_GroupBoss_HarmInfo_Respond kResult = new S2C_GroupBoss_HarmInfo_Respond();
-            kResult.uKillBossName = string.Empty;
+            GuildState kGuild = GuildOf(s);
+            kResult.uKillBossName = kGuild == null ? string.Empty : kGuild.m_sBossKiller;
+            if (kGuild != null)
+            {
+                List<KeyValuePair<ulong, uint>> aRanked = BossHarmRanking(kGuild);
+                for (int i = 0; i < aRanked.Count; i++)
+                {
+                    Role kRole = FindRole(aRanked[i].Key);
+                    GroupBossHarmInfo kHarm = new GroupBossHarmInfo();
+                    kHarm.sName = kRole == null ? string.Empty : kRole.m_sName;
+                    kHarm.uHarm = aRanked[i].Value;
+                    kResult.kHarmList.Add(kHarm);
+                    if (aRanked[i].Key == s.m_kRole.m_uGuid)
+                    {
+                        kResult.uMyRank = (uint)i + 1;
+                        kResult.uMyHarm = aRanked[i].Value;
+                    }
+                }
+            }
             s.Send(kResult);
+        }
+
+        /// <summary>A member goes into the boss's dungeon while the boss is open and alive; once the client has the dungeon's
+        /// world, the boss's remaining life (the client generates the boss with it).</summary>
+        private void C2S_Enter_GroupBoss_Dungeon(Session s, C2S_Enter_GroupBoss_Dungeon msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            if (kGuild == null || !BossOpen(kGuild) || BossRemainHp(kGuild) == 0)
+            {
+                SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_GROUPBOSS_NOT_STARTED, GUILD_OK);
+                return;
+            }
+            EnterWorld(s, BOSS_DUNGEON_ID);
+            S2C_Enter_GroupBoss_Dungeon_Respond kResult = new S2C_Enter_GroupBoss_Dungeon_Respond();
+            kResult.uRemainHp = BossRemainHp(kGuild);
+            s.Send(kResult);
+        }
+
+        /// <summary>The client's report of its harm to the boss at the fight's end (at most the boss's remaining life): added
+        /// to the member's harm; the harm that ends the boss's life names its killer. The reply: no contribution (no table
+        /// gives one) and the member's rank.</summary>
+        private void C2S_Finish_GroupBoss_Dungeon(Session s, C2S_Finish_GroupBoss_Dungeon msg)
+        {
+            GuildState kGuild = GuildOf(s);
+            if (kGuild == null || s.m_kWorld == null || s.m_kWorld.m_uId != BOSS_DUNGEON_ID || kGuild.m_uBossOpenTime == 0)
+            {
+                return;
+            }
+            uint uRemain = BossRemainHp(kGuild);
+            uint uHarm = Math.Min(msg.uHarm, uRemain);
+            uint uOld;
+            kGuild.m_kBossHarms.TryGetValue(s.m_kRole.m_uGuid, out uOld);
+            kGuild.m_kBossHarms[s.m_kRole.m_uGuid] = uOld + uHarm;
+            kGuild.m_uBossHarm += uHarm;
+            if (uRemain > 0 && uHarm == uRemain)
+            {
+                kGuild.m_sBossKiller = s.m_kRole.m_sName;
+            }
+            S2C_Finish_GroupBoss_Dungeon_Respond kResult = new S2C_Finish_GroupBoss_Dungeon_Respond();
+            kResult.uRank = (uint)BossHarmRanking(kGuild).FindIndex(kOne => kOne.Key == s.m_kRole.m_uGuid) + 1;
+            s.Send(kResult);
+        }
+
+        // the members' harm to the boss, most first
+        private static List<KeyValuePair<ulong, uint>> BossHarmRanking(GuildState kGuild)
+        {
+            List<KeyValuePair<ulong, uint>> aRanked = new List<KeyValuePair<ulong, uint>>(kGuild.m_kBossHarms);
+            aRanked.RemoveAll(kOne => kOne.Value == 0);
+            aRanked.Sort((kA, kB) => kA.Value != kB.Value ? kB.Value.CompareTo(kA.Value) : kA.Key.CompareTo(kB.Key));
+            return aRanked;
         }
 
         /// <summary>The boss's remaining life (a frame the client registers by this name, read as S2C_Enter_GroupBoss_Dungeon_Respond).</summary>
@@ -463,6 +534,8 @@ namespace GameServerStandIn
             {
                 kGuild.m_uBossOpenTime = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 kGuild.m_uBossHarm = 0;
+                kGuild.m_kBossHarms.Clear();
+                kGuild.m_sBossKiller = string.Empty;
             }
             SendOpt(s, S2C_Group_Opt_Respond.OPTYPE.OPTYPE_GROUPBOSS_OPEN, uRet);
         }
@@ -616,6 +689,8 @@ namespace GameServerStandIn
             public uint m_uMGLevel = 1;                 // the guild's magic ghost
             public ulong m_uBossOpenTime;               // unix seconds; 0: never opened
             public uint m_uBossHarm;                    // the harm done to the boss since it opened
+            public Dictionary<ulong, uint> m_kBossHarms = new Dictionary<ulong, uint>();    // role: its harm since the boss opened
+            public string m_sBossKiller = string.Empty; // the member whose harm ended the boss's life
             public List<GuildMemberState> m_aMembers = new List<GuildMemberState>();
             public List<GuildMemberState> m_aApplicants = new List<GuildMemberState>();
             public List<KeyValuePair<string, ulong>> m_aPrayers = new List<KeyValuePair<string, ulong>>();    // name, time

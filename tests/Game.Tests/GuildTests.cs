@@ -1,4 +1,5 @@
 // Job 29: the guild, from UICity's guild button (GuildMgr.ToggleWindow) to UIBangPai and its pages.
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class GuildTests
@@ -297,6 +298,68 @@ public class GuildTests
             Assert.Contains("Panel_Boss/Button_JinRu button", sAfter);
             Assert.Contains("Panel_BossDamageList/Label_MyRank label=\"-\"", sAfter);
             Assert.Contains("Panel_BossDamageList/Label_MyHarm label=\"0\"", sAfter);
+        }
+    }
+
+    [Fact]
+    public void The_leader_hands_the_lead_to_a_member_and_becomes_a_member()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 20;
+            AliceTakesInBob(kRun);
+            string sScreen = kRun.Play(Back("alice") + GUILD + "click Panel_MemberList/Table/Toggle_10012\nwait 0.3\n"
+                + "click Panel_Tishi1/Image Button6\nwait 0.3\nshow\nclick Button_QueDingLeft\nwait 1\nshow\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"确定将帮主之位传给bob吗？\"", sScreen);
+            string sAfter = After(sScreen, "Panel_XinXi/Panel_QiFu/Sprite/Label2");
+            Assert.Contains("Toggle_10012/Label_ZhiWei label=\"帮主\"", sAfter);
+            Assert.Contains("Toggle_10001/Label_ZhiWei label=\"帮众\"", sAfter);
+            Assert.Contains("Panel_QiFu/LeaveBtn button", sAfter);
+            Assert.DoesNotContain("Panel_QiFu/DissolveBtn button", sAfter);
+        }
+    }
+
+    [Fact]
+    public void Two_prayers_pay_the_guild_upgrade_and_the_magic_ghost_upgrade()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 20;
+            AliceTakesInBob(kRun);
+            kRun.Play(Back("bob") + GUILD + "click Panel_QiFu/Qifu\nwait 1\nquit");
+            string sScreen = kRun.Play(Back("alice") + GUILD + UPGRADE + "click Panel_YeQian/Toggle_2\nwait 1\n"
+                + "click Panel_MoHun/Image Button\nwait 0.3\nshow\nclick Button_QueDingLeft\nwait 1\nshow\nquit");
+            Assert.Contains("Object_1/Label label=\"升级魔魂需要消耗100帮派资金，确定升级吗？\"", sScreen);
+            string sAfter = After(sScreen, "Panel_XinXi/Panel_QiFu/Sprite/Label2");
+            Assert.Contains("Panel_MoHun/Label_Level label=\"Lv.2\"", sAfter);
+            Assert.Contains("Panel_MoHun/Sprite_1/Label_2 label=\"8000\"", sAfter);
+            Assert.Contains("Panel_MoHun/Sprite_2/Label_2 label=\"180\"", sAfter);
+            Assert.Contains("Panel_MoHun/Sprite_Icon/Sprite sprite=zw_mh_bangpai2", sAfter);
+        }
+    }
+
+    [Fact]
+    public void The_harm_an_auto_battle_does_to_the_boss_fills_the_damage_list()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 20;
+            // the boss's dungeon (999994) lasts 20 seconds; when they are over the client reports its harm
+            string sScreen = kRun.Play(Town("alice") + GUILD + string.Format(CREATE, "Alpha") + UPGRADE
+                + "click Panel_YeQian/Toggle_4\nwait 1\nclick Panel_Boss/Button_KaiQi\nwait 1\nclick Panel_Boss/Button_JinRu\nwait 6\n"
+                + "click Panel_TuoGuan/Toggle\nwait 25\nshow\nclick Panel_AnNiu/Button_Zhong\nwait 8\n"
+                + GUILD + "click Panel_YeQian/Toggle_4\nwait 1\nclick Panel_Boss/Button_PaiHang\nwait 1\nshow\nquit");
+            Match kHarm = Regex.Match(sScreen, "Sprite_ChengGong/GameObject1/Label1 label=\"对BOSS造成伤害：([0-9]+)\"");
+            Assert.True(kHarm.Success);
+            int nHarm = int.Parse(kHarm.Groups[1].Value);
+            Assert.True(nHarm > 0);
+            Assert.Contains("Sprite_ChengGong/GameObject2/Label1 label=\"伤害排行：第1名\"", sScreen);
+            string sList = After(sScreen, "Panel_Boss/Label_Level");
+            Assert.Contains("Panel_Boss/Label_Hp label=\"" + (50000 - nHarm) + "/50000\"", sList);
+            Assert.Contains("Panel_BossDamageList/Label_MyRank label=\"1\"", sList);
+            Assert.Contains("Panel_BossDamageList/Label_MyHarm label=\"" + nHarm + "\"", sList);
+            Assert.Contains("Panel_List/Grid/1/Label_Name label=\"alice\"", sList);
+            Assert.Contains("Panel_List/Grid/1/Label_Harm label=\"" + nHarm + "\"", sList);
         }
     }
 }
