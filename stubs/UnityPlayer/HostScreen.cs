@@ -109,6 +109,19 @@ public static class HostScreen
         kGo.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
     }
 
+    // a tap on a widget that answers OnPress, as NGUI's camera sends it: OnPress(true) on touch down, OnPress(false) on release
+    public static void Press(TextWriter output, string sPath, bool bPressed)
+    {
+        GameObject kGo = Find(sPath);
+        if (kGo == null)
+        {
+            if (bPressed) output.WriteLine("no such object: " + sPath);
+            return;
+        }
+        UICamera.selectedObject = kGo;
+        kGo.SendMessage("OnPress", bPressed, SendMessageOptions.DontRequireReceiver);
+    }
+
     // what a developer does in the editor: adds a script of the game by its class name to a scene object
     public static void Attach(TextWriter output, string sType, string sPath)
     {

@@ -46,6 +46,12 @@ public static class UnityPlayer
                     HostScreen.Click(output, sLine.Substring(6).Trim());
                     Frames(FRAME);
                     break;
+                case "press":
+                    HostScreen.Press(output, sLine.Substring(6).Trim(), true);
+                    Frames(FRAME);
+                    HostScreen.Press(output, sLine.Substring(6).Trim(), false);
+                    Frames(FRAME);
+                    break;
                 case "attach":
                     HostScreen.Attach(output, aPart[1], aPart.Length > 2 ? aPart[2] : "Debug Console");
                     Frames(FRAME);

@@ -1,4 +1,5 @@
-// Job 30: the dungeon choice, reached as the code reaches it (the dungeon quest's UICity button, Btn_FuBen).
+// Jobs 30-32: the dungeon choice, reached as the code reaches it (the dungeon quest's UICity button, Btn_FuBen), the fight
+// (auto-battle, a skill button pressed) and the result (money, items, the flip cards, back to town); the sweep of a cleared dungeon.
 using Xunit;
 
 public class DungeonTests
@@ -11,6 +12,9 @@ public class DungeonTests
         + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 4\n"
         + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 2\n";
     private const string PANEL = "GameClient/UI/UISelectDungeonPanel/";
+    private const string CHAPTER = "click Btn_FuBen\nwait 8\nclick Btn_FuBen\nwait 4\n";
+    private const string WON = CHAPTER + "click UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 24\n";
+    private const string CARDS = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel_Fanpai/";
 
     [Fact]
     public void The_dungeon_quest_s_button_walks_to_the_gate_and_opens_the_chapter_with_its_dungeon_and_rewards()
@@ -40,6 +44,67 @@ public class DungeonTests
             Assert.Contains("UIDungeonCombat/Camera/Anchor_Right/Panel_UICombo/LianJiPanel/Label_ComboNum label=", sScreen);
             Assert.Contains("Sprite_ChengGong/GameObject1/Label1 label=\"20\"", sScreen);
             Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel_Fanpai/GameObject_MianFeiPai/Object_Pai1 button", sScreen);
+        }
+    }
+
+    [Fact]
+    public void The_free_card_and_the_paid_card_give_their_rewards_and_the_town_shows_the_money_and_stamina_left()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            // the next button turns to the cards; the free row's second card, then the paid row's third (20 gold), then back to town
+            string sScreen = kRun.Play(GameRun.TOWN + QUESTS + WON + "click Button_Fanhui\nwait 2\nclick GameObject_MianFeiPai/Object_Pai2\nwait 1\nshow\n"
+                + "click GameObject_JinBinPai/Object_Pai3\nwait 1\nshow\nclick Button_Huicheng\nwait 8\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Contains(CARDS + "GameObject_JinBinPai/Sprite1/Label label=\"20\"", aScreens[1]);
+            Assert.Contains(CARDS + "GameObject_MianFeiPai/Object_Pai2/Background_2/Label label=\"金币x50\"", aScreens[1]);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"获得铜币 x50\"", aScreens[1]);
+            Assert.Contains(CARDS + "GameObject_JinBinPai/Object_Pai3/Background_2/Label label=\"强化石x2\"", aScreens[2]);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"获得强化石 x2\"", aScreens[2]);
+            // 1300 from the quests, 20 from the dungeon, 50 from the free card, 20 paid for the second; 6 stamina spent
+            Assert.DoesNotContain("UIFinishDungeon", aScreens[3]);
+            Assert.Contains("GameObject_Tili/Sprite_Jinbi_Di/Label label=\"94/100\"", aScreens[3]);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1350\"", aScreens[3]);
+        }
+    }
+
+    [Fact]
+    public void A_pressed_skill_button_casts_on_both_bandits_and_its_cooldown_stops_a_second_press()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sSkill = "press UISkillButton/Camera/Anchor/Panel/11001\nwait 0.5\nshow\n";
+            string sScreen = kRun.Play(GameRun.TOWN + QUESTS + CHAPTER + "click UISelectDungeonPanel/Image Button_JinRu\nwait 8\nshow\n" + sSkill + sSkill + "quit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            string sCombat = "GameClient/UI/UIDungeonCombat/Camera/";
+            Assert.DoesNotContain("Label_ComboNum", aScreens[1]);
+            Assert.Contains(sCombat + "Anchor_BottomLeft/Panel_Damage/PlayerDamageNum/7 label=", aScreens[2]);
+            Assert.Contains(sCombat + "Anchor_BottomLeft/Panel_Damage/PlayerDamageNum/8 label=", aScreens[2]);
+            Assert.Contains(sCombat + "Anchor_TopRight/Panel_Monster/Label_name label=\"山贼\"", aScreens[2]);
+            Assert.Contains(sCombat + "Anchor_Right/Panel_UICombo/LianJiPanel/Label_ComboNum label=\"2\"", aScreens[2]);
+            Assert.Contains(sCombat + "Anchor_Right/Panel_UICombo/LianJiPanel/Label_ComboNum label=\"2\"", aScreens[3]);
+            Assert.DoesNotContain("PlayerDamageNum/9", aScreens[3]);
+        }
+    }
+
+    [Fact]
+    public void A_dungeon_cleared_with_three_stars_is_swept_for_its_money_and_stamina_and_the_chapter_chest_stays_shut_at_three_of_six()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 10;   // the sweep opens at level 10
+            kRun.Play(GameRun.TOWN + QUESTS + WON + "click Button_Zhong\nwait 8\nquit");
+            // logged in again the dungeon quest shows its button again; the sweep button carries the dungeon's id
+            string sScreen = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
+                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\n" + CHAPTER + "show\nclick Panel_Di/20101\nwait 1\nshow\n"
+                + "click UISelectDungeonPanel/Sprite_BaoXiang\nwait 1\nclick Button_LingQu\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Contains(PANEL + "Panel_LieBiao1/Button20101/Sprite_Kong3 sprite=zw_xs_xingxingshiti", aScreens[1]);
+            Assert.Contains(PANEL + "Label_ShuLiang label=\"3/6\"", aScreens[1]);
+            Assert.Contains(PANEL + "GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"94/100\"", aScreens[1]);
+            Assert.Contains(PANEL + "Camera/Anchor/Panel_Saodang/Label_Jinbi label=\"20\"", aScreens[2]);
+            Assert.Contains(PANEL + "GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"84/100\"", aScreens[2]);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=", aScreens[3]);
         }
     }
 }
