@@ -54,7 +54,7 @@ public class DungeonTests
         {
             // the next button turns to the cards; the free row's second card, then the paid row's third (20 gold), then back to town
             string sScreen = kRun.Play(GameRun.TOWN + QUESTS + WON + "click Button_Fanhui\nwait 2\nclick GameObject_MianFeiPai/Object_Pai2\nwait 1\nshow\n"
-                + "click GameObject_JinBinPai/Object_Pai3\nwait 1\nshow\nclick Button_Huicheng\nwait 8\nshow\nquit");
+                + "click GameObject_JinBinPai/Object_Pai3\nwait 1\nshow\nclick Button_Huicheng\nwait 8\nshow\nclick Image Button_Zuo1\nwait 1\nshow\nquit");
             string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
             Assert.Contains(CARDS + "GameObject_JinBinPai/Sprite1/Label label=\"20\"", aScreens[1]);
             Assert.Contains(CARDS + "GameObject_MianFeiPai/Object_Pai2/Background_2/Label label=\"金币x50\"", aScreens[1]);
@@ -65,6 +65,11 @@ public class DungeonTests
             Assert.DoesNotContain("UIFinishDungeon", aScreens[3]);
             Assert.Contains("GameObject_Tili/Sprite_Jinbi_Di/Label label=\"94/100\"", aScreens[3]);
             Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1350\"", aScreens[3]);
+            // the bag: the dungeon's two items, one each, and the paid card's two whetstones on the same stack
+            Assert.Contains("Panel_Beibao/Grid/10011/Sprite_Icon sprite=item_20001", aScreens[4]);
+            Assert.Contains("Panel_Beibao/Grid/10011/Label_Count label=\"1\"", aScreens[4]);
+            Assert.Contains("Panel_Beibao/Grid/10012/Sprite_Icon sprite=item_20002", aScreens[4]);
+            Assert.Contains("Panel_Beibao/Grid/10012/Label_Count label=\"3\"", aScreens[4]);
         }
     }
 
