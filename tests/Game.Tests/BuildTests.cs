@@ -57,7 +57,7 @@ public class BuildTests
         }
     }
 
-    [Fact(Skip = "needs the dungeon's stars in \"dungeonevaluate\" on a win (DungeonHandlers of branch s13)")]
+    [Fact]
     public void Going_to_a_cleared_material_dungeon_after_its_quest_is_handed_in_opens_its_chapter_with_its_stars()
     {
         using (GameRun kRun = new GameRun())
