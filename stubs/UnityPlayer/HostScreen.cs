@@ -109,6 +109,19 @@ public static class HostScreen
         kGo.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
     }
 
+    // a tap on a widget that answers OnPress, as NGUI's camera sends it: OnPress(true) on touch down, OnPress(false) on release
+    public static void Press(TextWriter output, string sPath, bool bPressed)
+    {
+        GameObject kGo = Find(sPath);
+        if (kGo == null)
+        {
+            if (bPressed) output.WriteLine("no such object: " + sPath);
+            return;
+        }
+        UICamera.selectedObject = kGo;
+        kGo.SendMessage("OnPress", bPressed, SendMessageOptions.DontRequireReceiver);
+    }
+
     // what a developer does in the editor: adds a script of the game by its class name to a scene object
     public static void Attach(TextWriter output, string sType, string sPath)
     {
@@ -120,6 +133,23 @@ public static class HostScreen
             return;
         }
         kGo.AddComponent(kType);
+    }
+
+    // NGUI's camera on a drag from FROM released over TO: press, drag start, a move, drag end, release, then OnDrop(FROM) on TO
+    public static void Drag(TextWriter output, string sFrom, string sTo)
+    {
+        GameObject kFrom = Find(sFrom), kTo = Find(sTo);
+        if (kFrom == null || kTo == null)
+        {
+            output.WriteLine("no such object: " + (kFrom == null ? sFrom : sTo));
+            return;
+        }
+        kFrom.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnDrag", new Vector2(1f, 1f), SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+        kFrom.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        kTo.SendMessage("OnDrop", kFrom, SendMessageOptions.DontRequireReceiver);
     }
 
     public static void Type(TextWriter output, string sPath, string sText)

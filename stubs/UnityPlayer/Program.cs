@@ -46,8 +46,19 @@ public static class UnityPlayer
                     HostScreen.Click(output, sLine.Substring(6).Trim());
                     Frames(FRAME);
                     break;
+                case "press":
+                    HostScreen.Press(output, sLine.Substring(6).Trim(), true);
+                    Frames(FRAME);
+                    HostScreen.Press(output, sLine.Substring(6).Trim(), false);
+                    Frames(FRAME);
+                    break;
                 case "attach":
                     HostScreen.Attach(output, aPart[1], aPart.Length > 2 ? aPart[2] : "Debug Console");
+                    Frames(FRAME);
+                    break;
+                case "drag":
+                    string[] aDrag = sLine.Substring(5).Trim().Split(new char[] { ' ' }, 2);
+                    HostScreen.Drag(output, aDrag[0], aDrag.Length > 1 ? aDrag[1].Trim() : "");
                     Frames(FRAME);
                     break;
                 case "type":
