@@ -19,8 +19,8 @@ public class SpiritTests
             string s = kRun.Play(GameRun.TOWN + SPIRITS + SUMMON + SUMMON + SUMMON + SUMMON + "show\n"
                 + "click GameObject1/1000010011\nwait 0.5\nclick GameObject1/1000010012\nwait 0.5\nclick GameObject1/1000010013\nwait 0.5\n"
                 + "click GameObject1/1000010014\nwait 0.5\nclick Panel_Yeqain/GameObject/Toggle_2\nwait 1\n"
-                + "click Object_1/1000010014\nwait 0.5\nclick Panel_normal/Button2\nwait 0.5\nclick Panel_1/Image Button_Zuo\nwait 0.5\n"
-                + "click Button_QueDingLeft\nwait 1\nclick Object_1/1000010013\nwait 0.5\nclick Panel_normal/Button1\nwait 1\nshow\nquit");
+                + "press Object_1/1000010014\nclick Object_1/1000010014\nwait 0.5\nclick Panel_normal/Button2\nwait 0.5\nclick Panel_1/Image Button_Zuo\nwait 0.5\n"
+                + "click Button_QueDingLeft\nwait 1\npress Object_1/1000010013\nclick Object_1/1000010013\nwait 0.5\nclick Panel_normal/Button1\nwait 1\nshow\nquit");
             int nPicked = s.IndexOf("Panel_4/Panel_Bag/GameObject/GameObject1/1000010014/Label label=\"赤火灵\"");
             Assert.True(nPicked > 0);
             string sCache = s.Substring(0, nPicked);

@@ -1319,7 +1319,6 @@ namespace AssemblyCSharp
                 return;
             }
             go.GetComponent<UIToggle>().value = true;
-            m_currentClickGuid = ulong.Parse(go.name);
             Item item = m_selfPlayer.Data.KitBagSys.GetItem(ulong.Parse(go.name));
 
             TipsMgr.instance.ShowTips(TipsType.SpriteDown, item, go.transform, OnYuanLingTear);
@@ -1355,7 +1354,6 @@ namespace AssemblyCSharp
                     return;
                 }
                 go.GetComponent<UIToggle>().value = true;
-                m_currentClickGuid = ulong.Parse(go.name);
                 Item item = m_selfPlayer.Data.KitBagSys.GetItem(ulong.Parse(go.name));
 
                 if (IsLockYuanLing(ulong.Parse(go.name)))
