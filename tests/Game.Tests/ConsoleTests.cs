@@ -83,4 +83,19 @@ public class ConsoleTests
             System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
         }
     }
+
+    [Fact]
+    public void The_debug_console_s_watch_table_counts_the_town_s_entities_and_the_player_s_hp()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string s = kRun.Play(GameRun.TOWN + "attach DebugConsole\nwait 1\nshow\nquit");
+            Assert.Contains("GUI Window: Debug Console", s);
+            Assert.Matches("GUI Label: FPS : [1-9][0-9]*", s);
+            Assert.Contains("GUI Label: Entity : 3", s);
+            Assert.Contains("GUI Label: Player : 1", s);
+            Assert.Contains("GUI Label: NPC : 2", s);
+            Assert.Contains("GUI Label: [MainPlayer]CurrentHP/TotleHP : 1000/1000", s);
+        }
+    }
 }

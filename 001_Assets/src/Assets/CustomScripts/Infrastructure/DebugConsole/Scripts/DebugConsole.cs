@@ -4,9 +4,9 @@ using UnityEngine;
 namespace AssemblyCSharp
 {
     /// <summary>
-    /// 调试控制台：日志转到 UnityEngine.Debug，保存监视变量表和调试开关
+    /// 调试控制台：日志转到 UnityEngine.Debug，保存监视变量表和调试开关；挂在场景的 Debug Console 上时更新并画出监视变量表
     /// </summary>
-    public class DebugConsole
+    public class DebugConsole : MonoBehaviour
     {
         private static DebugConsole s_kInstance;
 
@@ -31,6 +31,29 @@ namespace AssemblyCSharp
                     s_kInstance = new DebugConsole();
                 }
                 return s_kInstance;
+            }
+        }
+
+        void Awake()
+        {
+            s_kInstance = this;
+        }
+
+        void Update()
+        {
+            WatchVarMng.Instance.Update(Time.deltaTime);
+        }
+
+        void OnGUI()
+        {
+            GUI.Window(-1111, new Rect(0, 0, Screen.width / 3, Screen.height / 2), DrawWatchVarTable, "Debug Console");
+        }
+
+        void DrawWatchVarTable(int nWindowID)
+        {
+            foreach (KeyValuePair<string, WatchVar> kPair in m_kWatchVarTable)
+            {
+                GUILayout.Label(kPair.Key + " : " + kPair.Value.GetValue());
             }
         }
 
