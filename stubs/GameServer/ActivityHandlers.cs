@@ -26,6 +26,7 @@ namespace GameServerStandIn
         /// <summary>Each activity of the activity map and whether it is open.</summary>
         private void SendActivitySwitch(Session s)
         {
+            SendImmortalTree(s);
             XmlDocument kMap = m_kServer.m_kData.Load(ACTIVITY_MAP);
             if (kMap == null)
             {

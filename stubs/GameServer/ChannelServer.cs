@@ -103,6 +103,8 @@ namespace GameServerStandIn
             kNewRole.m_sName = sName;
             kNewRole.m_uSchool = msg.uOccupation;
             kNewRole.m_uLevel = m_kServer.p_uNewRoleLevel;
+            if (m_kServer.p_uNewRoleTitle > 0)
+                kNewRole.m_kValues["titlelv"] = m_kServer.p_uNewRoleTitle;
             GiveFirstItems(kNewRole);
             s.m_kAccount.m_aRoles.Add(kNewRole);
             SendWelcomeMails(kNewRole);

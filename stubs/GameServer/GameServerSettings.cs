@@ -20,6 +20,8 @@ namespace GameServerStandIn
         public uint p_uRoleMoney { get; set; }
         /// <summary>New roles also get a drawing and its materials (role_drawings=1).</summary>
         public bool p_bRoleDrawings { get; set; }
+        /// <summary>The title level a new role starts at (role_title; 0 when not set).</summary>
+        public uint p_uRoleTitle { get; set; }
 
         /// <summary>The game's streaming-assets folder; null or empty: the repo's, found above the program.</summary>
         public string p_sDataPath { get; set; }
@@ -58,6 +60,9 @@ namespace GameServerStandIn
                         break;
                     case "role_level":
                         kSettings.p_uRoleLevel = uint.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "role_title":
+                        kSettings.p_uRoleTitle = uint.Parse(sValue, CultureInfo.InvariantCulture);
                         break;
                     case "role_drawings":
                         kSettings.p_bRoleDrawings = sValue == "1";

@@ -4,6 +4,8 @@ using Xunit;
 
 public class ActivityTests
 {
+    private const string TREE = "GameClient/UI/UIImmortalTree/Camera/Anchor/";
+
     [Fact]
     public void Sleepy_Dudu_hunts_at_the_golden_cave_and_brings_its_coins_home()
     {
@@ -46,6 +48,42 @@ public class ActivityTests
             Assert.Contains("UIActivityEntry/GameObject1/Sprite_Zhou/Label2 label=\"20级\"", sScreen);
             Assert.Contains("UIActivityEntry/GameObject2/Sprite_Huangdi/Sprite_Toumingdi/Label label=\"护送镖车到达终点\"", sScreen);
             Assert.Contains("Label_Notice label=\"您的等级不足\"", sScreen);
+        }
+    }
+
+    // Job 34: the immortal tree (UICity's Xianshu button; the tree opens at title level 1): its ripe profit collected,
+    // then two opponents found (robots of the role's level, the search paid from the collected money)
+    [Fact]
+    public void The_immortal_tree_s_profit_is_collected_and_pays_for_two_opponent_searches()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleTitle = 1;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nshow\nclick Button_ShouHuo\nwait 1\n"
+                + "click Button_SouSuo\nwait 1\nshow\nclick Button_SouSuo\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
+            string[] aShow = sScreen.Split("Panel_MyTree/Button_ShouHuo button");
+            Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"1000/1000\"", aShow[1]);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"0/1000\"", aShow[2]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Name label=\"金岛守卫1\"", aShow[2]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Money label=\"200\"", aShow[2]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Level label=\"9\"", aShow[3]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Name label=\"金岛守卫2\"", aShow[3]);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"800\"", aShow[3]);
+        }
+    }
+
+    [Fact]
+    public void The_immortal_tree_has_no_profit_right_after_a_collection()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleTitle = 1;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
+                + "click Button_ShouHuo\nwait 0.3\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"尚无收益\"", sScreen);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"0/1000\"", sScreen);
         }
     }
 }

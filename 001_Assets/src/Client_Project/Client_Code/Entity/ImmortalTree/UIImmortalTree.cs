@@ -56,7 +56,7 @@ namespace AssemblyCSharp
 
         void Start()
         {
-            m_kOpponent.gameObject.SetActive(false);
+            m_kOpponent.FindChild("Button_TiaoZhan").gameObject.SetActive(false);   //搜到对手前不能挑战
             SetMyTree();
             RefreshRecords();
             m_kTreeMgr.ClearUnreadCombatRecords();
@@ -173,6 +173,7 @@ namespace AssemblyCSharp
         public void SetOpponentInfo(S2C_RefreshImmortalTreeOpponent kOpponent)
         {
             m_kOpponent.gameObject.SetActive(true);
+            m_kOpponent.FindChild("Button_TiaoZhan").gameObject.SetActive(true);
             m_kOpponent.FindChild("Label_Name").GetComponent<UILabel>().text = kOpponent.OpponentName;
             m_kOpponent.FindChild("Label_Level").GetComponent<UILabel>().text = kOpponent.OpponentLevel.ToString();
             m_kOpponent.FindChild("Label_Money").GetComponent<UILabel>().text = kOpponent.PlunderMoney.ToString();

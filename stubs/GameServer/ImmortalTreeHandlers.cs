@@ -1,0 +1,191 @@
+// The game server's plain stand-in: the immortal tree (gold island, ImmortalTreeMgr): its profit, collected; an opponent found; revenge.
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using vallerel;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// A role's tree (open from title level 1, the role's titlelv) grows profit from its last collection: every
+    /// checkInterval seconds the title's unitProfit, up to its maxProfit (ImmortalTreeConfig.zwres); a new tree was last
+    /// collected at 0, so its first harvest is ripe. Collecting gives the profit to the role's money. Finding an
+    /// opponent costs refreshOpponentCost money: another role on the server with an open tree, else a robot of the
+    /// role's level (the client builds it with RebotDataFactory); the money to plunder is a fifth of its tree's profit.
+    /// Revenge is open on a record of being plundered that was not avenged yet.
+    /// </summary>
+    internal partial class ChannelServer
+    {
+        private const string ITREE_CONFIG = "DataTable/GameLogic/Global/ImmortalTreeConfig.zwres";
+        private const uint ITREE_FREE_PLUNDERS = 3;     // free plunders a day
+        private const uint ITREE_BUY_PLUNDERS = 5;      // plunders that can be bought a day
+        private const uint ITREE_CHALLENGE_PLUNDERED = 2;   // ImmortalTreeRecord.uChallengeType: was plundered
+        private static readonly uint[] ROBOT_SCHOOLS = { 0x65, 0x66, 0x67 };   // fencer, alchemist, assassin
+
+        private class ImmortalTree
+        {
+            public uint m_uMoney;                   // banked profit (a plunder takes from it)
+            public ulong m_uLastTime;               // the last collection
+            public ulong m_uProtectTime;            // protected until
+            public uint m_uFreeCount = ITREE_FREE_PLUNDERS;
+            public uint m_uBuyCount = ITREE_BUY_PLUNDERS;
+            public uint m_uSearches;                // opponents found (the robots' levels and schools turn with it)
+            public List<ImmortalTreeRecord> m_aRecords = new List<ImmortalTreeRecord>();
+        }
+
+        private readonly Dictionary<ulong, ImmortalTree> m_kTrees = new Dictionary<ulong, ImmortalTree>();
+
+        private ImmortalTree Tree(Role kRole)
+        {
+            ImmortalTree kTree;
+            if (!m_kTrees.TryGetValue(kRole.m_uGuid, out kTree))
+            {
+                m_kTrees[kRole.m_uGuid] = kTree = new ImmortalTree();
+            }
+            return kTree;
+        }
+
+        private static ulong Now()
+        {
+            return (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        }
+
+        /// <summary>The tree's state at login (S2C_SyncImmortalTreeData).</summary>
+        private void SendImmortalTree(Session s)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            ImmortalTree kTree = Tree(s.m_kRole);
+            S2C_SyncImmortalTreeData kData = new S2C_SyncImmortalTreeData();
+            kData.ImmortalTreeLock = false;
+            kData.ImmortalTreeMoney = kTree.m_uMoney;
+            kData.ImmortalTreeLastTime = kTree.m_uLastTime;
+            kData.ImmortalTreeProtectTime = kTree.m_uProtectTime;
+            kData.record = true;
+            kData.ImmortalTreeRecordList.AddRange(kTree.m_aRecords);
+            kData.ImmortalTreeFreeCount = kTree.m_uFreeCount;
+            kData.ImmortalTreeBuyCount = kTree.m_uBuyCount;
+            s.Send(kData);
+        }
+
+        /// <summary>The profit the tree holds now, as ImmortalTreeMgr.GetCurrentProfit counts it.</summary>
+        private uint TreeProfit(Role kRole, ImmortalTree kTree, ulong uNow)
+        {
+            XmlDocument kConfig = m_kServer.m_kData.Load(ITREE_CONFIG);
+            XmlElement kGlobal = kConfig == null ? null : (XmlElement)kConfig.DocumentElement.SelectSingleNode("Global");
+            XmlElement kTitle = kConfig == null ? null : (XmlElement)kConfig.DocumentElement.SelectSingleNode("Title[@level='" + Value(kRole, "titlelv") + "']");
+            if (kGlobal == null || kTitle == null)
+            {
+                return 0;
+            }
+            ulong uPeriods = (Math.Max(uNow, kTree.m_uLastTime) - kTree.m_uLastTime) / Math.Max(1u, UInt(kGlobal, "checkInterval"));
+            return (uint)Math.Min(kTree.m_uMoney + uPeriods * UInt(kTitle, "unitProfit"), UInt(kTitle, "maxProfit"));
+        }
+
+        private void C2S_GetImmortalTreeMoney(Session s, C2S_GetImmortalTreeMoney msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null || Value(kRole, "titlelv") == 0)
+            {
+                return;
+            }
+            ImmortalTree kTree = Tree(kRole);
+            ulong uNow = Now();
+            uint uProfit = TreeProfit(kRole, kTree, uNow);
+            kTree.m_uMoney = 0;
+            kTree.m_uLastTime = uNow;
+            S2C_GetImmortalTreeMoney kResult = new S2C_GetImmortalTreeMoney();
+            kResult.success = uProfit > 0;
+            kResult.ImmortalTreeMoney = kTree.m_uMoney;
+            kResult.ImmortalTreeLastTime = kTree.m_uLastTime;
+            s.Send(kResult);
+            kRole.m_uMoney += uProfit;
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
+        }
+
+        /// <summary>An opponent: another role's open tree (the first not searched last), else a robot of the role's level.</summary>
+        private void C2S_RefreshImmortalTreeOpponent(Session s, C2S_RefreshImmortalTreeOpponent msg)
+        {
+            Role kRole = s.m_kRole;
+            XmlDocument kConfig = m_kServer.m_kData.Load(ITREE_CONFIG);
+            XmlElement kGlobal = kConfig == null ? null : (XmlElement)kConfig.DocumentElement.SelectSingleNode("Global");
+            if (kRole == null || kGlobal == null || kRole.m_uMoney < UInt(kGlobal, "refreshOpponentCost"))
+            {
+                Console.Error.WriteLine("GameServer game: immortal tree opponent refused");
+                return;
+            }
+            ImmortalTree kTree = Tree(kRole);
+            kTree.m_uSearches++;
+            kRole.m_uMoney -= UInt(kGlobal, "refreshOpponentCost");
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
+
+            List<Role> aOthers = new List<Role>();
+            foreach (Account kAccount in m_kServer.m_kAccounts.Values)
+            {
+                aOthers.AddRange(kAccount.m_aRoles.FindAll(kOther => kOther != kRole && Value(kOther, "titlelv") > 0));
+            }
+            S2C_RefreshImmortalTreeOpponent kOpponent = new S2C_RefreshImmortalTreeOpponent();
+            ulong uNow = Now();
+            if (aOthers.Count > 0)
+            {
+                Role kOther = aOthers[(int)(kTree.m_uSearches - 1) % aOthers.Count];
+                kOpponent.OpponentName = kOther.m_sName;
+                kOpponent.OpponentLevel = kOther.m_uLevel;
+                kOpponent.uSchoolType = kOther.m_uSchool;
+                kOpponent.TitleLevel = Value(kOther, "titlelv");
+                kOpponent.PlunderMoney = TreeProfit(kOther, Tree(kOther), uNow) / 5;
+            }
+            else
+            {
+                // a robot with a full tree of the role's title
+                Role kRobot = new Role();
+                kRobot.m_uLevel = Math.Max(1, kRole.m_uLevel + kTree.m_uSearches % 3 - 1);
+                kRobot.m_uSchool = ROBOT_SCHOOLS[kTree.m_uSearches % ROBOT_SCHOOLS.Length];
+                kRobot.m_kValues["titlelv"] = Value(kRole, "titlelv");
+                kOpponent.OpponentName = "金岛守卫" + kTree.m_uSearches;
+                kOpponent.OpponentLevel = kRobot.m_uLevel;
+                kOpponent.uSchoolType = kRobot.m_uSchool;
+                kOpponent.TitleLevel = Value(kRobot, "titlelv");
+                kOpponent.PlunderMoney = TreeProfit(kRobot, new ImmortalTree(), uNow) / 5;
+            }
+            s.Send(kOpponent);
+        }
+
+        /// <summary>The protection ends now.</summary>
+        private void C2S_CancelProtect(Session s, C2S_CancelProtect msg)
+        {
+            if (s.m_kRole != null)
+            {
+                Tree(s.m_kRole).m_uProtectTime = Now();
+            }
+        }
+
+        /// <summary>The fight records are read.</summary>
+        private void C2S_ReadFightRecord(Session s, C2S_ReadFightRecord msg)
+        {
+            if (s.m_kRole != null)
+            {
+                Tree(s.m_kRole).m_aRecords.ForEach(kRecord => kRecord.bRead = true);
+            }
+        }
+
+        /// <summary>Revenge is open on a record of being plundered, not yet avenged.</summary>
+        private void C2S_ImmortalTreeAvenge(Session s, C2S_ImmortalTreeAvenge msg)
+        {
+            if (s.m_kRole == null)
+            {
+                return;
+            }
+            ImmortalTreeRecord kRecord = Tree(s.m_kRole).m_aRecords.Find(kOne => kOne.FightTime == msg.FightTime);
+            S2C_ImmortalTreeAvenge kResult = new S2C_ImmortalTreeAvenge();
+            kResult.CanbeChallenge = kRecord != null && kRecord.uChallengeType == ITREE_CHALLENGE_PLUNDERED && !kRecord.bAvenge;
+            s.Send(kResult);
+        }
+    }
+}
