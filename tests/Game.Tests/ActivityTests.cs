@@ -5,6 +5,7 @@ using Xunit;
 public class ActivityTests
 {
     private const string TREE = "GameClient/UI/UIImmortalTree/Camera/Anchor/";
+    private const string SWORD = "GameClient/UI/UINineSword/Camera/Anchor/";
 
     [Fact]
     public void Sleepy_Dudu_hunts_at_the_golden_cave_and_brings_its_coins_home()
@@ -84,6 +85,39 @@ public class ActivityTests
                 + "click Button_ShouHuo\nwait 0.3\nshow\nquit");
             Assert.Contains("Label_Notice label=\"尚无收益\"", sScreen);
             Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"0/1000\"", sScreen);
+        }
+    }
+
+    // Job 35: the nine-sword arena (UICity's Lunjian button, level 38): three opponents (robots when no other role is
+    // on the server), the exchange items of its table; a refresh brings three new ones and starts the refresh's cooldown
+    [Fact]
+    public void The_nine_sword_arena_lists_three_opponents_and_a_refresh_brings_three_new_ones()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nshow\nclick Button_ShuaXin\nwait 1\nshow\nquit");
+            string[] aShow = sScreen.Split(SWORD + "Opponent1/Button_TiaoZhan button");
+            Assert.Contains(SWORD + "Opponent1/Label_Name label=\"论剑客1\"", aShow[1]);
+            Assert.Contains(SWORD + "Opponent3/Label_Level label=\"40\"", aShow[1]);
+            Assert.Contains(SWORD + "Label_Count label=\"5/5\"", aShow[1]);
+            Assert.Contains(SWORD + "Panel_DuiHuan/Grid/2/Label_Need label=\"20\"", aShow[1]);
+            Assert.Contains(SWORD + "Opponent1/Label_Name label=\"论剑客4\"", aShow[2]);
+            Assert.Contains(SWORD + "Opponent3/Label_Name label=\"论剑客6\"", aShow[2]);
+            Assert.Matches("Button_ShuaXin/Label label=\"(29|30)\"", aShow[2]);
+        }
+    }
+
+    [Fact]
+    public void The_nine_sword_refresh_waits_for_its_cooldown()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nclick Button_ShuaXin\nwait 1\n"
+                + "click Button_ShuaXin\nwait 1\nshow\nquit");
+            Assert.Contains(SWORD + "Opponent1/Label_Name label=\"论剑客4\"", sScreen);
+            Assert.Matches("Button_ShuaXin/Label label=\"2[0-9]\"", sScreen);    // the cooldown's seconds left
         }
     }
 }
