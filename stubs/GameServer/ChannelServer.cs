@@ -169,6 +169,7 @@ namespace GameServerStandIn
             s.m_bSceneReady = true;
             if (!s.m_kWorld.p_bTown)
             {
+                SendArenaOpponent(s);
                 return;
             }
             S2C_SyncOtherPlayer kOthers = new S2C_SyncOtherPlayer();

@@ -95,6 +95,29 @@ namespace GameServerStandIn
             }
         }
 
+        /// <summary>In the arena's world, the chosen opponent (S2C_JiuTianLunJianOpponentData): a role's player value, or a robot.</summary>
+        private void SendArenaOpponent(Session s)
+        {
+            XmlElement kArenaId = NineSwordRow("DungeonID/ArenaID");
+            NineSword kArena = s.m_kRole == null ? null : Arena(s.m_kRole);
+            if (kArenaId == null || kArena == null || kArena.m_kChosen == null || s.m_kWorld.m_uId != UInt(kArenaId, "value"))
+            {
+                return;
+            }
+            S2C_JiuTianLunJianOpponentData kData = new S2C_JiuTianLunJianOpponentData();
+            kData.IsRobot = kArena.m_kChosen.bRobot;
+            Role kOther = null;
+            foreach (Account kAccount in m_kServer.m_kAccounts.Values)
+            {
+                kOther = kOther ?? kAccount.m_aRoles.Find(kRole => kRole.m_sName == kArena.m_kChosen.sOpponentName);
+            }
+            if (!kData.IsRobot && kOther != null)
+            {
+                kData.OpponentData = PlayerValue.Write(m_kServer.m_kData, kOther, kArchive => WriteRoleTasks(kArchive, kOther));
+            }
+            s.Send(kData);
+        }
+
         private void C2S_JiuTianLunJianFightResult(Session s, C2S_JiuTianLunJianFightResult msg)
         {
             Role kRole = s.m_kRole;

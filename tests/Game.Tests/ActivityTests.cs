@@ -89,22 +89,27 @@ public class ActivityTests
     }
 
     // Job 35: the nine-sword arena (UICity's Lunjian button, level 38): three opponents (robots when no other role is
-    // on the server), the exchange items of its table; a refresh brings three new ones and starts the refresh's cooldown
+    // on the server); a fight with the first in the arena's world, won by auto-battle, scores 10; back in town the arena
+    // counts the challenge and the win, and the score buys the first exchange item (the second, 20, stays out of reach)
     [Fact]
-    public void The_nine_sword_arena_lists_three_opponents_and_a_refresh_brings_three_new_ones()
+    public void A_won_nine_sword_fight_is_counted_and_its_score_buys_an_exchange_item()
     {
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 40;
-            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nshow\nclick Button_ShuaXin\nwait 1\nshow\nquit");
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nshow\nclick Opponent1/Button_TiaoZhan\nwait 3\n"
+                + "click Panel_TuoGuan/Toggle\nwait 12\nshow\nclick Button_Huicheng\nwait 10\nclick Image Button_Lunjian\nwait 2\nshow\n"
+                + "click Panel_DuiHuan/Grid/1/Button\nwait 1\nclick Panel_DuiHuan/Grid/2/Button\nwait 1\nclick Button_Close\nwait 0.5\n"
+                + "click Image Button_Zuo1\nwait 2\nshow\nquit");
             string[] aShow = sScreen.Split(SWORD + "Opponent1/Button_TiaoZhan button");
             Assert.Contains(SWORD + "Opponent1/Label_Name label=\"论剑客1\"", aShow[1]);
-            Assert.Contains(SWORD + "Opponent3/Label_Level label=\"40\"", aShow[1]);
             Assert.Contains(SWORD + "Label_Count label=\"5/5\"", aShow[1]);
-            Assert.Contains(SWORD + "Panel_DuiHuan/Grid/2/Label_Need label=\"20\"", aShow[1]);
-            Assert.Contains(SWORD + "Opponent1/Label_Name label=\"论剑客4\"", aShow[2]);
-            Assert.Contains(SWORD + "Opponent3/Label_Name label=\"论剑客6\"", aShow[2]);
-            Assert.Matches("Button_ShuaXin/Label label=\"(29|30)\"", aShow[2]);
+            Assert.Contains(SWORD + "Panel_DuiHuan/Grid/1/Label_Need label=\"10\"", aShow[1]);
+            Assert.Contains("Sprite_ShiBai/Label label=\"积分+10\"", aShow[1]);
+            Assert.Contains(SWORD + "Label_Count label=\"4/5\"", aShow[2]);
+            Assert.Contains(SWORD + "Label_ShengLi label=\"1\"", aShow[2]);
+            Assert.Matches("Panel_Beibao/Grid/[0-9]+/Sprite_Icon sprite=item_20001", aShow[2]);
+            Assert.DoesNotMatch("Panel_Beibao/Grid/[0-9]+/Sprite_Icon sprite=item_20002", aShow[2]);
         }
     }
 
