@@ -19,7 +19,9 @@ namespace GameServerStandIn
         private const string ITREE_CONFIG = "DataTable/GameLogic/Global/ImmortalTreeConfig.zwres";
         private const uint ITREE_FREE_PLUNDERS = 3;     // free plunders a day
         private const uint ITREE_BUY_PLUNDERS = 5;      // plunders that can be bought a day
-        private const uint ITREE_CHALLENGE_PLUNDERED = 2;   // ImmortalTreeRecord.uChallengeType: was plundered
+        private const uint ITREE_CHALLENGE_PLUNDER = 1;     // ImmortalTreeRecord.uChallengeType: plundered one
+        private const uint ITREE_CHALLENGE_PLUNDERED = 2;   // was plundered
+        private const uint ITREE_CHALLENGE_DUNGEON = 40000; // GlobalVars.ITREE_CHALLENGE_DUNGEON_ID
         private static readonly uint[] ROBOT_SCHOOLS = { 0x65, 0x66, 0x67 };   // fencer, alchemist, assassin
 
         private class ImmortalTree
@@ -31,6 +33,8 @@ namespace GameServerStandIn
             public uint m_uBuyCount = ITREE_BUY_PLUNDERS;
             public uint m_uSearches;                // opponents found (the robots' levels and schools turn with it)
             public List<ImmortalTreeRecord> m_aRecords = new List<ImmortalTreeRecord>();
+            public Role m_kOpponent;                // the opponent found (or to revenge on); a robot is no account's role
+            public bool m_bRobot;
         }
 
         private readonly Dictionary<ulong, ImmortalTree> m_kTrees = new Dictionary<ulong, ImmortalTree>();
@@ -135,6 +139,8 @@ namespace GameServerStandIn
             if (aOthers.Count > 0)
             {
                 Role kOther = aOthers[(int)(kTree.m_uSearches - 1) % aOthers.Count];
+                kTree.m_kOpponent = kOther;
+                kTree.m_bRobot = false;
                 kOpponent.OpponentName = kOther.m_sName;
                 kOpponent.OpponentLevel = kOther.m_uLevel;
                 kOpponent.uSchoolType = kOther.m_uSchool;
@@ -145,16 +151,93 @@ namespace GameServerStandIn
             {
                 // a robot with a full tree of the role's title
                 Role kRobot = new Role();
-                kRobot.m_uLevel = Math.Max(1, kRole.m_uLevel + kTree.m_uSearches % 3 - 1);
+                kRobot.m_sName = "金岛守卫" + kTree.m_uSearches;
+                kRobot.m_uLevel = kRole.m_uLevel;
+                kTree.m_kOpponent = kRobot;
+                kTree.m_bRobot = true;
                 kRobot.m_uSchool = ROBOT_SCHOOLS[kTree.m_uSearches % ROBOT_SCHOOLS.Length];
                 kRobot.m_kValues["titlelv"] = Value(kRole, "titlelv");
-                kOpponent.OpponentName = "金岛守卫" + kTree.m_uSearches;
+                kOpponent.OpponentName = kRobot.m_sName;
                 kOpponent.OpponentLevel = kRobot.m_uLevel;
                 kOpponent.uSchoolType = kRobot.m_uSchool;
                 kOpponent.TitleLevel = Value(kRobot, "titlelv");
                 kOpponent.PlunderMoney = TreeProfit(kRobot, new ImmortalTree(), uNow) / 5;
             }
             s.Send(kOpponent);
+        }
+
+        /// <summary>In the plunder's world, the opponent found: its tree's level and, for a role, its player value.</summary>
+        private void SendGoldIslandOpponent(Session s)
+        {
+            ImmortalTree kTree = s.m_kRole == null ? null : Tree(s.m_kRole);
+            if (kTree == null || kTree.m_kOpponent == null || s.m_kWorld.m_uId != ITREE_CHALLENGE_DUNGEON)
+            {
+                return;
+            }
+            Role kOther = kTree.m_kOpponent;
+            S2C_GoldIslandOpponentData kData = new S2C_GoldIslandOpponentData();
+            kData.ImmortalTreeLevel = Math.Max(1, Value(kOther, "titlelv"));
+            kData.IsRobot = kTree.m_bRobot;
+            if (!kTree.m_bRobot)
+            {
+                kData.OpponentData = PlayerValue.Write(m_kServer.m_kData, kOther, kArchive => WriteRoleTasks(kArchive, kOther));
+            }
+            s.Send(kData);
+        }
+
+        /// <summary>
+        /// The plunder's end: the opponent beaten is one star, its gold bird too three; a star takes a third of the
+        /// opponent tree's profit to plunder (the first five of it), to the role's money and from a role's tree; a free
+        /// plunder is spent and both trees get their record.
+        /// </summary>
+        private void C2S_GoldIslandfightResult(Session s, C2S_GoldIslandfightResult msg)
+        {
+            Role kRole = s.m_kRole;
+            ImmortalTree kTree = kRole == null ? null : Tree(kRole);
+            if (kTree == null || kTree.m_kOpponent == null || kTree.m_uFreeCount == 0)
+            {
+                return;
+            }
+            Role kOther = kTree.m_kOpponent;
+            ImmortalTree kOtherTree = kTree.m_bRobot ? new ImmortalTree() : Tree(kOther);
+            ulong uNow = Now();
+            uint uStar = msg.BirdDie ? 3u : msg.OpponentDie ? 1u : 0u;
+            uint uProfit = TreeProfit(kOther, kOtherTree, uNow);
+            uint uMoney = uProfit / 5 * uStar / 3;
+            kTree.m_uFreeCount--;
+            kTree.m_kOpponent = null;
+            if (!kTree.m_bRobot && uStar > 0)
+            {
+                // the plundered tree keeps the rest of its profit, counted from now
+                kOtherTree.m_uMoney = uProfit - uMoney;
+                kOtherTree.m_uLastTime = uNow;
+                kOtherTree.m_aRecords.Add(TreeRecord(kRole, uMoney, uStar, ITREE_CHALLENGE_PLUNDERED, uNow));
+            }
+            kTree.m_aRecords.Add(TreeRecord(kOther, uMoney, uStar, ITREE_CHALLENGE_PLUNDER, uNow));
+            S2C_ImmortalTreePlunderResult kResult = new S2C_ImmortalTreePlunderResult();
+            kResult.success = uStar > 0;
+            kResult.star = uStar;
+            kResult.PlunderMoney = uMoney;
+            s.Send(kResult);
+            kRole.m_uMoney += uMoney;
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
+            SendImmortalTree(s);
+        }
+
+        private static ImmortalTreeRecord TreeRecord(Role kOther, uint uMoney, uint uStar, uint uType, ulong uNow)
+        {
+            ImmortalTreeRecord kRecord = new ImmortalTreeRecord();
+            kRecord.sName = kOther.m_sName;
+            kRecord.uMoney = uMoney;
+            kRecord.FightTime = uNow;
+            kRecord.star = uStar;
+            kRecord.uChallengeType = uType;
+            kRecord.uTitleLevel = Value(kOther, "titlelv");
+            kRecord.uSchoolType = kOther.m_uSchool;
+            kRecord.uLevel = kOther.m_uLevel;
+            return kRecord;
         }
 
         /// <summary>The protection ends now.</summary>
@@ -185,6 +268,17 @@ namespace GameServerStandIn
             ImmortalTreeRecord kRecord = Tree(s.m_kRole).m_aRecords.Find(kOne => kOne.FightTime == msg.FightTime);
             S2C_ImmortalTreeAvenge kResult = new S2C_ImmortalTreeAvenge();
             kResult.CanbeChallenge = kRecord != null && kRecord.uChallengeType == ITREE_CHALLENGE_PLUNDERED && !kRecord.bAvenge;
+            if (kResult.CanbeChallenge)
+            {
+                ImmortalTree kTree = Tree(s.m_kRole);
+                kTree.m_bRobot = false;
+                kTree.m_kOpponent = null;
+                foreach (Account kAccount in m_kServer.m_kAccounts.Values)
+                {
+                    kTree.m_kOpponent = kTree.m_kOpponent ?? kAccount.m_aRoles.Find(kOther => kOther.m_sName == kRecord.sName);
+                }
+                kRecord.bAvenge = true;
+            }
             s.Send(kResult);
         }
     }

@@ -98,6 +98,7 @@ namespace GameServerStandIn
         /// <summary>In the arena's world, the chosen opponent (S2C_JiuTianLunJianOpponentData): a role's player value, or a robot.</summary>
         private void SendArenaOpponent(Session s)
         {
+            SendGoldIslandOpponent(s);
             XmlElement kArenaId = NineSwordRow("DungeonID/ArenaID");
             NineSword kArena = s.m_kRole == null ? null : Arena(s.m_kRole);
             if (kArenaId == null || kArena == null || kArena.m_kChosen == null || s.m_kWorld.m_uId != UInt(kArenaId, "value"))

@@ -68,7 +68,7 @@ public class ActivityTests
             Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"0/1000\"", aShow[2]);
             Assert.Contains(TREE + "Panel_Opponent/Label_Name label=\"金岛守卫1\"", aShow[2]);
             Assert.Contains(TREE + "Panel_Opponent/Label_Money label=\"200\"", aShow[2]);
-            Assert.Contains(TREE + "Panel_Opponent/Label_Level label=\"9\"", aShow[3]);
+            Assert.Contains(TREE + "Panel_Opponent/Sprite_Zhiye sprite=ZW_tx_ck", aShow[3]);
             Assert.Contains(TREE + "Panel_Opponent/Label_Name label=\"金岛守卫2\"", aShow[3]);
             Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"800\"", aShow[3]);
         }
