@@ -4,6 +4,9 @@ using Xunit;
 
 public class ActivityTests
 {
+    private const string TREE = "GameClient/UI/UIImmortalTree/Camera/Anchor/";
+    private const string SWORD = "GameClient/UI/UINineSword/Camera/Anchor/";
+
     [Fact]
     public void Sleepy_Dudu_hunts_at_the_golden_cave_and_brings_its_coins_home()
     {
@@ -46,6 +49,80 @@ public class ActivityTests
             Assert.Contains("UIActivityEntry/GameObject1/Sprite_Zhou/Label2 label=\"20级\"", sScreen);
             Assert.Contains("UIActivityEntry/GameObject2/Sprite_Huangdi/Sprite_Toumingdi/Label label=\"护送镖车到达终点\"", sScreen);
             Assert.Contains("Label_Notice label=\"您的等级不足\"", sScreen);
+        }
+    }
+
+    // Job 34: the immortal tree (UICity's Xianshu button; the tree opens at title level 1): its ripe profit collected,
+    // then two opponents found (robots of the role's level, the search paid from the collected money)
+    [Fact]
+    public void The_immortal_tree_s_profit_is_collected_and_pays_for_two_opponent_searches()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleTitle = 1;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nshow\nclick Button_ShouHuo\nwait 1\n"
+                + "click Button_SouSuo\nwait 1\nshow\nclick Button_SouSuo\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
+            string[] aShow = sScreen.Split("Panel_MyTree/Button_ShouHuo button");
+            Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"1000/1000\"", aShow[1]);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"0/1000\"", aShow[2]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Name label=\"金岛守卫1\"", aShow[2]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Money label=\"200\"", aShow[2]);
+            Assert.Contains(TREE + "Panel_Opponent/Sprite_Zhiye sprite=ZW_tx_ck", aShow[3]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Name label=\"金岛守卫2\"", aShow[3]);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"800\"", aShow[3]);
+        }
+    }
+
+    [Fact]
+    public void The_immortal_tree_has_no_profit_right_after_a_collection()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleTitle = 1;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
+                + "click Button_ShouHuo\nwait 0.3\nshow\nquit");
+            Assert.Contains("Label_Notice label=\"尚无收益\"", sScreen);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"0/1000\"", sScreen);
+        }
+    }
+
+    // Job 35: the nine-sword arena (UICity's Lunjian button, level 38): three opponents (robots when no other role is
+    // on the server); a fight with the first in the arena's world, won by auto-battle, scores 10; back in town the arena
+    // counts the challenge and the win, and the score buys the first exchange item (the second, 20, stays out of reach)
+    [Fact]
+    public void A_won_nine_sword_fight_is_counted_and_its_score_buys_an_exchange_item()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nshow\nclick Opponent1/Button_TiaoZhan\nwait 3\n"
+                + "click Panel_TuoGuan/Toggle\nwait 12\nshow\nclick Button_Huicheng\nwait 10\nclick Image Button_Lunjian\nwait 2\nshow\n"
+                + "click Panel_DuiHuan/Grid/1/Button\nwait 1\nclick Panel_DuiHuan/Grid/2/Button\nwait 1\nclick Button_Close\nwait 0.5\n"
+                + "click Image Button_Zuo1\nwait 2\nshow\nquit");
+            string[] aShow = sScreen.Split(SWORD + "Opponent1/Button_TiaoZhan button");
+            Assert.Contains(SWORD + "Opponent1/Label_Name label=\"论剑客1\"", aShow[1]);
+            Assert.Contains(SWORD + "Label_Count label=\"5/5\"", aShow[1]);
+            Assert.Contains(SWORD + "Panel_DuiHuan/Grid/1/Label_Need label=\"10\"", aShow[1]);
+            Assert.Contains("Sprite_ShiBai/Label label=\"积分+10\"", aShow[1]);
+            Assert.Contains(SWORD + "Label_Count label=\"4/5\"", aShow[2]);
+            Assert.Contains(SWORD + "Label_ShengLi label=\"1\"", aShow[2]);
+            Assert.Matches("Panel_Beibao/Grid/[0-9]+/Sprite_Icon sprite=item_20001", aShow[2]);
+            Assert.DoesNotMatch("Panel_Beibao/Grid/[0-9]+/Sprite_Icon sprite=item_20002", aShow[2]);
+        }
+    }
+
+    [Fact]
+    public void The_nine_sword_refresh_waits_for_its_cooldown()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nclick Button_ShuaXin\nwait 1\n"
+                + "click Button_ShuaXin\nwait 1\nshow\nquit");
+            Assert.Contains(SWORD + "Opponent1/Label_Name label=\"论剑客4\"", sScreen);
+            Assert.Matches("Button_ShuaXin/Label label=\"2[0-9]\"", sScreen);    // the cooldown's seconds left
         }
     }
 }
