@@ -65,6 +65,33 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
         }
 
+        private const uint MAGIC_GHOST_COWRY = 170200001;   // the soul stone (MagicGhostTables' quality decomposeItem)
+        private const float MAGIC_GHOST_QUALITY_ADD = 1f;   // MagicGhostTables' quality addValue
+        private const float MAGIC_GHOST_QUALITY_EXP = 10f;  // quality 1's expValue: reaching it is quality 2
+
+        /// <summary>Raises a magic ghost's quality value by one soul stone.</summary>
+        private void C2S_Promote_Magic_Request(Session s, C2S_Promote_Magic_Request msg)
+        {
+            BagItem kGhost = FindItem(s, msg.uMagicGuid);
+            BagItem kStone = s.m_kRole == null ? null : s.m_kRole.m_aBag.Find(kItem => kItem.m_uItemId == MAGIC_GHOST_COWRY);
+            if (kGhost == null || ItemValue(kGhost.m_uItemId, "itemtype") != ITEM_TYPE_MAGIC_GHOST || kStone == null)
+            {
+                Console.Error.WriteLine("GameServer game: no magic ghost " + msg.uMagicGuid + " or no soul stone to raise its quality");
+                return;
+            }
+            object oExp;
+            float fExp = (kGhost.m_kAttributes.TryGetValue("mgqualityexp", out oExp) ? Convert.ToSingle(oExp) : ItemValue(kGhost.m_uItemId, "mgqualityexp")) + MAGIC_GHOST_QUALITY_ADD;
+            kGhost.m_kAttributes["mgqualityexp"] = fExp;
+            kGhost.m_kAttributes["mgquality"] = fExp >= MAGIC_GHOST_QUALITY_EXP ? 2u : 1u;
+            S2C_Promote_Magic_Respond kRespond = new S2C_Promote_Magic_Respond();
+            kRespond.bSuccess = true;
+            s.Send(kRespond);
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(TakeOne(s.m_kRole, kStone));
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kGhost));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
         private const uint DEMON_CARD = 150100001;          // the demon card a draw gives (GodTable's HuamoArrayTable)
         private const uint DEMON_FREE_DRAWS = 1;            // VIPconfig's buyIHuaMo at VIP level 0
         private const uint DEMON_DRAW_SILVER = 20;          // GodTable's HuamoRefreshConsumeSilver

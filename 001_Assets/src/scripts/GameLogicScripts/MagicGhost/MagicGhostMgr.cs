@@ -1257,7 +1257,7 @@ namespace AssemblyCSharp
             {
                 for (int i = 0; i < item2.Value.m_careEvent.Count; ++i)
                 {
-                    if (item2.Value.m_careEvent[i].m_Type == CareEventType.PACKET)
+                    if (item2.Value.m_careEvent[i].m_Type == CareEventType.PLAYER)
                     {
                         continue;
                     }
