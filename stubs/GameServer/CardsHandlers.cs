@@ -119,6 +119,34 @@ namespace GameServerStandIn
             SendSync(s, aAttributes, new List<KeyValuePair<byte, BagItem>>());
         }
 
+        private const uint DEMON_FRAGMENT_MAX = 5;          // GodTable's HuamoFragmentMaxCount
+        private const uint DEMON_REFRESH_SILVER = 10;       // GodTable's RefreshHuamoConsumeTable
+
+        /// <summary>One more fragment for winning the drawn demon card's challenge, for silver (or gold for the rest).</summary>
+        private void C2S_RefreshHuamoFragmentCount_Request(Session s, C2S_RefreshHuamoFragmentCount_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            uint uCount = RoleValue(kRole, "huamofragmentcount");
+            uint uGold = RoleValue(kRole, "gold");
+            if (RoleValue(kRole, "huamochallenge") == 0 || uCount >= DEMON_FRAGMENT_MAX || kRole.m_uSilver + uGold < DEMON_REFRESH_SILVER)
+            {
+                Console.Error.WriteLine("GameServer game: the demon card's fragment count is not refreshed");
+                return;
+            }
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            uint uFromSilver = Math.Min(kRole.m_uSilver, DEMON_REFRESH_SILVER);
+            kRole.m_uSilver -= uFromSilver;
+            aAttributes.Add(new KeyValuePair<string, object>("silver", kRole.m_uSilver));
+            if (uFromSilver < DEMON_REFRESH_SILVER)
+            {
+                kRole.m_kValues["gold"] = uGold - (DEMON_REFRESH_SILVER - uFromSilver);
+                aAttributes.Add(new KeyValuePair<string, object>("gold", kRole.m_kValues["gold"]));
+            }
+            kRole.m_kValues["huamofragmentcount"] = uCount + 1;
+            aAttributes.Add(new KeyValuePair<string, object>("huamofragmentcount", uCount + 1));
+            SendSync(s, aAttributes, new List<KeyValuePair<byte, BagItem>>());
+        }
+
         private static uint RoleValue(Role kRole, string sName)
         {
             object oValue;

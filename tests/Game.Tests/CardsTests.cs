@@ -60,6 +60,41 @@ public class CardsTests
     }
 
     [Fact]
+    public void A_magic_ghost_decomposed_from_the_bag_page_leaves_it_for_its_money()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_2\nwait 1\n"
+                + "click Panel_BeiBao/Panel_Kapai/GameObject/GameObject_1/Kapai_2_10010\nwait 0.5\nclick Panel_TongyongTips/Sprite_Di/Button_Fenjie\nwait 0.5\n"
+                + "show\nclick Panel_Fenjietips/Button_Queding\nwait 1\nshow\nquit");
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_Fenjietips/Sprite/Label1 label=\"100\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("Panel_Fenjietips/Sprite/Label1"));
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"100\"", sAfter);
+            Assert.Contains("Panel_BeiBao/Panel_Kapai/GameObject/GameObject_1/Kapai_1_10009/Label_Name label=\"九尾狐\"", sAfter);
+            Assert.DoesNotContain("山魈", sAfter);
+        }
+    }
+
+    [Fact]
+    public void Without_a_soul_stone_the_quality_page_offers_quick_buy_and_the_bought_stone_raises_the_quality()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_4\nwait 1\n"
+                + "click Panel_PinZhi/Sprite_Touxiangyou/GameObject1\nwait 1\nclick Panel_MochongList/Panel_Kapai/GameObject/GameObject_1/GameObject_1\nwait 1\n"
+                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_PinZhi/Button_Tisheng\nwait 1\nshow\n"
+                + "click Button_QueDingLeft\nwait 1\nclick GameObject_1/1\nwait 0.5\nclick Button_QueDingLeft\nwait 1\nclick Panel_PinZhi/Button_Tisheng\nwait 1\nshow\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"白品魂石不足，是否快速购买？\"", s);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_PinZhi/Sprite_Touxiangyou/Sprite/Label label=\"1/10\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("UIAlertWindow"));
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_PinZhi/Sprite_Touxiangyou/Sprite/Label label=\"2/10\"", sAfter);
+            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=\"180\"", sAfter);
+        }
+    }
+
+    [Fact]
     public void A_free_draw_in_the_HuaMo_window_shows_the_demon_card_to_challenge()
     {
         using (GameRun kRun = new GameRun())
