@@ -147,6 +147,155 @@ namespace GameServerStandIn
             SendSync(s, aAttributes, new List<KeyValuePair<byte, BagItem>>());
         }
 
+        private const uint DEMON_DUNGEON = 29001;           // GodTable's HuamoDungeonID
+        private const uint DEMON_FRAGMENT = 160100001;      // GodTable's HuamoFragmentTable: the card's fragment
+        private const uint DEMON_FRAGMENTS_TO_BUILD = 5;    // and the count a card is built from
+        private const uint DEMON_SWEEP_SILVER = 10;         // GodTable's SweepConsumeSilverTable
+        private const uint DEMON_DECOMPOSE_MONEY = 100;     // GodTable's HuamoDecomposeTable
+        private const uint DEMON_DECOMPOSE_FRAGMENTS = 2;
+        private const uint PAGE_DEMON = 6;                  // kitPageType.demonPage
+        private const uint PAGE_DEMON_WORN = 7;             // the page DemonMgr finds the worn card on
+        private const uint PAGE_DEMON_FRAGMENT = 10;        // KitBagePageDefine.HUAMO_PART_KITBAG
+
+        /// <summary>
+        /// The HuaMo challenge dungeon won (to be called by the dungeon's end before S2C_DungeonFinsh goes): the drawn card's
+        /// fragments, as many as its fragment count (one at least), go to the fragment page and the finish's item list;
+        /// the card is recorded as beaten (so it can be swept) and the draw is used up.
+        /// </summary>
+        private void DemonChallengeWon(Session s, S2C_DungeonFinsh kFinish)
+        {
+            Role kRole = s.m_kRole;
+            uint uCard = RoleValue(kRole, "huamochallenge");
+            if (s.m_kWorld == null || s.m_kWorld.m_uId != DEMON_DUNGEON || uCard == 0)
+            {
+                return;
+            }
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            aAttributes.Add(DemonValue(kRole, "challengehuamorecord", uCard.ToString()));
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            uint uCount = GiveDemonFragments(kRole, aAttributes, aItems);
+            ItemInfo kFragments = new ItemInfo();
+            kFragments.ID = DEMON_FRAGMENT;
+            kFragments.Count = uCount;
+            kFinish.itemlist.Add(kFragments);
+            SendSync(s, aAttributes, aItems);
+        }
+
+        /// <summary>A beaten card's fragments again without a fight, for silver.</summary>
+        private void C2S_HuamoSweep_Request(Session s, C2S_HuamoSweep_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            uint uCard = RoleValue(kRole, "huamochallenge");
+            object oRecord;
+            if (uCard == 0 || !kRole.m_kValues.TryGetValue("challengehuamorecord", out oRecord) || Array.IndexOf(((string)oRecord).Split(','), uCard.ToString()) < 0
+                || kRole.m_uSilver < DEMON_SWEEP_SILVER)
+            {
+                Console.Error.WriteLine("GameServer game: demon card " + uCard + " is not swept");
+                return;
+            }
+            kRole.m_uSilver -= DEMON_SWEEP_SILVER;
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            aAttributes.Add(new KeyValuePair<string, object>("silver", kRole.m_uSilver));
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            GiveDemonFragments(kRole, aAttributes, aItems);
+            SendSync(s, aAttributes, aItems);
+        }
+
+        /// <summary>A demon card built from its fragments.</summary>
+        private void C2S_BuildHuamo_Request(Session s, C2S_BuildHuamo_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            BagItem kFragments = kRole == null ? null : kRole.m_aBag.Find(kItem => kItem.m_uItemId == DEMON_FRAGMENT && kItem.m_uPage == PAGE_DEMON_FRAGMENT);
+            if (msg.HuamoItemID != DEMON_CARD || kFragments == null || kFragments.m_uCount < DEMON_FRAGMENTS_TO_BUILD)
+            {
+                Console.Error.WriteLine("GameServer game: demon card " + msg.HuamoItemID + " is not built");
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            kFragments.m_uCount -= DEMON_FRAGMENTS_TO_BUILD - 1;
+            aItems.Add(TakeOne(kRole, kFragments));
+            BagItem kCard = new BagItem();
+            kCard.m_uItemId = DEMON_CARD;
+            kCard.m_uGuid = m_kServer.NewGuid();
+            kCard.m_uPage = PAGE_DEMON;
+            kRole.m_aBag.Add(kCard);
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kCard));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
+        /// <summary>Wears the demon card; the one worn before goes back to the card page.</summary>
+        private void C2S_EquipmentHuamo_Request(Session s, C2S_EquipmentHuamo_Request msg)
+        {
+            BagItem kCard = FindItem(s, msg.HuamoGuid);
+            if (kCard == null || kCard.m_uPage != PAGE_DEMON)
+            {
+                Console.Error.WriteLine("GameServer game: no demon card " + msg.HuamoGuid + " to wear");
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            BagItem kWorn = s.m_kRole.m_aBag.Find(kItem => kItem.m_uPage == PAGE_DEMON_WORN);
+            if (kWorn != null)
+            {
+                kWorn.m_uPage = PAGE_DEMON;
+                aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kWorn));
+            }
+            kCard.m_uPage = PAGE_DEMON_WORN;
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kCard));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
+        /// <summary>A demon card not worn, broken into money and fragments.</summary>
+        private void C2S_DecomposeHuamo_Request(Session s, C2S_DecomposeHuamo_Request msg)
+        {
+            BagItem kCard = FindItem(s, msg.HuamoGuid);
+            if (kCard == null || kCard.m_uPage != PAGE_DEMON)
+            {
+                Console.Error.WriteLine("GameServer game: no demon card " + msg.HuamoGuid + " to decompose");
+                return;
+            }
+            Role kRole = s.m_kRole;
+            kRole.m_uMoney += DEMON_DECOMPOSE_MONEY;
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            aAttributes.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(TakeOne(kRole, kCard));
+            aItems.Add(AddDemonFragments(kRole, DEMON_DECOMPOSE_FRAGMENTS));
+            SendSync(s, aAttributes, aItems);
+        }
+
+        /// <summary>The drawn card's fragments (its fragment count, one at least); the draw is used up. Returns the count.</summary>
+        private uint GiveDemonFragments(Role kRole, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems)
+        {
+            uint uCount = Math.Max(1, RoleValue(kRole, "huamofragmentcount"));
+            aItems.Add(AddDemonFragments(kRole, uCount));
+            aAttributes.Add(DemonValue(kRole, "huamochallenge", 0u));
+            aAttributes.Add(DemonValue(kRole, "huamofragmentcount", 0u));
+            return uCount;
+        }
+
+        private KeyValuePair<byte, BagItem> AddDemonFragments(Role kRole, uint uCount)
+        {
+            BagItem kFragments = kRole.m_aBag.Find(kItem => kItem.m_uItemId == DEMON_FRAGMENT && kItem.m_uPage == PAGE_DEMON_FRAGMENT);
+            if (kFragments != null)
+            {
+                kFragments.m_uCount += uCount;
+                return new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kFragments);
+            }
+            kFragments = new BagItem();
+            kFragments.m_uItemId = DEMON_FRAGMENT;
+            kFragments.m_uGuid = m_kServer.NewGuid();
+            kFragments.m_uCount = uCount;
+            kFragments.m_uPage = PAGE_DEMON_FRAGMENT;
+            kRole.m_aBag.Add(kFragments);
+            return new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kFragments);
+        }
+
+        private static KeyValuePair<string, object> DemonValue(Role kRole, string sName, object kValue)
+        {
+            kRole.m_kValues[sName] = kValue;
+            return new KeyValuePair<string, object>(sName, kValue);
+        }
+
         private static uint RoleValue(Role kRole, string sName)
         {
             object oValue;

@@ -185,7 +185,7 @@ namespace AssemblyCSharp
 		public void OnItemChanged(Item item)
 		{
 			int itemSort = item.GetAttribute("itemtype").AttributeValue.AsInt();
-			if (itemSort != 14)
+			if (itemSort != (int)ItemSort.ITEM_HUAMO)
 			{
 				return;
 			}
