@@ -108,6 +108,56 @@ public class CardsTests
     }
 
     [Fact]
+    public void After_a_draw_the_HuaMo_refresh_raises_the_card_s_fragment_count_for_silver()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Tiaozhan/Image Button_Chouqu\nwait 3\n"
+                + "click Panel_Tiaozhan/GameObject_Shuaxin/Image Button_Shuaxin\nwait 1\nclick Panel_Tiaozhan/GameObject_Shuaxin/Image Button_Shuaxin\nwait 1\nshow\nquit");
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/GameObject_Shuaxin/Label2 label=\"2\"", s);
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"180\"", s);
+        }
+    }
+
+    [Fact]
+    public void Combining_a_demon_card_without_its_fragments_is_refused()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Yeqain/Toggle_2\nwait 1\n"
+                + "click Panel_Suipian/GameObject/GameObject1/150100001\nwait 0.5\nshow\nclick Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 0.3\nshow\nquit");
+            Assert.Contains("Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Label_Texingneirong label=\"血魔之力\"", s);
+            Assert.Contains("Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Label_Suipianshu1 label=\"0\"", s);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"魔魂碎片不足\"", s);
+        }
+    }
+
+    // Needs the dungeon's end (DungeonHandlers.C2S_EntityDie) to call DemonChallengeWon(s, kFinish) before it sends S2C_DungeonFinsh.
+    [Fact(Skip = "the dungeon's end does not yet call CardsHandlers' DemonChallengeWon")]
+    public void A_won_HuaMo_challenge_gives_fragments_that_build_a_demon_card_to_wear()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string sRefresh = "click Panel_Tiaozhan/GameObject_Shuaxin/Image Button_Shuaxin\nwait 0.5\n";
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Tiaozhan/Image Button_Chouqu\nwait 3\n"
+                + sRefresh + sRefresh + sRefresh + sRefresh + sRefresh
+                + "click Panel_Tiaozhan/Image Button_Tiaozhan\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 20\nshow\nclick Button_Zhong\nwait 10\n"
+                + "click Image Button_Huamo\nwait 2\nclick Panel_Yeqain/Toggle_2\nwait 1\nclick Panel_Suipian/GameObject/GameObject1/150100001\nwait 0.5\n"
+                + "click Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 2\nclick Panel_Yeqain/Toggle_3\nwait 1\n"
+                + "click Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10012\nwait 0.5\nclick Panel_Beibao/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 2\nshow\nquit");
+            Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Tiaozhan/GameObject1/GameObject1/Label_Name label=\"血魔\"", s);
+            Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Tiaozhan/GameObject1/Sprite_Di/Label2 label=\"X5\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("UIFinishDungeon"));
+            Assert.Contains("Panel_Suipian/Panel_Suipian/GameObject/GameObject1/150100001/Label1 label=\"0\"", sAfter);
+            Assert.Contains("Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10012/GameObject_Kapai/Label_Mingzi label=\"血魔\"", sAfter);
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Beibao/Label label=\"血魔\"", sAfter);
+        }
+    }
+
+    [Fact]
     public void Below_the_open_level_the_town_shows_no_HuaMo_button()
     {
         using (GameRun kRun = new GameRun())
