@@ -60,6 +60,41 @@ public class CardsTests
     }
 
     [Fact]
+    public void A_magic_ghost_decomposed_from_the_bag_page_leaves_it_for_its_money()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_2\nwait 1\n"
+                + "click Panel_BeiBao/Panel_Kapai/GameObject/GameObject_1/Kapai_2_10010\nwait 0.5\nclick Panel_TongyongTips/Sprite_Di/Button_Fenjie\nwait 0.5\n"
+                + "show\nclick Panel_Fenjietips/Button_Queding\nwait 1\nshow\nquit");
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_Fenjietips/Sprite/Label1 label=\"100\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("Panel_Fenjietips/Sprite/Label1"));
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"100\"", sAfter);
+            Assert.Contains("Panel_BeiBao/Panel_Kapai/GameObject/GameObject_1/Kapai_1_10009/Label_Name label=\"九尾狐\"", sAfter);
+            Assert.DoesNotContain("山魈", sAfter);
+        }
+    }
+
+    [Fact]
+    public void Without_a_soul_stone_the_quality_page_offers_quick_buy_and_the_bought_stone_raises_the_quality()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_4\nwait 1\n"
+                + "click Panel_PinZhi/Sprite_Touxiangyou/GameObject1\nwait 1\nclick Panel_MochongList/Panel_Kapai/GameObject/GameObject_1/GameObject_1\nwait 1\n"
+                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_PinZhi/Button_Tisheng\nwait 1\nshow\n"
+                + "click Button_QueDingLeft\nwait 1\nclick GameObject_1/1\nwait 0.5\nclick Button_QueDingLeft\nwait 1\nclick Panel_PinZhi/Button_Tisheng\nwait 1\nshow\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"白品魂石不足，是否快速购买？\"", s);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_PinZhi/Sprite_Touxiangyou/Sprite/Label label=\"1/10\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("UIAlertWindow"));
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_PinZhi/Sprite_Touxiangyou/Sprite/Label label=\"2/10\"", sAfter);
+            Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=\"180\"", sAfter);
+        }
+    }
+
+    [Fact]
     public void A_free_draw_in_the_HuaMo_window_shows_the_demon_card_to_challenge()
     {
         using (GameRun kRun = new GameRun())
@@ -69,6 +104,56 @@ public class CardsTests
             Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/Label_1 label=\"本次游戏剩余抽取次数0次\"", s);
             Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/GameObject_Kapai/Label_Mingzi label=\"血魔\"", s);
             Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/Image Button_Tiaozhan button", s);
+        }
+    }
+
+    [Fact]
+    public void After_a_draw_the_HuaMo_refresh_raises_the_card_s_fragment_count_for_silver()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Tiaozhan/Image Button_Chouqu\nwait 3\n"
+                + "click Panel_Tiaozhan/GameObject_Shuaxin/Image Button_Shuaxin\nwait 1\nclick Panel_Tiaozhan/GameObject_Shuaxin/Image Button_Shuaxin\nwait 1\nshow\nquit");
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Tiaozhan/GameObject_Shuaxin/Label2 label=\"2\"", s);
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"180\"", s);
+        }
+    }
+
+    [Fact]
+    public void Combining_a_demon_card_without_its_fragments_is_refused()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Yeqain/Toggle_2\nwait 1\n"
+                + "click Panel_Suipian/GameObject/GameObject1/150100001\nwait 0.5\nshow\nclick Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 0.3\nshow\nquit");
+            Assert.Contains("Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Label_Texingneirong label=\"血魔之力\"", s);
+            Assert.Contains("Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Label_Suipianshu1 label=\"0\"", s);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"魔魂碎片不足\"", s);
+        }
+    }
+
+    // Needs the dungeon's end (DungeonHandlers.C2S_EntityDie) to call DemonChallengeWon(s, kFinish) before it sends S2C_DungeonFinsh.
+    [Fact(Skip = "the dungeon's end does not yet call CardsHandlers' DemonChallengeWon")]
+    public void A_won_HuaMo_challenge_gives_fragments_that_build_a_demon_card_to_wear()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string sRefresh = "click Panel_Tiaozhan/GameObject_Shuaxin/Image Button_Shuaxin\nwait 0.5\n";
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Tiaozhan/Image Button_Chouqu\nwait 3\n"
+                + sRefresh + sRefresh + sRefresh + sRefresh + sRefresh
+                + "click Panel_Tiaozhan/Image Button_Tiaozhan\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 20\nshow\nclick Button_Zhong\nwait 10\n"
+                + "click Image Button_Huamo\nwait 2\nclick Panel_Yeqain/Toggle_2\nwait 1\nclick Panel_Suipian/GameObject/GameObject1/150100001\nwait 0.5\n"
+                + "click Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 2\nclick Panel_Yeqain/Toggle_3\nwait 1\n"
+                + "click Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10012\nwait 0.5\nclick Panel_Beibao/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 2\nshow\nquit");
+            Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Tiaozhan/GameObject1/GameObject1/Label_Name label=\"血魔\"", s);
+            Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Tiaozhan/GameObject1/Sprite_Di/Label2 label=\"X5\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("UIFinishDungeon"));
+            Assert.Contains("Panel_Suipian/Panel_Suipian/GameObject/GameObject1/150100001/Label1 label=\"0\"", sAfter);
+            Assert.Contains("Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10012/GameObject_Kapai/Label_Mingzi label=\"血魔\"", sAfter);
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Beibao/Label label=\"血魔\"", sAfter);
         }
     }
 
