@@ -89,6 +89,7 @@ namespace GameServerStandIn
             List<KeyValuePair<string, object>> aChanged = DungeonGains(s.m_kRole, s.m_kWorld.m_uId, kFinish.DungeonMoney, kFinish.itemlist, aItems);
             aChanged.Add(SetValue(s.m_kRole, "dungeonevaluate", Evaluate(s.m_kRole, s.m_kWorld.m_uId, DUNGEON_STARS)));
             SendSync(s, aChanged, aItems);
+            DemonChallengeWon(s, kFinish);
             m_kDungeonCards[s] = Cards(s.m_kWorld.m_uId);
             m_kCardWorld[s] = s.m_kWorld.m_uId;
             s.Send(kFinish);

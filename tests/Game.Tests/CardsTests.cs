@@ -134,8 +134,7 @@ public class CardsTests
         }
     }
 
-    // Needs the dungeon's end (DungeonHandlers.C2S_EntityDie) to call DemonChallengeWon(s, kFinish) before it sends S2C_DungeonFinsh.
-    [Fact(Skip = "the dungeon's end does not yet call CardsHandlers' DemonChallengeWon")]
+    [Fact]
     public void A_won_HuaMo_challenge_gives_fragments_that_build_a_demon_card_to_wear()
     {
         using (GameRun kRun = new GameRun())
