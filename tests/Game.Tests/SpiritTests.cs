@@ -1,4 +1,4 @@
-// Job 26: the spirit (YuanLing) window from the town's button: summon at the altars, pick, sell, lock, fuse, equip.
+// Job 26: the spirit (YuanLing) window from the town's button: summon at the altars, pick, sell, lock, fuse, devour, equip.
 using Xunit;
 
 public class SpiritTests
@@ -34,6 +34,33 @@ public class SpiritTests
             Assert.DoesNotContain(BAG + "1000010011/", sAfter);
             Assert.DoesNotContain(BAG + "1000010013/", sAfter);
             Assert.Contains("Panel_1/Panel_Bag2/Object/Object_1/1000010013/Label label=\"玄水灵\"", sAfter);
+        }
+    }
+
+    [Fact]
+    public void A_spirit_dragged_onto_another_is_devoured_by_it()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 24;
+            kRun.Server.p_uNewRoleMoney = 1000;
+            // the blue water spirit dropped on the locked red one is refused; dropped on the green wood one, it is eaten:
+            // the wood spirit gains its 100 experience (blue's devour bonus) and reaches level 2
+            string s = kRun.Play(GameRun.TOWN + SPIRITS + SUMMON + SUMMON + SUMMON + SUMMON
+                + "click GameObject1/1000010011\nwait 0.5\nclick GameObject1/1000010012\nwait 0.5\nclick GameObject1/1000010013\nwait 0.5\n"
+                + "click GameObject1/1000010014\nwait 0.5\nclick Panel_Yeqain/GameObject/Toggle_2\nwait 1\n"
+                + "press Object_1/1000010014\nclick Object_1/1000010014\nwait 0.5\nclick Panel_normal/Button2\nwait 0.5\n"
+                + "drag Object_1/1000010013 Object_1/1000010014\nwait 0.2\nshow\nwait 3\ndrag Object_1/1000010013 Object_1/1000010011\nwait 0.5\nshow\n"
+                + "click Button_QueDingLeft\nwait 1\npress Object_1/1000010011\nclick Object_1/1000010011\nwait 0.5\nshow\nquit");
+            int nAsked = s.IndexOf("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"青木灵将吞噬玄水灵\\n获得100点经验\"");
+            Assert.True(nAsked > 0);
+            Assert.Contains("Label_Notice label=\"元灵已锁定\"", s.Substring(0, nAsked));
+            Assert.Contains(BAG + "1000010013/Label label=\"玄水灵\"", s.Substring(0, nAsked));
+            string sAfter = s.Substring(nAsked);
+            Assert.Contains("Panel_normal/Label_Description label=\"等级：2\\n经验：100/200\\n", sAfter);
+            Assert.Contains(BAG + "1000010011/Label label=\"青木灵\"", sAfter);
+            Assert.Contains(BAG + "1000010014/Label label=\"赤火灵\"", sAfter);
+            Assert.DoesNotContain(BAG + "1000010013/", sAfter);
         }
     }
 
