@@ -123,6 +123,7 @@ namespace AssemblyCSharp
 
         public void OnReadyEnterWorld ()
         {                         
+            if (m_Player == GameClient.Instance.SelfPlayer && m_Player.Data.GetAttribute ("godrank").AttributeValue.AsUInt () > 0) AddYuanShen ();
         }
 
         public void OnToDemon ()
@@ -155,6 +156,7 @@ namespace AssemblyCSharp
             switch (attribute.GetAttributeName ())
             {
                 case "godrank":
+                    AddYuanShen ();
                     break;
                 case "level":
                     if (m_Player.Data.GetAttribute ("level").AttributeValue.AsInt () ==

@@ -164,8 +164,15 @@ namespace AssemblyCSharp
 
     public void SetGodForEffect(GodRankInfo info)
     {
-      OutGolw[] ui;
-      int up;
+      if (info.mIsShowOut)
+      {
+        OutGolw[] ui = GetGameObject().GetComponentsInChildren<OutGolw>(true);
+        for (int up = 0; up < ui.Length; up++)
+        {
+          ui[up].SetGodForEffect(info.mOutColor);
+          ui[up].gameObject.SetActive(info.mIsShowOut);
+        }
+      }
     }
 
     public override GameObject GenerateGameObject(StyleGenerator kStyleGenerator)
