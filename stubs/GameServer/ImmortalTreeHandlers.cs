@@ -21,6 +21,7 @@ namespace GameServerStandIn
         private const uint ITREE_BUY_PLUNDERS = 5;      // plunders that can be bought a day
         private const uint ITREE_CHALLENGE_PLUNDER = 1;     // ImmortalTreeRecord.uChallengeType: plundered one
         private const uint ITREE_CHALLENGE_PLUNDERED = 2;   // was plundered
+        private const uint ITREE_CHALLENGE_REVENGE = 3;     // took revenge
         private const uint ITREE_CHALLENGE_DUNGEON = 40000; // GlobalVars.ITREE_CHALLENGE_DUNGEON_ID
         private static readonly uint[] ROBOT_SCHOOLS = { 0x65, 0x66, 0x67 };   // fencer, alchemist, assassin
 
@@ -35,6 +36,7 @@ namespace GameServerStandIn
             public List<ImmortalTreeRecord> m_aRecords = new List<ImmortalTreeRecord>();
             public Role m_kOpponent;                // the opponent found (or to revenge on); a robot is no account's role
             public bool m_bRobot;
+            public bool m_bRevenge;                 // the opponent is one to revenge on
         }
 
         private readonly Dictionary<ulong, ImmortalTree> m_kTrees = new Dictionary<ulong, ImmortalTree>();
@@ -124,6 +126,7 @@ namespace GameServerStandIn
             }
             ImmortalTree kTree = Tree(kRole);
             kTree.m_uSearches++;
+            kTree.m_bRevenge = false;
             kRole.m_uMoney -= UInt(kGlobal, "refreshOpponentCost");
             List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
             aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
@@ -187,8 +190,9 @@ namespace GameServerStandIn
 
         /// <summary>
         /// The plunder's end: the opponent beaten is one star, its gold bird too three; a star takes a third of the
-        /// opponent tree's profit to plunder (the first five of it), to the role's money and from a role's tree; a free
-        /// plunder is spent and both trees get their record.
+        /// opponent tree's profit to plunder (the first five of it), to the role's money and from a role's tree, and
+        /// gives the star's award (ImmortalTreeConfig's Star) to the role's title exp; a free plunder is spent and both
+        /// trees get their record (a revenge's own record is of type 3, as the client keeps it).
         /// </summary>
         private void C2S_GoldIslandfightResult(Session s, C2S_GoldIslandfightResult msg)
         {
@@ -213,15 +217,19 @@ namespace GameServerStandIn
                 kOtherTree.m_uLastTime = uNow;
                 kOtherTree.m_aRecords.Add(TreeRecord(kRole, uMoney, uStar, ITREE_CHALLENGE_PLUNDERED, uNow));
             }
-            kTree.m_aRecords.Add(TreeRecord(kOther, uMoney, uStar, ITREE_CHALLENGE_PLUNDER, uNow));
+            kTree.m_aRecords.Add(TreeRecord(kOther, uMoney, uStar, kTree.m_bRevenge ? ITREE_CHALLENGE_REVENGE : ITREE_CHALLENGE_PLUNDER, uNow));
             S2C_ImmortalTreePlunderResult kResult = new S2C_ImmortalTreePlunderResult();
             kResult.success = uStar > 0;
             kResult.star = uStar;
             kResult.PlunderMoney = uMoney;
             s.Send(kResult);
             kRole.m_uMoney += uMoney;
+            XmlDocument kConfig = m_kServer.m_kData.Load(ITREE_CONFIG);
+            XmlElement kStar = kConfig == null ? null : (XmlElement)kConfig.DocumentElement.SelectSingleNode("Star[@star='" + uStar + "']");
+            kRole.m_kValues["titleexp"] = Value(kRole, "titleexp") + (kStar == null ? 0 : UInt(kStar, "award"));
             List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
             aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            aChanged.Add(new KeyValuePair<string, object>("titleexp", kRole.m_kValues["titleexp"]));
             SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
             SendImmortalTree(s);
         }
@@ -272,6 +280,7 @@ namespace GameServerStandIn
             {
                 ImmortalTree kTree = Tree(s.m_kRole);
                 kTree.m_bRobot = false;
+                kTree.m_bRevenge = true;
                 kTree.m_kOpponent = null;
                 foreach (Account kAccount in m_kServer.m_kAccounts.Values)
                 {

@@ -88,6 +88,45 @@ public class ActivityTests
         }
     }
 
+    // the skill buttons pressed in turn for about 12 seconds (the host's press: the button's OnPress)
+    private static string SkillPresses(int nRounds)
+    {
+        string sPresses = "";
+        for (int i = 0; i < nRounds; i++)
+        {
+            foreach (string sSkill in new[] { "11001", "11002", "11003", "11004", "11000" })
+            {
+                sPresses += "press UISkillButton/Camera/Anchor/Panel/" + sSkill + "\nwait 0.6\n";
+            }
+        }
+        return sPresses;
+    }
+
+    // A plunder of the robot found (the gold island world 40000): after the countdown the skill buttons beat the robot,
+    // then its gold bird; the result screen counts the three stars' title exp (30) and the money plundered (a fifth of
+    // the robot's full tree, 200); back in town the tree has its record and one free plunder less
+    [Fact]
+    public void A_plunder_won_on_the_gold_island_brings_its_money_home_and_leaves_a_record()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleTitle = 1;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
+                + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(4) + "wait 4\nshow\n"
+                + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
+            string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
+            string[] aShow = sScreen.Split(TREE + "Panel_MyTree/Button_ShouHuo button");
+            Assert.Contains(sWon + "GameObject1/Label2 label=\"+30\"", aShow[0]);
+            Assert.Contains(sWon + "GameObject2/Label2 label=\"+200\"", aShow[0]);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Count label=\"2\"", aShow[1]);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫1\"", aShow[1]);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"", aShow[1]);
+            Assert.DoesNotContain("Button_FuChou", aShow[1]);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1100\"", aShow[1]);
+        }
+    }
+
     // Job 35: the nine-sword arena (UICity's Lunjian button, level 38): three opponents (robots when no other role is
     // on the server); a fight with the first in the arena's world, won by auto-battle, scores 10; back in town the arena
     // counts the challenge and the win, and the score buys the first exchange item (the second, 20, stays out of reach)

@@ -11,21 +11,23 @@ namespace AssemblyCSharp
         }
 
         /// <summary>
-        /// 隐藏模型并关闭碰撞，不能被攻击
+        /// 隐藏模型并关闭碰撞、停下AI，不能被攻击
         /// </summary>
         public void Hide()
         {
             p_kEntityObject.p_bActive = false;
             p_kEntityObject.p_bColliderActive = false;
+            AICONTROLLER.OnActive = false;
         }
 
         /// <summary>
-        /// 显示模型并打开碰撞
+        /// 显示模型并打开碰撞、开动AI（怪物的AI开着才受伤害）
         /// </summary>
         public void Show()
         {
             p_kEntityObject.p_bActive = true;
             p_kEntityObject.p_bColliderActive = true;
+            AICONTROLLER.OnActive = true;
         }
     }
 }
