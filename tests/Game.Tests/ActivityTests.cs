@@ -1,5 +1,6 @@
 // Job 33: the activities, from UICity's buttons: the activity hub (UIActivity) and an activity's entry (UIActivityEntry),
 // and Sleepy Dudu (UISleepyDudu): a hunt, its countdown, and its reward taken.
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class ActivityTests
@@ -124,6 +125,34 @@ public class ActivityTests
             Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"", aShow[1]);
             Assert.DoesNotContain("Button_FuChou", aShow[1]);
             Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1100\"", aShow[1]);
+        }
+    }
+
+    // Revenge, the victim's side: bob's role (level 8) is plundered by alice's (level 40, so she wins by the skill buttons);
+    // bob logged in again finds her record on his tree (the money lost, a revenge button), and the revenge takes him
+    // to the gold island against her
+    [Fact]
+    public void A_plundered_role_finds_the_record_and_takes_revenge_on_the_gold_island()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            const string BOB = "wait 5\ntype Object_1/Input bob\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n";
+            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleTitle = 1;
+            kRun.Play(BOB + "click Button_Sezi\nclick Button_Chuagjian\nwait 10\nquit");
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sPlunder = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
+                + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(4) + "wait 4\nshow\nquit");
+            string sRevenge = kRun.Play(BOB + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\nclick Image Button_Xianshu\nwait 1\n"
+                + "show\nclick Button_FuChou\nwait 6\nshow\nquit");
+            string sAlice = Regex.Match(sPlunder, "UIHeadBoard/Player/Name label=\"Lv.40  ([^\"]+)\"").Groups[1].Value;
+            Assert.Contains(TREE + "Panel_Opponent/Label_Level label=\"8\"", sPlunder);
+            Assert.Contains("Sprite_ChengGong/GameObject2/Label2 label=\"+200\"", sPlunder);
+            string[] aShow = sRevenge.Split("Button_FuChou button");
+            Assert.Contains(TREE + "Panel_MyTree/Label_Money label=\"800/1000\"", aShow[0]);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"" + sAlice + "\"", aShow[0]);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Money label=\"损失200铜币\"", aShow[0]);
+            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.40  " + sAlice + "\"", aShow[1]);
         }
     }
 
