@@ -1,6 +1,7 @@
 // The game server's plain stand-in: magic ghosts (MoHun) and demon cards (HuaMo).
 using System;
 using System.Collections.Generic;
+using System.Xml;
 using vallerel;
 
 namespace GameServerStandIn
@@ -92,6 +93,110 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
         }
 
+        private const string MAGIC_GHOST_TABLE = "DataTable/GameLogic/Global/MagicGhostTables.zwres";
+        private const uint PAGE_MAGIC_GHOST_FRAGMENT = 12;  // KitBagePageDefine.MOCHONG_PART_KITBAG
+        private const uint MAGIC_GHOST_OPEN_LEVEL = 12;     // SystemOpenLevelTable: FengMo
+        private const uint MAGIC_GHOST_FRAGMENTS_PER_WIN = 2;
+
+        /// <summary>
+        /// A won dungeon that MagicGhostTables' MagicFragmentTable names as a fragment's DungeonID (where the craft page's
+        /// "not enough fragments" alert sends the player) gives two of each such fragment, once the role has the magic ghosts open.
+        /// </summary>
+        private void MagicGhostFragmentsWon(Session s, S2C_DungeonFinsh kFinish)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null || s.m_kWorld == null || kRole.m_uLevel < MAGIC_GHOST_OPEN_LEVEL)
+            {
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            foreach (XmlElement kRow in m_kServer.m_kData.Load(MAGIC_GHOST_TABLE).SelectNodes("//MagicFragmentTable/Magic[@DungeonID='" + s.m_kWorld.m_uId + "']"))
+            {
+                ItemInfo kFragments = new ItemInfo();
+                kFragments.ID = UInt(kRow, "FragmentID");
+                kFragments.Count = MAGIC_GHOST_FRAGMENTS_PER_WIN;
+                kFinish.itemlist.Add(kFragments);
+                aItems.Add(AddToStack(kRole, kFragments.ID, kFragments.Count, PAGE_MAGIC_GHOST_FRAGMENT));
+            }
+            if (aItems.Count > 0)
+            {
+                SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+            }
+        }
+
+        /// <summary>A magic ghost built from its fragments (MagicFragmentTable's ConsumeCount of its FragmentID) onto the magic ghost page.</summary>
+        private void C2S_BuildMagic_Request(Session s, C2S_BuildMagic_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            XmlElement kRow = m_kServer.m_kData.Load(MAGIC_GHOST_TABLE).SelectSingleNode("//MagicFragmentTable/Magic[@Id='" + msg.MagicItemID + "']") as XmlElement;
+            uint uFragment = kRow == null ? 0 : UInt(kRow, "FragmentID");
+            BagItem kFragments = kRole == null ? null : kRole.m_aBag.Find(kItem => kItem.m_uItemId == uFragment && kItem.m_uPage == PAGE_MAGIC_GHOST_FRAGMENT);
+            if (kFragments == null || kFragments.m_uCount < UInt(kRow, "ConsumeCount"))
+            {
+                Console.Error.WriteLine("GameServer game: magic ghost " + msg.MagicItemID + " is not built");
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            kFragments.m_uCount -= UInt(kRow, "ConsumeCount") - 1;
+            aItems.Add(TakeOne(kRole, kFragments));
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, NewItem(kRole, msg.MagicItemID, 1, PAGE_MAGIC_GHOST)));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
+        /// <summary>
+        /// A magic ghost fed with fragments (one per guid listed): each gives its colour's DropExp (MagicFragmentDropExpTable)
+        /// for its ConsumeMoney; the ghost rises each level whose mgLevels exp the experience reaches.
+        /// </summary>
+        private void C2S_Upgrade_Magic_Request(Session s, C2S_Upgrade_Magic_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            BagItem kGhost = FindItem(s, msg.uTargetMagicGuid);
+            XmlDocument kTable = m_kServer.m_kData.Load(MAGIC_GHOST_TABLE);
+            uint uExp = 0;
+            uint uMoney = 0;
+            Dictionary<BagItem, uint> kEaten = new Dictionary<BagItem, uint>();
+            foreach (ulong uGuid in msg.uMagicGuid)
+            {
+                BagItem kFragment = FindItem(s, uGuid);
+                XmlElement kDrop = kFragment == null ? null : kTable.SelectSingleNode("//MagicFragmentDropExpTable/MagicFragment[@Color='" + ItemValue(kFragment.m_uItemId, "itemcolor") + "']") as XmlElement;
+                uint uEaten = 0;
+                if (kDrop == null || kFragment.m_uPage != PAGE_MAGIC_GHOST_FRAGMENT || (kEaten.TryGetValue(kFragment, out uEaten) && uEaten >= kFragment.m_uCount))
+                {
+                    kGhost = null;
+                    break;
+                }
+                kEaten[kFragment] = uEaten + 1;
+                uExp += UInt(kDrop, "DropExp");
+                uMoney += UInt(kDrop, "ConsumeMoney");
+            }
+            if (kGhost == null || ItemValue(kGhost.m_uItemId, "itemtype") != ITEM_TYPE_MAGIC_GHOST || kEaten.Count == 0 || kRole.m_uMoney < uMoney)
+            {
+                Console.Error.WriteLine("GameServer game: magic ghost " + msg.uTargetMagicGuid + " is not levelled up");
+                return;
+            }
+            object oValue;
+            uint uLevel = kGhost.m_kAttributes.TryGetValue("level", out oValue) ? Convert.ToUInt32(oValue) : ItemValue(kGhost.m_uItemId, "level");
+            uExp += kGhost.m_kAttributes.TryGetValue("itemexp", out oValue) ? Convert.ToUInt32(oValue) : ItemValue(kGhost.m_uItemId, "itemexp");
+            XmlElement kLevel;
+            while ((kLevel = kTable.SelectSingleNode("//mgLevels/property[@level='" + uLevel + "']") as XmlElement) != null
+                && kTable.SelectSingleNode("//mgLevels/property[@level='" + (uLevel + 1) + "']") != null && uExp >= UInt(kLevel, "exp"))
+            {
+                uExp -= UInt(kLevel, "exp");
+                uLevel++;
+            }
+            kGhost.m_kAttributes["level"] = uLevel;
+            kGhost.m_kAttributes["itemexp"] = uExp;
+            kRole.m_uMoney -= uMoney;
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            foreach (KeyValuePair<BagItem, uint> kPair in kEaten)
+            {
+                kPair.Key.m_uCount -= kPair.Value - 1;
+                aItems.Add(TakeOne(kRole, kPair.Key));
+            }
+            aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kGhost));
+            SendSync(s, new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("money", kRole.m_uMoney) }, aItems);
+        }
+
         private const uint DEMON_CARD = 150100001;          // the demon card a draw gives (GodTable's HuamoArrayTable)
         private const uint DEMON_FREE_DRAWS = 1;            // VIPconfig's buyIHuaMo at VIP level 0
         private const uint DEMON_DRAW_SILVER = 20;          // GodTable's HuamoRefreshConsumeSilver
@@ -164,6 +269,7 @@ namespace GameServerStandIn
         /// </summary>
         private void DemonChallengeWon(Session s, S2C_DungeonFinsh kFinish)
         {
+            MagicGhostFragmentsWon(s, kFinish);
             Role kRole = s.m_kRole;
             uint uCard = RoleValue(kRole, "huamochallenge");
             if (s.m_kWorld == null || s.m_kWorld.m_uId != DEMON_DUNGEON || uCard == 0)

@@ -7,6 +7,16 @@ public class CardsTests
     // the magic ghost window, and the list of the role's magic ghosts from the equip page's boss slot
     private const string GHOST_LIST = "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_ZhuangBei/Sprite_Touxiang/GameObject\nwait 1\n";
 
+    // quests 1001 and 1002 handed in, the dungeon quest 1003 taken, then 20101 (MagicFragmentTable's DungeonID) won by auto-battle, back in town
+    private const string FRAGMENTS_WON = "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 4\n"
+        + "click Image Button_Zuo4\nwait 2\nclick UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 2\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1002\nclick Label_NextPage1\nwait 4\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 2\n"
+        + "click Btn_FuBen\nwait 8\nclick Btn_FuBen\nwait 4\nclick UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 24\n"
+        + "show\nclick Button_Huicheng\nwait 8\n";
+
     [Fact]
     public void The_FengMo_button_opens_the_magic_ghost_window_on_its_equip_page()
     {
@@ -91,6 +101,61 @@ public class CardsTests
             string sAfter = s.Substring(s.LastIndexOf("UIAlertWindow"));
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_PinZhi/Sprite_Touxiangyou/Sprite/Label label=\"2/10\"", sAfter);
             Assert.Contains("UIQuickBuy/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=\"180\"", sAfter);
+        }
+    }
+
+    [Fact]
+    public void Crafting_a_magic_ghost_without_its_fragments_is_refused_and_points_to_their_dungeon()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_5\nwait 1\n"
+                + "click ItemList_2/Button\nwait 0.5\nshow\nclick Button_QueDingLeft\nwait 0.5\nshow\nquit");
+            Assert.Contains("Panel_Hecheng/Panel/GameObject/ItemList_2/Sprite_Kuang/Label label=\"[ff0000]0/1[-]\"", s);
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"碎片数量不足，无法合成！是否前往获取？\"", s);
+            // no quest of that dungeon and never cleared: the way there is not open yet
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"副本尚未开启\"", s);
+            Assert.DoesNotContain("Kapai_3_", s);
+        }
+    }
+
+    [Fact]
+    public void The_fragments_of_a_won_dungeon_craft_both_magic_ghosts()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + FRAGMENTS_WON + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_5\nwait 1\nshow\n"
+                + "click ItemList_1/Button\nwait 3\nclick ItemList_2/Button\nwait 3\nclick Panel_Yeqain/Toggle_2\nwait 1\nshow\nquit");
+            Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Fuben/GameObject1/Sprite_ChengGong/180100001/Sprite_Kuang/Label label=\"2\"", s);
+            Assert.Contains("Panel_Hecheng/Panel/GameObject/ItemList_1/Sprite_Kuang/Label label=\"[ffffff]2/1[-]\"", s);
+            Assert.Contains("Panel_Hecheng/Panel/GameObject/ItemList_2/Sprite_Kuang/Label label=\"[ffffff]2/1[-]\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("Panel_Hecheng/Panel/GameObject/ItemList_2/Sprite_Kuang"));
+            Assert.Contains("Panel_BeiBao/Panel_Kapai/GameObject/GameObject_1/Kapai_3_10015/Label_Name label=\"九尾狐\"", sAfter);
+            Assert.Contains("Panel_BeiBao/Panel_Kapai/GameObject/GameObject_1/Kapai_4_10016/Label_Name label=\"山魈\"", sAfter);
+        }
+    }
+
+    [Fact]
+    public void Fragments_put_in_on_the_level_up_page_raise_the_magic_ghost_two_levels_for_their_money()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + FRAGMENTS_WON + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_3\nwait 1\n"
+                + "click Panel_ShengJi/Sprite_Touxiang/GameObject1\nwait 1\nclick Panel_MochongList/Panel_Kapai/GameObject/GameObject_1/GameObject_1\nwait 1\n"
+                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_ShengJi/Button_Fangru\nwait 0.5\n"
+                + "click Panel_Suipianfenlei/Toggle2\nclick Panel_Suipianfenlei/Button\nwait 0.5\nshow\nclick Panel_ShengJi/Button_Tunshi\nwait 3\nshow\nquit");
+            const string LEVEL = "UIMoHun/Camera/Anchor/Panel_ShengJi/Sprite_Touxiang/";
+            Assert.Contains(LEVEL + "Sprite/Label1 label=\"0+[00ff00]400[-]/100\"", s);
+            Assert.Contains(LEVEL + "Sprite/Label6 label=\"3\"", s);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/GameObject_4/CardItem/Label_Name label=\"[16be52]九尾狐碎片[-]\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("Panel_ShengJi/GameObject_4/CardItem/Label_Name"));
+            Assert.Contains(LEVEL + "GameObject1/Label_Lv label=\"3\"", sAfter);
+            Assert.Contains(LEVEL + "Sprite/Label1 label=\"100/400\"", sAfter);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"920\"", sAfter);
+            Assert.DoesNotContain("碎片[-]", sAfter);
         }
     }
 
