@@ -369,6 +369,28 @@ namespace GameServerStandIn
             SendSync(s, aAttributes, aItems);
         }
 
+        private const string HUAMO_TABLE = "DataTable/GameLogic/Global/GodTable.zwres";
+
+        /// <summary>GodTable's HuamoFragmentExchangeNeedCount fragments of one demon card for one of another card's (both in its HuamoFragmentTable).</summary>
+        private void C2S_HuamoFragmentExchange_Request(Session s, C2S_HuamoFragmentExchange_Request msg)
+        {
+            Role kRole = s.m_kRole;
+            XmlDocument kTable = m_kServer.m_kData.Load(HUAMO_TABLE);
+            uint uNeed = uint.Parse(kTable.SelectSingleNode("//HuamoFragmentExchangeNeedCount").InnerText.Trim());
+            BagItem kFragments = kRole == null ? null : kRole.m_aBag.Find(kItem => kItem.m_uItemId == msg.uConsumeFragmentItemID && kItem.m_uPage == PAGE_DEMON_FRAGMENT);
+            if (kFragments == null || kFragments.m_uCount < uNeed || msg.uConsumeFragmentItemID == msg.uNeedFragmentItemID
+                || kTable.SelectSingleNode("//HuamoFragmentTable/Huamo[@FragmentID='" + msg.uNeedFragmentItemID + "']") == null)
+            {
+                Console.Error.WriteLine("GameServer game: demon fragment " + msg.uConsumeFragmentItemID + " is not exchanged");
+                return;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            kFragments.m_uCount -= uNeed - 1;
+            aItems.Add(TakeOne(kRole, kFragments));
+            aItems.Add(AddToStack(kRole, msg.uNeedFragmentItemID, 1, PAGE_DEMON_FRAGMENT));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+        }
+
         /// <summary>The drawn card's fragments (its fragment count, one at least); the draw is used up. Returns the count.</summary>
         private uint GiveDemonFragments(Role kRole, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems)
         {

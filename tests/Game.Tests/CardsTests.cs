@@ -155,7 +155,7 @@ public class CardsTests
             Assert.Contains(LEVEL + "GameObject1/Label_Lv label=\"3\"", sAfter);
             Assert.Contains(LEVEL + "Sprite/Label1 label=\"100/400\"", sAfter);
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"920\"", sAfter);
-            Assert.DoesNotContain("碎片[-]", sAfter);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/Label_Yinyuanbaoshu label=\"0\"", sAfter);
         }
     }
 
@@ -218,6 +218,29 @@ public class CardsTests
             Assert.Contains("Panel_Suipian/Panel_Suipian/GameObject/GameObject1/150100001/Label1 label=\"0\"", sAfter);
             Assert.Contains("Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10012/GameObject_Kapai/Label_Mingzi label=\"血魔\"", sAfter);
             Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Beibao/Label label=\"血魔\"", sAfter);
+        }
+    }
+
+    [Fact]
+    public void Two_fragments_of_a_won_demon_card_exchange_for_one_of_another_card_but_not_of_the_same()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 28;
+            string sRefresh = "click Panel_Tiaozhan/GameObject_Shuaxin/Image Button_Shuaxin\nwait 0.5\n";
+            const string EXCHANGE = "click Panel_Duihuan/Panel_Suipian/GameObject/GameObject1/";
+            string s = kRun.Play(TOWN + "click Image Button_Huamo\nwait 2\nclick Panel_Tiaozhan/Image Button_Chouqu\nwait 3\n"
+                + sRefresh + sRefresh + sRefresh + sRefresh + sRefresh
+                + "click Panel_Tiaozhan/Image Button_Tiaozhan\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 20\nclick Button_Zhong\nwait 10\n"
+                + "click Image Button_Huamo\nwait 2\nclick Panel_Yeqain/Toggle_2\nwait 1\nclick Panel_Suipian/GameObject/GameObject1/150100001\nwait 0.5\n"
+                + "click Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Button_Duihuan\nwait 0.5\nshow\n"
+                + EXCHANGE + "150100001\nwait 0.5\nshow\n" + EXCHANGE + "150100002\nwait 3\nshow\nquit");
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Duihuan/Panel_Suipian/Sprite_Di/Label label=\"选择要用血魔碎片兑换的化魔碎片\"", s);
+            Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Duihuan/Panel_Suipian/GameObject/GameObject1/150100002/Background/Label label=\"骨魔碎片\"", s);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"不能兑换相同的碎片\"", s);
+            string sAfter = s.Substring(s.LastIndexOf("UIToast"));
+            Assert.Contains("Panel_Suipian/Panel_Suipian/GameObject/GameObject1/150100001/Label1 label=\"3\"", sAfter);
+            Assert.Contains("Panel_Suipian/Panel_Suipian/GameObject/GameObject1/150100002/Label1 label=\"1\"", sAfter);
         }
     }
 
