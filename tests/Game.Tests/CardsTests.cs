@@ -160,6 +160,21 @@ public class CardsTests
     }
 
     [Fact]
+    public void Levelling_up_a_magic_ghost_without_fragments_put_in_is_refused()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            string s = kRun.Play(TOWN + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_3\nwait 1\n"
+                + "click Panel_ShengJi/Sprite_Touxiang/GameObject1\nwait 1\nclick Panel_MochongList/Panel_Kapai/GameObject/GameObject_1/GameObject_1\nwait 1\n"
+                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_ShengJi/Button_Tunshi\nwait 1\nshow\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"请先放入要吞噬的魔魂碎片！\"", s);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/Sprite_Touxiang/Sprite/Label1 label=\"0/100\"", s);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/Sprite_Touxiang/GameObject1/Label_Lv label=\"1\"", s);
+        }
+    }
+
+    [Fact]
     public void A_free_draw_in_the_HuaMo_window_shows_the_demon_card_to_challenge()
     {
         using (GameRun kRun = new GameRun())
