@@ -8,6 +8,7 @@ namespace UnityEngine
 	{
 		internal Transform m_kParent;
 		internal List<Transform> m_kChildren = new List<Transform>();
+		internal bool m_bBare;               // a blank made at the top of its placeholder for a bare name (its place unknown)
 		private Vector3 m_vLocalPosition = Vector3.zero;
 		private Quaternion m_qLocalRotation = Quaternion.identity;
 		private Vector3 m_vLocalScale = Vector3.one;
@@ -119,7 +120,8 @@ namespace UnityEngine
 		public Transform Find(string name)
 		{
 			Transform t = this;
-			foreach (string sPart in name.Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries))
+			string[] aParts = name.Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
+			foreach (string sPart in aParts)
 			{
 				Transform kNext = null;
 				foreach (Transform c in t.m_kChildren)
@@ -132,7 +134,8 @@ namespace UnityEngine
 				{
 					if (!t.gameObject.IsBlank)
 						return null;
-					kNext = t.NewBlankChild(sPart);
+					kNext = (aParts.Length > 1 && sPart == aParts[aParts.Length - 1] ? t.AdoptBare(sPart) : null) ?? t.NewBlankChild(sPart);
+					kNext.m_bBare = aParts.Length == 1 && (t.m_kParent == null || !t.m_kParent.gameObject.IsBlank);
 				}
 				t = kNext;
 			}
@@ -155,6 +158,22 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator()
 		{
 			return m_kChildren.ToArray().GetEnumerator();
+		}
+
+		// a path names the place of a blank that a bare name made at the placeholder's top (as Unity's search below would
+		// find the one node the art holds): that blank moves there
+		private Transform AdoptBare(string name)
+		{
+			Transform kTop = this;
+			while (kTop.m_kParent != null && kTop.m_kParent.gameObject.IsBlank)
+				kTop = kTop.m_kParent;
+			Transform kBare = kTop == this ? null : kTop.m_kChildren.Find(c => c.m_bBare && c.gameObject.name == name);
+			if (kBare != null)
+			{
+				kBare.Detach();
+				kBare.Attach(this);
+			}
+			return kBare;
 		}
 
 		private Transform NewBlankChild(string name)

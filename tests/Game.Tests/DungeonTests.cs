@@ -1,5 +1,6 @@
 // Jobs 30-32: the dungeon choice, reached as the code reaches it (the dungeon quest's UICity button, Btn_FuBen), the fight
-// (auto-battle, a skill button pressed) and the result (money, items, the flip cards, back to town); the sweep of a cleared dungeon.
+// (auto-battle, a skill button pressed) and the result (money, items, the flip cards, back to town); the sweep of a cleared dungeon;
+// the elite dungeon, a death and its revive; the chapter's star chest once both dungeons have their stars.
 using Xunit;
 
 public class DungeonTests
@@ -15,6 +16,9 @@ public class DungeonTests
     private const string CHAPTER = "click Btn_FuBen\nwait 8\nclick Btn_FuBen\nwait 4\n";
     private const string WON = CHAPTER + "click UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 24\n";
     private const string CARDS = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel_Fanpai/";
+    // back in town the won quest 1003 handed in and the next one, 1004 (dungeon 20102), taken: the quest's button opens the chapter
+    private const string NEXT_QUEST = "click Button_Huicheng\nwait 8\nclick Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 4\n"
+        + "click Btn_DialogueNpc\nwait 3\nclick Panel/1004\nclick Label_NextPage1\nwait 2\nclick Btn_FuBen\nwait 8\n";
 
     [Fact]
     public void The_dungeon_quest_s_button_walks_to_the_gate_and_opens_the_chapter_with_its_dungeon_and_rewards()
@@ -110,6 +114,57 @@ public class DungeonTests
             Assert.Contains(PANEL + "Camera/Anchor/Panel_Saodang/Label_Jinbi label=\"20\"", aScreens[2]);
             Assert.Contains(PANEL + "GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"84/100\"", aScreens[2]);
             Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=", aScreens[3]);
+        }
+    }
+
+    [Fact]
+    public void The_elite_dungeon_s_monks_kill_the_idle_player_who_revives_for_silver_and_leaves_for_town()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            // the chapter after 1004 is taken: 20101 cleared, 20102 opened; 20101's elite toggle, then into 21101 and no fighting
+            string sScreen = kRun.Play(GameRun.TOWN + QUESTS + WON + NEXT_QUEST + "show\nclick Button20101\nclick Toggle_JingYing\nwait 1\nshow\n"
+                + "click UISelectDungeonPanel/Image Button_JinRu\nwait 31\nshow\nwait 3\nclick Panel_AnNiu/Button_Zuo\nwait 2\nshow\n"
+                + "click Button_TuiChu\nwait 1\nclick Button_QueDingLeft\nwait 8\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            string sDead = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/";
+            Assert.Contains(PANEL + "Panel_LieBiao1/Button20101/Sprite_Kong3 sprite=zw_xs_xingxingshiti", aScreens[1]);
+            Assert.Contains(PANEL + "Panel_LieBiao1/Button20102 toggle=on", aScreens[1]);
+            Assert.Contains(PANEL + "Label_FuBenMing label=\"城郊古道（精英）\"", aScreens[2]);
+            Assert.Contains(PANEL + "Label_Zhanlizhi label=\"300\"", aScreens[2]);
+            // dead: the revive offer with the dungeon's standard against the player's strength
+            Assert.Contains(sDead + "Panel_Fuben/GameObject1/Sprite_FuHuo/GameObject1/Label label=\"偏弱\"", aScreens[3]);
+            Assert.Contains(sDead + "Panel_Fuben/GameObject1/Sprite_FuHuo/GameObject3/Label label=\"一般\"", aScreens[3]);
+            Assert.Contains(sDead + "Panel_Fuben/GameObject1/Sprite_FuHuo/Label label=\"请提高生命力\"", aScreens[3]);
+            Assert.Contains(sDead + "Panel_AnNiu/Button_Zuo button", aScreens[3]);
+            // revived (10 of the role's 200 silver): the fight's screen again
+            Assert.DoesNotContain("UIFinishDungeon", aScreens[4]);
+            Assert.Contains("UIDungeonCombat/Camera/Anchor_TopRight/Button_TuiChu button", aScreens[4]);
+            // left: 6 stamina for 20101 and 12 for its elite spent
+            Assert.Contains("GameObject_Tili/Sprite_Jinbi_Di/Label label=\"82/100\"", aScreens[5]);
+        }
+    }
+
+    [Fact]
+    public void Both_dungeons_of_the_chapter_won_with_three_stars_open_its_chest_and_it_pays_its_award()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Play(GameRun.TOWN + QUESTS + WON + NEXT_QUEST + "click UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 24\n"
+                + "click Button_Huicheng\nwait 8\nquit");
+            // logged in again the quest 1004 shows its button; the chapter's chest at 6/6 opened and taken
+            string sScreen = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
+                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\n" + CHAPTER + "show\n"
+                + "click UISelectDungeonPanel/Sprite_BaoXiang\nwait 1\nshow\nclick Button_LingQu\nwait 1\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Contains(PANEL + "Panel_LieBiao1/Button20101/Sprite_Kong3 sprite=zw_xs_xingxingshiti", aScreens[1]);
+            Assert.Contains(PANEL + "Panel_LieBiao1/Button20102/Sprite_Kong3 sprite=zw_xs_xingxingshiti", aScreens[1]);
+            Assert.Contains(PANEL + "Sprite_DiBan_XianShi/Label_FuBenMing label=\"荒山野庙\"", aScreens[1]);
+            Assert.Contains(PANEL + "Label_ShuLiang label=\"6/6\"", aScreens[1]);
+            Assert.Contains(PANEL + "Camera/Anchor/Panel_ManXingTips/Button_LingQu button", aScreens[2]);
+            // FullStarAward's chapter 1: 3 money and a 小还丹 (20001); the tips close
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"获得[16be52]小还丹[-] x1\"", aScreens[3]);
+            Assert.DoesNotContain("Panel_ManXingTips", aScreens[3]);
         }
     }
 }
