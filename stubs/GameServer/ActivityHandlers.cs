@@ -150,5 +150,44 @@ namespace GameServerStandIn
             }
             return null;
         }
+        /// <summary>
+        /// The zombie counter-attack won (ActivityGuChenNiXi sends its level and the score of the zombies killed): the level's
+        /// rewardtable (ActivityTables guchengnixi) gives its prize items when the score is within one of its score rows;
+        /// the role's guchendungeontimes counts the run.
+        /// </summary>
+        private void C2S_Guchen_Clearance_Request(Session s, C2S_Guchen_Clearance_Request msg)
+        {
+            XmlDocument kTables = m_kServer.m_kData.Load(ACTIVITY_TABLES);
+            XmlElement kLevel = s.m_kRole == null || kTables == null ? null
+                : (XmlElement)kTables.DocumentElement.SelectSingleNode("guchengnixi/level[@value='" + msg.uLevel + "']");
+            if (kLevel == null)
+            {
+                Console.Error.WriteLine("GameServer game: no zombie counter-attack level " + msg.uLevel);
+                return;
+            }
+            S2C_Guchen_Clearance_Respond kReply = new S2C_Guchen_Clearance_Respond();
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            bool bInRange = false;
+            foreach (XmlNode kNode in kLevel.SelectNodes("rewardtable/*"))
+            {
+                XmlElement kRow = (XmlElement)kNode;
+                if (kRow.Name == "score")
+                {
+                    bInRange = msg.uScore >= UInt(kRow, "min") && msg.uScore <= UInt(kRow, "max");
+                    continue;
+                }
+                foreach (XmlNode kItem in bInRange ? kRow.SelectNodes("item") : kRow.SelectNodes("none"))
+                {
+                    GuchenRewardInfo kInfo = new GuchenRewardInfo();
+                    kInfo.ItemID = UInt((XmlElement)kItem, "itemid");
+                    kInfo.Count = UInt((XmlElement)kItem, "count");
+                    kInfo.RewardType = 1;       // an item (2: gold)
+                    kReply.GuchenRewardList.Add(kInfo);
+                    aItems.Add(AddToStack(s.m_kRole, kInfo.ItemID, kInfo.Count, 1));
+                }
+            }
+            SendSync(s, new List<KeyValuePair<string, object>> { SetValue(s.m_kRole, "guchendungeontimes", Value(s.m_kRole, "guchendungeontimes") + 1) }, aItems);
+            s.Send(kReply);
+        }
     }
 }

@@ -53,6 +53,33 @@ public class ActivityTests
         }
     }
 
+    // The zombie counter-attack (UIActivity's first activity, level 20 entered from UIActivityEntry: world 999998): after
+    // UIZombieRevange's countdown ActivityGuChenNiXi sends its two waves (ActivityTables guchengnixi, 2 + 1 zombies) across
+    // the gate; the pressed skill buttons kill them all, the counters show none left and none through, and the result
+    // screen counts the kills, the score of the zombies killed (50 + 50 + 100) and the level's prize
+    [Fact]
+    public void The_zombie_counter_attack_s_waves_are_killed_and_the_result_counts_their_score()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sPresses = "";
+            for (int i = 0; i < 10; i++)
+            {
+                sPresses += "press UISkillButton/Camera/Anchor/Panel/11001\nwait 0.6\npress UISkillButton/Camera/Anchor/Panel/11002\nwait 0.6\n";
+            }
+            string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Image Button_3\nwait 1\n"
+                + "click UIActivity/Camera/Anchor/Panel/GameObject1\nwait 1\nclick UIActivityEntry/GameObject1/20\nwait 5\nshow\n"
+                + sPresses + "wait 4\nshow\nquit");
+            string[] aShow = sScreen.Split("GameClient/UI/UIDungeonCombat/Label_Shengyu");
+            Assert.StartsWith(" label=\"0\"\nGameClient/UI/UIDungeonCombat/Label_Chuangru label=\"3\"", aShow[1]);
+            Assert.StartsWith(" label=\"0\"\nGameClient/UI/UIDungeonCombat/Label_Chuangru label=\"0\"", aShow[2]);
+            Assert.Contains("Panel_Guchen/GameObject1/Sprite_Di/Label1/Sprite/Label label=\"3\"", aShow[2]);
+            Assert.Contains("Panel_Guchen/GameObject1/Label_Huode/Label label=\"200\"", aShow[2]);
+            Assert.Contains("UIFinishDungeon/20001 sprite=item_20001", aShow[2]);
+        }
+    }
+
     // Job 34: the immortal tree (UICity's Xianshu button; the tree opens at title level 1): its ripe profit collected,
     // then two opponents found (robots of the role's level, the search paid from the collected money)
     [Fact]
