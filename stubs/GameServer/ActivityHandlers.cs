@@ -189,5 +189,34 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>> { SetValue(s.m_kRole, "guchendungeontimes", Value(s.m_kRole, "guchendungeontimes") + 1) }, aItems);
             s.Send(kReply);
         }
+        /// <summary>
+        /// The secret space left with some waves cleared (SecretSpaceActivity sends its level and the waves finished): the
+        /// level's Reward row (ActivityTables SecretSpaceActivity) gives its item, CountPerWave for each wave cleared (no more
+        /// than the level's groups); the role's mijingdungeontimes counts the run.
+        /// </summary>
+        private void C2S_SecretSpace_Clearance_Request(Session s, C2S_SecretSpace_Clearance_Request msg)
+        {
+            XmlDocument kTables = m_kServer.m_kData.Load(ACTIVITY_TABLES);
+            XmlNode kSpace = kTables == null ? null : kTables.DocumentElement.SelectSingleNode("SecretSpaceActivity");
+            XmlElement kReward = s.m_kRole == null || kSpace == null ? null : (XmlElement)kSpace.SelectSingleNode("Reward[@Level='" + msg.uLevel + "']");
+            if (kReward == null)
+            {
+                Console.Error.WriteLine("GameServer game: no secret space level " + msg.uLevel);
+                return;
+            }
+            uint uWaves = Math.Min(msg.uFinishCount, (uint)kSpace.SelectNodes("SceneGeneration/Level[@Value='" + msg.uLevel + "']/Group").Count);
+            S2C_SecretSpace_Clearance_Respond kReply = new S2C_SecretSpace_Clearance_Respond();
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            if (uWaves > 0)
+            {
+                SecretSpaceRewardInfo kInfo = new SecretSpaceRewardInfo();
+                kInfo.ItemID = UInt(kReward, "ItemID");
+                kInfo.Count = UInt(kReward, "CountPerWave") * uWaves;
+                kReply.SecretSpaceRewardList.Add(kInfo);
+                aItems.Add(AddToStack(s.m_kRole, kInfo.ItemID, kInfo.Count, 1));
+            }
+            SendSync(s, new List<KeyValuePair<string, object>> { SetValue(s.m_kRole, "mijingdungeontimes", Value(s.m_kRole, "mijingdungeontimes") + 1) }, aItems);
+            s.Send(kReply);
+        }
     }
 }

@@ -80,6 +80,25 @@ public class ActivityTests
         }
     }
 
+    // The secret space (UIActivity's second activity, level 20: world 999995): after the rule shown SecretSpaceActivity sends
+    // its first wave (ActivityTables SecretSpaceActivity, one bandit, then two) with its time; auto-battle clears
+    // both waves, and the result screen shows the waves cleared and the reward counted for them (one 20001 a wave)
+    [Fact]
+    public void The_secret_space_s_two_waves_are_cleared_and_rewarded_per_wave()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Image Button_3\nwait 1\n"
+                + "click UIActivity/Camera/Anchor/Panel/GameObject2\nwait 1\nclick UIActivityEntry/GameObject1/20\nwait 8\nshow\n"
+                + "click Panel_TuoGuan/Toggle\nwait 22\nshow\nquit");
+            string[] aShow = sScreen.Split("GameClient/UI/UISceneDialogue/Sp_DialogBox button");
+            Assert.Contains("UIDungeonCombat/Panel_Tianshi/Sprite2 sprite=zw_hd_gc_wenzi1", aShow[0]);
+            Assert.Contains("UIFinishDungeon/Panel_MiJing/GameObject1/Label_Jindu label=\"2/5\"", sScreen);
+            Assert.Contains("UIFinishDungeon/Panel_MiJing/GameObject1/20001/Label label=\"2\"", sScreen);
+        }
+    }
+
     // Job 34: the immortal tree (UICity's Xianshu button; the tree opens at title level 1): its ripe profit collected,
     // then two opponents found (robots of the role's level, the search paid from the collected money)
     [Fact]
