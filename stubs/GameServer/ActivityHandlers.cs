@@ -218,5 +218,29 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>> { SetValue(s.m_kRole, "mijingdungeontimes", Value(s.m_kRole, "mijingdungeontimes") + 1) }, aItems);
             s.Send(kReply);
         }
+        /// <summary>
+        /// The cargo escorted to its end (EscortActivity sends its level and the cargo's HP left, in percent): the level's
+        /// YabiaoReward row (ActivityTables YabiaoActivity) gives its item, one for each tenth of the HP left (at least one);
+        /// the role's yabiaodungeontimes counts the run.
+        /// </summary>
+        private void C2S_Yabiao_Clearance_Request(Session s, C2S_Yabiao_Clearance_Request msg)
+        {
+            XmlDocument kTables = m_kServer.m_kData.Load(ACTIVITY_TABLES);
+            XmlElement kReward = s.m_kRole == null || kTables == null ? null
+                : (XmlElement)kTables.DocumentElement.SelectSingleNode("YabiaoActivity/YabiaoReward/Level[@Value='" + msg.uLevel + "']");
+            if (kReward == null)
+            {
+                Console.Error.WriteLine("GameServer game: no escort level " + msg.uLevel);
+                return;
+            }
+            YabiaoRewardInfo kInfo = new YabiaoRewardInfo();
+            kInfo.ItemID = UInt(kReward, "ItemID");
+            kInfo.Count = Math.Max(1, Math.Min(msg.uRemainHp, 100) / 10);
+            S2C_Yabiao_Clearance_Respond kReply = new S2C_Yabiao_Clearance_Respond();
+            kReply.YabiaoRewardList.Add(kInfo);
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>> { AddToStack(s.m_kRole, kInfo.ItemID, kInfo.Count, 1) };
+            SendSync(s, new List<KeyValuePair<string, object>> { SetValue(s.m_kRole, "yabiaodungeontimes", Value(s.m_kRole, "yabiaodungeontimes") + 1) }, aItems);
+            s.Send(kReply);
+        }
     }
 }

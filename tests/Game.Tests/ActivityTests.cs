@@ -99,6 +99,24 @@ public class ActivityTests
         }
     }
 
+    // The escort (UIActivity's third activity, level 20: world 999996): EscortActivity places the cargo (its HP bar on the
+    // combat screen) and, after the countdown, sends it to its target place (ActivityTables YabiaoActivity); it gets there
+    // whole, and the result screen shows the HP left that the activity reported and its reward (one 20001 a tenth of it)
+    [Fact]
+    public void The_escorted_cargo_reaches_its_end_and_the_result_counts_its_hp_left()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 40;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Image Button_3\nwait 1\n"
+                + "click UIActivity/Camera/Anchor/Panel/GameObject3\nwait 1\nclick UIActivityEntry/GameObject1/20\nwait 3\nshow\n"
+                + "wait 15\nshow\nquit");
+            Assert.Contains("UIDungeonCombat/Camera/Anchor_Center/Progress Bar_Xuetiao slider=1", sScreen);
+            Assert.Contains("UIFinishDungeon/Panel_Yabiao/GameObject1/Label_Biaoche  label=\"镖车剩余血量:100%\"", sScreen);
+            Assert.Contains("UIFinishDungeon/Panel_Yabiao/GameObject1/20001/Label label=\"10\"", sScreen);
+        }
+    }
+
     // Job 34: the immortal tree (UICity's Xianshu button; the tree opens at title level 1): its ripe profit collected,
     // then two opponents found (robots of the role's level, the search paid from the collected money)
     [Fact]
