@@ -203,7 +203,7 @@ public class ActivityTests
             const string BOB = "wait 5\ntype Object_1/Input bob\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n";
             kRun.Server.p_uNewRoleLevel = 8;
             kRun.Server.p_uNewRoleTitle = 1;
-            kRun.Play(BOB + "click Button_Sezi\nclick Button_Chuagjian\nwait 10\nquit");
+            kRun.Play(BOB + "type UICreateRole/Camera/Anchor/Panel/Input bob\nclick Button_Chuagjian\nwait 10\nquit");
             kRun.Server.p_uNewRoleLevel = 40;
             string sPlunder = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
                 + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(4) + "wait 4\nshow\nquit");
