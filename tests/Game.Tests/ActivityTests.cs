@@ -153,7 +153,7 @@ public class ActivityTests
         }
     }
 
-    // the skill buttons pressed in turn for about 12 seconds (the host's press: the button's OnPress)
+    // the skill buttons pressed in turn for about 3 seconds a round (the host's press: the button's OnPress)
     private static string SkillPresses(int nRounds)
     {
         string sPresses = "";
@@ -178,7 +178,7 @@ public class ActivityTests
             kRun.Server.p_uNewRoleLevel = 8;
             kRun.Server.p_uNewRoleTitle = 1;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
-                + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(4) + "wait 4\nshow\n"
+                + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(5) + "wait 4\nshow\n"
                 + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
             string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
             string[] aShow = sScreen.Split(TREE + "Panel_MyTree/Button_ShouHuo button");
@@ -206,7 +206,7 @@ public class ActivityTests
             kRun.Play(BOB + "type UICreateRole/Camera/Anchor/Panel/Input bob\nclick Button_Chuagjian\nwait 10\nquit");
             kRun.Server.p_uNewRoleLevel = 40;
             string sPlunder = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
-                + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(4) + "wait 4\nshow\nquit");
+                + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(5) + "wait 4\nshow\nquit");
             string sRevenge = kRun.Play(BOB + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\nclick Image Button_Xianshu\nwait 1\n"
                 + "show\nclick Button_FuChou\nwait 6\nshow\nquit");
             string sAlice = Regex.Match(sPlunder, "UIHeadBoard/Player/Name label=\"Lv.40  ([^\"]+)\"").Groups[1].Value;
