@@ -150,6 +150,7 @@ namespace GameServerStandIn
             }
             return null;
         }
+
         /// <summary>
         /// The zombie counter-attack won (ActivityGuChenNiXi sends its level and the score of the zombies killed): the level's
         /// rewardtable (ActivityTables guchengnixi) gives its prize items when the score is within one of its score rows;
@@ -189,6 +190,7 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>> { SetValue(s.m_kRole, "guchendungeontimes", Value(s.m_kRole, "guchendungeontimes") + 1) }, aItems);
             s.Send(kReply);
         }
+
         /// <summary>
         /// The secret space left with some waves cleared (SecretSpaceActivity sends its level and the waves finished): the
         /// level's Reward row (ActivityTables SecretSpaceActivity) gives its item, CountPerWave for each wave cleared (no more
@@ -218,6 +220,7 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>> { SetValue(s.m_kRole, "mijingdungeontimes", Value(s.m_kRole, "mijingdungeontimes") + 1) }, aItems);
             s.Send(kReply);
         }
+
         /// <summary>
         /// The cargo escorted to its end (EscortActivity sends its level and the cargo's HP left, in percent): the level's
         /// YabiaoReward row (ActivityTables YabiaoActivity) gives its item, one for each tenth of the HP left (at least one);
