@@ -230,7 +230,9 @@ namespace GameServerStandIn
             kResult.self_player_value.player_guid = kRole.m_uGuid;
             s.Send(kResult);
             S2C_SyncSrDataTime kTime = new S2C_SyncSrDataTime();
-            kTime.lSrDataTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            // whole seconds rounded up: the client's clock (the local time plus this offset) never lags the server's, so a
+            // timed state it reckons from a server stamp (Sleepy Dudu's hunt) is never seen as not begun yet
+            kTime.lSrDataTime = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 999) / 1000;
             s.Send(kTime);
             s.Send(new S2C_SyncGameInfo());
             SendActivitySwitch(s);
