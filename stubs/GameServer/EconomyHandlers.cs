@@ -36,7 +36,7 @@ namespace GameServerStandIn
         private const uint TIRE_REWARD = 50;                // UIJiangLiMeirijiangli.SetTiLiJiangLi shows 50
         private const uint QUICK_BUY_MONEY = 1;             // QuickBuyType: MONEY, SKILLPOINT, ZHENYUAN
         private const uint QUICK_BUY_SKILLPOINT = 2;
-        private const uint QUICK_BUY_ZHENYUAN = 7;
+        private const uint QUICK_BUY_ZHENYUAN = 7;         // UIXinFa's points (修为): PlayerAttributeNames.CurMp, skillpoint
 
         private void C2S_Buy_ShopItem_Request(Session s, C2S_Buy_ShopItem_Request msg)
         {
@@ -221,7 +221,7 @@ namespace GameServerStandIn
             SyncPlayer(s, new List<KeyValuePair<string, object>>(), aItems, aChanges);
         }
 
-        /// <summary>Quick buy (NPCStore.zwres QuickBuyTable): money, skill points or true energy, else BuyType's item, for gold or silver.</summary>
+        /// <summary>Quick buy (NPCStore.zwres QuickBuyTable): money or skill points (the skill window's and the mental arts'), else BuyType's item, for gold or silver.</summary>
         private void C2S_QuickBuy_Request(Session s, C2S_QuickBuy_Request msg)
         {
             Role kRole = s.m_kRole;
@@ -250,7 +250,7 @@ namespace GameServerStandIn
             }
             List<BagItem> aItems = new List<BagItem>();
             List<byte> aChanges = new List<byte>();
-            string sName = msg.uType == QUICK_BUY_MONEY ? "money" : msg.uType == QUICK_BUY_SKILLPOINT ? "skillpoint" : msg.uType == QUICK_BUY_ZHENYUAN ? "curmp" : null;
+            string sName = msg.uType == QUICK_BUY_MONEY ? "money" : msg.uType == QUICK_BUY_SKILLPOINT || msg.uType == QUICK_BUY_ZHENYUAN ? "skillpoint" : null;
             if (sName != null)
             {
                 aChanged.Add(SetValue(kRole, sName, Value(kRole, sName) + UInt(kRow, "Count")));

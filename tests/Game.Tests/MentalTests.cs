@@ -4,11 +4,10 @@ using Xunit;
 public class MentalTests
 {
     private const string XINFA = "click Image Button_Zuo6\nwait 2\n";
-    // skill points (修为) for silver: the skill window's quick buy, 100 for 20 silver each time
+    // skill points (修为) for silver: practising without them offers the mental arts' quick buy, 100 for 20 silver each time
     private const string BUY = "click GameObject_1/1\nwait 0.3\nclick Button_QueDingLeft\nwait 0.5\n";
-    private const string SKILL_POINTS = "click Panel_Bottom/Panel_Bottom/Image Button_Zuo2\nwait 1\nclick Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Image Button\nwait 1\n"
-        + BUY + BUY + "click UIQuickBuy/Camera/Anchor/Panel_Di/Image Button\nwait 0.5\nclick UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\n";
     private const string PRACTICE = "click Object_XinFa/Button_XiuLian\nwait 0.5\n";
+    private const string SKILL_POINTS = PRACTICE + "show\nclick Button_QueDingLeft\nwait 1\n" + BUY + BUY + "click UIQuickBuy/Camera/Anchor/Panel_Di/Image Button\nwait 0.5\n";
 
     [Fact]
     public void The_mental_arts_window_shows_the_first_chart_from_the_table()
@@ -31,10 +30,11 @@ public class MentalTests
         {
             kRun.Server.p_uNewRoleLevel = 30;
             // chart 1's first point (100%), then the next page, chart 2's first point (100%); chart 4 opens at 31
-            string s = kRun.Play(GameRun.TOWN + SKILL_POINTS + XINFA + PRACTICE + "show\nclick Panel_Button/Button_Right\nwait 1\n" + PRACTICE
+            string s = kRun.Play(GameRun.TOWN + XINFA + SKILL_POINTS + PRACTICE + "show\nclick Panel_Button/Button_Right\nwait 1\n" + PRACTICE
                 + "show\nclick GameObject_point/Toggle4\nwait 1\n" + PRACTICE + "show\nquit");
             string[] aShows = s.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
-            string sFirst = aShows[1], sSecond = aShows[2], sRefused = aShows[3];
+            string sFirst = aShows[2], sSecond = aShows[3], sRefused = aShows[4];
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"修为不足，是否快速购买？\"", aShows[1]);
             // chart 1: its first point lit, the second point's rate (80%) and attack (40) next, 100 of the 200 points left
             Assert.Contains("Object1/Object_Dian/Toggle1/Background_Cheng sprite=ZW_XF_huid", sFirst);
             Assert.Contains("Object_XinFa/Label_ChengGongLv2 label=\"80%\"", sFirst);

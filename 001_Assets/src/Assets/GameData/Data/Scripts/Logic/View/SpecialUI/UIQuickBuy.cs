@@ -210,7 +210,7 @@ namespace AssemblyCSharp
                     break;
                 case QuickBuyType.ZHENYUAN:
                     m_ChangeSpr.spriteName = "zw_zhenyuan";
-                    m_ChangeName = "curmp";
+                    m_ChangeName = PlayerAttributeNames.CurMp;
                     break;
             }
             SetResCountPanel();
