@@ -24,6 +24,8 @@ public class GodTests
             Assert.Contains("Panel_Qianghua/Image Button_Baocun button", sBred);
             Assert.Contains("Sprite_Yinyuanbao_Di/Label label=\"180\"", sBred);
             string sAfter = s.Substring(nSaved);
+            // a new role's rate is the server's for rank 0 (100%)
+            Assert.Contains("Panel_Xiulian/Label2 label=\"100%\"", s);
             Assert.Contains("Panel_Qianghua/Label7/Label1 label=\"2/10\"", s);
             Assert.Contains("Panel_Xiulian/130100001/Background/Label label=\"3\"", s);
             Assert.Contains("Panel_Xiulian/Sprite_Di/Label2 label=\"灵力0/200\"", sAfter);
