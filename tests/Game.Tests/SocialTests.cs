@@ -51,11 +51,14 @@ public class SocialTests
         using (GameRun kRun = new GameRun())
         {
             string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10007\nwait 0.5\n"
-                + "click ImageButton_Receive\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.6\nshow\nquit");
+                + "click ImageButton_Receive\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.6\nshow\n"
+                + "click ImageButton_X\nwait 0.5\nclick Image Button_Zuo1\nwait 1\nclick Grid/10011\nwait 1\nshow\nquit");
             Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"体力补给\"", s);
             Assert.Contains("MailContent/Label_FuJianMingCheng label=\"回春丹\"", s);
             Assert.Contains("ImageButton_Receive/Label label=\"已领取\"", s);
             Assert.Contains("Label_Notice label=\"获得[ffffff]回春丹[-] x5\"", s);
+            // its tip opens from the bag
+            Assert.Contains("UITips/Panel_normal/Label_name label=\"[ffffff]回春丹\"", s);
         }
     }
 
