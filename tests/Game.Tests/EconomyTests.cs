@@ -152,9 +152,12 @@ public class EconomyTests
         using (GameRun kRun = new GameRun())
         {
             string sScreen = kRun.Play(TOWN + "click Image Button_5\nwait 2\nclick Toggle5\nwait 1\ntype Panel_Libao/Input BADCODE\nclick Panel_Libao/Button\nwait 0.5\nshow\n"
-                + "type Panel_Libao/Input welcome2015\nclick Panel_Libao/Button\nwait 1\nshow\nquit");
+                + "type Panel_Libao/Input welcome2015\nclick Panel_Libao/Button\nwait 1\nshow\n"
+                + "type Panel_Libao/Input welcome2015\nclick Panel_Libao/Button\nwait 0.5\nshow\nquit");
             Assert.Contains("Label_Notice label=\"兑换码无效\"", sScreen);
             Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/" + SILVER + "\"300\"", sScreen);
+            // the same code a second time
+            Assert.Contains("Label_Notice label=\"该兑换码已使用过\"", sScreen);
         }
     }
 

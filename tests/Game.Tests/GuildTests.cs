@@ -60,8 +60,10 @@ public class GuildTests
         {
             kRun.Server.p_uNewRoleLevel = 20;
             string sScreen = kRun.Play(GameRun.TOWN + GUILD + "click Panel_LieBiao/Left/CreateBtn\ntype Panel_Create/Input_Name A\n"
-                + "click Panel_Create/CreateBtn\nwait 0.2\nshow\nquit");
+                + "click Panel_Create/CreateBtn\nwait 0.2\nshow\ntype Panel_Create/Input_Name 请输入帮派名称\nclick Panel_Create/CreateBtn\nwait 0.2\nshow\nquit");
             Assert.Contains("Label_Notice label=\"帮派名称需为2到10个字\"", sScreen);
+            // the input's hint text left as the name is no name either
+            Assert.Contains("Label_Notice label=\"请输入帮派名称\"", sScreen);
             Assert.DoesNotContain("Panel_XinXi", sScreen);
         }
     }
