@@ -26,7 +26,7 @@ namespace GameServerStandIn
             return kArchive.ToArray();
         }
 
-        private static List<KeyValuePair<string, object>> RoleAttributes(Role kRole)
+        internal static List<KeyValuePair<string, object>> RoleAttributes(Role kRole)
         {
             List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
             aAttributes.Add(new KeyValuePair<string, object>("name", kRole.m_sName));

@@ -1,14 +1,17 @@
 // The game server's plain stand-in: friends, near players, mail and the ranking lists (jobs 10-12).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Xml;
 using vallerel;
 
 namespace GameServerStandIn
 {
     /// <summary>
     /// Friends are one-way (the adder's list) and are added only while the other player is on; near players are the
-    /// others in the same scene; a new role gets the welcome mails, whose attachments go into its bag; the stand-in
-    /// keeps no combat values, so every ranking list ranks the roles by level.
+    /// others in the same scene; a new role gets the welcome mails, whose attachments go into its bag; a role's combat
+    /// values (a friend's details, the ranking lists) are added up from what the server keeps for it as the client adds
+    /// up its own.
     /// </summary>
     internal partial class ChannelServer
     {
@@ -21,6 +24,13 @@ namespace GameServerStandIn
         private const uint FRIEND_COUNT_LIMIT = 5;
         private const int MAX_FRIENDS = 50;             // UIFriend's count label: n/50
         private const int RANKING_SIZE = 10;            // UIPaiHangBang shows ten rows
+        private const string PLAYER_TABLE = "DataTable/DynamicProperties/players.zwres";
+        private const string COMBAT_POWER_TABLE = "DataTable/GameLogic/Client/CombatPower.zwres";
+        private const string RESONANCE_TABLE = "DataTable/GameLogic/Global/StoneResonanceMap.zwres";
+        private const uint SKILL_CURSE = 5;             // SkillType.SKILL_Curse: adds to the values as a passive does
+        private const uint SCHOOL_ALCHEMIST = 0x66;     // PlayerType.ALCHEMIST: its combat power counts magic attack
+
+        private XmlDocument m_kPlayerTable;
 
         /// <summary>The new role's mails: a letter, and two with an item (items.zwres) to take.</summary>
         private void SendWelcomeMails(Role kRole)
@@ -124,7 +134,7 @@ namespace GameServerStandIn
             s.Send(kResult);
         }
 
-        /// <summary>A player's details while it is on: its level and school (the stand-in computes no combat values).</summary>
+        /// <summary>A player's details while it is on: its level, school and combat values.</summary>
         private void C2S_RequestFriendInfo(Session s, C2S_RequestFriendInfo msg)
         {
             S2C_FriendDetailInfo kResult = new S2C_FriendDetailInfo();
@@ -133,11 +143,108 @@ namespace GameServerStandIn
             kResult.result = kOther != null;
             if (kOther != null)
             {
+                Role kFriend = kOther.m_kRole;
                 kResult.friend_detail_info = new FriendDetailInfo();
-                kResult.friend_detail_info.level = kOther.m_kRole.m_uLevel;
-                kResult.friend_detail_info.occupation = kOther.m_kRole.m_uSchool;
+                kResult.friend_detail_info.level = kFriend.m_uLevel;
+                kResult.friend_detail_info.occupation = kFriend.m_uSchool;
+                kResult.friend_detail_info.physical_attack = CompoundValue(kFriend, "phyatk");
+                kResult.friend_detail_info.magic_attack = CompoundValue(kFriend, "magatk");
+                kResult.friend_detail_info.peerless_attack = CompoundValue(kFriend, "peeratk");
+                kResult.friend_detail_info.erupt = CompoundValue(kFriend, "erupt");
+                kResult.friend_detail_info.shield = CompoundValue(kFriend, "shield");
+                kResult.friend_detail_info.physical_defend = CompoundValue(kFriend, "phydef");
+                kResult.friend_detail_info.magic_defend = CompoundValue(kFriend, "magdef");
+                kResult.friend_detail_info.peerless_defend = CompoundValue(kFriend, "peerdef");
+                kResult.friend_detail_info.penetration = CompoundValue(kFriend, "penetration");
+                kResult.friend_detail_info.tenacity = CompoundValue(kFriend, "tenacity");
+                kResult.friend_detail_info.hit = CompoundValue(kFriend, "hit");
+                kResult.friend_detail_info.jouk = CompoundValue(kFriend, "jouk");
             }
             s.Send(kResult);
+        }
+
+        /// <summary>
+        /// A role's value as ZWPlayerData.GetCompoundAttribute adds it up: its own value; from the god's open level its
+        /// god value and the god's pages (7, 14); its mental value ("men"); its worn pages (5, 11) with their baptized
+        /// holes, then a worn magic ghost's percent of the sum; then its passive and curse skills. AttributeCompoundParamMap
+        /// is empty, so no value depends on another (GetFinalCompoundAttribute adds nothing).
+        /// </summary>
+        private float CompoundValue(Role kRole, string sName)
+        {
+            float fValue = KeptValue(kRole, sName);
+            if (kRole.m_uLevel >= GodOpenLevel())
+            {
+                fValue += KeptValue(kRole, "god" + sName) + PagesValue(kRole, sName, PAGE_DEMON_WORN, 14);
+            }
+            fValue += KeptValue(kRole, "men" + sName) + PagesValue(kRole, sName, PAGE_WORN, 11);
+            BagItem kGhost = WornMagicGhost(kRole);
+            if (kGhost != null)
+            {
+                fValue += ItemFloat(kGhost, "mgskill" + sName) * fValue / 100f;
+            }
+            foreach (RoleSkill kSkill in kRole.m_aSkills)
+            {
+                XmlElement kRow = SkillRow(kSkill.m_uId);
+                if (SkillValue(kRow, "skilltype") == SKILL_PASSIVE || SkillValue(kRow, "skilltype") == SKILL_CURSE)
+                {
+                    fValue += SkillValue(kRow, sName);
+                }
+            }
+            return fValue;
+        }
+
+        /// <summary>A role's attribute as the client holds it: what the server sends of it (PlayerValue), else its school's players.zwres row's.</summary>
+        internal float KeptValue(Role kRole, string sName)
+        {
+            foreach (KeyValuePair<string, object> kPair in PlayerValue.RoleAttributes(kRole))
+            {
+                if (kPair.Key == sName)
+                {
+                    return Convert.ToSingle(kPair.Value, CultureInfo.InvariantCulture);
+                }
+            }
+            m_kPlayerTable = m_kPlayerTable ?? m_kServer.m_kData.Load(PLAYER_TABLE);
+            XmlElement kRow = m_kPlayerTable == null ? null : (XmlElement)m_kPlayerTable.DocumentElement.SelectSingleNode(
+                "player[@id='" + kRole.m_uSchool + "']/property[@name='" + sName + "']");
+            return kRow == null ? 0 : float.Parse(kRow.GetAttribute("value"), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>KitBag.AddPageCompoundAttribute: each item's value on the pages and its baptized holes' (Item.GetRefiningCompoundAttribute).</summary>
+        private float PagesValue(Role kRole, string sName, params uint[] aPages)
+        {
+            float fValue = 0;
+            foreach (BagItem kItem in kRole.m_aBag.FindAll(kOne => Array.IndexOf(aPages, kOne.m_uPage) >= 0))
+            {
+                fValue += ItemFloat(kItem, sName);
+                for (int i = 1; i < 4; i++)
+                {
+                    object kHole;
+                    string[] aHole = kItem.m_kAttributes.TryGetValue("baptizehole" + i, out kHole) ? Convert.ToString(kHole, CultureInfo.InvariantCulture).Split(',') : new string[0];
+                    fValue += aHole.Length > 1 && aHole[0] == sName ? float.Parse(aHole[1], CultureInfo.InvariantCulture) : 0;
+                }
+            }
+            return fValue;
+        }
+
+        /// <summary>An item's value: its own (the server's), else its template's; 0 for none.</summary>
+        private float ItemFloat(BagItem kItem, string sName)
+        {
+            object kValue;
+            string sValue;
+            float fValue;
+            sValue = kItem.m_kAttributes.TryGetValue(sName, out kValue) ? Convert.ToString(kValue, CultureInfo.InvariantCulture) : null;
+            if (sValue == null && !ItemTable(kItem.m_uItemId).TryGetValue(sName, out sValue))
+            {
+                return 0;
+            }
+            return float.TryParse(sValue, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue) ? fValue : 0;
+        }
+
+        private uint GodOpenLevel()
+        {
+            XmlDocument kTable = LoadTownTable(OPEN_LEVEL_TABLE);
+            XmlElement kRow = kTable == null ? null : kTable.SelectSingleNode("//System[@Name='YuanShenOpenInfo']") as XmlElement;
+            return kRow == null ? uint.MaxValue : ParseUInt(kRow.GetAttribute("OpenLevel"));
         }
 
         private void C2S_NearPlayer(Session s, C2S_NearPlayer msg)
@@ -277,7 +384,7 @@ namespace GameServerStandIn
         #endregion
 
         #region ranking
-        /// <summary>The ten highest roles of every account, and the asker's place (0: not among them).</summary>
+        /// <summary>The ten roles of every account highest in the list's value, and the asker's place (0: not among them).</summary>
         private void C2S_Refresh_RankingList_Request(Session s, C2S_Refresh_RankingList_Request msg)
         {
             if (s.m_kRole == null)
@@ -285,11 +392,13 @@ namespace GameServerStandIn
                 return;
             }
             List<Role> aRoles = new List<Role>();
+            Dictionary<Role, uint> kValues = new Dictionary<Role, uint>();
             foreach (Account kAccount in m_kServer.m_kAccounts.Values)
             {
                 aRoles.AddRange(kAccount.m_aRoles);
+                kAccount.m_aRoles.ForEach(kRole => kValues[kRole] = RankingValue(kRole, msg.uRankingID));
             }
-            aRoles.Sort((kA, kB) => kA.m_uLevel != kB.m_uLevel ? kB.m_uLevel.CompareTo(kA.m_uLevel) : kA.m_uGuid.CompareTo(kB.m_uGuid));
+            aRoles.Sort((kA, kB) => kValues[kA] != kValues[kB] ? kValues[kB].CompareTo(kValues[kA]) : kA.m_uGuid.CompareTo(kB.m_uGuid));
             S2C_Refresh_RankingList_Respond kResult = new S2C_Refresh_RankingList_Respond();
             kResult.uRequesterID = msg.uRequesterID;
             kResult.uRetCode = RESULT_SUCCESS;
@@ -299,7 +408,7 @@ namespace GameServerStandIn
                 RankingRole kRanked = new RankingRole();
                 kRanked.uNumber = (uint)(i + 1);
                 kRanked.sRoleName = aRoles[i].m_sName;
-                kRanked.uRankingProp = aRoles[i].m_uLevel;
+                kRanked.uRankingProp = kValues[aRoles[i]];
                 kRanked.uSchoolType = aRoles[i].m_uSchool;
                 kResult.RankingRoles.Add(kRanked);
                 if (aRoles[i] == s.m_kRole)
@@ -308,6 +417,66 @@ namespace GameServerStandIn
                 }
             }
             s.Send(kResult);
+        }
+
+        /// <summary>The value a list ranks by, as UIPaiHangBang.GetSelfAttribute shows the role's own.</summary>
+        private uint RankingValue(Role kRole, RankingType eKind)
+        {
+            switch (eKind)
+            {
+                case RankingType.RANK_COMBATPOWER:
+                    return CombatPower(kRole);
+                case RankingType.RANK_FAME:
+                    return (uint)KeptValue(kRole, "titleexp");
+                case RankingType.RANK_ATTACK:
+                    return FloorSum(kRole, "phyatk", "peeratk", "magatk");
+                case RankingType.RANK_DEFENCE:
+                    return FloorSum(kRole, "phydef", "peerdef", "magdef");
+                case RankingType.RANK_HPMAX:
+                    return FloorSum(kRole, "hpmax");
+                case RankingType.RANK_GOD:
+                    return kRole.m_uLevel >= GodOpenLevel() ? FloorSum(kRole, "godpeerless", "godstrength", "godintellect") : 0;
+                default:
+                    return kRole.m_uLevel;
+            }
+        }
+
+        private uint FloorSum(Role kRole, params string[] aNames)
+        {
+            double dSum = 0;
+            foreach (string sName in aNames)
+            {
+                dSum += Math.Floor(CompoundValue(kRole, sName));
+            }
+            return (uint)dSum;
+        }
+
+        /// <summary>CombatPowerSystemMgr.ComputePlayerCombatPower for a role.</summary>
+        private uint CombatPower(Role kRole)
+        {
+            float fAtk = CompoundValue(kRole, kRole.m_uSchool == SCHOOL_ALCHEMIST ? "magatk" : "phyatk");
+            float fPeerDef = CompoundValue(kRole, "peerdef");
+            float fSkillPower = 0f;
+            foreach (RoleSkill kSkill in kRole.m_aSkills.FindAll(kOne => kOne.m_uPos > 0))
+            {
+                XmlElement kRow = SkillRow(kSkill.m_uId);
+                fSkillPower += kSkill.m_uLevel * (SkillValue(kRow, "skillpeeratk_per") / 100f) * SkillValue(kRow, "skillcd") * SkillValue(kRow, "attacknumber");
+            }
+            XmlDocument kResonance = m_kServer.m_kData.Load(RESONANCE_TABLE);
+            float fResonance = 0f;
+            foreach (string sLevel in new string[] { "roleresonancelevel", "huamoresonancelevel" })
+            {
+                XmlElement kRow = kResonance == null ? null : kResonance.SelectSingleNode("//AddHarmValueTable/Resonance[@nLevel='" + KeptValue(kRole, sLevel) + "']") as XmlElement;
+                fResonance += kRow == null ? 0f : float.Parse(kRow.GetAttribute("AddCoefficient"), CultureInfo.InvariantCulture);
+            }
+            XmlDocument kTable = m_kServer.m_kData.Load(COMBAT_POWER_TABLE);
+            XmlElement kGroup = kTable == null ? null : kTable.SelectSingleNode("//Group") as XmlElement;
+            uint uCoefficient = kGroup == null ? 0 : ParseUInt(kGroup.GetAttribute("CombatPowerCoefficient"));
+            float fCombatPower = (CompoundValue(kRole, "hpmax") / 6f + fAtk / 2f + (fPeerDef + CompoundValue(kRole, "phydef")) * 3f / 4f
+                + CompoundValue(kRole, "peeratk") + CompoundValue(kRole, "magdef") + fPeerDef / 3f
+                + (CompoundValue(kRole, "erupt") + CompoundValue(kRole, "penetration") + CompoundValue(kRole, "hit") + CompoundValue(kRole, "jouk")) / 1.66f
+                + (CompoundValue(kRole, "tenacity") + CompoundValue(kRole, "shield")) / 3.66f + fResonance * 1417f + fSkillPower) * uCoefficient;
+            return (uint)Math.Floor((double)fCombatPower);
         }
         #endregion
 

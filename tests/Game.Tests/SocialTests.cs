@@ -89,6 +89,9 @@ public class SocialTests
             Assert.Contains("Panel_Haoyouliebiao/10001/Background/Label_Jiaosemingcheng label=\"Ann\"", aShown[1]);
             Assert.Contains("Panel_Bantou/Sprite/Label label=\"1/50\"", aShown[1]);
             Assert.Contains("Panel_Shuxing/GameObject/Label_1 label=\"6\"", aShown[1]);
+            // Ann's values: her school's row, her worn sword's attack (30) on top of the row's 50
+            Assert.Contains("Panel_Shuxing/GameObject/Label_3 label=\"80\"", aShown[1]);
+            Assert.Contains("Panel_Shuxing/GameObject/Label_4 label=\"20\"", aShown[1]);
             Assert.Contains("Label_Notice label=\"删除好友成功\"", aShown[2]);
             Assert.Contains("Panel_Bantou/Sprite/Label label=\"0/50\"", aShown[2]);
             Assert.DoesNotContain("Panel_Haoyouliebiao/10001", aShown[2]);
@@ -130,17 +133,38 @@ public class SocialTests
     {
         using (GameRun kRun = new GameRun())
         {
+            // Ann at level 20 has two life passives (+150), Sue at 18 one (+50) and her sword strengthened once
+            kRun.Server.p_uNewRoleLevel = 20;
+            kRun.Play(Town("ann", "Ann") + "quit");
             kRun.Server.p_uNewRoleLevel = 18;
-            string s = kRun.Play(TOWN + "click Image Button_Zhong3\nwait 1\nshow\nclick Panel_Di/Toggle_2\nwait 1\nshow\nquit");
+            kRun.Server.p_uNewRoleMoney = 100;
+            string s = kRun.Play(TOWN + "click Image Button_Zuo3\nwait 2\nclick Panel_Qianghua/Image Button_Qianghua\nwait 1\n"
+                + "click UIQiangHua/Camera/Anchor/Panel_Di/Image Button\nwait 1\nclick Image Button_Zhong3\nwait 1\nshow\nclick Panel_Di/Toggle_2\nwait 1\nshow\nclick Panel_Di/Toggle_3\nwait 1\nshow\n"
+                + "click Panel_Di/Toggle_5\nwait 1\nshow\nquit");
             int nSecond = s.IndexOf("Label_WoDeXX label=\"我的声望：\"");
-            Assert.Contains("Sprite_DiBan_XianShi/Label_Chenghao label=\"战力榜\"", s);
-            Assert.Contains("Sprite_DiBan_XianShi/Label_WoDePaiMing label=\"我的排名：\"", s);
-            Assert.Contains("Sprite_DiBan_XianShi/Label_PaiMing label=\"1\"", s);
-            Assert.Contains("GameObject1/Toggle1/Label_JueSeMingCheng label=\"Sue\"", s);
-            Assert.Contains("GameObject1/Toggle1/Label_LV label=\"等级 18\"", s);
+            string[] aLists = s.Split("Sprite_DiBan_XianShi/Label_Chenghao label=");
+            Assert.Equal(5, aLists.Length);
+            // each row holds the list's value of that role, the same as the client adds up for its own (Label_XX)
+            Assert.StartsWith("\"战力榜\"", aLists[1]);
+            Assert.Contains("Sprite_DiBan_XianShi/Label_XX label=\"328\"", aLists[1]);
+            Assert.Contains("GameObject1/Toggle1/Label_JueSeMingCheng label=\"Ann\"", aLists[1]);
+            Assert.Contains("GameObject1/Toggle2/Label_JueSeMingCheng label=\"Sue\"", aLists[1]);
+            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"等级 328\"", aLists[1]);
             Assert.Contains("UIHeadBoard/Player/Sprite/Sprite_1 sprite=", s);
             Assert.True(nSecond > 0);
             Assert.Contains("Label_WoDeXX/Sprite sprite=ZW_touxian_0", s.Substring(nSecond));
+            // the attack list: Sue's strengthened sword first; the life list: Ann's two passives first
+            Assert.StartsWith("\"攻击榜\"", aLists[3]);
+            Assert.Contains("Sprite_DiBan_XianShi/Label_PaiMing label=\"1\"", aLists[3]);
+            Assert.Contains("GameObject1/Toggle1/Label_JueSeMingCheng label=\"Sue\"", aLists[3]);
+            Assert.Contains("GameObject1/Toggle1/Label_LV label=\"等级 193\"", aLists[3]);
+            Assert.Contains("GameObject1/Toggle2/Label_JueSeMingCheng label=\"Ann\"", aLists[3]);
+            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"等级 190\"", aLists[3]);
+            Assert.StartsWith("\"生命榜\"", aLists[4]);
+            Assert.Contains("Sprite_DiBan_XianShi/Label_PaiMing label=\"2\"", aLists[4]);
+            Assert.Contains("GameObject1/Toggle1/Label_JueSeMingCheng label=\"Ann\"", aLists[4]);
+            Assert.Contains("GameObject1/Toggle1/Label_LV label=\"等级 1150\"", aLists[4]);
+            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"等级 1050\"", aLists[4]);
         }
     }
 
