@@ -76,7 +76,7 @@ namespace GameServerStandIn
             s.Send(kResult);
         }
 
-        /// <summary>A taken quest whose goals the server can see as met (talk quests) is handed in: exp, levels and money.</summary>
+        /// <summary>A taken quest whose goals the server can see as met (talk quests) is handed in: exp, levels and money, then the result.</summary>
         private void C2S_SubmitTask(Session s, C2S_SubmitTask msg)
         {
             if (s.m_kRole == null)
@@ -92,9 +92,9 @@ namespace GameServerStandIn
             S2C_SubmitTask kResult = new S2C_SubmitTask();
             kResult.uTaskID = msg.uTaskID;
             kResult.bSubmit = bSubmit;
-            s.Send(kResult);
             if (!bSubmit)
             {
+                s.Send(kResult);
                 return;
             }
             kRole.m_aTakenTasks.Remove(kTask.m_uId);
@@ -118,6 +118,7 @@ namespace GameServerStandIn
             }
             kRole.m_uMoney += uMoney;
             SendRoleSync(s, "exp", kRole.m_uExp, "money", kRole.m_uMoney, "level", kRole.m_uLevel, "silver", kRole.m_uSilver);
+            s.Send(kResult);                            // after the changes: the client refreshes the quest dot on it
         }
 
         /// <summary>

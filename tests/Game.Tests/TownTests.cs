@@ -26,13 +26,17 @@ public class TownTests
     {
         using (GameRun kRun = new GameRun())
         {
-            string sScreen = kRun.Play(TOWN + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
-                + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/1001\nclick Label_NextPage1\nwait 6\nshow\nquit");
+            string sScreen = kRun.Play(TOWN + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/2001\nclick Label_NextPage2\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/1001\nclick Label_NextPage1\nwait 6\nshow\nclick Image Button_Zuo4/Sprite_Dian\nquit");
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/1001 label=\"[ef7a11][主线]拜见掌柜(可接)[-]\"", sScreen);
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/2001 label=\"[ffffff][支线]城外杂事(可接)[-]\"", sScreen);
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/1001 label=\"[ef7a11][主线]拜见掌柜(可提交)[-]\"", sScreen);
             Assert.Contains("Player/Name label=\"Lv.2  ", sScreen);
             Assert.Contains("Panel_Bottom/Panel_Bottom/Image Button_Zuo2 button", sScreen);
+            // the branch quest taken can't be handed in yet, so the quest dot is on for the next main quest, open at level 2
+            // (the host's click answers "no such object" on a hidden dot)
+            Assert.DoesNotContain("no such object: Image Button_Zuo4/Sprite_Dian", sScreen);
         }
     }
 
