@@ -197,6 +197,44 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("money", kRole.m_uMoney) }, aItems);
         }
 
+        /// <summary>
+        /// A magic ghost decomposed (MagicGhostDecompose sells it): its level's dropmoney and a soul stone of its quality
+        /// (MagicGhostTables, as UIMoHunBeiBao's tip reads them) into the common bag.
+        /// </summary>
+        private void DecomposeMagicGhost(Session s, BagItem kGhost)
+        {
+            Role kRole = s.m_kRole;
+            XmlDocument kTable = m_kServer.m_kData.Load(MAGIC_GHOST_TABLE);
+            object oValue;
+            uint uLevel = kGhost.m_kAttributes.TryGetValue("level", out oValue) ? Convert.ToUInt32(oValue) : ItemValue(kGhost.m_uItemId, "level");
+            XmlElement kLevel = kTable == null ? null : kTable.SelectSingleNode("//mgLevels/property[@level='" + uLevel + "']") as XmlElement;
+            // MagicGhostTables.GetQualityID: the first quality whose expValue is above the ghost's (6, the top: not below)
+            int nExp = (int)Math.Floor(ItemFloat(kGhost, "mgqualityexp") + 0.05f);
+            XmlElement kQuality = null;
+            if (kTable != null)
+            {
+                foreach (XmlElement kRow in kTable.SelectNodes("//mgqualitys/quality"))
+                {
+                    int nTop = (int)UInt(kRow, "expValue");
+                    if (kQuality == null && (UInt(kRow, "id") == 6 ? nExp <= nTop : nExp < nTop))
+                    {
+                        kQuality = kRow;
+                    }
+                }
+                kQuality = kQuality ?? kTable.SelectSingleNode("//mgqualitys/quality[@id='1']") as XmlElement;
+            }
+            if (kLevel == null || kQuality == null)
+            {
+                Console.Error.WriteLine("GameServer game: magic ghost " + kGhost.m_uGuid + " of level " + uLevel + " is not decomposed");
+                return;
+            }
+            kRole.m_uMoney += UInt(kLevel, "dropmoney");
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(TakeOne(kRole, kGhost));
+            aItems.Add(AddToStack(kRole, UInt(kQuality, "decomposeItem"), 1, PAGE_BAG));
+            SendSync(s, new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("money", kRole.m_uMoney) }, aItems);
+        }
+
         private const uint DEMON_CARD = 150100001;          // the demon card a draw gives (GodTable's HuamoArrayTable)
         private const uint DEMON_FREE_DRAWS = 1;            // VIPconfig's buyIHuaMo at VIP level 0
         private const uint DEMON_DRAW_SILVER = 20;          // GodTable's HuamoRefreshConsumeSilver

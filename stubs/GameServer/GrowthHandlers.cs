@@ -75,10 +75,15 @@ namespace GameServerStandIn
             SendSync(s, GainExperience(s.m_kRole, uExp), aItems);
         }
 
-        /// <summary>Sells one of the item for its price.</summary>
+        /// <summary>Sells one of the item for its price; a magic ghost is decomposed.</summary>
         private void C2S_SellItem(Session s, C2S_SellItem msg)
         {
             BagItem kItem = FindItem(s, msg.uGuid);
+            if (kItem != null && ItemValue(kItem.m_uItemId, "itemtype") == ITEM_TYPE_MAGIC_GHOST)
+            {
+                DecomposeMagicGhost(s, kItem);
+                return;
+            }
             if (kItem == null || !ItemTable(kItem.m_uItemId).ContainsKey("itemprice"))
             {
                 return;

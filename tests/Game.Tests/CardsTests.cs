@@ -70,7 +70,7 @@ public class CardsTests
     }
 
     [Fact]
-    public void A_magic_ghost_decomposed_from_the_bag_page_leaves_it_for_its_money()
+    public void A_magic_ghost_decomposed_from_the_bag_page_leaves_it_for_its_level_s_money_and_a_soul_stone()
     {
         using (GameRun kRun = new GameRun())
         {
@@ -83,6 +83,7 @@ public class CardsTests
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"100\"", sAfter);
             Assert.Contains("Panel_BeiBao/Panel_Kapai/GameObject/GameObject_1/Kapai_1_10009/Label_Name label=\"九尾狐\"", sAfter);
             Assert.DoesNotContain("山魈", sAfter);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"获得[16be52]魂石[-] x1\"", sAfter);
         }
     }
 
