@@ -104,7 +104,10 @@ namespace GameServerStandIn
             kNewRole.m_uSchool = msg.uOccupation;
             kNewRole.m_uLevel = m_kServer.p_uNewRoleLevel;
             if (m_kServer.p_uNewRoleTitle > 0)
+            {
                 kNewRole.m_kValues["titlelv"] = m_kServer.p_uNewRoleTitle;
+                kNewRole.m_kValues["ImmortalTreeLevel"] = 1u;   // the tree opens at title level 1, at its level 1
+            }
             GiveFirstItems(kNewRole);
             s.m_kAccount.m_aRoles.Add(kNewRole);
             SendWelcomeMails(kNewRole);

@@ -113,6 +113,43 @@ namespace GameServerStandIn
             SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
         }
 
+        /// <summary>
+        /// The tree grows a level (ImmortalTreeMgr.UpgradeTree): the upgradeSkillPoint of its level (ImmortalTreeConfig's
+        /// Tree) is taken from the role's skill points; refused on a closed tree, the last Tree row, a tree level the
+        /// title level does not pass, or too few points. The changes, then the result.
+        /// </summary>
+        private void C2S_GrowImmortalTree(Session s, C2S_GrowImmortalTree msg)
+        {
+            Role kRole = s.m_kRole;
+            if (kRole == null)
+            {
+                return;
+            }
+            uint uLevel = Value(kRole, "ImmortalTreeLevel");
+            XmlDocument kConfig = m_kServer.m_kData.Load(ITREE_CONFIG);
+            XmlElement kRow = kConfig == null ? null : (XmlElement)kConfig.DocumentElement.SelectSingleNode("Tree[@level='" + uLevel + "']");
+            uint uCost = kRow == null ? 0 : UInt(kRow, "upgradeSkillPoint");
+            S2C_GrowImmortalTree kResult = new S2C_GrowImmortalTree();
+            kResult.success = kRow != null && uLevel > 0 && kConfig.DocumentElement.SelectSingleNode("Tree[@level='" + (uLevel + 1) + "']") != null
+                && Value(kRole, "titlelv") >= uLevel + 1 && Value(kRole, "skillpoint") >= uCost;
+            if (!kResult.success)
+            {
+                Console.Error.WriteLine("GameServer game: immortal tree upgrade refused");
+                s.Send(kResult);
+                return;
+            }
+            kRole.m_kValues["skillpoint"] = Value(kRole, "skillpoint") - uCost;
+            kRole.m_kValues["ImmortalTreeLevel"] = uLevel + 1;
+            List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
+            aChanged.Add(new KeyValuePair<string, object>("skillpoint", kRole.m_kValues["skillpoint"]));
+            aChanged.Add(new KeyValuePair<string, object>("ImmortalTreeLevel", kRole.m_kValues["ImmortalTreeLevel"]));
+            SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
+            ImmortalTree kTree = Tree(kRole);
+            kResult.ImmortalTreeMoney = kTree.m_uMoney;
+            kResult.ImmortalTreeLastTime = kTree.m_uLastTime;
+            s.Send(kResult);
+        }
+
         /// <summary>An opponent: another role's open tree (the first not searched last), else a robot of the role's level.</summary>
         private void C2S_RefreshImmortalTreeOpponent(Session s, C2S_RefreshImmortalTreeOpponent msg)
         {
@@ -179,7 +216,7 @@ namespace GameServerStandIn
             }
             Role kOther = kTree.m_kOpponent;
             S2C_GoldIslandOpponentData kData = new S2C_GoldIslandOpponentData();
-            kData.ImmortalTreeLevel = Math.Max(1, Value(kOther, "titlelv"));
+            kData.ImmortalTreeLevel = Math.Max(1, Value(kOther, "ImmortalTreeLevel"));
             kData.IsRobot = kTree.m_bRobot;
             if (!kTree.m_bRobot)
             {

@@ -153,6 +153,30 @@ public class ActivityTests
         }
     }
 
+    // The tree (level 1, opened with title level 1) grows to level 2 for 100 skill points bought in the skill window
+    // (100 for 20 silver); level 3 would need title level 3, so the next upgrade is refused
+    [Fact]
+    public void The_immortal_tree_grows_a_level_for_skill_points_and_the_next_needs_a_higher_title()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleTitle = 2;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Panel_Bottom/Panel_Bottom/Image Button_Zuo2\nwait 1\n"
+                + "click Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Image Button\nwait 1\nclick GameObject_1/1\nwait 0.3\nclick Button_QueDingLeft\nwait 0.5\n"
+                + "click UIQuickBuy/Camera/Anchor/Panel_Di/Image Button\nwait 0.5\nclick UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Image Button_Xianshu\nwait 1\nshow\nclick Button_ShengJi\nwait 0.5\nshow\nclick Button_QueDingLeft\nwait 1\nshow\n"
+                + "click Button_ShengJi\nwait 0.3\nshow\nquit");
+            string[] aShow = sScreen.Split("UIHeadBoard/Player/Name label=");
+            Assert.Equal(5, aShow.Length);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Level label=\"1\"", aShow[1]);
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"仙树1级，是否消耗100龙气升级？\"", aShow[2]);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Level label=\"2\"", aShow[3]);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Level label=\"2\"", aShow[4]);
+            Assert.Contains("UIToast/Camera/Anchor/Panel/Label_Notice label=\"公子等级需达到3级\"", aShow[4]);
+        }
+    }
+
     // the skill buttons pressed in turn for about 3 seconds a round (the host's press: the button's OnPress)
     private static string SkillPresses(int nRounds)
     {

@@ -59,7 +59,7 @@ namespace AssemblyCSharp
         {
             get
             {
-                int result = GameClient.Instance.SelfPlayer.Data.GetAttribute("titlelv").AttributeValue.AsInt();
+                int result = GameClient.Instance.SelfPlayer.Data.GetAttribute("ImmortalTreeLevel").AttributeValue.AsInt();
                 return result;
             }
         }
