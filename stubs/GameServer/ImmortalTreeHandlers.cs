@@ -1,4 +1,4 @@
-// The game server's plain stand-in: the immortal tree (gold island, ImmortalTreeMgr): its profit, collected; an opponent found; revenge.
+// The game server's plain stand-in: the immortal tree (gold island, ImmortalTreeMgr): its profit, collected; its growth; an opponent found; revenge.
 using System;
 using System.Collections.Generic;
 using System.Xml;
