@@ -72,7 +72,8 @@ namespace GameServerStandIn
             }
             List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
             aItems.Add(TakeOne(s.m_kRole, kItem));
-            SendSync(s, GainExperience(s.m_kRole, uExp), aItems);
+            List<KeyValuePair<byte, RoleSkill>> aSkills = new List<KeyValuePair<byte, RoleSkill>>();
+            SendSync(s, GainExperience(s.m_kRole, uExp, aSkills), aItems, aSkills);
         }
 
         /// <summary>Sells one of the item for its price.</summary>
@@ -112,8 +113,9 @@ namespace GameServerStandIn
             return new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_DELETE, kItem);
         }
 
-        /// <summary>The experience, and each level whose whole experience it reaches; the changed attributes.</summary>
-        private List<KeyValuePair<string, object>> GainExperience(Role kRole, uint uExp)
+        /// <summary>The experience, and each level whose whole experience it reaches, with the skills those levels open (added
+        /// to aSkills, as at login); the changed attributes.</summary>
+        private List<KeyValuePair<string, object>> GainExperience(Role kRole, uint uExp, List<KeyValuePair<byte, RoleSkill>> aSkills)
         {
             List<uint> aLevels = LevelExperience();
             kRole.m_uExp += uExp;
@@ -127,6 +129,7 @@ namespace GameServerStandIn
             if (kRole.m_uLevel != uLevelBefore)
             {
                 aAttributes.Add(new KeyValuePair<string, object>("level", kRole.m_uLevel));
+                aSkills.AddRange(GiveOpenSkills(kRole).ConvertAll(kSkill => new KeyValuePair<byte, RoleSkill>(PlayerValue.ITEM_ADD, kSkill)));
             }
             return aAttributes;
         }
@@ -142,10 +145,11 @@ namespace GameServerStandIn
             return uSum;
         }
 
-        private void SendSync(Session s, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems)
+        private void SendSync(Session s, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems,
+            List<KeyValuePair<byte, RoleSkill>> aSkills = null)
         {
             S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
-            kSync.playerinfo = PlayerValue.WriteSync(m_kServer.m_kData, aAttributes, aItems);
+            kSync.playerinfo = PlayerValue.WriteSync(m_kServer.m_kData, aAttributes, aItems, aSkills);
             s.Send(kSync);
         }
 
