@@ -43,6 +43,7 @@ namespace GameServerStandIn
             kServer.p_uNewRoleLevel = kSettings.p_uRoleLevel;
             kServer.p_uNewRoleMoney = kSettings.p_uRoleMoney;
             kServer.p_bNewRoleDrawings = kSettings.p_bRoleDrawings;
+            kServer.p_bNewRoleSkillBooks = kSettings.p_bRoleSkillBooks;
             kServer.p_uNewRoleTitle = kSettings.p_uRoleTitle;
             kServer.m_kLoginServer.Start(kSettings.p_nLoginPort);
             kServer.m_kChannelServer.Start(kSettings.p_nGamePort);
@@ -90,6 +91,8 @@ namespace GameServerStandIn
         public uint p_uNewRoleMoney { get; set; }
         /// <summary>New roles also get a drawing and its materials (the setting role_drawings=1; the stand-in drops none).</summary>
         public bool p_bNewRoleDrawings { get; set; }
+        /// <summary>New roles also get a skill book and five of its fragments (the setting role_skillbooks=1; the stand-in drops none).</summary>
+        public bool p_bNewRoleSkillBooks { get; set; }
         /// <summary>The title level (titlelv) a new role starts at (the setting role_title; 0 by default).</summary>
         public uint p_uNewRoleTitle { get; set; }
 

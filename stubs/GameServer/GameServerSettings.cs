@@ -20,6 +20,8 @@ namespace GameServerStandIn
         public uint p_uRoleMoney { get; set; }
         /// <summary>New roles also get a drawing and its materials (role_drawings=1).</summary>
         public bool p_bRoleDrawings { get; set; }
+        /// <summary>New roles also get a skill book and five of its fragments (role_skillbooks=1).</summary>
+        public bool p_bRoleSkillBooks { get; set; }
         /// <summary>The title level a new role starts at (role_title; 0 when not set).</summary>
         public uint p_uRoleTitle { get; set; }
 
@@ -66,6 +68,9 @@ namespace GameServerStandIn
                         break;
                     case "role_drawings":
                         kSettings.p_bRoleDrawings = sValue == "1";
+                        break;
+                    case "role_skillbooks":
+                        kSettings.p_bRoleSkillBooks = sValue == "1";
                         break;
                     case "data":
                         kSettings.p_sDataPath = sValue.Length == 0 ? FindStreamingAssets(sFolder) : Path.GetFullPath(Path.Combine(sFolder, sValue));

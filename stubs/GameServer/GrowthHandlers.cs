@@ -9,7 +9,8 @@ using vallerel;
 namespace GameServerStandIn
 {
     /// <summary>
-    /// A new role's first items, using and selling an item; every change goes back as S2C_SyncPlayerInfo.
+    /// A new role's first items, using and selling an item (a pill, a drawing, a skill book or its fragments); every
+    /// change goes back as S2C_SyncPlayerInfo.
     /// Items are read from the client's item table (items.zwres), levels from levelUpConfig.zwres.
     /// </summary>
     internal partial class ChannelServer
@@ -49,6 +50,11 @@ namespace GameServerStandIn
             {
                 GiveDrawings(kRole);
             }
+            if (m_kServer.p_bNewRoleSkillBooks)
+            {
+                NewItem(kRole, 190100001, 1, PAGE_BAG);         // 锐意秘籍: raises 锐意 (19003) a level
+                NewItem(kRole, 190200001, 5, PAGE_BAG);         // 锐意残卷: three make the book
+            }
         }
 
         /// <summary>An experience pill: one fewer, its experience gained and the levels it reaches.</summary>
@@ -62,6 +68,16 @@ namespace GameServerStandIn
             if (ItemValue(kItem.m_uItemId, "itemtype") == ITEM_DRAWING)
             {
                 BuildFromDrawing(s, kItem);
+                return;
+            }
+            if (ItemValue(kItem.m_uItemId, "skillID") != 0)
+            {
+                UseSkillBook(s, kItem, ItemValue(kItem.m_uItemId, "skillID"));
+                return;
+            }
+            if (SkillCanjuanRow(kItem.m_uItemId) != null)
+            {
+                CombineSkillCanjuan(s, kItem, SkillCanjuanRow(kItem.m_uItemId));
                 return;
             }
             uint uExp = ItemValue(kItem.m_uItemId, "itemexp");
@@ -172,6 +188,10 @@ namespace GameServerStandIn
                 {
                     XmlElement kItem = (XmlElement)kNode;
                     Dictionary<string, string> kValues = new Dictionary<string, string>();
+                    foreach (XmlAttribute kAttribute in kItem.Attributes)
+                    {
+                        kValues[kAttribute.Name] = kAttribute.Value;    // itemID, and a skill book's skillID
+                    }
                     foreach (XmlNode kProperty in ElementsOf(kItem))
                     {
                         kValues[((XmlElement)kProperty).GetAttribute("name")] = ((XmlElement)kProperty).GetAttribute("value");

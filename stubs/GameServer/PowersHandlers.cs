@@ -24,6 +24,7 @@ namespace GameServerStandIn
     {
         private const string SKILL_TABLE = "DataTable/DynamicProperties/skills.zwres";
         private const string SKILL_CONFIG_TABLE = "DataTable/GameLogic/Global/SkillConfigTable.zwres";
+        private const string SKILL_CANJUAN_TABLE = "DataTable/GameLogic/Global/SkillCanJuanTable.zwres";
         private const uint SKILL_PASSIVE = 2;               // SkillSortType.PASSIVE
         private const uint SKILL_SLOTS = 4;                 // UISkill's slots for active skills
 
@@ -118,6 +119,69 @@ namespace GameServerStandIn
             List<KeyValuePair<byte, RoleSkill>> aSkills = new List<KeyValuePair<byte, RoleSkill>>();
             aSkills.Add(new KeyValuePair<byte, RoleSkill>(uChange, kSkill));
             SyncSkills(s, aChanged, aSkills);
+        }
+
+        /// <summary>A skill book (its item row names the skill): learns the skill as C2S_StudySkill would, or raises it a level
+        /// for no money or points (to the role's level and the table's top); the book is spent.</summary>
+        private void UseSkillBook(Session s, BagItem kBook, uint uSkillId)
+        {
+            Role kRole = s.m_kRole;
+            XmlElement kRow = SkillRow(uSkillId);
+            RoleSkill kSkill = kRole.m_aSkills.Find(kHas => kHas.m_uId == uSkillId);
+            uint uMoney, uPoints;
+            S2C_UseSkillBook_Respond kRespond = new S2C_UseSkillBook_Respond();
+            kRespond.uSkillID = uSkillId;
+            if (kRow == null || (kSkill == null ? StudyRefusal(kRole, kRow) != null
+                : !UpgradeCost(uSkillId, kSkill.m_uLevel, out uMoney, out uPoints) || kRole.m_uLevel < kSkill.m_uLevel + 1))
+            {
+                kRespond.uRetCode = RESULT_FAILURE;
+                s.Send(kRespond);
+                return;
+            }
+            byte uChange = PlayerValue.ITEM_CHANGED;
+            if (kSkill == null)
+            {
+                kSkill = new RoleSkill();
+                kSkill.m_uId = uSkillId;
+                kRole.m_aSkills.Add(kSkill);
+                uChange = PlayerValue.ITEM_ADD;
+            }
+            else
+            {
+                kSkill.m_uLevel++;
+            }
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(TakeOne(kRole, kBook));
+            List<KeyValuePair<byte, RoleSkill>> aSkills = new List<KeyValuePair<byte, RoleSkill>>();
+            aSkills.Add(new KeyValuePair<byte, RoleSkill>(uChange, kSkill));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems, aSkills);
+            s.Send(kRespond);
+        }
+
+        /// <summary>Fragments of SkillCanJuanTable.zwres: Count of them make one of its book; fewer are refused.</summary>
+        private void CombineSkillCanjuan(Session s, BagItem kFragments, XmlElement kRow)
+        {
+            uint uCount = UInt(kRow, "Count");
+            S2C_UseSkillCanjuan_Respond kRespond = new S2C_UseSkillCanjuan_Respond();
+            if (kFragments.m_uCount < uCount)
+            {
+                kRespond.uRetCode = RESULT_FAILURE;
+                s.Send(kRespond);
+                return;
+            }
+            kFragments.m_uCount -= uCount - 1;
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            aItems.Add(TakeOne(s.m_kRole, kFragments));
+            aItems.Add(AddToStack(s.m_kRole, UInt(kRow, "SkillBookID"), 1, PAGE_BAG));
+            SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
+            s.Send(kRespond);
+        }
+
+        /// <summary>The fragments' row of SkillCanJuanTable.zwres (SkillCanjuanID, the SkillBookID they make, the Count it takes), or null.</summary>
+        private XmlElement SkillCanjuanRow(uint uItemId)
+        {
+            XmlDocument kTable = m_kServer.m_kData.Load(SKILL_CANJUAN_TABLE);
+            return kTable == null ? null : (XmlElement)kTable.DocumentElement.SelectSingleNode("SkillCanjuan[@SkillCanjuanID='" + uItemId + "']");
         }
 
         /// <summary>Puts an active skill the role has in a slot (the one there leaves it), or takes it out (0).</summary>

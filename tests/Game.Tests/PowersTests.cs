@@ -132,4 +132,29 @@ public class PowersTests
             Assert.Contains("GameObject_Beidongjineng/GameObject_1/19001/Sprite/Label label=\"1\"", s);
         }
     }
+
+    [Fact]
+    public void Three_fragments_make_a_skill_book_fewer_are_refused_and_the_book_raises_its_skill()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 30;
+            kRun.Server.p_bNewRoleSkillBooks = true;
+            // the bag: 锐意秘籍 (10006, one) and 锐意残卷 (10007, five); the book raises the passive 锐意 (19003, Lv.1 at level 30)
+            const string USE = "wait 0.5\nclick Panel_normal/Button1\nwait 0.3\nshow\n";
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\nclick Grid/10007\n" + USE + "click Grid/10007\n" + USE
+                + "click Grid/10006\n" + USE + "click UIGetItemWindow/Camera/Anchor/Panel/Button_QueDing\nwait 1\n"   // its OK opens the skill window
+                + "click Panel_Yeqian/GameObject_Yeqian/Toggle2\nwait 1\nshow\nclick UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Image Button_Zuo1\nwait 1\nshow\nquit");
+            string[] aShows = s.Split("UIHeadBoardRoot/UIHeadBoard/Player/Name");     // each show begins so
+            Assert.Contains("Label_Notice label=\"获得[3f8ac7]锐意秘籍[-] x1\"", aShows[1]);     // the gain notice follows the combine's
+            Assert.Contains("Panel_Beibao/Grid/10006/Label_Count label=\"2\"", aShows[1]);
+            Assert.Contains("Panel_Beibao/Grid/10007/Label_Count label=\"2\"", aShows[1]);
+            Assert.Contains("Label_Notice label=\"材料不足\"", aShows[2]);
+            Assert.Contains("Panel_Beibao/Grid/10007/Label_Count label=\"2\"", aShows[2]);
+            Assert.Contains("UIGetItemWindow/Camera/Anchor/Panel/Label_TiShi1 label=\"锐意\"", aShows[3]);
+            Assert.Contains("GameObject_Beidongjineng/GameObject_2/19003/Sprite/Label label=\"2\"", aShows[4]);
+            Assert.Contains("Panel_Beibao/Grid/10006/Label_Count label=\"1\"", aShows[5]);
+        }
+    }
 }
