@@ -8,12 +8,12 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// An item's sockets are itemhole1-3 (absent: closed; 0: open and empty; else the inlaid gem's guid). An inlaid gem
-    /// is its own item on the cache page; removed, it goes back onto the gem page's stack. Three gems of a kind craft
+    /// is its own item on the worn page (ItemBagType.ROLE_EQUIP), as the client adds it up; removed, it goes back onto the gem page's stack. Three gems of a kind craft
     /// one of the next level (the item id after theirs, when the item table has it).
     /// </summary>
     internal partial class ChannelServer
     {
-        private const uint PAGE_INLAID = 9;                 // KitBagePageDefine.CACHE_KITBAG
+        private const uint PAGE_INLAID = PAGE_WORN;         // worn with its item: KitBag.GetCompoundAttribute adds up that page
         private const uint CRAFT_COUNT = 3;
         private const uint SOCKET_TWO_MONEY = 50000;        // GemMgr.GemResonMoney's prices of the closed sockets
         private const uint SOCKET_THREE_GOLD = 20;

@@ -148,6 +148,21 @@ public class GrowthTests
     }
 
     [Fact]
+    public void An_inlaid_gem_adds_its_life_to_the_character_and_its_combat_power()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            // a first-level ruby (50 life) into the worn sword; the character screen before: 1050 life, combat power 321
+            string s = kRun.Play(GameRun.TOWN + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\n"
+                + "click UIGem/Camera/Anchor/Button_Close\nwait 1\n" + BAG + "show\nquit");
+            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_hpmax label=\"1100\"", s);
+            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"329\"", s);
+            Assert.DoesNotContain("Panel_Zhuangbei/Grid/10011", s);      // the gem counts with the sword but is not listed as worn
+        }
+    }
+
+    [Fact]
     public void A_second_gem_of_a_kind_is_not_inlaid_in_one_item()
     {
         using (GameRun kRun = new GameRun())

@@ -163,7 +163,11 @@ namespace AssemblyCSharp
                 List<Item> kItems = kPage.GetPageItems();
                 for (int i = 0; i < kItems.Count; i++)
                 {
-                    AddCell(m_kEquipTemplate, m_kEquipGrid, kItems[i], m_kEquipCellList);
+                    // the page also holds the gems inlaid in the worn items (their values count with the page)
+                    if ((ItemSort)kItems[i].GetAttribute("itemtype").AttributeValue.AsUInt() == ItemSort.ITEM_EQUIP)
+                    {
+                        AddCell(m_kEquipTemplate, m_kEquipGrid, kItems[i], m_kEquipCellList);
+                    }
                 }
             }
             m_kEquipGrid.GetComponent<UIGrid>().Reposition();
