@@ -104,6 +104,16 @@ namespace GameServerStandIn
             m_kLoginServer.Stop();
         }
 
+        /// <summary>For a test's own call only: gold for the account's roles (gold is paid currency; no setting or start gives it).</summary>
+        public void GiveGold(string sAccountName, uint uGold)
+        {
+            foreach (Role kRole in GetAccount(sAccountName).m_aRoles)
+            {
+                object kGold;
+                kRole.m_kValues["gold"] = (kRole.m_kValues.TryGetValue("gold", out kGold) ? System.Convert.ToUInt32(kGold) : 0) + uGold;
+            }
+        }
+
         /// <summary>Chat in town: both roles are in the same scene of the same world.</summary>
         internal bool IsInSameScene(ulong uRoleId, ulong uOtherRoleId)
         {

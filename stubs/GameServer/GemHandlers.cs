@@ -18,6 +18,7 @@ namespace GameServerStandIn
         private const uint SOCKET_TWO_MONEY = 50000;        // GemMgr.GemResonMoney's prices of the closed sockets
         private const uint SOCKET_THREE_GOLD = 20;
         private const uint RESONANCE_LEVEL = 6;             // GemMgr.GemResonMoney: every gem to level 6 at least
+        private const uint ITEM_GEM = 9;                    // ItemSort.ITEM_GEM
 
         private void C2S_Open_Enchase_Station_Request(Session s, C2S_Open_Enchase_Station_Request msg)
         {
@@ -130,7 +131,10 @@ namespace GameServerStandIn
 
         /// <summary>
         /// Every socket of the worn equipment up to a level-6 gem, at GemMgr.GemResonMoney's price: the second socket
-        /// opened for money, the rest in gold (3 * 2^(level - 1) a socket). Without the price it is refused.
+        /// opened for money, the rest in gold (3 * 2^(level - 1) a socket). Without the price it is refused. Paid, the
+        /// closed sockets open, each inlaid gem's level (GemMgr.GetGemLvl reads it) rises to 6, an empty socket gets a
+        /// level-6 gem of a kind the item lacks (the item table's first; none left: it stays empty), and the resonance
+        /// level is GemMgr.GetGemLowLvl's: six worn items' lowest gem level, 0 under 6 or with fewer items.
         /// </summary>
         private void C2S_Stone_Resonance_Request(Session s, C2S_Stone_Resonance_Request msg)
         {
@@ -142,20 +146,91 @@ namespace GameServerStandIn
             {
                 for (uint i = 1; i <= 3; i++)
                 {
-                    object kSocket = Socket(kItem, i);
-                    BagItem kInlaid = kSocket == null ? null : FindItem(s, Convert.ToUInt64(kSocket, CultureInfo.InvariantCulture));
-                    uint uLevel = kInlaid == null ? 0 : ItemValue(kInlaid.m_uItemId, "level");
-                    uMoney += kSocket == null && i == 2 ? SOCKET_TWO_MONEY : 0;
-                    uGold += kSocket == null && i == 3 ? SOCKET_THREE_GOLD : 0;
+                    BagItem kInlaid = InlaidGem(s, kItem, i);
+                    uint uLevel = kInlaid == null ? 0 : GemLevel(kInlaid);
+                    uMoney += Socket(kItem, i) == null && i == 2 ? SOCKET_TWO_MONEY : 0;
+                    uGold += Socket(kItem, i) == null && i == 3 ? SOCKET_THREE_GOLD : 0;
                     uGold += uLevel >= RESONANCE_LEVEL ? 0 : 3 * (1u << (int)(RESONANCE_LEVEL - 1)) - (uLevel == 0 ? 0 : 3 * (1u << (int)(uLevel - 1)));
                 }
             }
-            if (msg.ResonanceType != 1 || aEquipment.Count < 6 || kRole.m_uMoney < uMoney || RoleGold(kRole) < uGold)
+            if (msg.ResonanceType != 1 || aEquipment.Count == 0 || kRole.m_uMoney < uMoney || RoleGold(kRole) < uGold)
             {
                 Console.Error.WriteLine("GameServer game: resonance refused (" + aEquipment.Count + " worn items, needs " + uMoney + " money and " + uGold + " gold)");
                 return;
             }
-            Console.Error.WriteLine("GameServer game: resonance of six gem-set items is not kept by the stand-in");
+            kRole.m_uMoney -= uMoney;
+            kRole.m_kValues["gold"] = RoleGold(kRole) - uGold;
+            uint uLowest = RESONANCE_LEVEL;
+            List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
+            foreach (BagItem kItem in aEquipment)
+            {
+                for (uint i = 1; i <= 3; i++)
+                {
+                    BagItem kInlaid = InlaidGem(s, kItem, i);
+                    uint uKind = kInlaid == null ? NewGemKind(s, kItem) : 0;
+                    if (kInlaid == null && uKind != 0)
+                    {
+                        kInlaid = NewItem(kRole, uKind, 1, PAGE_INLAID);
+                        aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kInlaid));
+                    }
+                    else if (kInlaid != null)
+                    {
+                        aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kInlaid));
+                    }
+                    kItem.m_kAttributes["itemhole" + i] = kInlaid == null ? 0UL : kInlaid.m_uGuid;
+                    if (kInlaid != null && GemLevel(kInlaid) < RESONANCE_LEVEL)
+                    {
+                        kInlaid.m_kAttributes["level"] = RESONANCE_LEVEL;
+                    }
+                    uLowest = kInlaid == null ? 0 : Math.Min(uLowest, GemLevel(kInlaid));
+                }
+                aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_CHANGED, kItem));
+            }
+            kRole.m_kValues["roleresonancelevel"] = aEquipment.Count == 6 && uLowest >= RESONANCE_LEVEL ? uLowest : 0u;
+            List<KeyValuePair<string, object>> aAttributes = new List<KeyValuePair<string, object>>();
+            aAttributes.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
+            aAttributes.Add(new KeyValuePair<string, object>("gold", RoleGold(kRole)));
+            aAttributes.Add(new KeyValuePair<string, object>("roleresonancelevel", kRole.m_kValues["roleresonancelevel"]));
+            SendSync(s, aAttributes, aItems);
+            s.Send("vallerel.S2C_Stone_Resonance_Respond", new byte[0]);
+            S2C_Stone_AutoResonance_Respond kLevel = new S2C_Stone_AutoResonance_Respond();
+            kLevel.ResonanceType = msg.ResonanceType;
+            kLevel.ResonanceLevel = (uint)kRole.m_kValues["roleresonancelevel"];
+            s.Send(kLevel);
+        }
+
+        private BagItem InlaidGem(Session s, BagItem kItem, uint uHole)
+        {
+            object kSocket = Socket(kItem, uHole);
+            return kSocket == null ? null : FindItem(s, Convert.ToUInt64(kSocket, CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The gem's level as the client reads it: its own, else its template's.</summary>
+        private uint GemLevel(BagItem kGem)
+        {
+            object kLevel;
+            return kGem.m_kAttributes.TryGetValue("level", out kLevel) ? Convert.ToUInt32(kLevel, CultureInfo.InvariantCulture) : ItemValue(kGem.m_uItemId, "level");
+        }
+
+        /// <summary>The item table's first gem of a kind (itemsubtype) the item holds none of; 0 when there is none.</summary>
+        private uint NewGemKind(Session s, BagItem kItem)
+        {
+            ItemTable(0);                                   // the table read
+            foreach (KeyValuePair<uint, Dictionary<string, string>> kPair in m_kItemTable)
+            {
+                uint uKind = ItemValue(kPair.Key, "itemsubtype");
+                bool bHeld = false;
+                for (uint i = 1; i <= 3; i++)
+                {
+                    BagItem kInlaid = InlaidGem(s, kItem, i);
+                    bHeld |= kInlaid != null && ItemValue(kInlaid.m_uItemId, "itemsubtype") == uKind;
+                }
+                if (ItemValue(kPair.Key, "itemtype") == ITEM_GEM && !bHeld)
+                {
+                    return kPair.Key;
+                }
+            }
+            return 0;
         }
 
         /// <summary>The socket's value: the item's own, else its template's; null when it is closed.</summary>

@@ -190,4 +190,26 @@ public class GrowthTests
             Assert.Contains(GEM + "Panel_GongMing/Label_Level label=\"0\"", s.Substring(s.LastIndexOf("UIHeadBoard/Player/Name")));
         }
     }
+
+    [Fact]
+    public void Gem_resonance_paid_with_the_gold_a_test_gives_opens_the_sockets_and_raises_the_gem()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;
+            kRun.Server.p_uNewRoleMoney = 50000;
+            kRun.Play(GameRun.TOWN + "quit");
+            kRun.Server.GiveGold("alice", 305);     // gold is paid currency: only this call gives it
+            // a first-level ruby in the first socket: 50000 money and 305 gold (93 for the ruby, 96 and 116 for the closed sockets)
+            string s = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\nclick Button_Kaishi\nwait 10\n"
+                + "click Image Button_X\nwait 2\n" + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\nclick Button_GongMing\nwait 0.3\n"
+                + "click Button_QueDingLeft\nwait 0.3\nshow\nclick Button_GongMing\nwait 0.3\nshow\nclick Button_QueDingLeft\nwait 0.3\n"
+                + "click UIGem/Camera/Anchor/Button_Close\nwait 1\nshow\nquit");
+            string[] aShows = s.Split("UIHeadBoardRoot/UIHeadBoard/Player/Name");     // each show begins so
+            Assert.Contains("Label_Notice label=\"共鸣成功\"", aShows[1]);
+            // then the sockets are open and the ruby at level 6: only the two empty sockets' gems are left to pay, which the gold no longer covers
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"共鸣花费（金币/元宝） 0/192\"", aShows[2]);
+            Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"0\"", aShows[3]);
+        }
+    }
 }
