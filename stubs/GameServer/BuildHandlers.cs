@@ -10,7 +10,8 @@ namespace GameServerStandIn
     /// <summary>
     /// Using a drawing builds its equipment (BuildEquipmentConsume.zwres): the drawing, the needed equipment and the
     /// materials are spent, the built equipment takes the needed one's page, and its strengthen level follows the
-    /// client's rule (UIBuildEquipment.ShowBuildEquipInfo: five levels fewer, at least 1; 0 stays 0).
+    /// client's rule (UIBuildEquipment.ShowBuildEquipInfo: five levels fewer, at least 1; 0 stays 0), with the values that
+    /// level gives as strengthening computes them.
     /// </summary>
     internal partial class ChannelServer
     {
@@ -89,7 +90,7 @@ namespace GameServerStandIn
             BagItem kBuilt = NewItem(kRole, uBuiltId, 1, uPage);
             if (nStrength > 0)
             {
-                kBuilt.m_kAttributes["itemstrenlv"] = nStrength > 5 ? nStrength - 5 : 1;
+                SetStrengthenLevel(kBuilt, nStrength > 5 ? nStrength - 5 : 1);
             }
             aItems.Add(new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_ADD, kBuilt));
             SendSync(s, new List<KeyValuePair<string, object>>(), aItems);

@@ -60,6 +60,13 @@ namespace GameServerStandIn
                 return false;
             }
             kRole.m_uMoney -= uCost;
+            SetStrengthenLevel(kItem, nLevel);
+            return true;
+        }
+
+        /// <summary>The strengthen level and the values it gives: a tenth of the template's value more for each level.</summary>
+        private void SetStrengthenLevel(BagItem kItem, int nLevel)
+        {
             kItem.m_kAttributes["itemstrenlv"] = nLevel;
             foreach (string sName in EQUIP_ATTRIBUTES)
             {
@@ -69,7 +76,6 @@ namespace GameServerStandIn
                     kItem.m_kAttributes[sName] = uBase + uBase * nLevel / 10f;
                 }
             }
-            return true;
         }
 
         /// <summary>Hole 1 is free, hole 2 costs money, hole 3 gold (or silver); it opens with a rolled attribute.</summary>

@@ -160,7 +160,7 @@ namespace GameServerStandIn
             }
             kRole.m_uMoney -= uMoney;
             kRole.m_kValues["gold"] = RoleGold(kRole) - uGold;
-            uint uLowest = RESONANCE_LEVEL;
+            uint uLowest = uint.MaxValue;
             List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
             foreach (BagItem kItem in aEquipment)
             {

@@ -13,7 +13,12 @@ public class BuildTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_bNewRoleDrawings = true;
-            string s = kRun.Play(GameRun.TOWN + DRAWING + "show\nclick Button_Hecheng\nwait 1\nshow\nquit");
+            kRun.Server.p_uNewRoleLevel = 16;
+            kRun.Server.p_uNewRoleMoney = 5000;
+            // the worn sword strengthened to level 9 first (one key, 4500 money): the built sword is at level 4 with its values
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo3\nwait 2\nclick Panel_Qianghua/Image Button_Yijian1ianghua\nwait 3\n"
+                + "click UIQiangHua/Camera/Anchor/Panel_Di/Image Button\nwait 1\n" + DRAWING + "show\nclick Button_Hecheng\nwait 1\nshow\n"
+                + "click UIGetItemWindow/Camera/Anchor/Panel/Button_QueDing\nwait 1\nshow\nquit");
             int nBuilt = s.LastIndexOf(BE + "Panel/Button_Hecheng");  // the second show follows the last of the build screen
             Assert.Contains(BE + "Panel/Sprite/Label1 label=\"[3f8ac7]玄铁剑\"", s);
             Assert.Contains(BE + "Panel_Liebiao/Toggle1/Label1 label=\"[16be52]青锋剑\"", s);
@@ -22,6 +27,10 @@ public class BuildTests
             Assert.True(nBuilt > 0);
             Assert.Contains("UIGetItemWindow/Camera/Anchor/Panel/Label_TiShi1 label=\"[3f8ac7]玄铁剑\"", s.Substring(nBuilt));
             Assert.Contains("UIGetItemWindow/Camera/Anchor/Panel/Sprite_Di5 sprite=Icon_Jian_2", s.Substring(nBuilt));
+            // its OK opens the strengthen window on it: 玄铁剑's 60 attack and 10 peerless attack, four tenths more
+            Assert.Contains("UIQiangHua/Camera/Anchor/Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁4级\"", s.Substring(nBuilt));
+            Assert.Contains("UIQiangHua/Camera/Anchor/Panel_Qianghua/Sprite_Dikuang1/Label_Shanbi1 label=\"+84\"", s.Substring(nBuilt));
+            Assert.Contains("UIQiangHua/Camera/Anchor/Panel_Qianghua/Sprite_Dikuang1/Label_Renxing1 label=\"+14\"", s.Substring(nBuilt));
         }
     }
 
