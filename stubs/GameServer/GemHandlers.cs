@@ -8,8 +8,9 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// An item's sockets are itemhole1-3 (absent: closed; 0: open and empty; else the inlaid gem's guid). An inlaid gem
-    /// is its own item on the worn page (ItemBagType.ROLE_EQUIP), as the client adds it up; removed, it goes back onto the gem page's stack. Three gems of a kind craft
-    /// one of the next level (the item id after theirs, when the item table has it).
+    /// is its own item on the worn page (ItemBagType.ROLE_EQUIP, which the client adds up); removed, it goes back onto
+    /// the gem page's stack. Three gems of a kind craft one of the next level (the item id after theirs, when the item
+    /// table has it).
     /// </summary>
     internal partial class ChannelServer
     {
