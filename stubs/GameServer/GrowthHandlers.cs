@@ -9,7 +9,8 @@ using vallerel;
 namespace GameServerStandIn
 {
     /// <summary>
-    /// A new role's first items, using and selling an item; every change goes back as S2C_SyncPlayerInfo.
+    /// A new role's first items, using and selling an item (a pill, a drawing, a skill book or its fragments); every
+    /// change goes back as S2C_SyncPlayerInfo.
     /// Items are read from the client's item table (items.zwres), levels from levelUpConfig.zwres.
     /// </summary>
     internal partial class ChannelServer
@@ -49,6 +50,11 @@ namespace GameServerStandIn
             {
                 GiveDrawings(kRole);
             }
+            if (m_kServer.p_bNewRoleSkillBooks)
+            {
+                NewItem(kRole, 190100001, 1, PAGE_BAG);         // 锐意秘籍: raises 锐意 (19003) a level
+                NewItem(kRole, 190200001, 5, PAGE_BAG);         // 锐意残卷: three make the book
+            }
         }
 
         /// <summary>An experience pill: one fewer, its experience gained and the levels it reaches.</summary>
@@ -64,6 +70,16 @@ namespace GameServerStandIn
                 BuildFromDrawing(s, kItem);
                 return;
             }
+            if (ItemValue(kItem.m_uItemId, "skillID") != 0)
+            {
+                UseSkillBook(s, kItem, ItemValue(kItem.m_uItemId, "skillID"));
+                return;
+            }
+            if (SkillCanjuanRow(kItem.m_uItemId) != null)
+            {
+                CombineSkillCanjuan(s, kItem, SkillCanjuanRow(kItem.m_uItemId));
+                return;
+            }
             uint uExp = ItemValue(kItem.m_uItemId, "itemexp");
             if (uExp == 0 || s.m_kRole.m_uLevel < ItemValue(kItem.m_uItemId, "itemuselv"))
             {
@@ -72,7 +88,8 @@ namespace GameServerStandIn
             }
             List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
             aItems.Add(TakeOne(s.m_kRole, kItem));
-            SendSync(s, GainExperience(s.m_kRole, uExp), aItems);
+            List<KeyValuePair<byte, RoleSkill>> aSkills = new List<KeyValuePair<byte, RoleSkill>>();
+            SendSync(s, GainExperience(s.m_kRole, uExp, aSkills), aItems, aSkills);
         }
 
         /// <summary>Sells one of the item for its price; a magic ghost is decomposed.</summary>
@@ -117,8 +134,9 @@ namespace GameServerStandIn
             return new KeyValuePair<byte, BagItem>(PlayerValue.ITEM_DELETE, kItem);
         }
 
-        /// <summary>The experience, and each level whose whole experience it reaches; the changed attributes.</summary>
-        private List<KeyValuePair<string, object>> GainExperience(Role kRole, uint uExp)
+        /// <summary>The experience, and each level whose whole experience it reaches, with the skills those levels open (added
+        /// to aSkills, as at login); the changed attributes.</summary>
+        private List<KeyValuePair<string, object>> GainExperience(Role kRole, uint uExp, List<KeyValuePair<byte, RoleSkill>> aSkills)
         {
             List<uint> aLevels = LevelExperience();
             kRole.m_uExp += uExp;
@@ -132,6 +150,7 @@ namespace GameServerStandIn
             if (kRole.m_uLevel != uLevelBefore)
             {
                 aAttributes.Add(new KeyValuePair<string, object>("level", kRole.m_uLevel));
+                aSkills.AddRange(GiveOpenSkills(kRole).ConvertAll(kSkill => new KeyValuePair<byte, RoleSkill>(PlayerValue.ITEM_ADD, kSkill)));
             }
             return aAttributes;
         }
@@ -147,10 +166,11 @@ namespace GameServerStandIn
             return uSum;
         }
 
-        private void SendSync(Session s, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems)
+        private void SendSync(Session s, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems,
+            List<KeyValuePair<byte, RoleSkill>> aSkills = null)
         {
             S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
-            kSync.playerinfo = PlayerValue.WriteSync(m_kServer.m_kData, aAttributes, aItems);
+            kSync.playerinfo = PlayerValue.WriteSync(m_kServer.m_kData, aAttributes, aItems, aSkills);
             s.Send(kSync);
         }
 
@@ -173,6 +193,10 @@ namespace GameServerStandIn
                 {
                     XmlElement kItem = (XmlElement)kNode;
                     Dictionary<string, string> kValues = new Dictionary<string, string>();
+                    foreach (XmlAttribute kAttribute in kItem.Attributes)
+                    {
+                        kValues[kAttribute.Name] = kAttribute.Value;    // itemID, and a skill book's skillID
+                    }
                     foreach (XmlNode kProperty in ElementsOf(kItem))
                     {
                         kValues[((XmlElement)kProperty).GetAttribute("name")] = ((XmlElement)kProperty).GetAttribute("value");

@@ -111,4 +111,50 @@ public class PowersTests
             Assert.DoesNotContain("GameObject_Di4/GameObject4/11009", s);
         }
     }
+
+    [Fact]
+    public void A_level_reached_in_play_gives_the_skills_it_opens_and_the_passive_counts_at_once()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            // five experience pills take a new role from level 1 to 10: 旋风斩 (11004) opens at 8, the passive 铁骨 (19001, 50 life) at 10
+            string sPills = "";
+            for (int i = 0; i < 5; i++)
+            {
+                sPills += "click Grid/10003\nwait 0.5\nclick Panel_normal/Button1\nwait 0.5\n";
+            }
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\n" + sPills + "click UICharacter/Camera/Anchor/Button_Close\nwait 1\n"
+                + "click Image Button_Zuo1\nwait 1\nshow\nclick UICharacter/Camera/Anchor/Button_Close\nwait 1\n" + SKILL_WINDOW + "show\nquit");
+            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_Level label=\"10\"", s);
+            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_hpmax label=\"1050\"", s);
+            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"321\"", s);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_4/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
+            Assert.Contains("GameObject_Beidongjineng/GameObject_1/19001/Sprite/Label label=\"1\"", s);
+        }
+    }
+
+    [Fact]
+    public void Three_fragments_make_a_skill_book_fewer_are_refused_and_the_book_raises_its_skill()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 30;
+            kRun.Server.p_bNewRoleSkillBooks = true;
+            // the bag: 锐意秘籍 (10006, one) and 锐意残卷 (10007, five); the book raises the passive 锐意 (19003, Lv.1 at level 30)
+            const string USE = "wait 0.5\nclick Panel_normal/Button1\nwait 0.3\nshow\n";
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\nclick Grid/10007\n" + USE + "click Grid/10007\n" + USE
+                + "click Grid/10006\n" + USE + "click UIGetItemWindow/Camera/Anchor/Panel/Button_QueDing\nwait 1\n"   // its OK opens the skill window
+                + "click Panel_Yeqian/GameObject_Yeqian/Toggle2\nwait 1\nshow\nclick UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Image Button_Zuo1\nwait 1\nshow\nquit");
+            string[] aShows = s.Split("UIHeadBoardRoot/UIHeadBoard/Player/Name");     // each show begins so
+            Assert.Contains("Label_Notice label=\"获得[3f8ac7]锐意秘籍[-] x1\"", aShows[1]);     // the gain notice follows the combine's
+            Assert.Contains("Panel_Beibao/Grid/10006/Label_Count label=\"2\"", aShows[1]);
+            Assert.Contains("Panel_Beibao/Grid/10007/Label_Count label=\"2\"", aShows[1]);
+            Assert.Contains("Label_Notice label=\"材料不足\"", aShows[2]);
+            Assert.Contains("Panel_Beibao/Grid/10007/Label_Count label=\"2\"", aShows[2]);
+            Assert.Contains("UIGetItemWindow/Camera/Anchor/Panel/Label_TiShi1 label=\"锐意\"", aShows[3]);
+            Assert.Contains("GameObject_Beidongjineng/GameObject_2/19003/Sprite/Label label=\"2\"", aShows[4]);
+            Assert.Contains("Panel_Beibao/Grid/10006/Label_Count label=\"1\"", aShows[5]);
+        }
+    }
 }
