@@ -111,6 +111,7 @@ namespace GameServerStandIn
                 kRole.m_aDoneTasks.Add(kTask.m_uId);
             }
             kRole.m_uExp += uExp;
+            uint uLevelBefore = kRole.m_uLevel;
             while (kRole.m_uExp >= EXP_PER_LEVEL)
             {
                 kRole.m_uExp -= EXP_PER_LEVEL;
@@ -118,6 +119,12 @@ namespace GameServerStandIn
             }
             kRole.m_uMoney += uMoney;
             SendRoleSync(s, "exp", kRole.m_uExp, "money", kRole.m_uMoney, "level", kRole.m_uLevel, "silver", kRole.m_uSilver);
+            if (kRole.m_uLevel != uLevelBefore)
+            {
+                // the skills the new level opens, as a level reached by experience gives them (GainExperience)
+                SendSync(s, new List<KeyValuePair<string, object>>(), new List<KeyValuePair<byte, BagItem>>(),
+                    GiveOpenSkills(kRole).ConvertAll(kSkill => new KeyValuePair<byte, RoleSkill>(PlayerValue.ITEM_ADD, kSkill)));
+            }
             s.Send(kResult);                            // after the changes: the client refreshes the quest dot on it
         }
 
