@@ -125,7 +125,7 @@ public class DungeonTests
             // the chapter after 1004 is taken: 20101 cleared, 20102 opened; 20101's elite toggle, then into 21101 and no fighting
             string sScreen = kRun.Play(GameRun.TOWN + QUESTS + WON + NEXT_QUEST + "show\nclick Button20101\nclick Toggle_JingYing\nwait 1\nshow\n"
                 + "click UISelectDungeonPanel/Image Button_JinRu\nwait 31\nshow\nwait 3\nclick Panel_AnNiu/Button_Zuo\nwait 2\nshow\n"
-                + "click Button_TuiChu\nwait 1\nclick Button_QueDingLeft\nwait 8\nshow\nquit");
+                + "click Panel_TuoGuan/Toggle\nwait 2\nshow\nclick Button_TuiChu\nwait 1\nclick Button_QueDingLeft\nwait 8\nshow\nquit");
             string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
             string sDead = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/";
             Assert.Contains(PANEL + "Panel_LieBiao1/Button20101/Sprite_Kong3 sprite=zw_xs_xingxingshiti", aScreens[1]);
@@ -140,8 +140,12 @@ public class DungeonTests
             // revived (10 of the role's 200 silver): the fight's screen again
             Assert.DoesNotContain("UIFinishDungeon", aScreens[4]);
             Assert.Contains("UIDungeonCombat/Camera/Anchor_TopRight/Button_TuiChu button", aScreens[4]);
-            // left: 6 stamina for 20101 and 12 for its elite spent
-            Assert.Contains("GameObject_Tili/Sprite_Jinbi_Di/Label label=\"82/100\"", aScreens[5]);
+            // the revived player gets up and fights on: auto-battle hits the monks
+            Assert.Matches("Anchor_BottomLeft/Panel_Damage/PlayerDamageNum/[0-9]+ label=", aScreens[5]);
+            Assert.Contains("UIDungeonCombat/Camera/Anchor_Right/Panel_UICombo/LianJiPanel/Label_ComboNum label=", aScreens[5]);
+            // left: 6 stamina for 20101 and 12 for its elite spent; the fight's skill buttons are gone
+            Assert.Contains("GameObject_Tili/Sprite_Jinbi_Di/Label label=\"82/100\"", aScreens[6]);
+            Assert.DoesNotContain("UISkillButton", aScreens[6]);
         }
     }
 
