@@ -150,10 +150,15 @@ public class CardsTests
             const string LEVEL = "UIMoHun/Camera/Anchor/Panel_ShengJi/Sprite_Touxiang/";
             Assert.Contains(LEVEL + "Sprite/Label1 label=\"0+[00ff00]400[-]/100\"", s);
             Assert.Contains(LEVEL + "Sprite/Label6 label=\"3\"", s);
+            // the preview to level 3 adds the two levels' gain of each value (items.zwres' formulas in level)
+            Assert.Contains(LEVEL + "Sprite_Di/Label_Shengming/Label1 label=\"60\"", s);
+            Assert.Contains(LEVEL + "Sprite_Di/Label_Wugong/Label1 label=\"10\"", s);
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/GameObject_4/CardItem/Label_Name label=\"[16be52]九尾狐碎片[-]\"", s);
             string sAfter = s.Substring(s.LastIndexOf("Panel_ShengJi/GameObject_4/CardItem/Label_Name"));
             Assert.Contains(LEVEL + "GameObject1/Label_Lv label=\"3\"", sAfter);
             Assert.Contains(LEVEL + "Sprite/Label1 label=\"100/400\"", sAfter);
+            Assert.Contains(LEVEL + "Sprite_Di/Label_Shengming/Label label=\"360\"", sAfter);
+            Assert.Contains(LEVEL + "Sprite_Di/Label_Wugong/Label label=\"60\"", sAfter);
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"920\"", sAfter);
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/Label_Yinyuanbaoshu label=\"0\"", sAfter);
         }
