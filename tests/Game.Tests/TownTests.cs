@@ -26,13 +26,18 @@ public class TownTests
     {
         using (GameRun kRun = new GameRun())
         {
-            string sScreen = kRun.Play(TOWN + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
-                + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/1001\nclick Label_NextPage1\nwait 6\nshow\nquit");
+            // the branch errand 2001 taken too, from the same npc, and handed in first
+            string sScreen = kRun.Play(TOWN + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/2001\nclick Label_NextPage2\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nshow\nclick Panel/2001\nclick Label_NextPage2\nwait 2\nclick Panel/1001\nclick Label_NextPage1\nwait 6\nshow\nquit");
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/1001 label=\"[ef7a11][主线]拜见掌柜(可接)[-]\"", sScreen);
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/2001 label=\"[ffffff][支线]城外杂事(可接)[-]\"", sScreen);
             Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/1001 label=\"[ef7a11][主线]拜见掌柜(可提交)[-]\"", sScreen);
+            Assert.Contains("UINpcDialogue/Camera/Anchor/Panel/2001 label=\"[16be52][支线]城外杂事(可提交)[-]\"", sScreen);
             Assert.Contains("Player/Name label=\"Lv.2  ", sScreen);
             Assert.Contains("Panel_Bottom/Panel_Bottom/Image Button_Zuo2 button", sScreen);
+            // 500 for 1001 and 200 for 2001
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"700\"", sScreen);
         }
     }
 
@@ -44,7 +49,7 @@ public class TownTests
             kRun.Server.p_uNewRoleLevel = 5;
             string sScreen = kRun.Play(TOWN + "click Anchor_Youshang/Panel/Image Button_2\nwait 1\nshow\nclick Image Button_Jiequ\nwait 1\n"
                 + "click Image Button_Shuaxin\nwait 1\nclick Image Button_Shuaxin\nwait 1\nshow\nclick Image Button_Kuaisu\nwait 1\nshow\nquit");
-            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"赠送好友体力(0/2)\"", sScreen);
+            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"击败城郊古道的山贼(0/2)\"", sScreen);
             Assert.Contains(QUEST + "Panel_You/GameObject2/Sprite_Jinbi/Label1 label=\"1000\"", sScreen);
             Assert.Contains(QUEST + "Panel_You/GameObject2/Sprite_Jinbi/Label2 label=\"x1.5\"", sScreen);
             Assert.Contains(QUEST + "Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"160\"", sScreen);
@@ -66,7 +71,7 @@ public class TownTests
             Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"元宝不足\"", aScreens[1]);
             Assert.Contains(QUEST + "Panel_You/GameObject2/Image Button_Fangqi button", aScreens[1]);
             Assert.Contains(QUEST + "Panel_Di/GameObject_Yinyuanbao/Sprite_Yinyuanbao_Di/Label label=\"80\"", aScreens[2]);
-            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"收取好友体力(0/1)\"", aScreens[2]);
+            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"赶走城郊古道的山贼(0/1)\"", aScreens[2]);
             Assert.DoesNotContain("Image Button_Fangqi", aScreens[2]);
             Assert.DoesNotContain("Image Button_Jiequ", aScreens[2]);
         }
