@@ -43,14 +43,13 @@ public static class UnityPlayer
                     HostScreen.Show(output);
                     break;
                 case "click":
-                    HostScreen.Click(output, sLine.Substring(6).Trim());
-                    Frames(FRAME);
+                    string sClick = sLine.Substring(6).Trim();
+                    Deliver(() => HostScreen.Click(output, sClick));
                     break;
                 case "press":
-                    HostScreen.Press(output, sLine.Substring(6).Trim(), true);
-                    Frames(FRAME);
-                    HostScreen.Press(output, sLine.Substring(6).Trim(), false);
-                    Frames(FRAME);
+                    string sPress = sLine.Substring(6).Trim();
+                    Deliver(() => HostScreen.Press(output, sPress, true));
+                    Deliver(() => HostScreen.Press(output, sPress, false));
                     break;
                 case "attach":
                     HostScreen.Attach(output, aPart[1], aPart.Length > 2 ? aPart[2] : "Debug Console");
@@ -58,12 +57,10 @@ public static class UnityPlayer
                     break;
                 case "drag":
                     string[] aDrag = sLine.Substring(5).Trim().Split(new char[] { ' ' }, 2);
-                    HostScreen.Drag(output, aDrag[0], aDrag.Length > 1 ? aDrag[1].Trim() : "");
-                    Frames(FRAME);
+                    Deliver(() => HostScreen.Drag(output, aDrag[0], aDrag.Length > 1 ? aDrag[1].Trim() : ""));
                     break;
                 case "type":
-                    HostScreen.Type(output, aPart[1], aPart.Length > 2 ? aPart[2] : "");
-                    Frames(FRAME);
+                    Deliver(() => HostScreen.Type(output, aPart[1], aPart.Length > 2 ? aPart[2] : ""));
                     break;
                 default:
                     output.WriteLine("unknown command: " + aPart[0]);
@@ -72,6 +69,14 @@ public static class UnityPlayer
             output.Flush();
         }
         return 0;
+    }
+
+    // input as Unity takes it: in a frame's Update (NGUI's camera), then a frame for what it started
+    private static void Deliver(Action kInput)
+    {
+        EngineLoop.QueueInput(kInput);
+        Frames(FRAME);
+        Frames(FRAME);
     }
 
     // runs frames for that long (game time); the network answers in real time, so each frame also lets a moment pass
