@@ -52,6 +52,18 @@ namespace UnityEngine
 			return kGo;
 		}
 
+		// a number given as a name at run time (an item's guid) is one the game's lookups then ask for (Transform.Find)
+		public override string name
+		{
+			get { return base.name; }
+			set
+			{
+				if (base.name != null && !string.IsNullOrEmpty(value) && value.TrimStart('0', '1', '2', '3', '4', '5', '6', '7', '8', '9').Length == 0)
+					Transform.s_kGivenNumbers.Add(value);
+				base.name = value;
+			}
+		}
+
 		public Transform transform { get { return m_kTransform; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_bActiveSelf; } }

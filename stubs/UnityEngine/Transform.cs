@@ -1,11 +1,15 @@
-// Stand-in for the Unity engine (UnityEngine.Transform): the scene tree with real positions, rotations and scales; on a blank placeholder a missing child is made on the spot.
+// Stand-in for the Unity engine (UnityEngine.Transform): the scene tree with real positions, rotations and scales; on a blank placeholder a missing child is made on the spot, unless its name is one the game gives its own objects at run time.
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
 
 namespace UnityEngine
 {
 	public class Transform : Component, IEnumerable
 	{
+		internal static HashSet<string> s_kGivenNumbers = new HashSet<string>();
+		private static Dictionary<MethodBase, HashSet<string>> s_kNamingLiterals = new Dictionary<MethodBase, HashSet<string>>();
 		internal Transform m_kParent;
 		internal List<Transform> m_kChildren = new List<Transform>();
 		internal bool m_bBare;               // a blank made at the top of its placeholder for a bare name (its place unknown)
@@ -132,7 +136,7 @@ namespace UnityEngine
 					}
 				if (kNext == null)
 				{
-					if (!t.gameObject.IsBlank)
+					if (!t.gameObject.IsBlank || GivenName(sPart))
 						return null;
 					kNext = (aParts.Length > 1 && sPart == aParts[aParts.Length - 1] ? t.AdoptBare(sPart) : null) ?? t.NewBlankChild(sPart);
 					kNext.m_bBare = aParts.Length == 1 && (t.m_kParent == null || !t.m_kParent.gameObject.IsBlank);
@@ -140,6 +144,60 @@ namespace UnityEngine
 				t = kNext;
 			}
 			return t;
+		}
+
+		// a name the game gives at run time to objects it makes (a row "Server_"+i, a card renamed to its guid) is in no
+		// prefab, so a lookup for it finds only what the game made: a number the game set as a name, or a literal and a
+		// number where the looking method itself names objects so
+		private static bool GivenName(string sName)
+		{
+			int n = sName.Length;
+			while (n > 0 && char.IsDigit(sName[n - 1]))
+				n--;
+			if (n == sName.Length)
+				return false;
+			if (n == 0)
+				return s_kGivenNumbers.Contains(sName);
+			foreach (StackFrame kFrame in new StackTrace(false).GetFrames())
+			{
+				MethodBase m = kFrame.GetMethod();
+				if (m != null && m.DeclaringType != null && m.DeclaringType.Assembly != typeof(Transform).Assembly)
+					return NamingLiterals(m).Contains(sName.Substring(0, n));
+			}
+			return false;
+		}
+
+		// the string literals a method builds objects' names from (a literal, maybe joined or formatted, then set as a name)
+		private static HashSet<string> NamingLiterals(MethodBase m)
+		{
+			HashSet<string> kLiterals;
+			if (s_kNamingLiterals.TryGetValue(m, out kLiterals))
+				return kLiterals;
+			kLiterals = new HashSet<string>();
+			string sPending = null;
+			MethodBody kBody = m.GetMethodBody();
+			byte[] aIL = kBody == null ? new byte[0] : kBody.GetILAsByteArray();
+			for (int i = 0; i + 4 < aIL.Length; i++)
+			{
+				int nToken = System.BitConverter.ToInt32(aIL, i + 1);
+				try
+				{
+					if (aIL[i] == 0x72 && (nToken >> 24) == 0x70)   // ldstr
+						sPending = m.Module.ResolveString(nToken);
+					else if ((aIL[i] == 0x28 || aIL[i] == 0x6F) && ((nToken >> 24) == 0x0A || (nToken >> 24) == 0x06))   // call, callvirt
+					{
+						MethodBase kCalled = m.Module.ResolveMethod(nToken);
+						if (kCalled.Name == "set_name" && typeof(Object).IsAssignableFrom(kCalled.DeclaringType) && sPending != null)
+							kLiterals.Add(sPending);
+						if (kCalled.Name != "ToString" && kCalled.DeclaringType != typeof(string))
+							sPending = null;
+					}
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+			return s_kNamingLiterals[m] = kLiterals;
 		}
 
 		public Transform FindChild(string name)

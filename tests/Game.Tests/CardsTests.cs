@@ -43,16 +43,24 @@ public class CardsTests
     }
 
     [Fact]
-    public void A_magic_ghost_picked_from_the_list_is_worn_and_its_values_shown_on_the_equip_page()
+    public void A_magic_ghost_picked_from_the_list_is_worn_and_its_values_shown_on_the_equip_page_then_a_second_in_its_place_then_taken_off()
     {
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 12;
             string s = kRun.Play(TOWN + GHOST_LIST + "click Panel_Kapai/GameObject/GameObject_1/GameObject_1\nwait 1\n"
-                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_Yeqain/Toggle_2\nclick Panel_Yeqain/Toggle_1\nwait 1\nshow\nquit");
+                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_Yeqain/Toggle_2\nclick Panel_Yeqain/Toggle_1\nwait 1\nshow\n"
+                + "click Panel_ZhuangBei/Sprite_Touxiang/GameObject\nwait 1\nshow\nclick Panel_Kapai/GameObject/GameObject_1/GameObject_2\nwait 1\n"
+                + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nshow\nclick Panel_ZhuangBei/Sprite_Touxiang/GameObject\nwait 1\n"
+                + "click Panel_Kapai/GameObject/GameObject_1/GameObject_2\nwait 1\nclick Panel_TongyongTips/Sprite_Di/Button_Xiexia\nwait 1\nshow\nquit");
             Assert.Contains("Panel_ZhuangBei/Sprite_Touxiang/GameObject/Label_Name label=\"九尾狐\"", s);
             Assert.Contains("Panel_ZhuangBei/Sprite_Di/Label_1/Label label=\"50\"", s);
             Assert.Contains("Panel_ZhuangBei/Sprite_Di/Label_7/Label label=\"300\"", s);
+            // the second one worn in its place, then taken off
+            Assert.Contains("Panel_ZhuangBei/Sprite_Touxiang/GameObject/Label_Name label=\"山魈\"", s);
+            string sOff = s.Substring(s.LastIndexOf("Panel_ZhuangBei/Sprite_Touxiang/GameObject button"));
+            Assert.DoesNotContain("Sprite_Touxiang/GameObject/Label_Name", sOff);
+            Assert.Contains("Panel_ZhuangBei/Sprite_Di/Label_7/Label label=\"0\"", sOff);
         }
     }
 

@@ -47,6 +47,26 @@ public class SessionTests
     }
 
     [Fact]
+    public void A_second_server_chosen_from_the_list_shows_on_the_login_screen()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "serverlist-" + System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(sFolder);
+            string sServer = "<server><servername>{0}</servername><serverip>127.0.0.1</serverip><serverport>" + kRun.Server.p_nLoginPort
+                + "</serverport><serverstate>1</serverstate></server>";
+            System.IO.File.WriteAllText(System.IO.Path.Combine(sFolder, "ServerList.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<serverlist>"
+                + "<globalloginserverip>127.0.0.1</globalloginserverip><globalloginserverport>" + kRun.Server.p_nLoginPort
+                + "</globalloginserverport><servergroup name=\"Local\">" + string.Format(sServer, "First") + string.Format(sServer, "Second")
+                + "</servergroup></serverlist>");
+            System.Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", "file://" + sFolder);
+            string s = kRun.Play("wait 5\nclick Button_QieHuan\nwait 1\nshow\nclick Server_1\nwait 2\nshow\nquit");
+            Assert.Contains("Server_1/Label_Quminzi label=\"Second\"", s);
+            Assert.Contains("Panel_DengLu/Object_3/Label_2 label=\"Second\"", s.Substring(s.LastIndexOf("Server_1")));
+        }
+    }
+
+    [Fact]
     public void An_empty_role_name_is_refused()
     {
         using (GameRun kRun = new GameRun())
