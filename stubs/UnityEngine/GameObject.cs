@@ -126,11 +126,13 @@ namespace UnityEngine
 			return IsBlank && !m_bDestroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !HasScriptOfKind(type) ? AddComponent(type) : null;
 		}
 
-		// a placeholder holds what its prefab would: not a second script of a kind it already has (one sharing an abstract base)
+		// a placeholder holds what its prefab would: not a second script of a kind it already has (one sharing an abstract base),
+		// nor a script of an abstract kind of the game's own (a screen's UILogicBase, which the game adds itself), as Unity answers null
 		private bool HasScriptOfKind(Type type)
 		{
 			for (Type kBase = type.BaseType; kBase != null; kBase = kBase.BaseType)
-				if (kBase.IsAbstract && kBase.Assembly != typeof(Component).Assembly && m_kComponents.Exists(c => kBase.IsInstanceOfType(c)))
+				if (kBase.IsAbstract && kBase.Assembly != typeof(Component).Assembly
+					&& (kBase.Assembly.GetName().Name == "Assembly-CSharp" || m_kComponents.Exists(c => kBase.IsInstanceOfType(c))))
 					return true;
 			return false;
 		}
