@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine's small services (PlayerPrefs in memory, Input with nothing pressed, SystemInfo of this machine, QualitySettings, and no-op device helpers).
+// Stand-in for the Unity engine's small services (PlayerPrefs kept in the persistent-data folder, Input with nothing pressed, SystemInfo of this machine, QualitySettings, and no-op device helpers).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
@@ -9,20 +10,62 @@ namespace UnityEngine
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
+	// kept in the persistent-data folder (PlayerPrefs.txt, a line per key: kind, key, value), as Unity keeps them between runs
 	public static class PlayerPrefs
 	{
-		private static Dictionary<string, object> s_kValues = new Dictionary<string, object>();
+		private static Dictionary<string, object> s_kValues;
 
-		public static void SetString(string key, string value) { s_kValues[key] = value; }
+		private static string FilePath { get { return System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+
+		private static Dictionary<string, object> Values
+		{
+			get
+			{
+				if (s_kValues != null)
+					return s_kValues;
+				s_kValues = new Dictionary<string, object>();
+				if (System.IO.File.Exists(FilePath))
+					foreach (string sLine in System.IO.File.ReadAllLines(FilePath))
+					{
+						string[] a = sLine.Split('\t');
+						if (a.Length != 3)
+							continue;
+						string sValue = Uri.UnescapeDataString(a[2]);
+						s_kValues[Uri.UnescapeDataString(a[1])] = a[0] == "i" ? int.Parse(sValue, CultureInfo.InvariantCulture)
+							: a[0] == "f" ? float.Parse(sValue, CultureInfo.InvariantCulture) : (object)sValue;
+					}
+				return s_kValues;
+			}
+		}
+
+		private static void Set(string key, object value)
+		{
+			if (value == null)
+				Values.Remove(key);
+			else
+				Values[key] = value;
+			Save();
+		}
+
+		public static void Save()
+		{
+			List<string> kLines = new List<string>();
+			foreach (KeyValuePair<string, object> kPair in Values)
+				kLines.Add((kPair.Value is int ? "i" : kPair.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(kPair.Key) + "\t"
+					+ Uri.EscapeDataString(kPair.Value is float ? ((float)kPair.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kPair.Value, CultureInfo.InvariantCulture)));
+			System.IO.File.WriteAllLines(FilePath, kLines);
+		}
+
+		public static void SetString(string key, string value) { Set(key, value); }
 		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { object o; return s_kValues.TryGetValue(key, out o) && o is string ? (string)o : defaultValue; }
-		public static void SetInt(string key, int value) { s_kValues[key] = value; }
+		public static string GetString(string key, string defaultValue) { object o; return Values.TryGetValue(key, out o) && o is string ? (string)o : defaultValue; }
+		public static void SetInt(string key, int value) { Set(key, value); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { object o; return s_kValues.TryGetValue(key, out o) && o is int ? (int)o : defaultValue; }
-		public static void SetFloat(string key, float value) { s_kValues[key] = value; }
-		public static float GetFloat(string key, float defaultValue) { object o; return s_kValues.TryGetValue(key, out o) && o is float ? (float)o : defaultValue; }
-		public static void DeleteKey(string key) { s_kValues.Remove(key); }
-		public static void DeleteAll() { s_kValues.Clear(); }
+		public static int GetInt(string key, int defaultValue) { object o; return Values.TryGetValue(key, out o) && o is int ? (int)o : defaultValue; }
+		public static void SetFloat(string key, float value) { Set(key, value); }
+		public static float GetFloat(string key, float defaultValue) { object o; return Values.TryGetValue(key, out o) && o is float ? (float)o : defaultValue; }
+		public static void DeleteKey(string key) { Set(key, null); }
+		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	// no mouse or keyboard: the host sends clicks as messages

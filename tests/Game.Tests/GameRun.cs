@@ -18,10 +18,15 @@ public sealed class GameRun : System.IDisposable
 
     public GameServer Server { get; private set; }
 
+    // the client's persistent-data folder (PlayerPrefs), fresh for each test and kept across its Play calls
+    private string PersistentData { get; set; }
+
     public GameRun()
     {
         Server = GameServer.Start(new GameServerSettings());
         System.Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", Server.p_sHttpAddress);
+        PersistentData = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", PersistentData);
     }
 
     // runs the client from its start through these commands (one a line) and returns what it printed
@@ -38,6 +43,13 @@ public sealed class GameRun : System.IDisposable
     public void Dispose()
     {
         Server.Stop();
+        foreach (string sFolder in new[] { PersistentData, PersistentData + "_Data" })
+        {
+            if (Directory.Exists(sFolder))
+            {
+                Directory.Delete(sFolder, true);
+            }
+        }
     }
 
     private sealed class GameContext : AssemblyLoadContext
