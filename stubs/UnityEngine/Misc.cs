@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's small services (PlayerPrefs kept in the persistent-data folder, Input with nothing pressed, SystemInfo of this machine, QualitySettings, and no-op device helpers).
+// Stand-in for the Unity engine's small services (PlayerPrefs kept in the persistent-data folder, Input with the host's mouse, SystemInfo of this machine, QualitySettings, and no-op device helpers).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -68,13 +68,26 @@ namespace UnityEngine
 		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
-	// no mouse or keyboard: the host sends clicks as messages
+	// the mouse as the host gives it (button 0 down or up at a screen point, seen through the frame that takes it); no keyboard
 	public static class Input
 	{
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		private static Vector3 s_vMousePosition = Vector3.zero;
+		private static int s_nDownFrame = -1, s_nUpFrame = -1;
+
+		public static Vector3 mousePosition { get { return s_vMousePosition; } }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && s_nDownFrame == Time.frameCount; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && s_nUpFrame == Time.frameCount; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
+
+		// the host's mouse: the left button goes down (or up) at this screen point in the frame now running
+		public static void MouseButton(Vector3 position, bool down)
+		{
+			s_vMousePosition = position;
+			if (down)
+				s_nDownFrame = Time.frameCount;
+			else
+				s_nUpFrame = Time.frameCount;
+		}
 	}
 
 	public static class TouchScreenKeyboard

@@ -1,6 +1,7 @@
 // The host: does the Unity player's part and no more. It creates what the start scene holds (GameClient and
 // the managers the code expects to find), runs the frame loop, and reads commands from standard input:
-// show | click PATH | type PATH TEXT | wait SECONDS | quit, and the editor's part: attach TYPE [PATH]
+// show | click PATH | press PATH | type PATH TEXT | drag FROM TO | swipe X1 Y1 X2 Y2 | wait SECONDS | quit, and the editor's
+// part: attach TYPE [PATH]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,6 +59,12 @@ public static class UnityPlayer
                 case "drag":
                     string[] aDrag = sLine.Substring(5).Trim().Split(new char[] { ' ' }, 2);
                     Deliver(() => HostScreen.Drag(output, aDrag[0], aDrag.Length > 1 ? aDrag[1].Trim() : ""));
+                    break;
+                case "swipe":
+                    float[] aSwipe = Array.ConvertAll(sLine.Substring(6).Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries),
+                        sPart => float.Parse(sPart, System.Globalization.CultureInfo.InvariantCulture));
+                    Deliver(() => UnityEngine.Input.MouseButton(new Vector3(aSwipe[0], aSwipe[1], 0f), true));
+                    Deliver(() => UnityEngine.Input.MouseButton(new Vector3(aSwipe[2], aSwipe[3], 0f), false));
                     break;
                 case "type":
                     Deliver(() => HostScreen.Type(output, aPart[1], aPart.Length > 2 ? aPart[2] : ""));

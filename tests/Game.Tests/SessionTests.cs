@@ -1,4 +1,5 @@
 // Jobs 2-5: log in, choose a channel and a role, create a role, enter the world.
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class SessionTests
@@ -51,6 +52,7 @@ public class SessionTests
     {
         using (GameRun kRun = new GameRun())
         {
+            // a server list of two servers (both the stand-in's login server), read from GAME_SERVER_ADDRESS as GameConfig does
             string sFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "serverlist-" + System.Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(sFolder);
             string sServer = "<server><servername>{0}</servername><serverip>127.0.0.1</serverip><serverport>" + kRun.Server.p_nLoginPort
@@ -61,8 +63,26 @@ public class SessionTests
                 + "</servergroup></serverlist>");
             System.Environment.SetEnvironmentVariable("GAME_SERVER_ADDRESS", "file://" + sFolder);
             string s = kRun.Play("wait 5\nclick Button_QieHuan\nwait 1\nshow\nclick Server_1\nwait 2\nshow\nquit");
+            System.IO.Directory.Delete(sFolder, true);
             Assert.Contains("Server_1/Label_Quminzi label=\"Second\"", s);
             Assert.Contains("Panel_DengLu/Object_3/Label_2 label=\"Second\"", s.Substring(s.LastIndexOf("Server_1")));
+        }
+    }
+
+    [Fact]
+    public void A_swipe_on_the_role_choice_turns_from_the_role_played_last_to_the_other_which_enters_the_town()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Play(GameRun.TOWN + "quit");
+            kRun.Play(string.Format(LOGIN, "secret") + "click UISelectRole/Camera/Anchor/Panel/Button_Chuagjian\nwait 2\n"
+                + "type UICreateRole/Camera/Anchor/Panel/Input Bob\nclick UICreateRole/Camera/Anchor/Panel/Button_Chuagjian\nwait 10\nquit");
+            string s = kRun.Play(string.Format(LOGIN, "secret") + "show\nswipe 900 360 300 360\nwait 2\nshow\nclick Button_Kaishi\nwait 10\nshow\nquit");
+            MatchCollection aShown = Regex.Matches(s, "UISelectRole/Camera/Anchor/Panel/Sprite_Mingzidi/Label label=\"(\\w+)\"");
+            Assert.Equal("Bob", aShown[0].Groups[1].Value);   // the role played last comes first
+            string sTurnedTo = aShown[aShown.Count - 1].Groups[1].Value;
+            Assert.NotEqual("Bob", sTurnedTo);
+            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.1  " + sTurnedTo + "\"", s);
         }
     }
 
