@@ -52,6 +52,18 @@ namespace UnityEngine
 			return kGo;
 		}
 
+		// a number given as a name at run time (an item's guid) is one the game's lookups then ask for (Transform.Find)
+		public override string name
+		{
+			get { return base.name; }
+			set
+			{
+				if (base.name != null && !string.IsNullOrEmpty(value) && value.TrimStart('0', '1', '2', '3', '4', '5', '6', '7', '8', '9').Length == 0)
+					Transform.s_kGivenNumbers.Add(value);
+				base.name = value;
+			}
+		}
+
 		public Transform transform { get { return m_kTransform; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_bActiveSelf; } }
@@ -114,11 +126,13 @@ namespace UnityEngine
 			return IsBlank && !m_bDestroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !HasScriptOfKind(type) ? AddComponent(type) : null;
 		}
 
-		// a placeholder holds what its prefab would: not a second script of a kind it already has (one sharing an abstract base)
+		// a placeholder holds what its prefab would: not a second script of a kind it already has (one sharing an abstract base),
+		// nor a script of an abstract kind of the game's own (a screen's UILogicBase, which the game adds itself), as Unity answers null
 		private bool HasScriptOfKind(Type type)
 		{
 			for (Type kBase = type.BaseType; kBase != null; kBase = kBase.BaseType)
-				if (kBase.IsAbstract && kBase.Assembly != typeof(Component).Assembly && m_kComponents.Exists(c => kBase.IsInstanceOfType(c)))
+				if (kBase.IsAbstract && kBase.Assembly != typeof(Component).Assembly
+					&& (kBase.Assembly.GetName().Name == "Assembly-CSharp" || m_kComponents.Exists(c => kBase.IsInstanceOfType(c))))
 					return true;
 			return false;
 		}
