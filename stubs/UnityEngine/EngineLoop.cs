@@ -23,7 +23,6 @@ namespace UnityEngine
 		private static List<Behaviour> s_kLive = new List<Behaviour>();
 		private static List<Coroutine> s_kCoroutines = new List<Coroutine>();
 		private static List<InvokeEntry> s_kInvokes = new List<InvokeEntry>();
-		private static List<Action> s_kInput = new List<Action>();
 		private static List<KeyValuePair<Object, float>> s_kDestroyQueue = new List<KeyValuePair<Object, float>>();
 		private static Dictionary<Type, Dictionary<string, MethodInfo>> s_kMessages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		private static List<string> s_kGuiControls = new List<string>();
@@ -61,10 +60,6 @@ namespace UnityEngine
 				RunCoroutines(Phase.Fixed);
 			}
 			s_ePhase = Phase.Update;
-			List<Action> kInput = s_kInput;
-			s_kInput = new List<Action>();
-			foreach (Action a in kInput)
-				a();
 			Broadcast("Update");
 			RunCoroutines(Phase.Update);
 			RunInvokes();
@@ -89,12 +84,6 @@ namespace UnityEngine
 					LevelLoaded(Application.loadedLevelName);
 			}
 			s_ePhase = Phase.Update;
-		}
-
-		// the host's input for the next frame, handled in its Update as NGUI's camera does (what that frame destroys is gone before the next)
-		public static void QueueInput(Action kInput)
-		{
-			s_kInput.Add(kInput);
 		}
 
 		// the host builds what the loaded level holds (the scene files are not in the repo)

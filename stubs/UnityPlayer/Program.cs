@@ -78,11 +78,10 @@ public static class UnityPlayer
         return 0;
     }
 
-    // input as Unity takes it: in a frame's Update (NGUI's camera), then a frame for what it started
+    // input between frames, then a frame for what it started
     private static void Deliver(Action kInput)
     {
-        EngineLoop.QueueInput(kInput);
-        Frames(FRAME);
+        kInput();
         Frames(FRAME);
     }
 

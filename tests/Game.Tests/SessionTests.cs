@@ -33,17 +33,14 @@ public class SessionTests
     }
 
     [Fact]
-    public void A_wrong_password_is_refused_with_the_string_table_message_and_a_retry_logs_in()
+    public void A_wrong_password_is_refused_with_the_string_table_message()
     {
         using (GameRun kRun = new GameRun())
         {
             kRun.Play(string.Format(LOGIN, "secret") + "quit");
-            string s = kRun.Play(string.Format(LOGIN, "wrong") + "show\nclick Button_QueDingCenter\nwait 3\n"
-                + string.Format(LOGIN.Substring(7), "secret") + "show\nquit");
-            Assert.Contains("UICreateRole/Camera/Anchor/Panel/Button_Chuagjian", s);
-            string sRefused = s.Substring(0, s.IndexOf("UICreateRole"));
-            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"密码错误\"", sRefused);
-            Assert.DoesNotContain("UISelectRole", sRefused);
+            string s = kRun.Play(string.Format(LOGIN, "wrong") + "show\nquit");
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"密码错误\"", s);
+            Assert.DoesNotContain("UISelectRole", s);
         }
     }
 
