@@ -79,14 +79,15 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_nUpFrame == Time.frameCount; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 
-		// the host's mouse: the left button goes down (or up) at this screen point in the frame now running
+		// the host's mouse: the left button goes down (or up) at this screen point in the next frame (the host's input
+		// comes between frames)
 		public static void MouseButton(Vector3 position, bool down)
 		{
 			s_vMousePosition = position;
 			if (down)
-				s_nDownFrame = Time.frameCount;
+				s_nDownFrame = Time.frameCount + 1;
 			else
-				s_nUpFrame = Time.frameCount;
+				s_nUpFrame = Time.frameCount + 1;
 		}
 	}
 
