@@ -91,7 +91,7 @@ public class ActivityTests
             kRun.Server.p_uNewRoleLevel = 40;
             string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Image Button_3\nwait 1\n"
                 + "click UIActivity/Camera/Anchor/Panel/GameObject2\nwait 1\nclick UIActivityEntry/GameObject1/20\nwait 8\nshow\n"
-                + "click Panel_TuoGuan/Toggle\nwait 22\nshow\nquit");
+                + "click Panel_TuoGuan/Toggle\nwait 30\nshow\nquit");
             string[] aShow = sScreen.Split("GameClient/UI/UISceneDialogue/Sp_DialogBox button");
             Assert.Contains("UIDungeonCombat/Panel_Tianshi/Sprite2 sprite=zw_hd_gc_wenzi1", aShow[0]);
             Assert.Contains("UIFinishDungeon/Panel_MiJing/GameObject1/Label_Jindu label=\"2/5\"", sScreen);

@@ -19,22 +19,14 @@ public class ConsoleTests
     [Fact]
     public void The_voice_console_records_the_school_voice_into_its_file()
     {
-        string sData = Path.Combine(Path.GetTempPath(), "voice-" + System.Guid.NewGuid().ToString("N"));
-        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", sData);
-        try
+        using (GameRun kRun = new GameRun())
         {
-            using (GameRun kRun = new GameRun())
-            {
-                string s = kRun.Play(GameRun.TOWN + "attach RecordVoiceConsole\nwait 1\nclick Attack\nwait 0.2\n"
-                    + "click Begin\nwait 1\nshow\nclick End\nwait 0.2\nshow\nquit");
-                Assert.Contains("GUI Button: End", s);
-                Assert.Contains("GUI Label: Voice:Attack", s);
-                Assert.True(File.Exists(Path.Combine(sData + "_Data", "Voice", "Attack.WaveFile")));
-            }
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
+            string sData = kRun.PersistentData;
+            string s = kRun.Play(GameRun.TOWN + "attach RecordVoiceConsole\nwait 1\nclick Attack\nwait 0.2\n"
+                + "click Begin\nwait 1\nshow\nclick End\nwait 0.2\nshow\nquit");
+            Assert.Contains("GUI Button: End", s);
+            Assert.Contains("GUI Label: Voice:Attack", s);
+            Assert.True(File.Exists(Path.Combine(sData + "_Data", "Voice", "Attack.WaveFile")));
         }
     }
     [Fact]
@@ -65,22 +57,14 @@ public class ConsoleTests
     [Fact]
     public void The_voice_console_plays_the_recorded_voice_and_skips_a_missing_file()
     {
-        string sData = Path.Combine(Path.GetTempPath(), "voice-" + System.Guid.NewGuid().ToString("N"));
-        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", sData);
-        try
+        using (GameRun kRun = new GameRun())
         {
-            using (GameRun kRun = new GameRun())
-            {
-                string s = kRun.Play(GameRun.TOWN + "attach RecordVoiceConsole\nwait 0.5\nclick Attack\nwait 0.2\n"
-                    + "click Play\nwait 0.2\nshow\nclick Begin\nwait 0.5\nclick End\nwait 0.2\nclick Play\nwait 0.2\nshow\nquit");
-                // Play draws the voice label after it: both passes (no file, then the recorded file) ended normally
-                Assert.Equal(2, s.Split("GUI Label: Voice:Attack").Length - 1);
-                Assert.Equal(12, new FileInfo(Path.Combine(sData + "_Data", "Voice", "Attack.WaveFile")).Length);
-            }
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);
+            string sData = kRun.PersistentData;
+            string s = kRun.Play(GameRun.TOWN + "attach RecordVoiceConsole\nwait 0.5\nclick Attack\nwait 0.2\n"
+                + "click Play\nwait 0.2\nshow\nclick Begin\nwait 0.5\nclick End\nwait 0.2\nclick Play\nwait 0.2\nshow\nquit");
+            // Play draws the voice label after it: both passes (no file, then the recorded file) ended normally
+            Assert.Equal(2, s.Split("GUI Label: Voice:Attack").Length - 1);
+            Assert.Equal(12, new FileInfo(Path.Combine(sData + "_Data", "Voice", "Attack.WaveFile")).Length);
         }
     }
 

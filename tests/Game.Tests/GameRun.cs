@@ -19,7 +19,7 @@ public sealed class GameRun : System.IDisposable
     public GameServer Server { get; private set; }
 
     // the client's persistent-data folder (PlayerPrefs), fresh for each test and kept across its Play calls
-    private string PersistentData { get; set; }
+    public string PersistentData { get; private set; }
 
     public GameRun()
     {
