@@ -44,13 +44,14 @@ public static class UnityPlayer
                     HostScreen.Show(output);
                     break;
                 case "click":
-                    string sClick = sLine.Substring(6).Trim();
-                    Deliver(() => HostScreen.Click(output, sClick));
+                    HostScreen.Click(output, sLine.Substring(6).Trim());
+                    Frames(FRAME);
                     break;
                 case "press":
-                    string sPress = sLine.Substring(6).Trim();
-                    Deliver(() => HostScreen.Press(output, sPress, true));
-                    Deliver(() => HostScreen.Press(output, sPress, false));
+                    HostScreen.Press(output, sLine.Substring(6).Trim(), true);
+                    Frames(FRAME);
+                    HostScreen.Press(output, sLine.Substring(6).Trim(), false);
+                    Frames(FRAME);
                     break;
                 case "attach":
                     HostScreen.Attach(output, aPart[1], aPart.Length > 2 ? aPart[2] : "Debug Console");
@@ -58,16 +59,20 @@ public static class UnityPlayer
                     break;
                 case "drag":
                     string[] aDrag = sLine.Substring(5).Trim().Split(new char[] { ' ' }, 2);
-                    Deliver(() => HostScreen.Drag(output, aDrag[0], aDrag.Length > 1 ? aDrag[1].Trim() : ""));
+                    HostScreen.Drag(output, aDrag[0], aDrag.Length > 1 ? aDrag[1].Trim() : "");
+                    Frames(FRAME);
                     break;
                 case "swipe":
                     float[] aSwipe = Array.ConvertAll(sLine.Substring(6).Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries),
                         sPart => float.Parse(sPart, System.Globalization.CultureInfo.InvariantCulture));
-                    Deliver(() => UnityEngine.Input.MouseButton(new Vector3(aSwipe[0], aSwipe[1], 0f), true));
-                    Deliver(() => UnityEngine.Input.MouseButton(new Vector3(aSwipe[2], aSwipe[3], 0f), false));
+                    UnityEngine.Input.MouseButton(new Vector3(aSwipe[0], aSwipe[1], 0f), true);
+                    Frames(FRAME);
+                    UnityEngine.Input.MouseButton(new Vector3(aSwipe[2], aSwipe[3], 0f), false);
+                    Frames(FRAME);
                     break;
                 case "type":
-                    Deliver(() => HostScreen.Type(output, aPart[1], aPart.Length > 2 ? aPart[2] : ""));
+                    HostScreen.Type(output, aPart[1], aPart.Length > 2 ? aPart[2] : "");
+                    Frames(FRAME);
                     break;
                 default:
                     output.WriteLine("unknown command: " + aPart[0]);
@@ -76,13 +81,6 @@ public static class UnityPlayer
             output.Flush();
         }
         return 0;
-    }
-
-    // input between frames, then a frame for what it started
-    private static void Deliver(Action kInput)
-    {
-        kInput();
-        Frames(FRAME);
     }
 
     // runs frames for that long (game time); the network answers in real time, so each frame also lets a moment pass
