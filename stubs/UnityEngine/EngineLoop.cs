@@ -38,6 +38,8 @@ namespace UnityEngine
 		// one frame
 		public static void Step(float deltaTime)
 		{
+			// the host's input came after the last frame, as if in its Update: what it destroyed goes with that frame's end
+			DestroyDue();
 			Time.Advance(deltaTime);
 			s_ePhase = Phase.Start;
 			foreach (Behaviour b in s_kLive.ToArray())
@@ -70,10 +72,7 @@ namespace UnityEngine
 			s_kGuiPass = null;
 			s_ePhase = Phase.End;
 			RunCoroutines(Phase.End);
-			List<KeyValuePair<Object, float>> kDue = s_kDestroyQueue.FindAll(kPair => kPair.Value <= Time.time);
-			s_kDestroyQueue.RemoveAll(kPair => kPair.Value <= Time.time);
-			foreach (KeyValuePair<Object, float> kPair in kDue)
-				Object.DestroyNow(kPair.Key);
+			DestroyDue();
 			if (s_bLoadLevel)
 			{
 				s_bLoadLevel = false;
@@ -387,6 +386,14 @@ namespace UnityEngine
 					CallMethod(e.m_kOwner, e.m_sMethod, null, false);
 			}
 			s_kInvokes.RemoveAll(e => e.m_bDone);
+		}
+
+		private static void DestroyDue()
+		{
+			List<KeyValuePair<Object, float>> kDue = s_kDestroyQueue.FindAll(kPair => kPair.Value <= Time.time);
+			s_kDestroyQueue.RemoveAll(kPair => kPair.Value <= Time.time);
+			foreach (KeyValuePair<Object, float> kPair in kDue)
+				Object.DestroyNow(kPair.Key);
 		}
 
 		internal static void QueueDestroy(Object kObj, float fAt)

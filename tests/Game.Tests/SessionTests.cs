@@ -33,14 +33,17 @@ public class SessionTests
     }
 
     [Fact]
-    public void A_wrong_password_is_refused_with_the_string_table_message()
+    public void A_wrong_password_is_refused_with_the_string_table_message_and_the_retry_gets_in()
     {
         using (GameRun kRun = new GameRun())
         {
             kRun.Play(string.Format(LOGIN, "secret") + "quit");
-            string s = kRun.Play(string.Format(LOGIN, "wrong") + "show\nquit");
-            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"密码错误\"", s);
-            Assert.DoesNotContain("UISelectRole", s);
+            string s = kRun.Play(string.Format(LOGIN, "wrong") + "show\nclick Button_QueDingCenter\nwait 3\n"
+                + string.Format(LOGIN, "secret").Substring(7) + "show\nquit");
+            int nRetry = s.IndexOf("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"密码错误\"");
+            Assert.True(nRetry >= 0, s);
+            Assert.DoesNotContain("UISelectRole", s.Substring(0, nRetry));
+            Assert.Contains("UICreateRole/Camera/Anchor/Panel/Button_Chuagjian", s.Substring(nRetry));
         }
     }
 
