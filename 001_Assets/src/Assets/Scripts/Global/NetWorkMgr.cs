@@ -29,7 +29,7 @@ public class NetWorkMgr : MonoBehaviour
         }
     }
 
-    void Update()
+    void LateUpdate()
     {
         if (m_kNetWork != null)
         {
