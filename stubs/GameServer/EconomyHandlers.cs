@@ -380,7 +380,7 @@ namespace GameServerStandIn
             SendSync(s, aChanged, aPairs);
         }
 
-        private static uint Value(Role kRole, string sName)
+        internal static uint Value(Role kRole, string sName)
         {
             if (sName == "silver" || sName == "money")
             {
@@ -390,7 +390,7 @@ namespace GameServerStandIn
             return kRole.m_kValues.TryGetValue(sName, out kValue) ? Convert.ToUInt32(kValue, CultureInfo.InvariantCulture) : 0;
         }
 
-        private static KeyValuePair<string, object> SetValue(Role kRole, string sName, object kValue)
+        internal static KeyValuePair<string, object> SetValue(Role kRole, string sName, object kValue)
         {
             if (sName == "silver" || sName == "money")
             {

@@ -109,8 +109,7 @@ namespace GameServerStandIn
         {
             foreach (Role kRole in GetAccount(sAccountName).m_aRoles)
             {
-                object kGold;
-                kRole.m_kValues["gold"] = (kRole.m_kValues.TryGetValue("gold", out kGold) ? System.Convert.ToUInt32(kGold) : 0) + uGold;
+                ChannelServer.SetValue(kRole, "gold", ChannelServer.Value(kRole, "gold") + uGold);
             }
         }
 
