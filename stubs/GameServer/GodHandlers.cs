@@ -79,7 +79,7 @@ namespace GameServerStandIn
             {
                 int nSpan = (int)(uBasic * (msg.uBreedType + 2) + 1);
                 int nValue = (int)GodValue(kRole, GOD_ATTRIBUTES[k]);
-                aDelta[k] = (int)((m_uGodRolls * 5 + (uint)k * 3) % (uint)nSpan) - (int)uBasic;
+                aDelta[k] = (int)((m_uGodRolls + (uint)k * 3) % (uint)nSpan) - (int)uBasic;
                 aDelta[k] = Math.Max(-nValue, Math.Min((int)uUpper - nValue, aDelta[k]));
             }
             m_uGodRolls++;

@@ -34,6 +34,25 @@ public class GodTests
         }
     }
 
+    // a breed cancelled and bred again rolls other changes (rank 0, basic value 1: each moves by -1 .. +3 for type 2)
+    [Fact]
+    public void A_second_breed_gives_other_changes()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 26;
+            string s = kRun.Play(GameRun.TOWN + GOD + "click Panel_Qianghua/Toggle2\nclick Image Button_Qianghua\nwait 0.5\nshow\n"
+                + "click Image Button_Quxiao\nwait 0.3\nclick Image Button_Qianghua\nwait 0.5\nshow\nquit");
+            string[] aShow = s.Split("Panel_Qianghua/Toggle1 button");
+            Assert.Equal(3, aShow.Length);
+            Assert.Contains("Panel_Qianghua/Label7/Label2 label=\"+2\"", aShow[1]);
+            Assert.Contains("Panel_Qianghua/Label8/Label2 label=\"+0\"", aShow[1]);
+            Assert.Contains("Panel_Qianghua/Label7/Label2 label=\"+3\"", aShow[2]);
+            Assert.Contains("Panel_Qianghua/Label8/Label2 label=\"+1\"", aShow[2]);
+            Assert.Contains("Sprite_Yinyuanbao_Di/Label label=\"160\"", aShow[2]);
+        }
+    }
+
     [Fact]
     public void A_breed_the_money_does_not_pay_asks_for_a_quick_buy()
     {
