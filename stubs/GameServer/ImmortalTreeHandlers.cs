@@ -11,12 +11,14 @@ namespace GameServerStandIn
     /// checkInterval seconds the title's unitProfit, up to its maxProfit (ImmortalTreeConfig.zwres); a new tree was last
     /// collected at 0, so its first harvest is ripe. Collecting gives the profit to the role's money. Finding an
     /// opponent costs refreshOpponentCost money: another role on the server with an open tree, else a robot of the
-    /// role's level (the client builds it with RebotDataFactory); the money to plunder is a fifth of its tree's profit.
-    /// Revenge is open on a record of being plundered that was not avenged yet.
+    /// role's level or the nearest below it that RebotsTable has (the client builds it with RebotDataFactory); the
+    /// money to plunder is a fifth of its tree's profit. Revenge is open on a record of being plundered that was not
+    /// avenged yet.
     /// </summary>
     internal partial class ChannelServer
     {
         private const string ITREE_CONFIG = "DataTable/GameLogic/Global/ImmortalTreeConfig.zwres";
+        private const string REBOTS_TABLE = "DataTable/GameLogic/Client/RebotsTable.zwres";
         private const uint ITREE_FREE_PLUNDERS = 3;     // free plunders a day
         private const uint ITREE_BUY_PLUNDERS = 5;      // plunders that can be bought a day
         private const uint ITREE_CHALLENGE_PLUNDER = 1;     // ImmortalTreeRecord.uChallengeType: plundered one
@@ -150,7 +152,7 @@ namespace GameServerStandIn
             s.Send(kResult);
         }
 
-        /// <summary>An opponent: another role's open tree (the first not searched last), else a robot of the role's level.</summary>
+        /// <summary>An opponent: another role's open tree (the first not searched last), else a robot of about the role's level.</summary>
         private void C2S_RefreshImmortalTreeOpponent(Session s, C2S_RefreshImmortalTreeOpponent msg)
         {
             Role kRole = s.m_kRole;
@@ -192,10 +194,10 @@ namespace GameServerStandIn
                 // a robot with a full tree of the role's title
                 Role kRobot = new Role();
                 kRobot.m_sName = "金岛守卫" + kTree.m_uSearches;
-                kRobot.m_uLevel = kRole.m_uLevel;
                 kTree.m_kOpponent = kRobot;
                 kTree.m_bRobot = true;
                 kRobot.m_uSchool = ROBOT_SCHOOLS[kTree.m_uSearches % ROBOT_SCHOOLS.Length];
+                kRobot.m_uLevel = RobotLevel(kRobot.m_uSchool, kRole.m_uLevel);
                 kRobot.m_kValues["titlelv"] = Value(kRole, "titlelv");
                 kOpponent.OpponentName = kRobot.m_sName;
                 kOpponent.OpponentLevel = kRobot.m_uLevel;
@@ -204,6 +206,21 @@ namespace GameServerStandIn
                 kOpponent.PlunderMoney = TreeProfit(kRobot, new ImmortalTree(), uNow) / 5;
             }
             s.Send(kOpponent);
+        }
+
+        /// <summary>
+        /// A robot's level: the highest at or below the role's that RebotsTable holds a template of for the school, as
+        /// the client builds a robot only from the template of its exact level (RebotDataFactory.GetRebotTemplet).
+        /// </summary>
+        private uint RobotLevel(uint uSchool, uint uRoleLevel)
+        {
+            uint uLevel = 0;
+            foreach (XmlElement kTemplate in m_kServer.m_kData.Load(REBOTS_TABLE).DocumentElement.SelectNodes("RebotsAttributeTable/Rebot[@type='" + uSchool + "']/Level"))
+            {
+                uint uTemplate = UInt(kTemplate, "value");
+                uLevel = uTemplate <= uRoleLevel ? Math.Max(uLevel, uTemplate) : uLevel;
+            }
+            return uLevel;
         }
 
         /// <summary>In the plunder's world, the opponent found: its tree's level and, for a role, its player value.</summary>

@@ -191,28 +191,30 @@ public class ActivityTests
         return sPresses;
     }
 
-    // A plunder of the robot found (the gold island world 40000): after the countdown the skill buttons beat the robot,
-    // then its gold bird; the result screen counts the three stars' title exp (30) and the money plundered (a fifth of
-    // the robot's full tree, 200); back in town the tree has its record and one free plunder less
+    // A plunder of the robot found (the gold island world 40000) by a level-20 role: the robot is of the nearest level
+    // below that has a robot template (8); after the countdown the skill buttons beat the robot, then its gold bird; the
+    // result screen counts the three stars' title exp (30) and the money plundered (a fifth of the robot's full tree,
+    // 200); back in town the tree has its record and one free plunder less
     [Fact]
     public void A_plunder_won_on_the_gold_island_brings_its_money_home_and_leaves_a_record()
     {
         using (GameRun kRun = new GameRun())
         {
-            kRun.Server.p_uNewRoleLevel = 8;
+            kRun.Server.p_uNewRoleLevel = 20;
             kRun.Server.p_uNewRoleTitle = 1;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
-                + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(5) + "wait 4\nshow\n"
+                + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(5) + "wait 4\nshow\n"
                 + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
             string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
             string[] aShow = sScreen.Split(TREE + "Panel_MyTree/Button_ShouHuo button");
-            Assert.Contains(sWon + "GameObject1/Label2 label=\"+30\"", aShow[0]);
-            Assert.Contains(sWon + "GameObject2/Label2 label=\"+200\"", aShow[0]);
-            Assert.Contains(TREE + "Panel_MyTree/Label_Count label=\"2\"", aShow[1]);
-            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫1\"", aShow[1]);
-            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"", aShow[1]);
-            Assert.DoesNotContain("Button_FuChou", aShow[1]);
-            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1100\"", aShow[1]);
+            Assert.Contains(TREE + "Panel_Opponent/Label_Level label=\"8\"", aShow[1]);
+            Assert.Contains(sWon + "GameObject1/Label2 label=\"+30\"", aShow[1]);
+            Assert.Contains(sWon + "GameObject2/Label2 label=\"+200\"", aShow[1]);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Count label=\"2\"", aShow[2]);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫1\"", aShow[2]);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"", aShow[2]);
+            Assert.DoesNotContain("Button_FuChou", aShow[2]);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1100\"", aShow[2]);
         }
     }
 
