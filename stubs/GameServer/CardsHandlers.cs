@@ -388,6 +388,29 @@ namespace GameServerStandIn
             SendSync(s, new List<KeyValuePair<string, object>>(), aItems);
         }
 
+        private const uint GOD_OPEN_LEVEL = 26;             // SystemOpenLevelTable: YuanShenOpenInfo
+        private const uint ITEM_TYPE_DEMON_CARD = 5;        // ItemSort.ITEM_HUAMO
+
+        /// <summary>
+        /// From the god system's level on the game reads the worn demon card (the strengthening window's god info, the
+        /// spirits' demon form, the dungeons' demon form): a role at that level that wears none wears the card the data
+        /// gives first (the first draw's, DEMON_CARD), put on the worn page as the novice dungeon puts its card there
+        /// (DemonStateMgr.GetPrecacheResource).
+        /// </summary>
+        private void WearFirstDemonCard(Role kRole)
+        {
+            if (kRole.m_uLevel < GOD_OPEN_LEVEL
+                || kRole.m_aBag.Exists(kItem => kItem.m_uPage == PAGE_DEMON_WORN && ItemValue(kItem.m_uItemId, "itemtype") == ITEM_TYPE_DEMON_CARD))
+            {
+                return;
+            }
+            BagItem kCard = new BagItem();
+            kCard.m_uItemId = DEMON_CARD;
+            kCard.m_uGuid = m_kServer.NewGuid();
+            kCard.m_uPage = PAGE_DEMON_WORN;
+            kRole.m_aBag.Add(kCard);
+        }
+
         /// <summary>A demon card not worn, broken into money and fragments.</summary>
         private void C2S_DecomposeHuamo_Request(Session s, C2S_DecomposeHuamo_Request msg)
         {

@@ -224,6 +224,7 @@ namespace GameServerStandIn
             LeaveWorld(s);
             s.m_kRole = kRole;
             GiveOpenSkills(kRole);
+            WearFirstDemonCard(kRole);
             S2C_PlayerLoginGameResult kResult = new S2C_PlayerLoginGameResult();
             kResult.result = S2C_PlayerLoginGameResult.Type.SUCCESS;
             kResult.cookie_id = s.m_kAccount.m_uCookie;

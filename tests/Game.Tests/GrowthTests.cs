@@ -92,6 +92,21 @@ public class GrowthTests
         }
     }
 
+    // from the god system's level (26) the window shows the worn demon card, which a role of that level wears
+    [Fact]
+    public void Strengthening_at_the_god_system_s_level_shows_the_worn_demon_card_and_raises_the_sword()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 27;
+            kRun.Server.p_uNewRoleMoney = 5000;
+            string s = kRun.Play(GameRun.TOWN + QIANGHUA + "click Panel_Qianghua/Image Button_Qianghua\nwait 1\nshow\nquit");
+            Assert.Contains(QH + "Panel_Di/GameObject_Huamozhuangbei/Label_Playername label=\"血魔\"", s);
+            Assert.Contains(QH + "Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁1级\"", s);
+            Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"4900\"", s);
+        }
+    }
+
     [Fact]
     public void A_baptize_hole_opens_rolls_again_and_refines_until_its_attribute_is_full()
     {
