@@ -147,15 +147,20 @@ public class CardsTests
     }
 
     [Fact]
-    public void Fragments_put_in_on_the_level_up_page_raise_the_magic_ghost_two_levels_for_their_money()
+    public void Fragments_put_in_on_the_level_up_page_raise_the_magic_ghost_two_levels_for_their_money_and_a_second_win_s_past_level_three()
     {
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 12;
-            string s = kRun.Play(TOWN + FRAGMENTS_WON + "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_3\nwait 1\n"
+            const string DEVOUR = "click Panel_Center/Image Button_Zhong5\nwait 1\nclick Panel_Yeqain/Toggle_3\nwait 1\n"
                 + "click Panel_ShengJi/Sprite_Touxiang/GameObject1\nwait 1\nclick Panel_MochongList/Panel_Kapai/GameObject/GameObject_1/GameObject_1\nwait 1\n"
                 + "click Panel_TongyongTips/Sprite_Di/Button\nwait 1\nclick Panel_ShengJi/Button_Fangru\nwait 0.5\n"
-                + "click Panel_Suipianfenlei/Toggle2\nclick Panel_Suipianfenlei/Button\nwait 0.5\nshow\nclick Panel_ShengJi/Button_Tunshi\nwait 3\nshow\nquit");
+                + "click Panel_Suipianfenlei/Toggle2\nclick Panel_Suipianfenlei/Button\nwait 0.5\nshow\nclick Panel_ShengJi/Button_Tunshi\nwait 3\nshow\n";
+            // then 1003 handed in, 1004 taken, and 20101 won again from the chapter for four more fragments
+            string s = kRun.Play(TOWN + FRAGMENTS_WON + DEVOUR + "click UIMoHun/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 4\nclick Btn_DialogueNpc\nwait 3\nclick Panel/1004\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_FuBen\nwait 8\nclick Button20101\nclick UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 24\n"
+                + "click Button_Huicheng\nwait 8\n" + DEVOUR + "quit");
             const string LEVEL = "UIMoHun/Camera/Anchor/Panel_ShengJi/Sprite_Touxiang/";
             Assert.Contains(LEVEL + "Sprite/Label1 label=\"0+[00ff00]400[-]/100\"", s);
             Assert.Contains(LEVEL + "Sprite/Label6 label=\"3\"", s);
@@ -163,13 +168,23 @@ public class CardsTests
             Assert.Contains(LEVEL + "Sprite_Di/Label_Shengming/Label1 label=\"60\"", s);
             Assert.Contains(LEVEL + "Sprite_Di/Label_Wugong/Label1 label=\"10\"", s);
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/GameObject_4/CardItem/Label_Name label=\"[16be52]九尾狐碎片[-]\"", s);
-            string sAfter = s.Substring(s.LastIndexOf("Panel_ShengJi/GameObject_4/CardItem/Label_Name"));
+            // the shows: the won dungeon, then before and after each of the two devours
+            string[] aScreens = s.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Equal(6, aScreens.Length);
+            string sAfter = aScreens[3];
             Assert.Contains(LEVEL + "GameObject1/Label_Lv label=\"3\"", sAfter);
             Assert.Contains(LEVEL + "Sprite/Label1 label=\"100/400\"", sAfter);
             Assert.Contains(LEVEL + "Sprite_Di/Label_Shengming/Label label=\"360\"", sAfter);
             Assert.Contains(LEVEL + "Sprite_Di/Label_Wugong/Label label=\"60\"", sAfter);
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"920\"", sAfter);
             Assert.Contains("UIMoHun/Camera/Anchor/Panel_ShengJi/Label_Yinyuanbaoshu label=\"0\"", sAfter);
+            // the level-3 ghost at 100/400 fed 400 more: level 4 (mgLevels' level 4 row) at 100 of its 700, for 400 money
+            Assert.Contains(LEVEL + "Sprite/Label1 label=\"100+[00ff00]400[-]/400\"", aScreens[4]);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1940\"", aScreens[4]);
+            Assert.Contains(LEVEL + "GameObject1/Label_Lv label=\"4\"", aScreens[5]);
+            Assert.Contains(LEVEL + "Sprite/Label1 label=\"100/700\"", aScreens[5]);
+            Assert.Contains(LEVEL + "Sprite/Label6 label=\"5\"", aScreens[5]);
+            Assert.Contains("UIMoHun/Camera/Anchor/Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1540\"", aScreens[5]);
         }
     }
 
