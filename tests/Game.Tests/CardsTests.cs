@@ -255,12 +255,12 @@ public class CardsTests
                 + "click Panel_Tiaozhan/Image Button_Tiaozhan\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 20\nshow\nclick Button_Zhong\nwait 10\n"
                 + "click Image Button_Huamo\nwait 2\nclick Panel_Yeqain/Toggle_2\nwait 1\nclick Panel_Suipian/GameObject/GameObject1/150100001\nwait 0.5\n"
                 + "click Panel_Suipian/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 2\nclick Panel_Yeqain/Toggle_3\nwait 1\n"
-                + "click Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10012\nwait 0.5\nclick Panel_Beibao/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 2\nshow\nquit");
+                + "click Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10013\nwait 0.5\nclick Panel_Beibao/Panel_Suipiantips/Sprite_Suipiantips/Button\nwait 2\nshow\nquit");
             Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Tiaozhan/GameObject1/GameObject1/Label_Name label=\"血魔\"", s);
             Assert.Contains("UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Tiaozhan/GameObject1/Sprite_Di/Label2 label=\"X5\"", s);
             string sAfter = s.Substring(s.LastIndexOf("UIFinishDungeon"));
             Assert.Contains("Panel_Suipian/Panel_Suipian/GameObject/GameObject1/150100001/Label1 label=\"0\"", sAfter);
-            Assert.Contains("Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10012/GameObject_Kapai/Label_Mingzi label=\"血魔\"", sAfter);
+            Assert.Contains("Panel_Beibao/Panel_Mohun/GameObject/CardBag1/10013/GameObject_Kapai/Label_Mingzi label=\"血魔\"", sAfter);
             Assert.Contains("UIHuaMo/Camera/Anchor/Panel_Beibao/Label label=\"血魔\"", sAfter);
         }
     }

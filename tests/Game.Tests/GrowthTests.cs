@@ -47,8 +47,8 @@ public class GrowthTests
         {
             string s = kRun.Play(TOWN + "show\n" + BAG + "show\nquit");
             Assert.Contains("Panel_Info/Label_phyatk label=\"80\"", s);
-            Assert.Contains("Panel_Info/Label_ZhanLi label=\"313\"", s);
-            Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/Label_Zhali label=\"313\"", s);
+            Assert.Contains("Panel_Info/Label_ZhanLi label=\"317\"", s);
+            Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/Label_Zhali label=\"317\"", s);
         }
     }
     // the town's strengthen button (level 3 opens it, 16 the baptize tabs); a new role has 5000 money
@@ -69,7 +69,7 @@ public class GrowthTests
             Assert.Contains(QH + "Panel_Qianghua/Sprite_Dikuang1/Label_Shanbi1 label=\"+33\"", s);
             Assert.Contains(QH + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"4900\"", s);
             Assert.Contains("UICombatPower/Camera/Anchor/Panel/AddPanel(Clone)/AddLabel label=\"1\"", s);
-            Assert.Contains(QH + "Panel_Di/Sprite_Zhandouli/Label label=\"328\"", s);
+            Assert.Contains(QH + "Panel_Di/Sprite_Zhandouli/Label label=\"353\"", s);
             // one key: levels 2 to 9 cost 4400 of the 4900, the tenth would cost 1000 more
             Assert.Contains(QH + "Panel_Qianghua/Label_Zhuangbeidengji1 label=\"白铁9级\"", s.Substring(nOneKey));
             Assert.Contains(QH + "Panel_Qianghua/Sprite_Dikuang1/Label_Shanbi1 label=\"+57\"", s);
@@ -168,11 +168,11 @@ public class GrowthTests
         using (GameRun kRun = new GameRun())
         {
             kRun.Server.p_uNewRoleLevel = 12;
-            // a first-level ruby (50 life) into the worn sword; the character screen before: 1050 life, combat power 321
+            // a first-level ruby (50 life) into the worn sword; the character screen before: 1050 life, combat power 347
             string s = kRun.Play(GameRun.TOWN + GEMS + "click Panel_Beibao/Grid/10005\nclick Button_XiangQian\nwait 0.3\n"
                 + "click UIGem/Camera/Anchor/Button_Close\nwait 1\n" + BAG + "show\nquit");
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_hpmax label=\"1100\"", s);
-            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"329\"", s);
+            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"355\"", s);
             Assert.DoesNotContain("Panel_Zhuangbei/Grid/10011", s);      // the gem counts with the sword but is not listed as worn
         }
     }

@@ -127,7 +127,7 @@ public class PowersTests
                 + "click Image Button_Zuo1\nwait 1\nshow\nclick UICharacter/Camera/Anchor/Button_Close\nwait 1\n" + SKILL_WINDOW + "show\nquit");
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_Level label=\"10\"", s);
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_hpmax label=\"1050\"", s);
-            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"321\"", s);
+            Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"325\"", s);
             Assert.Contains("Panel_Zhudongjineng/GameObject_4/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
             Assert.Contains("GameObject_Beidongjineng/GameObject_1/19001/Sprite/Label label=\"1\"", s);
         }

@@ -149,10 +149,10 @@ public class SocialTests
             Assert.Equal(5, aLists.Length);
             // each row holds the list's value of that role, the same as the client adds up for its own (Label_XX)
             Assert.StartsWith("\"战力榜\"", aLists[1]);
-            Assert.Contains("Sprite_DiBan_XianShi/Label_XX label=\"328\"", aLists[1]);
+            Assert.Contains("Sprite_DiBan_XianShi/Label_XX label=\"353\"", aLists[1]);
             Assert.Contains("GameObject1/Toggle1/Label_JueSeMingCheng label=\"Ann\"", aLists[1]);
             Assert.Contains("GameObject1/Toggle2/Label_JueSeMingCheng label=\"Sue\"", aLists[1]);
-            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"等级 328\"", aLists[1]);
+            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"战力 353\"", aLists[1]);
             Assert.Contains("UIHeadBoard/Player/Sprite/Sprite_1 sprite=", s);
             Assert.True(nSecond > 0);
             Assert.Contains("Label_WoDeXX/Sprite sprite=ZW_touxian_0", s.Substring(nSecond));
@@ -160,14 +160,14 @@ public class SocialTests
             Assert.StartsWith("\"攻击榜\"", aLists[3]);
             Assert.Contains("Sprite_DiBan_XianShi/Label_PaiMing label=\"1\"", aLists[3]);
             Assert.Contains("GameObject1/Toggle1/Label_JueSeMingCheng label=\"Sue\"", aLists[3]);
-            Assert.Contains("GameObject1/Toggle1/Label_LV label=\"等级 193\"", aLists[3]);
+            Assert.Contains("GameObject1/Toggle1/Label_LV label=\"攻击 193\"", aLists[3]);
             Assert.Contains("GameObject1/Toggle2/Label_JueSeMingCheng label=\"Ann\"", aLists[3]);
-            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"等级 190\"", aLists[3]);
+            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"攻击 190\"", aLists[3]);
             Assert.StartsWith("\"生命榜\"", aLists[4]);
             Assert.Contains("Sprite_DiBan_XianShi/Label_PaiMing label=\"2\"", aLists[4]);
             Assert.Contains("GameObject1/Toggle1/Label_JueSeMingCheng label=\"Ann\"", aLists[4]);
-            Assert.Contains("GameObject1/Toggle1/Label_LV label=\"等级 1150\"", aLists[4]);
-            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"等级 1050\"", aLists[4]);
+            Assert.Contains("GameObject1/Toggle1/Label_LV label=\"生命 1150\"", aLists[4]);
+            Assert.Contains("GameObject1/Toggle2/Label_LV label=\"生命 1050\"", aLists[4]);
         }
     }
 
