@@ -39,7 +39,6 @@ namespace GameServerStandIn
         private const string NPC_STORE_TABLE = "DataTable/GameLogic/Client/NPCStore.zwres";
         private const uint COMPLETE_CLIENT_TASK = 5;            // MainTaskCompleteConditions.ClientTask: met once taken
         private const uint COMPLETE_KILL_MONSTER = 2;           // ZWCompleteTaskKillMonster: met when its dungeon is cleared
-        private const uint EXP_PER_LEVEL = 100;                 // a level each 100 exp
         private const uint TIRE_PER_PURCHASE = 50;
         private const uint MAX_DAILY_STAR = 5;
 
@@ -110,20 +109,15 @@ namespace GameServerStandIn
             {
                 kRole.m_aDoneTasks.Add(kTask.m_uId);
             }
-            kRole.m_uExp += uExp;
             uint uLevelBefore = kRole.m_uLevel;
-            while (kRole.m_uExp >= EXP_PER_LEVEL)
-            {
-                kRole.m_uExp -= EXP_PER_LEVEL;
-                kRole.m_uLevel++;
-            }
+            List<KeyValuePair<byte, RoleSkill>> aSkills = new List<KeyValuePair<byte, RoleSkill>>();
+            GainExperience(kRole, uExp, aSkills);
             kRole.m_uMoney += uMoney;
             SendRoleSync(s, "exp", kRole.m_uExp, "money", kRole.m_uMoney, "level", kRole.m_uLevel, "silver", kRole.m_uSilver);
             if (kRole.m_uLevel != uLevelBefore)
             {
-                // the skills the new level opens, as a level reached by experience gives them (GainExperience)
-                SendSync(s, new List<KeyValuePair<string, object>>(), new List<KeyValuePair<byte, BagItem>>(),
-                    GiveOpenSkills(kRole).ConvertAll(kSkill => new KeyValuePair<byte, RoleSkill>(PlayerValue.ITEM_ADD, kSkill)));
+                // the skills the new level opens
+                SendSync(s, new List<KeyValuePair<string, object>>(), new List<KeyValuePair<byte, BagItem>>(), aSkills);
             }
             s.Send(kResult);                            // after the changes: the client refreshes the quest dot on it
         }

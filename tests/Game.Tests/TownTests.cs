@@ -45,6 +45,22 @@ public class TownTests
     }
 
     [Fact]
+    public void A_quest_handed_in_after_an_experience_pill_adds_its_experience_on_the_level_table()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            // the pill's 1000 exp reach Lv.5 (levelUpConfig: 1000 in all), the quest's 100 more stay short of Lv.6 (1500);
+            // the level's new skill shows once the buttons it opens have moved in, and is closed
+            string sScreen = kRun.Play(TOWN + "click Image Button_Zuo1\nwait 1\nclick Grid/10003\nwait 1\nclick Panel_normal/Button1\nwait 1\n"
+                + "click UICharacter/Camera/Anchor/Button_Close\nwait 8\nclick BottonPanel/Button_Close\nwait 1\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 2\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1001\nclick Label_NextPage1\nwait 4\nshow\nquit");
+            Assert.Contains("Player/Name label=\"Lv.5  ", sScreen);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"500\"", sScreen);
+        }
+    }
+
+    [Fact]
     public void A_daily_quest_is_taken_its_star_raised_and_quickly_finished_for_silver_with_the_star_s_award()
     {
         using (GameRun kRun = new GameRun())
