@@ -17,6 +17,7 @@ namespace GameServerStandIn
         public uint m_uPretask;                                 // take: pre-task (type 1)
         public List<uint> m_aCompleteTypes = new List<uint>();  // complete conditions' types, in the table's order
         public List<uint> m_aCompleteDungeons = new List<uint>();   // each condition's dungeonid (0 for none), in the same order
+        public List<uint> m_aCompleteCounts = new List<uint>();     // each condition's monstercount (0 for none), in the same order
         public uint m_uExp;                                     // award type 1
         public uint m_uMoney;                                   // award type 3
     }
@@ -128,18 +129,23 @@ namespace GameServerStandIn
         /// </summary>
         private static bool GoalsMet(Role kRole, TaskInfo kTask)
         {
-            object kEvaluate;
-            string sCleared = "," + (kRole.m_kValues.TryGetValue("dungeonevaluate", out kEvaluate) ? kEvaluate : "");
             for (int i = 0; i < kTask.m_aCompleteTypes.Count; i++)
             {
-                uint uDungeon = kTask.m_aCompleteDungeons[i];
-                if (kTask.m_aCompleteTypes[i] != COMPLETE_CLIENT_TASK && (kTask.m_aCompleteTypes[i] != COMPLETE_KILL_MONSTER
-                    || uDungeon == 0 || !sCleared.Contains("," + uDungeon.ToString(CultureInfo.InvariantCulture) + ":")))
+                if (!GoalMet(kRole, kTask, i))
                 {
                     return false;
                 }
             }
             return true;
+        }
+
+        private static bool GoalMet(Role kRole, TaskInfo kTask, int i)
+        {
+            object kEvaluate;
+            string sCleared = "," + (kRole.m_kValues.TryGetValue("dungeonevaluate", out kEvaluate) ? kEvaluate : "");
+            uint uDungeon = kTask.m_aCompleteDungeons[i];
+            return kTask.m_aCompleteTypes[i] == COMPLETE_CLIENT_TASK || (kTask.m_aCompleteTypes[i] == COMPLETE_KILL_MONSTER
+                && uDungeon != 0 && sCleared.Contains("," + uDungeon.ToString(CultureInfo.InvariantCulture) + ":"));
         }
 
         private void C2S_GiveupTask(Session s, C2S_GiveupTask msg)
@@ -239,15 +245,15 @@ namespace GameServerStandIn
             kArchive.SetUInt((uint)kRole.m_aTakenTasks.Count);
             foreach (uint uId in kRole.m_aTakenTasks)
             {
-                List<uint> aTypes = GetTask(uId).m_aCompleteTypes;
+                TaskInfo kTask = GetTask(uId);
                 kArchive.SetUInt(uId);
-                kArchive.SetUInt((uint)aTypes.Count);
-                foreach (uint uType in aTypes)
+                kArchive.SetUInt((uint)kTask.m_aCompleteTypes.Count);
+                for (int i = 0; i < kTask.m_aCompleteTypes.Count; i++)
                 {
-                    kArchive.SetUInt(uType);
-                    if (uType != COMPLETE_CLIENT_TASK)
+                    kArchive.SetUInt(kTask.m_aCompleteTypes[i]);
+                    if (kTask.m_aCompleteTypes[i] != COMPLETE_CLIENT_TASK)
                     {
-                        kArchive.SetUInt(0);            // a counted goal: nothing counted yet
+                        kArchive.SetUInt(GoalMet(kRole, kTask, i) ? kTask.m_aCompleteCounts[i] : 0);    // a counted goal: all once met
                     }
                 }
             }
@@ -360,6 +366,7 @@ namespace GameServerStandIn
                         {
                             kTask.m_aCompleteTypes.Add(uType);
                             kTask.m_aCompleteDungeons.Add(kChild.HasAttribute("dungeonid") ? ParseUInt(kChild.GetAttribute("dungeonid")) : 0);
+                            kTask.m_aCompleteCounts.Add(ParseUInt(kChild.GetAttribute("monstercount")));
                         }
                         else if (kChild.Name == "award" && uType == 1)
                         {

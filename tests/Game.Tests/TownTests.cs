@@ -142,6 +142,28 @@ public class TownTests
         + "click Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 2\n";
 
     [Fact]
+    public void Logging_in_again_the_quests_show_the_bandits_killed_and_the_daily_one_is_handed_in()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            // at level 5 the daily 3001 taken too, then 20101 won by auto-battle: both quests' goals are met
+            kRun.Server.p_uNewRoleLevel = 5;
+            kRun.Play(TOWN + DUNGEON_QUEST + "click Anchor_Youshang/Panel/Image Button_2\nwait 1\nclick Image Button_Jiequ\nwait 1\n"
+                + "click UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\nclick Btn_FuBen\nwait 8\nclick UISelectDungeonPanel/Image Button_JinRu\nwait 6\n"
+                + "click Panel_TuoGuan/Toggle\nwait 24\nclick Button_Huicheng\nwait 8\nquit");
+            string sScreen = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
+                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 1\nclick Anchor_Youshang/Panel/Image Button_2\nwait 1\nshow\n"
+                + "click Image Button_Wancheng\nwait 1\nclick UIQuest/Camera/Anchor/Panel_Di/Image Button\nwait 1\nclick Image Button_Zuo4\nwait 2\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"击败城郊古道的山贼(2/2)\"", aScreens[1]);
+            Assert.Contains(QUEST + "Panel_You/GameObject2/Image Button_Wancheng button", aScreens[1]);
+            // 1300 from 1001 and 1002, 20 from the dungeon, 1000 for the daily quest (level 5, one star)
+            Assert.Contains(QUEST + "Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"2320\"", aScreens[2]);
+            Assert.Contains("说明：击败城郊古道的山贼(2/2)\"", aScreens[2]);
+        }
+    }
+
+    [Fact]
     public void The_portal_button_walks_onto_the_town_gate_whose_dungeon_choice_enters_the_dungeon()
     {
         using (GameRun kRun = new GameRun())
