@@ -32,12 +32,12 @@ namespace GameServerStandIn
 
         private XmlDocument m_kPlayerTable;
 
-        /// <summary>The new role's mails: a letter, and two with an item (items.zwres) to take.</summary>
+        /// <summary>The new role's mails: a letter, and two with an item (items.zwres) to take, pills the bag's use gives experience for.</summary>
         private void SendWelcomeMails(Role kRole)
         {
             AddMail(kRole, "欢迎来到本服", "欢迎！这里是本机的游戏服务器替身。", 0, 0);
-            AddMail(kRole, "新手礼包", "送上回春丹，请在附件中领取。", 30001, 5);
-            AddMail(kRole, "体力补给", "送上体力丹，请在附件中领取。", 30002, 2);
+            AddMail(kRole, "新手礼包", "送上经验丹，请在附件中领取。", 110200101, 5);
+            AddMail(kRole, "经验补给", "送上大经验丹，请在附件中领取。", 110200102, 2);
         }
 
         private void AddMail(Role kRole, string sTitle, string sContent, uint uItemId, uint uItemCount)

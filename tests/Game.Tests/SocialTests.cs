@@ -52,13 +52,17 @@ public class SocialTests
         {
             string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10007\nwait 0.5\n"
                 + "click ImageButton_Receive\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.3\nshow\nwait 0.6\nshow\n"
-                + "click ImageButton_X\nwait 0.5\nclick Image Button_Zuo1\nwait 1\nclick Grid/10011\nwait 1\nshow\nquit");
-            Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"体力补给\"", s);
-            Assert.Contains("MailContent/Label_FuJianMingCheng label=\"回春丹\"", s);
+                + "click ImageButton_X\nwait 0.5\nclick Image Button_Zuo1\nwait 1\nclick Grid/10011\nwait 1\nshow\n"
+                + "click Panel_normal/Button1\nwait 1\nshow\nquit");
+            Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"经验补给\"", s);
+            Assert.Contains("MailContent/Label_FuJianMingCheng label=\"经验丹\"", s);
             Assert.Contains("ImageButton_Receive/Label label=\"已领取\"", s);
-            Assert.Contains("Label_Notice label=\"获得[ffffff]回春丹[-] x5\"", s);
-            // its tip opens from the bag
-            Assert.Contains("UITips/Panel_normal/Label_name label=\"[ffffff]回春丹\"", s);
+            Assert.Contains("Label_Notice label=\"获得[ffffff]经验丹[-] x5\"", s);
+            // its tip opens from the bag, and its use gives the pill's 1000 exp: Lv.5
+            Assert.Contains("UITips/Panel_normal/Label_name label=\"[ffffff]经验丹\"", s);
+            string sUsed = s.Substring(s.LastIndexOf("UIHeadBoard/Player/Name"));
+            Assert.Contains("Panel_Info/Label_Level label=\"5\"", sUsed);
+            Assert.Contains("Panel_Beibao/Grid/10011/Label_Count label=\"4\"", sUsed);
         }
     }
 
@@ -70,7 +74,7 @@ public class SocialTests
             string s = kRun.Play(TOWN + "click Image Button_Youjian\nwait 1\nclick Panel_MailList/10008\nwait 0.5\n"
                 + "click ImageButton_Delete\nwait 0.5\nshow\nquit");
             Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"邮件中还有附件，请先领取。\"", s);
-            Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"体力补给\"", s);
+            Assert.Contains("Panel_MailList/10008/Background/Label_Title label=\"经验补给\"", s);
         }
     }
 
