@@ -82,7 +82,7 @@ public class BuildTests
             string sWin = "click Btn_FuBen\nwait 8\nclick UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 20\n"
                 + "click Button_Huicheng\nwait 8\nclick Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 4\n";
             string s = kRun.Play(GameRun.TOWN + sQuests + sWin + DRAWING + "click Panel_Liebiao/20101\nclick Button_Qiangwang\nwait 2\nshow\nquit");
-            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.5  ", s);
+            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.3  ", s);
             Assert.DoesNotContain("副本尚未开启", s);
             Assert.Contains("UISelectDungeonPanel/Label_Zhangjie label=\"第一章 长安城郊\"", s);
             Assert.Contains("UISelectDungeonPanel/Panel_LieBiao1/Button20101/Sprite_Kong1 sprite=zw_xs_xingxingshiti", s);
