@@ -315,11 +315,12 @@ namespace UnityEngine
 		{
 			if (m_bDestroyed)
 				return;
-			foreach (Transform t in m_kTransform.m_kChildren.ToArray())
-				t.gameObject.DestroyTree();
+			// as in Unity, the parent's OnDestroy runs while its children and their components are still there
 			foreach (Component c in m_kComponents.ToArray())
 				if (!(c is Transform))
 					c.DestroyComponent();
+			foreach (Transform t in m_kTransform.m_kChildren.ToArray())
+				t.gameObject.DestroyTree();
 			m_bDestroyed = true;
 			m_kTransform.m_bDestroyed = true;
 			m_kTransform.Detach();

@@ -134,6 +134,23 @@ public class PowersTests
     }
 
     [Fact]
+    public void A_skill_opened_by_a_pill_after_the_skill_window_was_closed_is_at_level_1()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 2;    // the skill window opens at level 2
+            // the skill window opened and closed; a pill then takes the role to level 5, which opens 裂地击 (11003); the
+            // notice's OK opens the skill window
+            string s = kRun.Play(GameRun.TOWN + SKILL_WINDOW + "click UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Image Button_Zuo1\nwait 1\nclick Grid/10003\nwait 0.5\nclick Panel_normal/Button1\nwait 0.5\n"
+                + "click UICharacter/Camera/Anchor/Button_Close\nwait 3\nclick UIGetItemWindow/Camera/Anchor/Panel/Button_QueDing\nwait 1\nshow\nquit");
+            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.5 ", s);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_3/11003/Sprite_Icon sprite=skill_11003", s);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_3/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
+        }
+    }
+
+    [Fact]
     public void Three_fragments_make_a_skill_book_fewer_are_refused_and_the_book_raises_its_skill()
     {
         using (GameRun kRun = new GameRun())
