@@ -117,14 +117,15 @@ public class PowersTests
     {
         using (GameRun kRun = new GameRun())
         {
-            // five experience pills take a new role from level 1 to 10: 旋风斩 (11004) opens at 8, the passive 铁骨 (19001, 50 life) at 10
+            // five experience pills take a new role from level 1 to 10: 旋风斩 (11004) opens at 8, the passive 铁骨 (19001, 50 life) at 10;
+            // the open character screen shows the new values at once
             string sPills = "";
             for (int i = 0; i < 5; i++)
             {
                 sPills += "click Grid/10003\nwait 0.5\nclick Panel_normal/Button1\nwait 0.5\n";
             }
-            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\n" + sPills + "click UICharacter/Camera/Anchor/Button_Close\nwait 1\n"
-                + "click Image Button_Zuo1\nwait 1\nshow\nclick UICharacter/Camera/Anchor/Button_Close\nwait 1\n" + SKILL_WINDOW + "show\nquit");
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\n" + sPills + "show\n"
+                + "click UICharacter/Camera/Anchor/Button_Close\nwait 1\n" + SKILL_WINDOW + "show\nquit");
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_Level label=\"10\"", s);
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_hpmax label=\"1050\"", s);
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"321\"", s);

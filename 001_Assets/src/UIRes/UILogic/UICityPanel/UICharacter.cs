@@ -61,6 +61,7 @@ namespace AssemblyCSharp
             kData.KitBagSys.OnRemovedItem += OnRemovedItem;
             kData.KitBagSys.OnUpdateItem += OnUpdateItem;
             kData.OnAttributeChanged += OnAttributeChanged;
+            GameClient.Instance.SelfPlayer.ICombatPowerSystemMgr.m_dPlayerCombatPower += OnPlayerCombatPower;
             RefreshInfo();
             RefreshEquip();
             RefreshBag();
@@ -81,6 +82,7 @@ namespace AssemblyCSharp
             kData.KitBagSys.OnRemovedItem -= OnRemovedItem;
             kData.KitBagSys.OnUpdateItem -= OnUpdateItem;
             kData.OnAttributeChanged -= OnAttributeChanged;
+            GameClient.Instance.SelfPlayer.ICombatPowerSystemMgr.m_dPlayerCombatPower -= OnPlayerCombatPower;
         }
 
         #region 数据变化
@@ -109,6 +111,12 @@ namespace AssemblyCSharp
         }
 
         private void OnAttributeChanged(DynamicAttribute attribute, Variable preVariable)
+        {
+            RefreshInfo();
+        }
+
+        //战力在属性重算之后算出（等级、技能、装备变化的下一帧），此时属性与战力都已是新值
+        private void OnPlayerCombatPower(uint uCombatPower)
         {
             RefreshInfo();
         }
