@@ -149,6 +149,33 @@ public class DungeonTests
         }
     }
 
+    // the screens HintUpgradeCombatSysTable names for the hints open up to level 22, by their icons
+    private static readonly System.Collections.Generic.Dictionary<string, string> HINT_SCREENS = new System.Collections.Generic.Dictionary<string, string>
+    {
+        { "zw_ts_jineng", "UISkill" }, { "zw_ts_qianghua", "UIQiangHua" }, { "zw_ts_fengmo", "UIMoHun" }, { "zw_ts_baoshi", "UIGem" }, { "zw_ts_xinfa", "UIXinFa" }
+    };
+
+    [Fact]
+    public void A_fight_lost_at_level_20_brings_hints_whose_button_opens_the_hinted_screen()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 20;   // the hints come after a fight lost at level 20 and above
+            // the elite monks kill the idle player, who goes back to town without reviving; the first hint's 前往
+            string sScreen = kRun.Play(GameRun.TOWN + QUESTS + WON + NEXT_QUEST + "click Button20101\nclick Toggle_JingYing\nwait 1\n"
+                + "click UISelectDungeonPanel/Image Button_JinRu\nwait 31\nclick Panel_AnNiu/Button_You\nwait 8\nshow\n"
+                + "click UIHint/Camera/Anchor/Hint1/Button\nwait 2\nshow\nquit");
+            string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
+            // two of the screens open at the role's level, picked at random (HintUpgradeCombatMgr.GetOpenSystem); UISkill, the
+            // one in the global namespace, opens too
+            Match kHint = Regex.Match(aScreens[1], "UIHint/Camera/Anchor/Hint1/Sprite_Icon sprite=(\\w+)");
+            Assert.True(kHint.Success);
+            Assert.Contains("UIHint/Camera/Anchor/Hint1/Button/Label label=\"前往\"", aScreens[1]);
+            Assert.Contains("GameClient/UI/" + HINT_SCREENS[kHint.Groups[1].Value] + "/", aScreens[2]);
+            Assert.DoesNotContain("UIHint", aScreens[2]);
+        }
+    }
+
     [Fact]
     public void Both_dungeons_of_the_chapter_won_with_three_stars_open_its_chest_and_it_pays_its_award()
     {

@@ -58,7 +58,8 @@ namespace AssemblyCSharp
             {
                 return;
             }
-            Type kSysType = Type.GetType("AssemblyCSharp." + m_kHintList[nIndex].sUIName);
+            //界面类按类名找：多数在AssemblyCSharp下，UISkill在全局命名空间
+            Type kSysType = Array.Find(typeof(UIHint).Assembly.GetTypes(), t => t.Name == m_kHintList[nIndex].sUIName);
             UIMgr.instance.CloseUi<UIHint>();
             if (kSysType != null)
             {
