@@ -117,19 +117,37 @@ public class PowersTests
     {
         using (GameRun kRun = new GameRun())
         {
-            // five experience pills take a new role from level 1 to 10: 旋风斩 (11004) opens at 8, the passive 铁骨 (19001, 50 life) at 10
+            // five experience pills take a new role from level 1 to 10: 旋风斩 (11004) opens at 8, the passive 铁骨 (19001, 50 life) at 10;
+            // the open character screen shows the new values at once
             string sPills = "";
             for (int i = 0; i < 5; i++)
             {
                 sPills += "click Grid/10003\nwait 0.5\nclick Panel_normal/Button1\nwait 0.5\n";
             }
-            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\n" + sPills + "click UICharacter/Camera/Anchor/Button_Close\nwait 1\n"
-                + "click Image Button_Zuo1\nwait 1\nshow\nclick UICharacter/Camera/Anchor/Button_Close\nwait 1\n" + SKILL_WINDOW + "show\nquit");
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\n" + sPills + "show\n"
+                + "click UICharacter/Camera/Anchor/Button_Close\nwait 1\n" + SKILL_WINDOW + "show\nquit");
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_Level label=\"10\"", s);
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_hpmax label=\"1050\"", s);
             Assert.Contains("UICharacter/Camera/Anchor/Panel_Info/Label_ZhanLi label=\"325\"", s);
             Assert.Contains("Panel_Zhudongjineng/GameObject_4/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
             Assert.Contains("GameObject_Beidongjineng/GameObject_1/19001/Sprite/Label label=\"1\"", s);
+        }
+    }
+
+    [Fact]
+    public void A_skill_opened_by_a_pill_after_the_skill_window_was_closed_is_at_level_1()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 2;    // the skill window opens at level 2
+            // the skill window opened and closed; a pill then takes the role to level 5, which opens 裂地击 (11003); the
+            // notice's OK opens the skill window
+            string s = kRun.Play(GameRun.TOWN + SKILL_WINDOW + "click UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\n"
+                + "click Image Button_Zuo1\nwait 1\nclick Grid/10003\nwait 0.5\nclick Panel_normal/Button1\nwait 0.5\n"
+                + "click UICharacter/Camera/Anchor/Button_Close\nwait 3\nclick UIGetItemWindow/Camera/Anchor/Panel/Button_QueDing\nwait 1\nshow\nquit");
+            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.5 ", s);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_3/11003/Sprite_Icon sprite=skill_11003", s);
+            Assert.Contains("Panel_Zhudongjineng/GameObject_3/Sprite_Di/Label_Jinengdengji label=\"Lv.1\"", s);
         }
     }
 
