@@ -103,9 +103,11 @@ public class DungeonTests
         {
             kRun.Server.p_uNewRoleLevel = 10;   // the sweep opens at level 10
             kRun.Play(GameRun.TOWN + QUESTS + WON + "click Button_Zhong\nwait 8\nquit");
-            // logged in again the dungeon quest shows its button again; the sweep button carries the dungeon's id
+            // logged in again the won quest 1003 is handed in and 1004 taken, whose button opens the chapter; the sweep button
+            // carries the dungeon's id
             string sScreen = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
-                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\n" + CHAPTER + "show\nclick Panel_Di/20101\nwait 1\nshow\n"
+                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\nclick Btn_DialogueNpc\nwait 3\nclick Panel/1003\nclick Label_NextPage1\nwait 4\n"
+                + "click Btn_DialogueNpc\nwait 3\nclick Panel/1004\nclick Label_NextPage1\nwait 2\n" + CHAPTER + "click Button20101\nwait 1\nshow\nclick Panel_Di/20101\nwait 1\nshow\n"
                 + "click UISelectDungeonPanel/Sprite_BaoXiang\nwait 1\nclick Button_LingQu\nshow\nquit");
             string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
             Assert.Contains(PANEL + "Panel_LieBiao1/Button20101/Sprite_Kong3 sprite=zw_xs_xingxingshiti", aScreens[1]);
@@ -181,11 +183,14 @@ public class DungeonTests
     {
         using (GameRun kRun = new GameRun())
         {
+            kRun.Server.p_uNewRoleLevel = 5;    // the daily quests open at level 5
             kRun.Play(GameRun.TOWN + QUESTS + WON + NEXT_QUEST + "click UISelectDungeonPanel/Image Button_JinRu\nwait 6\nclick Panel_TuoGuan/Toggle\nwait 24\n"
                 + "click Button_Huicheng\nwait 8\nquit");
-            // logged in again the quest 1004 shows its button; the chapter's chest at 6/6 opened and taken
+            // logged in again the won quest 1004 waits for its hand-in: the daily 3001 taken, its button opens the chapter,
+            // whose chest at 6/6 is opened and taken
             string sScreen = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
-                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\n" + CHAPTER + "show\n"
+                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 2\nclick Anchor_Youshang/Panel/Image Button_2\nwait 1\nclick Image Button_Jiequ\nwait 1\n"
+                + "click Image Button_Qianwang\nwait 8\nshow\n"
                 + "click UISelectDungeonPanel/Sprite_BaoXiang\nwait 1\nshow\nclick Button_LingQu\nwait 1\nshow\nquit");
             string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
             Assert.Contains(PANEL + "Panel_LieBiao1/Button20101/Sprite_Kong3 sprite=zw_xs_xingxingshiti", aScreens[1]);

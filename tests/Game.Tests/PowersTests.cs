@@ -55,6 +55,8 @@ public class PowersTests
             Assert.Contains("GameObject_Xia/Sprite_Jinbi/Label label=\"20\"", sAfter);
             Assert.Contains("Panel_Di/GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"0\"", sAfter);
             Assert.Contains("GameObject_Shang/Label_3/Label_Baifenzhi label=\"110%攻击力\"", sAfter);
+            // the worn skill's level counts in the combat power: its rise pops up
+            Assert.Contains("UICombatPower/Camera/Anchor/Panel/AddPanel(Clone)/AddLabel label=\"5\"", s);
             Assert.Contains("Panel_Beidongjineng/GameObject_Beidongjineng/GameObject_1/19001", sAfter);
         }
     }
