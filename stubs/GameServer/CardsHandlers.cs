@@ -389,7 +389,6 @@ namespace GameServerStandIn
         }
 
         private const uint GOD_OPEN_LEVEL = 26;             // SystemOpenLevelTable: YuanShenOpenInfo
-        private const uint ITEM_TYPE_DEMON_CARD = 5;        // ItemSort.ITEM_HUAMO
 
         /// <summary>
         /// From the god system's level on the game reads the worn demon card (the strengthening window's god info, the
@@ -399,8 +398,7 @@ namespace GameServerStandIn
         /// </summary>
         private void WearFirstDemonCard(Role kRole)
         {
-            if (kRole.m_uLevel < GOD_OPEN_LEVEL
-                || kRole.m_aBag.Exists(kItem => kItem.m_uPage == PAGE_DEMON_WORN && ItemValue(kItem.m_uItemId, "itemtype") == ITEM_TYPE_DEMON_CARD))
+            if (kRole.m_uLevel < GOD_OPEN_LEVEL || kRole.m_aBag.Exists(kItem => kItem.m_uPage == PAGE_DEMON_WORN))
             {
                 return;
             }
