@@ -47,6 +47,8 @@ namespace GameServerStandIn
         public uint m_uBuyTireTimes;
         public List<uint> m_aTakenTasks = new List<uint>();
         public List<uint> m_aDoneTasks = new List<uint>();
+        public List<uint> m_aDungeonClears = new List<uint>();     // each dungeon won or swept, in order (DungeonHandlers)
+        public Dictionary<uint, int> m_kTaskTakenAt = new Dictionary<uint, int>();  // per taken quest, the clears before its taking
         public List<DailyTask> m_aDailyTasks = new List<DailyTask>();   // today's daily quests (TownHandlers)
         public List<ulong> m_aFriends = new List<ulong>();          // the roles it added as friends
         public List<Mail_Info> m_aMails = new List<Mail_Info>();

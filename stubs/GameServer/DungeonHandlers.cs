@@ -88,6 +88,7 @@ namespace GameServerStandIn
             List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
             List<KeyValuePair<string, object>> aChanged = DungeonGains(s.m_kRole, s.m_kWorld.m_uId, kFinish.DungeonMoney, kFinish.itemlist, aItems);
             aChanged.Add(SetValue(s.m_kRole, "dungeonevaluate", Evaluate(s.m_kRole, s.m_kWorld.m_uId, DUNGEON_STARS)));
+            s.m_kRole.m_aDungeonClears.Add(s.m_kWorld.m_uId);
             SendSync(s, aChanged, aItems);
             DemonChallengeWon(s, kFinish);
             m_kDungeonCards[s] = Cards(s.m_kWorld.m_uId);
@@ -196,6 +197,7 @@ namespace GameServerStandIn
             List<KeyValuePair<byte, BagItem>> aItems = new List<KeyValuePair<byte, BagItem>>();
             List<KeyValuePair<string, object>> aChanged = DungeonGains(s.m_kRole, msg.uDungeonId, kSweep.DungeonMoney, kSweep.itemlist, aItems);
             s.m_kRole.m_uTire -= SWEEP_TIRE;
+            s.m_kRole.m_aDungeonClears.Add(msg.uDungeonId);
             aChanged.Add(new KeyValuePair<string, object>("tire", s.m_kRole.m_uTire));
             SendSync(s, aChanged, aItems);
             s.Send(kSweep);

@@ -65,6 +65,7 @@ namespace GameServerStandIn
             if (bTake)
             {
                 kRole.m_aTakenTasks.Add(kTask.m_uId);
+                kRole.m_kTaskTakenAt[kTask.m_uId] = kRole.m_aDungeonClears.Count;
                 if (kDaily != null)
                 {
                     kDaily.m_uState = DAILY_TAKEN;
@@ -124,8 +125,9 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Each goal met: a client goal once taken; a dungeon's kill goal once the role cleared that dungeon (its stars in
-        /// "dungeonevaluate": the stand-in counts no kills, and a won dungeon had every monster of its last scene killed).
+        /// Each goal met: a client goal once taken; a dungeon's kill goal once the role cleared that dungeon after taking the
+        /// quest, as the client counts the kills of a taken quest (the stand-in counts no kills, and a won or swept dungeon
+        /// had every monster of its last scene killed).
         /// </summary>
         private static bool GoalsMet(Role kRole, TaskInfo kTask)
         {
@@ -141,11 +143,9 @@ namespace GameServerStandIn
 
         private static bool GoalMet(Role kRole, TaskInfo kTask, int i)
         {
-            object kEvaluate;
-            string sCleared = "," + (kRole.m_kValues.TryGetValue("dungeonevaluate", out kEvaluate) ? kEvaluate : "");
             uint uDungeon = kTask.m_aCompleteDungeons[i];
             return kTask.m_aCompleteTypes[i] == COMPLETE_CLIENT_TASK || (kTask.m_aCompleteTypes[i] == COMPLETE_KILL_MONSTER
-                && uDungeon != 0 && sCleared.Contains("," + uDungeon.ToString(CultureInfo.InvariantCulture) + ":"));
+                && uDungeon != 0 && kRole.m_aDungeonClears.IndexOf(uDungeon, kRole.m_kTaskTakenAt[kTask.m_uId]) >= 0);
         }
 
         private void C2S_GiveupTask(Session s, C2S_GiveupTask msg)

@@ -163,6 +163,25 @@ public class TownTests
         }
     }
 
+    // a kill goal counts the dungeon cleared after its quest was taken: 20101 won for quest 1003, then the daily 3001 taken,
+    // logged in again 3001 has no bandits killed, as in the session
+    [Fact]
+    public void Logging_in_again_a_daily_quest_taken_after_its_dungeon_was_won_shows_no_bandits_killed()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 5;
+            kRun.Play(TOWN + DUNGEON_QUEST + "click Btn_FuBen\nwait 8\nclick UISelectDungeonPanel/Image Button_JinRu\nwait 6\n"
+                + "click Panel_TuoGuan/Toggle\nwait 24\nclick Button_Huicheng\nwait 8\n"
+                + "click Anchor_Youshang/Panel/Image Button_2\nwait 1\nclick Image Button_Jiequ\nwait 1\nquit");
+            string sScreen = kRun.Play("wait 5\ntype Object_1/Input alice\ntype Object_2/Input secret\nclick Button_DengLu\nwait 8\n"
+                + "click Button_Kaishi\nwait 10\nclick Image Button_X\nwait 1\nclick Anchor_Youshang/Panel/Image Button_2\nwait 1\nshow\nquit");
+            Assert.Contains(QUEST + "Panel_You/Sprite_1/Label_2 label=\"击败城郊古道的山贼(0/2)\"", sScreen);
+            Assert.Contains(QUEST + "Panel_You/GameObject2/Image Button_Qianwang button", sScreen);
+            Assert.DoesNotContain("Image Button_Wancheng", sScreen);
+        }
+    }
+
     [Fact]
     public void The_portal_button_walks_onto_the_town_gate_whose_dungeon_choice_enters_the_dungeon()
     {
