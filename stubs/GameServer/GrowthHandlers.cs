@@ -170,7 +170,7 @@ namespace GameServerStandIn
             List<KeyValuePair<byte, RoleSkill>> aSkills = null)
         {
             S2C_SyncPlayerInfo kSync = new S2C_SyncPlayerInfo();
-            kSync.playerinfo = PlayerValue.WriteSync(m_kServer.m_kData, aAttributes, aItems, aSkills);
+            kSync.playerinfo = PlayerValue.WriteSync(m_kServer.m_kData, aAttributes, aItems, aSkills, kArchive => WriteDailyTasks(kArchive, s.m_kRole));
             s.Send(kSync);
         }
 

@@ -87,10 +87,10 @@ namespace GameServerStandIn
 
         /// <summary>
         /// S2C_SyncPlayerInfo.playerinfo (PlayerData.SyncData): the changed attributes, no page, the changed items
-        /// (ITEM_CHANGED, ITEM_DELETE or ITEM_ADD with the item), the changed skills (none when null) and no daily task.
+        /// (ITEM_CHANGED, ITEM_DELETE or ITEM_ADD with the item), the changed skills (none when null) and the daily tasks.
         /// </summary>
         public static byte[] WriteSync(GameData kData, List<KeyValuePair<string, object>> aAttributes, List<KeyValuePair<byte, BagItem>> aItems,
-            List<KeyValuePair<byte, RoleSkill>> aSkills)
+            List<KeyValuePair<byte, RoleSkill>> aSkills, Action<MemoryArchive> dWriteDailyTasks)
         {
             MemoryArchive kArchive = new MemoryArchive();
             WriteAttributes(kArchive, kData, aAttributes);
@@ -101,7 +101,7 @@ namespace GameServerStandIn
                 WriteItem(kArchive, kData, kPair.Key, kPair.Value);
             }
             ChannelServer.WriteSkills(kArchive, kData, aSkills ?? new List<KeyValuePair<byte, RoleSkill>>());
-            kArchive.SetUInt(0);
+            dWriteDailyTasks(kArchive);         // TaskSet.DeserializeDailyTask
             return kArchive.ToArray();
         }
 

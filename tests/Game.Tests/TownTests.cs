@@ -60,6 +60,22 @@ public class TownTests
         }
     }
 
+    // the pill that reaches the daily quests' level (MeiRiRenWuOpenInfo, 5) brings them at once: the dailies page lists them
+    [Fact]
+    public void An_experience_pill_to_level_5_shows_the_daily_quests_at_once()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sScreen = kRun.Play(TOWN + "click Image Button_Zuo1\nwait 1\nclick Grid/10003\nwait 1\nclick Panel_normal/Button1\nwait 1\n"
+                + "click UICharacter/Camera/Anchor/Button_Close\nwait 8\nclick BottonPanel/Button_Close\nwait 1\n"
+                + "click Anchor_Youshang/Panel/Image Button_2\nwait 1\nshow\nquit");
+            Assert.Contains("Player/Name label=\"Lv.5  ", sScreen);
+            Assert.Contains(QUEST + "Panel_Yijie1/3001/Background/Label label=\"每日：古道除妖\"", sScreen);
+            Assert.Contains(QUEST + "Panel_Yijie1/3002/Background/Label label=\"每日：古道巡查\"", sScreen);
+            Assert.Contains(QUEST + "Panel_You/GameObject2/Image Button_Jiequ button", sScreen);
+        }
+    }
+
     [Fact]
     public void A_daily_quest_is_taken_its_star_raised_and_quickly_finished_for_silver_with_the_star_s_award()
     {
