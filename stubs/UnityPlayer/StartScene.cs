@@ -24,6 +24,7 @@ public static class StartScene
         Child(kClient, "PlaneRenderGameObjectSet");
         Child(Child(kClient, "Light"), "PortraitLight").AddComponent<Light>();
         Child(kClient, "SceneEffectSet");
+        Child(kClient, "UIEffectSet");
         Child(kClient, "SequenceGameObjectSet");
         GameObject kTemplates = Child(kClient, "GameObjectTemplateSet");
         Child(kTemplates, "GenericTemplateSet");

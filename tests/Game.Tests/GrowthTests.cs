@@ -40,6 +40,24 @@ public class GrowthTests
         }
     }
 
+    // pills from the open bag take a new role to level 8 (1, 5, 6, 8) as the buttons that level 5 opened have come in: the
+    // 获得技能 window that opens then, while the level-up effect plays (GameClient/UIEffectSet, not a screen under UI), names 旋风斩
+    [Fact]
+    public void A_skill_opened_while_the_level_up_effect_plays_is_named_in_its_window()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sPills = "";
+            for (int i = 0; i < 3; i++)
+            {
+                sPills += "click Grid/10003\nwait 0.5\nclick Panel_normal/Button1\nwait 1.3\n";
+            }
+            string s = kRun.Play(TOWN + BAG + sPills + "show\nquit");
+            Assert.Contains("UIHeadBoard/Player/Name label=\"Lv.8 ", s);
+            Assert.Contains("UIGetItemWindow/Camera/Anchor/Panel/Label_TiShi1 label=\"旋风斩\"", s);
+        }
+    }
+
     [Fact]
     public void The_combat_power_counts_the_worn_sword()
     {
