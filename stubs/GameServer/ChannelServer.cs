@@ -223,7 +223,7 @@ namespace GameServerStandIn
         {
             LeaveWorld(s);
             s.m_kRole = kRole;
-            GiveOpenSkills(kRole);
+            GiveOpenSkills(kRole, true);
             WearFirstDemonCard(kRole);
             S2C_PlayerLoginGameResult kResult = new S2C_PlayerLoginGameResult();
             kResult.result = S2C_PlayerLoginGameResult.Type.SUCCESS;

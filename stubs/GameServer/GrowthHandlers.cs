@@ -150,7 +150,7 @@ namespace GameServerStandIn
             if (kRole.m_uLevel != uLevelBefore)
             {
                 aAttributes.Add(new KeyValuePair<string, object>("level", kRole.m_uLevel));
-                aSkills.AddRange(GiveOpenSkills(kRole).ConvertAll(kSkill => new KeyValuePair<byte, RoleSkill>(PlayerValue.ITEM_ADD, kSkill)));
+                aSkills.AddRange(GiveOpenSkills(kRole, false).ConvertAll(kSkill => new KeyValuePair<byte, RoleSkill>(PlayerValue.ITEM_ADD, kSkill)));
             }
             return aAttributes;
         }

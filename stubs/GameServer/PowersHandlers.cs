@@ -28,9 +28,10 @@ namespace GameServerStandIn
         private const uint SKILL_PASSIVE = 2;               // SkillSortType.PASSIVE
         private const uint SKILL_SLOTS = 4;                 // UISkill's slots for active skills
 
-        /// <summary>The skills the role's level and school open that it lacks, added at level 1 (an active one in the first
-        /// free slot); the added ones.</summary>
-        private List<RoleSkill> GiveOpenSkills(Role kRole)
+        /// <summary>The skills the role's level and school open that it lacks, added at level 1 (at login an active one in the
+        /// first free slot; one opened in play waits out of the slots, for the player to put it in one in UISkill, as the client
+        /// counts a synced skill's slot only when UISkill places it); the added ones.</summary>
+        private List<RoleSkill> GiveOpenSkills(Role kRole, bool bPlace)
         {
             List<RoleSkill> aAdded = new List<RoleSkill>();
             foreach (XmlElement kSkill in SkillRows())
@@ -43,7 +44,7 @@ namespace GameServerStandIn
                 RoleSkill kNew = new RoleSkill();
                 kNew.m_uId = uId;
                 kNew.m_uPos = SkillValue(kSkill, "skillpos");   // the base skill's own position (past the slots)
-                for (uint uPos = 1; uPos <= SKILL_SLOTS && SkillValue(kSkill, "skilltype") != SKILL_PASSIVE && kNew.m_uPos == 0; uPos++)
+                for (uint uPos = 1; bPlace && uPos <= SKILL_SLOTS && SkillValue(kSkill, "skilltype") != SKILL_PASSIVE && kNew.m_uPos == 0; uPos++)
                 {
                     kNew.m_uPos = kRole.m_aSkills.Exists(kHas => kHas.m_uPos == uPos) ? 0 : uPos;
                 }

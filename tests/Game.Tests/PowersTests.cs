@@ -136,6 +136,33 @@ public class PowersTests
         }
     }
 
+    // pills take a new role to level 8: 破军斩, 裂地击 and 旋风斩 (11002-11004) open out of the slots, so the combat power counts
+    // the slot's 横扫千军 alone (317); the 获得技能 window's OK opens the skill window, and 破军斩 dragged onto the second slot
+    // counts at once (322)
+    [Fact]
+    public void A_skill_opened_in_play_waits_out_of_the_slots_and_counts_once_placed()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string sPills = "";
+            for (int i = 0; i < 3; i++)
+            {
+                sPills += "click Grid/10003\nwait 0.5\nclick Panel_normal/Button1\nwait 0.5\n";
+            }
+            string s = kRun.Play(GameRun.TOWN + "click Image Button_Zuo1\nwait 1\n" + sPills + "wait 1.5\nshow\n"
+                + "click UIGetItemWindow/Camera/Anchor/Panel/Button_QueDing\nwait 1\nshow\n"
+                + "drag Panel_Zhudongjineng/GameObject_2/11002 GameObject_Di4/GameObject2/Toggle_2\nwait 1\n"
+                + "click UISkill/Camera/Anchor/Panel_Di/Image Button\nwait 1\nshow\nquit");
+            string[] aShows = s.Split("UIHeadBoardRoot/UIHeadBoard/Player/Name");     // each show begins so
+            Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/Label_Zhali label=\"317\"", aShows[1]);
+            Assert.Contains("GameObject_Di4/GameObject1/11001/Sprite_Icon sprite=skill_11001", aShows[2]);
+            Assert.Contains("GameObject_Di4/GameObject2/Toggle_2 toggle=", aShows[2]);
+            Assert.Contains("GameObject_Di4/GameObject3/Toggle_3 toggle=", aShows[2]);
+            Assert.Contains("GameObject_Di4/GameObject4/Toggle_4 toggle=", aShows[2]);
+            Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/Label_Zhali label=\"322\"", aShows[3]);
+        }
+    }
+
     [Fact]
     public void A_skill_opened_by_a_pill_after_the_skill_window_was_closed_is_at_level_1()
     {
