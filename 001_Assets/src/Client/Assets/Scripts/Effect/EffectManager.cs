@@ -91,7 +91,7 @@ namespace AssemblyCSharp
 		/// <param name="fScale">缩放</param>
 		/// <param name="kOffset">相对节点的偏移</param>
 		/// <param name="eMode">放置方式</param>
-		/// <param name="sNodeName">节点名(EM_NODE实体上的节点, EM_UI GameClient下的UI特效节点)</param>
+		/// <param name="sNodeName">节点名(EM_NODE实体上的节点, EM_UI界面上的节点)</param>
 		/// <param name="kPlace">场景位置(EM_POS)</param>
 		/// <param name="bUnloadAfterPlay">结束后卸载特效资源</param>
 		/// <param name="eType">类型</param>
