@@ -191,6 +191,14 @@ public class ActivityTests
         return sPresses;
     }
 
+    // the same presses half a second apart: the robot attacks every 2/3 s (sq_attack's 0.6 s, then its next Beat) and its
+    // hit, 0.2 s in, ends a skill pressed less than 0.2 s before it; presses 2/3 s apart (0.6 s and the press's frames)
+    // can keep in step with it and never land a hit, these drift across its rhythm
+    private static string OffBeatSkillPresses(int nRounds)
+    {
+        return SkillPresses(nRounds).Replace("wait 0.6", "wait 0.5");
+    }
+
     // A plunder of the robot found (the gold island world 40000) by a level-20 role: the robot is of the nearest level
     // below that has a robot template (8); after the countdown the skill buttons beat the robot, then its gold bird; the
     // result screen counts the three stars' title exp (30) and the money plundered (a fifth of the robot's full tree,
@@ -215,6 +223,26 @@ public class ActivityTests
             Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"", aShow[2]);
             Assert.DoesNotContain("Button_FuChou", aShow[2]);
             Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1100\"", aShow[2]);
+        }
+    }
+
+    // Two plunders in one session, both won: the second robot (金岛守卫2, the same client entity id as the first, which
+    // died) is beaten as the first; back in town the tree has both records, 200 plundered each, and one free plunder left
+    [Fact]
+    public void A_second_plunder_in_the_same_session_is_won_as_the_first()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 20;
+            kRun.Server.p_uNewRoleTitle = 1;
+            string sPlunder = "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n" + OffBeatSkillPresses(3) + "wait 4\n"
+                + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\n";
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n" + sPlunder + sPlunder
+                + "show\nquit");
+            Assert.Contains(TREE + "Panel_MyTree/Label_Count label=\"1\"", sScreen);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫1\"", sScreen);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫2\"", sScreen);
+            Assert.Equal(2, Regex.Matches(sScreen, "Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"").Count);
         }
     }
 
