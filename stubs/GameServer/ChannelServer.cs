@@ -108,6 +108,7 @@ namespace GameServerStandIn
                 kNewRole.m_kValues["titlelv"] = m_kServer.p_uNewRoleTitle;
                 kNewRole.m_kValues["ImmortalTreeLevel"] = 1u;   // the tree opens at title level 1, at its level 1
             }
+            Tree(kNewRole).m_uFreeCount = m_kServer.p_uNewRolePlunders;
             GiveFirstItems(kNewRole);
             s.m_kAccount.m_aRoles.Add(kNewRole);
             SendWelcomeMails(kNewRole);

@@ -45,6 +45,7 @@ namespace GameServerStandIn
             kServer.p_bNewRoleDrawings = kSettings.p_bRoleDrawings;
             kServer.p_bNewRoleSkillBooks = kSettings.p_bRoleSkillBooks;
             kServer.p_uNewRoleTitle = kSettings.p_uRoleTitle;
+            kServer.p_uNewRolePlunders = kSettings.p_uRolePlunders;
             kServer.m_kLoginServer.Start(kSettings.p_nLoginPort);
             kServer.m_kChannelServer.Start(kSettings.p_nGamePort);
             kServer.m_kChatServer.Start(kSettings.p_nChatPort);
@@ -95,6 +96,8 @@ namespace GameServerStandIn
         public bool p_bNewRoleSkillBooks { get; set; }
         /// <summary>The title level (titlelv) a new role starts at (the setting role_title; 0 by default).</summary>
         public uint p_uNewRoleTitle { get; set; }
+        /// <summary>The free plunders a new role's gold-island tree has left today (the setting role_plunders; 3 by default).</summary>
+        public uint p_uNewRolePlunders { get; set; } = 3;
 
         public void Stop()
         {

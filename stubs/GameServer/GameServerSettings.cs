@@ -24,6 +24,8 @@ namespace GameServerStandIn
         public bool p_bRoleSkillBooks { get; set; }
         /// <summary>The title level a new role starts at (role_title; 0 when not set).</summary>
         public uint p_uRoleTitle { get; set; }
+        /// <summary>The free plunders a new role's gold-island tree has left today (role_plunders; 3 when not set).</summary>
+        public uint p_uRolePlunders { get; set; } = 3;
 
         /// <summary>The game's streaming-assets folder; null or empty: the repo's, found above the program.</summary>
         public string p_sDataPath { get; set; }
@@ -65,6 +67,9 @@ namespace GameServerStandIn
                         break;
                     case "role_title":
                         kSettings.p_uRoleTitle = uint.Parse(sValue, CultureInfo.InvariantCulture);
+                        break;
+                    case "role_plunders":
+                        kSettings.p_uRolePlunders = uint.Parse(sValue, CultureInfo.InvariantCulture);
                         break;
                     case "role_drawings":
                         kSettings.p_bRoleDrawings = sValue == "1";

@@ -245,14 +245,18 @@ namespace GameServerStandIn
         /// <summary>
         /// The plunder's end: the opponent beaten is one star, its gold bird too three; a star takes a third of the
         /// opponent tree's profit to plunder (the first five of it), to the role's money and from a role's tree, and
-        /// gives the star's award (ImmortalTreeConfig's Star) to the role's title exp; a free plunder is spent and both
+        /// gives the star's award (ImmortalTreeConfig's Star) to the role's title exp; a free plunder is spent, else a
+        /// bought one, paid its plunderCost as ImmortalTreeMgr.ConfirmBuyChallenge counted it (silver, then gold); both
         /// trees get their record (a revenge's own record is of type 3, as the client keeps it).
         /// </summary>
         private void C2S_GoldIslandfightResult(Session s, C2S_GoldIslandfightResult msg)
         {
             Role kRole = s.m_kRole;
             ImmortalTree kTree = kRole == null ? null : Tree(kRole);
-            if (kTree == null || kTree.m_kOpponent == null || kTree.m_uFreeCount == 0)
+            XmlDocument kConfig = m_kServer.m_kData.Load(ITREE_CONFIG);
+            XmlElement kGlobal = kConfig == null ? null : (XmlElement)kConfig.DocumentElement.SelectSingleNode("Global");
+            uint uCost = kTree == null || kTree.m_uFreeCount > 0 || kGlobal == null ? 0 : UInt(kGlobal, "plunderCost");
+            if (kTree == null || kTree.m_kOpponent == null || (kTree.m_uFreeCount == 0 && (kTree.m_uBuyCount == 0 || kRole.m_uSilver + Value(kRole, "gold") < uCost)))
             {
                 return;
             }
@@ -262,7 +266,14 @@ namespace GameServerStandIn
             uint uStar = msg.BirdDie ? 3u : msg.OpponentDie ? 1u : 0u;
             uint uProfit = TreeProfit(kOther, kOtherTree, uNow);
             uint uMoney = uProfit / 5 * uStar / 3;
-            kTree.m_uFreeCount--;
+            if (kTree.m_uFreeCount > 0)
+            {
+                kTree.m_uFreeCount--;
+            }
+            else
+            {
+                kTree.m_uBuyCount--;
+            }
             kTree.m_kOpponent = null;
             if (!kTree.m_bRobot && uStar > 0)
             {
@@ -278,12 +289,20 @@ namespace GameServerStandIn
             kResult.PlunderMoney = uMoney;
             s.Send(kResult);
             kRole.m_uMoney += uMoney;
-            XmlDocument kConfig = m_kServer.m_kData.Load(ITREE_CONFIG);
             XmlElement kStar = kConfig == null ? null : (XmlElement)kConfig.DocumentElement.SelectSingleNode("Star[@star='" + uStar + "']");
             kRole.m_kValues["titleexp"] = Value(kRole, "titleexp") + (kStar == null ? 0 : UInt(kStar, "award"));
             List<KeyValuePair<string, object>> aChanged = new List<KeyValuePair<string, object>>();
             aChanged.Add(new KeyValuePair<string, object>("money", kRole.m_uMoney));
             aChanged.Add(new KeyValuePair<string, object>("titleexp", kRole.m_kValues["titleexp"]));
+            if (uCost > 0)
+            {
+                uint uFromSilver = Math.Min(kRole.m_uSilver, uCost);
+                aChanged.Add(SetValue(kRole, "silver", kRole.m_uSilver - uFromSilver));
+                if (uCost > uFromSilver)
+                {
+                    aChanged.Add(SetValue(kRole, "gold", Value(kRole, "gold") - (uCost - uFromSilver)));
+                }
+            }
             SyncPlayer(s, aChanged, new List<BagItem>(), new List<byte>());
             SendImmortalTree(s);
         }

@@ -246,6 +246,33 @@ public class ActivityTests
         }
     }
 
+    // A bought plunder (role_plunders=0: no free one left): 挑战 asks to buy one for the plunderCost (20) with 5 to buy;
+    // confirmed, the fight won counts as a free one's (title exp 30, 200 plundered) and its price comes from the role's
+    // 200 silver (180 left, the sign-in window shows); the next challenge offers 4 more
+    [Fact]
+    public void A_bought_plunder_is_won_paid_from_silver_and_spends_a_bought_one()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 20;
+            kRun.Server.p_uNewRoleTitle = 1;
+            kRun.Server.p_uNewRolePlunders = 0;
+            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
+                + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 0.5\nshow\nclick Button_QueDingLeft\nwait 6\n"
+                + OffBeatSkillPresses(3) + "wait 4\nshow\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\n"
+                + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 0.5\nshow\nclick Button_QuXiao\nwait 0.5\n"
+                + "click Button_Close\nwait 0.5\nclick Image Button_5\nwait 2\nshow\nquit");
+            string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
+            string[] aShow = sScreen.Split("UIHeadBoard/Player/Name label=");
+            Assert.Equal(5, aShow.Length);
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"购买1次挑战次数，是否消耗20元宝？（剩余5次）\"", aShow[1]);
+            Assert.Contains(sWon + "GameObject1/Label2 label=\"+30\"", aShow[2]);
+            Assert.Contains(sWon + "GameObject2/Label2 label=\"+200\"", aShow[2]);
+            Assert.Contains("UIAlertWindow/Camera/Anchor/Panel/Object_1/Label label=\"购买1次挑战次数，是否消耗20元宝？（剩余4次）\"", aShow[3]);
+            Assert.Contains("UIJiangLi/Camera/Anchor/Panel_Di/GameObject_Yinyuanbao/Sprite_Jinbi_Di/Label label=\"180\"", aShow[4]);
+        }
+    }
+
     // Revenge, the victim's side: bob's role (level 8) is plundered by alice's (level 40, so she wins by the skill buttons);
     // bob logged in again finds her record on his tree (the money lost, a revenge button), and the revenge takes him
     // to the gold island against her
