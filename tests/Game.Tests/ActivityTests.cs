@@ -177,7 +177,10 @@ public class ActivityTests
         }
     }
 
-    // the skill buttons pressed in turn for about 3 seconds a round (the host's press: the button's OnPress)
+    // the skill buttons pressed in turn for about 2.5 seconds a round (the host's press: the button's OnPress), half a
+    // second apart: the robot attacks every 2/3 s (sq_attack's 0.6 s, then its next Beat) and its hit, 0.2 s in, ends a
+    // skill pressed less than 0.2 s before it; presses 2/3 s apart (0.6 s and the press's frames) can keep in step with it
+    // and never land a hit, these drift across its rhythm
     private static string SkillPresses(int nRounds)
     {
         string sPresses = "";
@@ -185,24 +188,17 @@ public class ActivityTests
         {
             foreach (string sSkill in new[] { "11001", "11002", "11003", "11004", "11000" })
             {
-                sPresses += "press UISkillButton/Camera/Anchor/Panel/" + sSkill + "\nwait 0.6\n";
+                sPresses += "press UISkillButton/Camera/Anchor/Panel/" + sSkill + "\nwait 0.5\n";
             }
         }
         return sPresses;
     }
 
-    // the same presses half a second apart: the robot attacks every 2/3 s (sq_attack's 0.6 s, then its next Beat) and its
-    // hit, 0.2 s in, ends a skill pressed less than 0.2 s before it; presses 2/3 s apart (0.6 s and the press's frames)
-    // can keep in step with it and never land a hit, these drift across its rhythm
-    private static string OffBeatSkillPresses(int nRounds)
-    {
-        return SkillPresses(nRounds).Replace("wait 0.6", "wait 0.5");
-    }
-
     // A plunder of the robot found (the gold island world 40000) by a level-20 role: the robot is of the nearest level
     // below that has a robot template (8); after the countdown the skill buttons beat the robot, then its gold bird; the
     // result screen counts the three stars' title exp (30) and the money plundered (a fifth of the robot's full tree,
-    // 200); back in town the tree has its record and one free plunder less
+    // 200); back in town the tree has its record and one free plunder less; a second search (100) and plunder (金岛守卫2,
+    // the same client entity id as the first robot, which died) is won as the first
     [Fact]
     public void A_plunder_won_on_the_gold_island_brings_its_money_home_and_leaves_a_record()
     {
@@ -212,7 +208,8 @@ public class ActivityTests
             kRun.Server.p_uNewRoleTitle = 1;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
                 + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(5) + "wait 4\nshow\n"
-                + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
+                + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n"
+                + SkillPresses(3) + "wait 4\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
             string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
             string[] aShow = sScreen.Split(TREE + "Panel_MyTree/Button_ShouHuo button");
             Assert.Contains(TREE + "Panel_Opponent/Label_Level label=\"8\"", aShow[1]);
@@ -222,27 +219,10 @@ public class ActivityTests
             Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫1\"", aShow[2]);
             Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"", aShow[2]);
             Assert.DoesNotContain("Button_FuChou", aShow[2]);
-            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1100\"", aShow[2]);
-        }
-    }
-
-    // Two plunders in one session, both won: the second robot (金岛守卫2, the same client entity id as the first, which
-    // died) is beaten as the first; back in town the tree has both records, 200 plundered each, and one free plunder left
-    [Fact]
-    public void A_second_plunder_in_the_same_session_is_won_as_the_first()
-    {
-        using (GameRun kRun = new GameRun())
-        {
-            kRun.Server.p_uNewRoleLevel = 20;
-            kRun.Server.p_uNewRoleTitle = 1;
-            string sPlunder = "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n" + OffBeatSkillPresses(3) + "wait 4\n"
-                + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\n";
-            string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n" + sPlunder + sPlunder
-                + "show\nquit");
-            Assert.Contains(TREE + "Panel_MyTree/Label_Count label=\"1\"", sScreen);
-            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫1\"", sScreen);
-            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫2\"", sScreen);
-            Assert.Equal(2, Regex.Matches(sScreen, "Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"").Count);
+            Assert.Contains(TREE + "Panel_MyTree/Label_Count label=\"1\"", aShow[3]);
+            Assert.Matches("Panel_Record/Grid/[0-9]+/Label_Name label=\"金岛守卫2\"", aShow[3]);
+            Assert.Equal(2, Regex.Matches(aShow[3], "Panel_Record/Grid/[0-9]+/Label_Money label=\"获得200铜币\"").Count);
+            Assert.Contains("GameObject_Jinbi/Sprite_Jinbi_Di/Label label=\"1200\"", aShow[3]);
         }
     }
 
@@ -259,7 +239,7 @@ public class ActivityTests
             kRun.Server.p_uNewRolePlunders = 0;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
                 + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 0.5\nshow\nclick Button_QueDingLeft\nwait 6\n"
-                + OffBeatSkillPresses(3) + "wait 4\nshow\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\n"
+                + SkillPresses(3) + "wait 4\nshow\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\n"
                 + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 0.5\nshow\nclick Button_QuXiao\nwait 0.5\n"
                 + "click Button_Close\nwait 0.5\nclick Image Button_5\nwait 2\nshow\nquit");
             string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
