@@ -230,7 +230,9 @@ namespace UnityEngine
 				if (m == null)
 					continue;
 				bFound = true;
-				Invoke(m, c, m.GetParameters().Length == 0 ? null : new object[] { kValue });
+				object o = Invoke(m, c, m.GetParameters().Length == 0 ? null : new object[] { kValue });
+				if (o is IEnumerator)		// a coroutine method is started, as Unity's messages do
+					StartCoroutine((MonoBehaviour)c, (IEnumerator)o, null);
 			}
 			return bFound;
 		}

@@ -101,7 +101,8 @@ public class ActivityTests
 
     // The escort (UIActivity's third activity, level 20: world 999996): EscortActivity places the cargo (its HP bar on the
     // combat screen) and, after the countdown, sends it to its target place (ActivityTables YabiaoActivity); it gets there
-    // whole, and the result screen shows the HP left that the activity reported and its reward (one 20001 a tenth of it)
+    // whole, and the result screen shows the HP left that the activity reported and its reward (one 20001 a tenth of it);
+    // back in town the escort's entry opens again (HintUpgradeCombatSysTable's HintCurrentSys row), one try fewer left
     [Fact]
     public void The_escorted_cargo_reaches_its_end_and_the_result_counts_its_hp_left()
     {
@@ -110,10 +111,13 @@ public class ActivityTests
             kRun.Server.p_uNewRoleLevel = 40;
             string sScreen = kRun.Play(GameRun.TOWN + "click Anchor_Youshang/Panel/Image Button_3\nwait 1\n"
                 + "click UIActivity/Camera/Anchor/Panel/GameObject3\nwait 1\nclick UIActivityEntry/GameObject1/20\nwait 3\nshow\n"
-                + "wait 15\nshow\nquit");
+                + "wait 15\nshow\nclick Button_Huicheng\nwait 3\nshow\nquit");
             Assert.Contains("UIDungeonCombat/Camera/Anchor_Center/Progress Bar_Xuetiao slider=1", sScreen);
             Assert.Contains("UIFinishDungeon/Panel_Yabiao/GameObject1/Label_Biaoche  label=\"镖车剩余血量:100%\"", sScreen);
             Assert.Contains("UIFinishDungeon/Panel_Yabiao/GameObject1/20001/Label label=\"10\"", sScreen);
+            string sTown = sScreen.Substring(sScreen.LastIndexOf("Panel_Anniu/Button_Huicheng button"));
+            Assert.Contains("UIActivityEntry/Sprite_Biaoti sprite=Escort", sTown);
+            Assert.Contains("UIActivityEntry/Panel/Label2/Label label=\"2\"", sTown);
         }
     }
 
@@ -248,7 +252,8 @@ public class ActivityTests
 
     // Job 35: the nine-sword arena (UICity's Lunjian button, level 38): three opponents (robots when no other role is
     // on the server); a fight with the first in the arena's world, won by auto-battle, scores 10; back in town the arena
-    // counts the challenge and the win, and the score buys the first exchange item (the second, 20, stays out of reach)
+    // opens again by itself (UINineSword.PopupUI) and counts the challenge and the win, and the score buys the first
+    // exchange item (the second, 20, stays out of reach)
     [Fact]
     public void A_won_nine_sword_fight_is_counted_and_its_score_buys_an_exchange_item()
     {
@@ -256,7 +261,7 @@ public class ActivityTests
         {
             kRun.Server.p_uNewRoleLevel = 40;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nshow\nclick Opponent1/Button_TiaoZhan\nwait 3\n"
-                + "click Panel_TuoGuan/Toggle\nwait 12\nshow\nclick Button_Huicheng\nwait 10\nclick Image Button_Lunjian\nwait 2\nshow\n"
+                + "click Panel_TuoGuan/Toggle\nwait 12\nshow\nclick Button_Huicheng\nwait 4\nshow\n"
                 + "click Panel_DuiHuan/Grid/1/Button\nwait 1\nclick Panel_DuiHuan/Grid/2/Button\nwait 1\nclick Button_Close\nwait 0.5\n"
                 + "click Image Button_Zuo1\nwait 2\nshow\nquit");
             string[] aShow = sScreen.Split(SWORD + "Opponent1/Button_TiaoZhan button");

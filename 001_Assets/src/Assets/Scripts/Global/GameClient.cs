@@ -69,6 +69,7 @@ public class GameClient : MonoBehaviour
 		m_selfPlayer = new Player(sTemplate);
 		m_selfPlayer.p_eAllianceType = AllianceType.JUSTICE;
 		m_selfPlayer.InitManagers();
+		Singleton<HintUpgradeCombatMgr>.Instance.Init(m_selfPlayer);
 	}
 
     private void Awake()
@@ -649,8 +650,6 @@ public class GameClient : MonoBehaviour
             }
 		}
         
-
-        Singleton<HintUpgradeCombatMgr>.Instance.OnSceneReady( bBeginScene );
 
         LogicEventSystem.Instance.PostLogicEvent(LogicEventType.ReadyEnterWorld);
         UIMgr.instance.OnSceneReady(bBeginScene);

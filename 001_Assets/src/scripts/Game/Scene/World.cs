@@ -887,6 +887,7 @@ namespace AssemblyCSharp
             GameClient.Instance.OnSceneReady(m_bBeginScene);
             yield return new WaitForSeconds(fAfterTime);
             p_eGameStateType = GameStateType.GS_SCENE_READY;
+            Singleton<HintUpgradeCombatMgr>.Instance.OnSceneReady(m_bBeginScene);
 
             if (GameClient.Instance.p_eWorldType != WorldType.TOWN)
             {

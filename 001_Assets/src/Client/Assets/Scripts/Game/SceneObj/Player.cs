@@ -194,7 +194,6 @@ namespace AssemblyCSharp
             m_AutoToDemonHelper = new AutoToDemonHelper(this);
             m_PetMgr = new PetMgr(this);
             m_NineSwordMgr = new NineSwordMgr();
-            Singleton<HintUpgradeCombatMgr>.Instance.Init(this);
         }
 
         public override float p_fMoveSpeed()
