@@ -230,9 +230,7 @@ namespace UnityEngine
 				if (m == null)
 					continue;
 				bFound = true;
-				object o = Invoke(m, c, m.GetParameters().Length == 0 ? null : new object[] { kValue });
-				if (o is IEnumerator)		// a coroutine method is started, as Unity's messages do
-					StartCoroutine((MonoBehaviour)c, (IEnumerator)o, null);
+				Invoke(m, c, m.GetParameters().Length == 0 ? null : new object[] { kValue });
 			}
 			return bFound;
 		}

@@ -213,7 +213,7 @@ public class ActivityTests
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
                 + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(5) + "wait 4\nshow\n"
                 + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n"
-                + SkillPresses(3) + "wait 4\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
+                + SkillPresses(5) + "wait 4\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
             string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
             string[] aShow = sScreen.Split(TREE + "Panel_MyTree/Button_ShouHuo button");
             Assert.Contains(TREE + "Panel_Opponent/Label_Level label=\"8\"", aShow[1]);

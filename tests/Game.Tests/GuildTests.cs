@@ -347,11 +347,11 @@ public class GuildTests
         {
             kRun.Server.p_uNewRoleLevel = 20;
             // the boss's dungeon (999994) lasts 20 seconds; when they are over the client reports its harm; back in town the
-            // guild window opens again on its boss page (HintUpgradeCombatMgr), where the damage list is
+            // guild window opens again by itself (HintUpgradeCombatMgr), and its boss page has the damage list
             string sScreen = kRun.Play(Town("alice") + GUILD + string.Format(CREATE, "Alpha") + UPGRADE
                 + "click Panel_YeQian/Toggle_4\nwait 1\nclick Panel_Boss/Button_KaiQi\nwait 1\nclick Panel_Boss/Button_JinRu\nwait 6\n"
                 + "click Panel_TuoGuan/Toggle\nwait 25\nshow\nclick Panel_AnNiu/Button_Zhong\nwait 8\n"
-                + "click Panel_Boss/Button_PaiHang\nwait 1\nshow\nquit");
+                + "click Panel_YeQian/Toggle_4\nwait 1\nclick Panel_Boss/Button_PaiHang\nwait 1\nshow\nquit");
             Match kHarm = Regex.Match(sScreen, "Sprite_ChengGong/GameObject1/Label1 label=\"对BOSS造成伤害：([0-9]+)\"");
             Assert.True(kHarm.Success);
             int nHarm = int.Parse(kHarm.Groups[1].Value);

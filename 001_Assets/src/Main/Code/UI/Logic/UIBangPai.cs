@@ -211,7 +211,7 @@ namespace AssemblyCSharp
 				InitWindowConfig (BangPaiPages.Max);
 		}
 
-		public System.Collections.IEnumerator InitWindowConfig (BangPaiPages tagPage = BangPaiPages.Max) {
+		public System.Collections.IEnumerable InitWindowConfig (BangPaiPages tagPage = BangPaiPages.Max) {
 			m_bReturn = true;
 			yield return 5;
 			BangPaiPages curPage;
@@ -405,8 +405,7 @@ namespace AssemblyCSharp
 
 		public void SwitchToPage(BangPaiPages page)
 		{
-			if (!m_bReturn)
-				ChangePage(page);
+			ChangePage(page);
 		}
 
 		public void ChangePage(BangPaiPages curPage)
