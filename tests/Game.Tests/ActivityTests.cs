@@ -181,10 +181,7 @@ public class ActivityTests
         }
     }
 
-    // the skill buttons pressed in turn for about 2.5 seconds a round (the host's press: the button's OnPress), half a
-    // second apart: the robot attacks every 2/3 s (sq_attack's 0.6 s, then its next Beat) and its hit, 0.2 s in, ends a
-    // skill pressed less than 0.2 s before it; presses 2/3 s apart (0.6 s and the press's frames) can keep in step with it
-    // and never land a hit, these drift across its rhythm
+    // the skill buttons pressed in turn for about 3 seconds a round (the host's press: the button's OnPress)
     private static string SkillPresses(int nRounds)
     {
         string sPresses = "";
@@ -192,10 +189,18 @@ public class ActivityTests
         {
             foreach (string sSkill in new[] { "11001", "11002", "11003", "11004", "11000" })
             {
-                sPresses += "press UISkillButton/Camera/Anchor/Panel/" + sSkill + "\nwait 0.5\n";
+                sPresses += "press UISkillButton/Camera/Anchor/Panel/" + sSkill + "\nwait 0.6\n";
             }
         }
         return sPresses;
+    }
+
+    // the same presses half a second apart, against the gold island's robot: it attacks every 2/3 s (sq_attack's 0.6 s,
+    // then its next Beat) and its hit, 0.2 s in, ends a skill pressed less than 0.2 s before it; presses 2/3 s apart (0.6 s
+    // and the press's frames) can keep in step with it and never land a hit, these drift across its rhythm
+    private static string OffBeatSkillPresses(int nRounds)
+    {
+        return SkillPresses(nRounds).Replace("wait 0.6", "wait 0.5");
     }
 
     // A plunder of the robot found (the gold island world 40000) by a level-20 role: the robot is of the nearest level
@@ -211,9 +216,9 @@ public class ActivityTests
             kRun.Server.p_uNewRoleLevel = 20;
             kRun.Server.p_uNewRoleTitle = 1;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
-                + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + SkillPresses(5) + "wait 4\nshow\n"
+                + "click Button_SouSuo\nwait 1\nshow\nclick Button_TiaoZhan\nwait 6\n" + OffBeatSkillPresses(5) + "wait 4\nshow\n"
                 + "click Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 6\n"
-                + SkillPresses(5) + "wait 4\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
+                + OffBeatSkillPresses(5) + "wait 4\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\nshow\nclick Button_Close\nwait 0.5\nshow\nquit");
             string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
             string[] aShow = sScreen.Split(TREE + "Panel_MyTree/Button_ShouHuo button");
             Assert.Contains(TREE + "Panel_Opponent/Label_Level label=\"8\"", aShow[1]);
@@ -243,7 +248,7 @@ public class ActivityTests
             kRun.Server.p_uNewRolePlunders = 0;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Xianshu\nwait 1\nclick Button_ShouHuo\nwait 1\n"
                 + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 0.5\nshow\nclick Button_QueDingLeft\nwait 6\n"
-                + SkillPresses(3) + "wait 4\nshow\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\n"
+                + OffBeatSkillPresses(5) + "wait 4\nshow\nclick Button_Zhong\nwait 8\nclick Image Button_Xianshu\nwait 1\n"
                 + "click Button_SouSuo\nwait 1\nclick Button_TiaoZhan\nwait 0.5\nshow\nclick Button_QuXiao\nwait 0.5\n"
                 + "click Button_Close\nwait 0.5\nclick Image Button_5\nwait 2\nshow\nquit");
             string sWon = "GameClient/UI/UIFinishDungeon/Camera/Anchor/Panel/Panel_Dabang/Panel_Xianshu/GameObject1/Sprite_ChengGong/";
