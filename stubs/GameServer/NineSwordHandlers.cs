@@ -76,8 +76,8 @@ namespace GameServerStandIn
                 else
                 {
                     kOpponent.sOpponentName = "论剑客" + ((kArena.m_uRefreshes - 1) * NINE_SWORD_OPPONENTS + kOpponent.uNumber);
-                    kOpponent.uOpponentLevel = kRole.m_uLevel;
                     kOpponent.uSchoolType = ROBOT_SCHOOLS[(kArena.m_uRefreshes + i) % ROBOT_SCHOOLS.Length];
+                    kOpponent.uOpponentLevel = RobotLevel(kOpponent.uSchoolType, kRole.m_uLevel);
                 }
                 kArena.m_aOpponents.Add(kOpponent);
             }

@@ -291,7 +291,7 @@ public class ActivityTests
     }
 
     // Job 35: the nine-sword arena (UICity's Lunjian button, level 38): three opponents (robots when no other role is
-    // on the server); a fight with the first in the arena's world, won by auto-battle, scores 10; back in town the arena
+    // on the server; for a level-42 role, of the nearest level RebotsTable holds, 40); a fight with the first in the arena's world, won by auto-battle, scores 10; back in town the arena
     // opens again by itself (UINineSword.PopupUI) and counts the challenge and the win, and the score buys the first
     // exchange item (the second, 20, stays out of reach)
     [Fact]
@@ -299,7 +299,7 @@ public class ActivityTests
     {
         using (GameRun kRun = new GameRun())
         {
-            kRun.Server.p_uNewRoleLevel = 40;
+            kRun.Server.p_uNewRoleLevel = 42;
             string sScreen = kRun.Play(GameRun.TOWN + "click Image Button_Lunjian\nwait 2\nshow\nclick Opponent1/Button_TiaoZhan\nwait 3\n"
                 + "click Panel_TuoGuan/Toggle\nwait 12\nshow\nclick Button_Huicheng\nwait 4\nshow\n"
                 + "click Panel_DuiHuan/Grid/1/Button\nwait 1\nclick Panel_DuiHuan/Grid/2/Button\nwait 1\nclick Button_Close\nwait 0.5\n"
