@@ -291,9 +291,9 @@ public class ActivityTests
     }
 
     // Job 35: the nine-sword arena (UICity's Lunjian button, level 38): three opponents (robots when no other role is
-    // on the server; for a level-42 role, of the nearest level RebotsTable holds, 40); a fight with the first in the arena's world, won by auto-battle, scores 10; back in town the arena
-    // opens again by itself (UINineSword.PopupUI) and counts the challenge and the win, and the score buys the first
-    // exchange item (the second, 20, stays out of reach)
+    // on the server; for a level-42 role, of the nearest level RebotsTable holds, 40); a fight with the first in the
+    // arena's world, won by auto-battle, scores 10; back in town the arena opens again by itself (UINineSword.PopupUI)
+    // and counts the challenge and the win, and the score buys the first exchange item (the second, 20, stays out of reach)
     [Fact]
     public void A_won_nine_sword_fight_is_counted_and_its_score_buys_an_exchange_item()
     {
