@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -44,7 +45,7 @@ namespace AssemblyCSharp
 					if (kSizeDefine.HasAttribute("XLength")) {
 						string sXLength = kSizeDefine.GetAttribute("XLength");
 
-						kEffectSizeDefine.m_fXLength = float.Parse(sXLength);
+						kEffectSizeDefine.m_fXLength = float.Parse(sXLength, CultureInfo.InvariantCulture);
 					}
 
 					if (kSizeDefine.HasAttribute("YRange")) {
@@ -102,7 +103,7 @@ namespace AssemblyCSharp
 			}
 			if (kXmlElement.HasAttribute("TimeLength")) {
 				string sTimeLength = kXmlElement.GetAttribute("TimeLength");
-				kEffectValue.m_fTimeLength = float.Parse(sTimeLength);
+				kEffectValue.m_fTimeLength = float.Parse(sTimeLength, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("DivideSize")) {
 				string sDivideSize = kXmlElement.GetAttribute("DivideSize");
@@ -110,40 +111,40 @@ namespace AssemblyCSharp
 			}
 			if (kXmlElement.HasAttribute("NoiseScale")) {
 				string sNoiseScale = kXmlElement.GetAttribute("NoiseScale");
-				kEffectValue.m_fNoiseScale = float.Parse(sNoiseScale);
+				kEffectValue.m_fNoiseScale = float.Parse(sNoiseScale, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("WaveAmplitude")) {
 				string sWaveAmplitude = kXmlElement.GetAttribute("WaveAmplitude");
-				kEffectValue.m_fWaveAmplitude = float.Parse(sWaveAmplitude);
+				kEffectValue.m_fWaveAmplitude = float.Parse(sWaveAmplitude, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("WaveFrequency")) {
 				string sWaveFrequency = kXmlElement.GetAttribute("WaveFrequency");
-				kEffectValue.m_fWaveFrequency = float.Parse(sWaveFrequency);
+				kEffectValue.m_fWaveFrequency = float.Parse(sWaveFrequency, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("Angle")) {
 				string sAngle = kXmlElement.GetAttribute("Angle");
-				kEffectValue.m_fAngle = float.Parse(sAngle);
+				kEffectValue.m_fAngle = float.Parse(sAngle, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("AlterOverlapTime")) {
 				string sAlterOverlapTime = kXmlElement.GetAttribute("AlterOverlapTime");
-				kEffectValue.m_fAlterOverlapTime = float.Parse(sAlterOverlapTime);
+				kEffectValue.m_fAlterOverlapTime = float.Parse(sAlterOverlapTime, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("SliderScale")) {
 				string sSliderScale = kXmlElement.GetAttribute("SliderScale");
-				kEffectValue.m_fSliderScale = float.Parse(sSliderScale);
+				kEffectValue.m_fSliderScale = float.Parse(sSliderScale, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("ExplodeLength")) {
 				string sExplodeLength = kXmlElement.GetAttribute("ExplodeLength");
-				kEffectValue.m_fExplodeLength = float.Parse(sExplodeLength);
+				kEffectValue.m_fExplodeLength = float.Parse(sExplodeLength, CultureInfo.InvariantCulture);
 			}
 
 			if (kXmlElement.HasAttribute("XCenterOffset")) {
 				string sXCenterOffset = kXmlElement.GetAttribute("XCenterOffset");
-				kEffectValue.m_fXCenterOffset = float.Parse(sXCenterOffset);
+				kEffectValue.m_fXCenterOffset = float.Parse(sXCenterOffset, CultureInfo.InvariantCulture);
 			}
 			if (kXmlElement.HasAttribute("YCenterOffset")) {
 				string sYCenterOffset = kXmlElement.GetAttribute("YCenterOffset");
-				kEffectValue.m_fYCenterOffset = float.Parse(sYCenterOffset);
+				kEffectValue.m_fYCenterOffset = float.Parse(sYCenterOffset, CultureInfo.InvariantCulture);
 			}
 
 			if (kXmlElement.HasAttribute("Progress")) {
@@ -154,8 +155,8 @@ namespace AssemblyCSharp
 				string[] aProgress = sProgress.Split(new char[]{','});
 				for (int i = 0; i < aProgress.Length; ++ i) {
 					string[] aTimeAndProgress = aProgress[i].Split(new char[]{':'});
-					float fTime = float.Parse(aTimeAndProgress[0]);
-					float fProgress = float.Parse(aTimeAndProgress[1]);
+					float fTime = float.Parse(aTimeAndProgress[0], CultureInfo.InvariantCulture);
+					float fProgress = float.Parse(aTimeAndProgress[1], CultureInfo.InvariantCulture);
 
 					kEffectValue.m_kProgressTable[fTime] = fProgress;
 				}
