@@ -464,10 +464,11 @@ namespace AssemblyCSharp
 
         public void OnLoadEntityProtraitFinished(List<string> entityNameList)
         {
-            if(m_LoadProtraitQueue.Count > 0)
+            LoadProtraitData data = m_LoadProtraitQueue.Find(d => !d.Loaded);
+            if(data != null)
             {
-                m_LoadProtraitQueue[0].Loaded = true;
-                m_LoadProtraitQueue[0].CurHagList.AddRange(m_LoadProtraitQueue[0].HagList);
+                data.Loaded = true;
+                data.CurHagList.AddRange(data.HagList);
             }
         }
 
