@@ -313,10 +313,11 @@ namespace AssemblyCSharp
 			WorldBase kWorldBase = GameClient.Instance.p_kWorld;
 			EntityManager kEntityMgr = kWorldBase.p_kEntityManager;
 			Entity hostEntity =  kEntityMgr.GetEntity(uHostEntityId);
-			if(hostEntity == null)
-				return;
-			Vector3 kEntityPlace = hostEntity.p_kEntityObject.p_kPlace;
-			p_kEntityObject.p_kPlace = new Vector3(kEntityPlace.x, 0.5f , kEntityPlace.z);
+			if(hostEntity != null)
+			{
+				Vector3 kEntityPlace = hostEntity.p_kEntityObject.p_kPlace;
+				p_kEntityObject.p_kPlace = new Vector3(kEntityPlace.x, 0.5f , kEntityPlace.z);
+			}
 			m_MGDropAnimData = new MGDropAnim[6];
 
 			m_MGDropAnimData[0] = new MGDropAnim();
