@@ -68,7 +68,7 @@ public class RecordVoiceConsole : MonoBehaviour
             {
                 m_bRecording = true;
                 AudioSource kAudioSource = this.GetComponent<AudioSource>();
-                kAudioSource.clip = Microphone.Start("Built-in Microphone", true, 10, 44100);
+                kAudioSource.clip = Microphone.Start(null, true, 10, 44100);
             }
         }
         else
@@ -76,7 +76,7 @@ public class RecordVoiceConsole : MonoBehaviour
             if ( GUILayout.Button("End", kOption) )
             {
                 m_bRecording = false;
-                Microphone.End("Built-in Microphone");
+                Microphone.End(null);
 
                 AudioSource kAudioSource = this.GetComponent<AudioSource>();
 
