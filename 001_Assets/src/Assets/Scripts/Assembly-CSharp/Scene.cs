@@ -163,16 +163,16 @@ namespace AssemblyCSharp
 		public void FixedUpdate()
 		{
 			this.m_bFixedUpatingEntity = true;
-			try
+			for(int nEntityIndex = 0; nEntityIndex < this.m_aEntity.Count; nEntityIndex++)
 			{
-				for(int nEntityIndex = 0; nEntityIndex < this.m_aEntity.Count; nEntityIndex++)
+				try
 				{
 					this.m_aEntity[nEntityIndex].FixedUpdate();
 				}
-			}
-			catch(Exception)
-			{
-				;
+				catch(Exception kException)
+				{
+					Debug.LogError(kException.ToString());
+				}
 			}
 			this.m_bFixedUpatingEntity = false;
 
