@@ -32,6 +32,18 @@ public class EconomyTests
     }
 
     [Fact]
+    public void A_shop_tab_with_nothing_to_sell_leaves_the_first_tab_s_items_to_come_back()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 12;   // the gem tab opens at 12; ShopItems holds no item of its type
+            string sScreen = kRun.Play(TOWN + "click Image Button_6\nwait 2\nclick GameObject_Yeqian/Toggle3\nwait 1\n"
+                + "click GameObject_Yeqian/Toggle1\nwait 1\nshow\nquit");
+            Assert.Contains("UIShop/Camera/Anchor/Panel_Rexiao/GameObject/GameObject_1/GameObject_1/20001/Background/Label label=\"[16be52]小还丹\"", sScreen);
+        }
+    }
+
+    [Fact]
     public void The_shop_refuses_a_gold_item_without_gold()
     {
         using (GameRun kRun = new GameRun())

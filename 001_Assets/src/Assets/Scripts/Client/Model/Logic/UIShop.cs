@@ -429,7 +429,7 @@ namespace AssemblyCSharp
 				 templatepos = m_YeQianBottomTemplate.transform.localPosition;
 			}
 
-			if (paginum != 1)
+			if (paginum != 1 && paginum != 0)
 			{
 				m_YeQianPanel.FindChild("Image Button_You").gameObject.SetActive(true);
 				m_YeQianPanel.FindChild("Image Button_Zuo").gameObject.SetActive(false);
