@@ -79,7 +79,7 @@ namespace AssemblyCSharp
             {
                 DetachPart(m_children[0]);
             }
-            m_children = null;
+            m_children.Clear();
         }
 
         public virtual void SetColor(AvatarEffectColorInfo info)
