@@ -40,7 +40,8 @@ namespace AssemblyCSharp
                 return;
             }
 
-            if ((mTrans.localPosition - m_target).magnitude <= 0.05f)
+            if ((mTrans.localPosition - m_target).magnitude <= 0.05f
+                || (m_dir != Vector3.zero && Vector3.Dot(m_target - mTrans.localPosition, m_dir) <= 0f))
             {
                 m_arrived = true;
                 mTrans.localPosition = m_target;
