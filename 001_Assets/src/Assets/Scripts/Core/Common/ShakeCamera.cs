@@ -42,6 +42,7 @@ namespace AssemblyCSharp
             {
                 uTimes = MAX_SHACKETIME;
             }
+            m_uTimes = uTimes;
         }
 
         public void SetCameraInitPosY(float posY)
