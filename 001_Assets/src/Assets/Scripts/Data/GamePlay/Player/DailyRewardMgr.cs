@@ -307,6 +307,10 @@ namespace AssemblyCSharp
 							data.ID = totalRewardList[i].reward_item[j].value;
 							data.Count = totalRewardList[i].reward_item[j].count;
 						}
+						else
+						{
+							continue;
+						}
 					}
 					else
 					{
