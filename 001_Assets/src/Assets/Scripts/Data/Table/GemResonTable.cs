@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 namespace AssemblyCSharp
@@ -41,8 +42,8 @@ namespace AssemblyCSharp
                         {
                             XmlElement TemporaryList = (XmlElement)AddHarmList[j];
                             uint Level = Convert.ToUInt32(TemporaryList.GetAttribute("nLevel"));
-                            float fAddHarmValue = float.Parse(TemporaryList.GetAttribute("fAddHarmValue"));
-                            float fAddCoefficient = float.Parse(TemporaryList.GetAttribute("AddCoefficient"));
+                            float fAddHarmValue = float.Parse(TemporaryList.GetAttribute("fAddHarmValue"), CultureInfo.InvariantCulture);
+                            float fAddCoefficient = float.Parse(TemporaryList.GetAttribute("AddCoefficient"), CultureInfo.InvariantCulture);
                             uint AvatarID = uint.Parse(TemporaryList.GetAttribute("AvatarID"));
                             m_AddCoefficientValueDic.Add(Level, fAddCoefficient);
                             m_AvatarDic.Add(Level, AvatarID);
@@ -62,7 +63,7 @@ namespace AssemblyCSharp
                         {
                             XmlElement TemporaryList = (XmlElement)ReduceHarmList[j];
                             uint Level = Convert.ToUInt32(TemporaryList.GetAttribute("nLevel"));
-                            float fReduceHarmValue = float.Parse(TemporaryList.GetAttribute("fReduceHarmValue"));
+                            float fReduceHarmValue = float.Parse(TemporaryList.GetAttribute("fReduceHarmValue"), CultureInfo.InvariantCulture);
                             m_ReduceHarmValueDic.Add(Level, fReduceHarmValue);
                         }
                     }
