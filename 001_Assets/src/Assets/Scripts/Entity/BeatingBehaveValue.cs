@@ -67,7 +67,7 @@ namespace AssemblyCSharp
 					nEligibleIndex = nTempIndex;
 				}
 			}
-			if(kBeatingValueTable.ContainsKey(kEligibleBeatingSenderTypeValue))
+			if(kEligibleBeatingSenderTypeValue != null && kBeatingValueTable.ContainsKey(kEligibleBeatingSenderTypeValue))
 			{
 				return kBeatingValueTable[kEligibleBeatingSenderTypeValue];
 			}
