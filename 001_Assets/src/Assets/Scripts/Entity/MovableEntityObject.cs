@@ -108,6 +108,7 @@ namespace AssemblyCSharp
 		public void ChangeIllumin(Color color, float factor, float duration)
 		{
 			m_onChangeIllumin = true;
+			m_illuminTimer = 0f;
 			m_illuminDuration = duration;
 			this.ChangeIllumin(color, factor);
 		}
