@@ -394,6 +394,14 @@ namespace AssemblyCSharp
                     m_RoleResonanceLevel = lv < 6 ? 0 : lv;
                 }
             }
+            else if (type == 2)
+            {
+                m_HuamoResonanceLevel = 0;
+            }
+            else
+            {
+                m_RoleResonanceLevel = 0;
+            }
             return lv;
         }
 
