@@ -1114,6 +1114,10 @@ namespace AssemblyCSharp
                 kanZaiKuang.gameObject.SetActive(false);
                 m_kPlayerHeCheng[i].name = "Sprite";
                 m_kHuaMoHeCheng[i].name = "Sprite";
+                UIEventListener.Get(m_kPlayerHeCheng[i]).onClick -= OnUpDataEquipClick;
+                UIEventListener.Get(m_kHuaMoHeCheng[i]).onClick -= OnUpDataEquipClick;
+                m_kPlayerHeCheng[i].SetActive(false);
+                m_kHuaMoHeCheng[i].SetActive(false);
             }
         }
 
@@ -1192,8 +1196,11 @@ namespace AssemblyCSharp
                 if (gameObject.activeInHierarchy)
                 {
                     ShowEquipmentIcon(m_StrengthenMgr.m_eRefiningTabs);
-                    QiangHuaInfo(m_StrengthenMgr.m_uItemGuid);
-                    XiLianInfo(m_StrengthenMgr.m_uItemGuid);
+                    if (m_StrengthenMgr.m_uItemGuid != 0)
+                    {
+                        QiangHuaInfo(m_StrengthenMgr.m_uItemGuid);
+                        XiLianInfo(m_StrengthenMgr.m_uItemGuid);
+                    }
                 }
             }
         }
