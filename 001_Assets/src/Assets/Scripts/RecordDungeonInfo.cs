@@ -55,7 +55,7 @@ namespace AssemblyCSharp
                 return res;
             }
             string strSysOpenInfo = GameClient.Instance.SelfPlayer.Data.GetAttribute("buttoneffectrecord").AttributeValue.AsString();
-            string[] strArray = strSysOpenInfo.Split(new char[] {','});
+            string[] strArray = strSysOpenInfo.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
             foreach (string id in strArray)
             {
                 uint resID = uint.Parse(id);
