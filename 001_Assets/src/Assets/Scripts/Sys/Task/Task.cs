@@ -27,7 +27,7 @@ namespace AssemblyCSharp
                 uint type = memoryArchive.GetUInt();
 
                 // 向后遍历所有任务完成条件
-                for (int j = 0; j < completeConditionNum; j++)
+                for (int j = 0; j < m_completeTaskConditionList.Count; j++)
                 {
                     // 如果类型匹配，则对该条件调用自身的反序列化
                     if (m_completeTaskConditionList[j].TaskCompleteConditionType == type)
