@@ -26,6 +26,9 @@ namespace AssemblyCSharp
         public override void Init(TEInitParaBase para)
         {
             m_effectName = GameConfig.EFFECT_HUAMO;
+            TEToMonsterInitPara initPara = (TEToMonsterInitPara)para;
+            m_player = initPara.player;
+            m_otherPlayer = initPara.otherPlayer;
             base.Init(para);
 
             EffectManager.instance.PlayEffect(m_player.p_uID, GameConfig.EFFECT_HUAMO_FOG,false,1,false,2.6f,Vector3.zero,EffectManager.EffectMode.EM_POS,string.Empty, m_player.p_kEntityObject.p_kPlace,true,EffectManager.EffectType.ET_DEFAULT,1f);
