@@ -288,8 +288,11 @@ namespace AssemblyCSharp
                     }
                 }
 
-                m_uCurrentTaskDungeonID = _TaskTemplet.p_uDungeonID;//C2C主线任务完成之后把默认副本ID设置为完成的任务的副本ID
-                m_uCurrentPageChapterID = datatable.GetChapterID(_TaskTemplet.p_uDungeonID);
+                if (_TaskTemplet != null)
+                {
+                    m_uCurrentTaskDungeonID = _TaskTemplet.p_uDungeonID;//C2C主线任务完成之后把默认副本ID设置为完成的任务的副本ID
+                    m_uCurrentPageChapterID = datatable.GetChapterID(_TaskTemplet.p_uDungeonID);
+                }
                 if (m_uCurrentPageChapterID != 0)
                 {
                     m_uCurrentTaskChapterID = m_uCurrentPageChapterID;
@@ -596,7 +599,10 @@ namespace AssemblyCSharp
             UIEventListener.Get(kPanelLieBiao.gameObject).onClick = this.OnOpenBin;
             kPanelLieBiao.gameObject.SetActive(true);
             #endregion
-            SetFullStarButtonState( icurCount[0] , icurCount[1] );
+            if (icurCount != null)
+            {
+                SetFullStarButtonState( icurCount[0] , icurCount[1] );
+            }
             kPanelLieBiao = GetNodeInUniqueLeafNodeName("Image Button_X");
             kPanelLieBiao.gameObject.AddComponent<PlaySoundEffect>();
             UIEventListener.Get(kPanelLieBiao.gameObject).onClick += this.OnExit;
