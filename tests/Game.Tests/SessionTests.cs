@@ -87,6 +87,17 @@ public class SessionTests
     }
 
     [Fact]
+    public void The_register_panel_s_return_shows_the_login_form_again()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            string s = kRun.Play("wait 5\nclick Panel_DengLu/Object_3/Button_ZhuCe\nwait 1\nclick Panel_ZhuCe/Object_3/Button_FanHui\nwait 1\nshow\nquit");
+            Assert.Contains("UILogin/Camera/Anchor/Panel_DengLu/Object_1/Input", s);
+            Assert.Contains("UILogin/Camera/Anchor/Panel_DengLu/Object_3/Button_DengLu", s);
+        }
+    }
+
+    [Fact]
     public void An_empty_role_name_is_refused()
     {
         using (GameRun kRun = new GameRun())

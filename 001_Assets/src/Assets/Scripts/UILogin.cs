@@ -275,7 +275,7 @@ namespace AssemblyCSharp
 
         private void OnReturnLoginClick(GameObject btnLogin)
         {
-            m_loginPanelTransform.gameObject.SetActive(false);
+            m_loginPanelTransform.gameObject.SetActive(true);
             m_registerPanelTransform.gameObject.SetActive(false);
         }
 
