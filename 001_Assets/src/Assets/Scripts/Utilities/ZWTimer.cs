@@ -44,9 +44,13 @@ public class ZWTimer : MonoBehaviour
 		if(m_kTimerMap.Count>0)
 		{
 			List<long> kTimerDone = new List<long>();
-			Dictionary<long,TimerCallbackInfo>.Enumerator kEnum = m_kTimerMap.GetEnumerator();	
+			Dictionary<long,TimerCallbackInfo>.Enumerator kEnum = new Dictionary<long,TimerCallbackInfo>(m_kTimerMap).GetEnumerator();	
 			while(kEnum.MoveNext())
 			{
+				if(!m_kTimerMap.ContainsKey(kEnum.Current.Key))
+				{
+					continue;
+				}
 				TimerCallbackInfo kInfo = kEnum.Current.Value;
 				kInfo.m_fFlyTime+=BtDateTime.DeltaTime;
 				if(kInfo.m_fFlyTime>=kInfo.m_fSpacing)
