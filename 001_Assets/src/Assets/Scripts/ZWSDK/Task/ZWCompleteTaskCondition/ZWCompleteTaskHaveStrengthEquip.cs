@@ -110,9 +110,9 @@ namespace AssemblyCSharp
                 {
                     if (m_uEquipTarget != UInt32.MaxValue)
                     {
-                        if (m_uEquipTarget != itemTargetType)
+                        if (m_uEquipTarget != bagEquipList[i].GetAttribute("itemtargettype").AttributeValue.AsUInt())
                         {
-                            break;
+                            continue;
                         }
                     }
                     UInt32 level = 0;
@@ -125,7 +125,7 @@ namespace AssemblyCSharp
                         }
                     }
                     
-                    if (level >= m_uStrengthLevel)
+                    if (m_uStrengthLevel == UInt32.MaxValue || level >= m_uStrengthLevel)
                     {
                         curCount++;
                     }
@@ -141,9 +141,9 @@ namespace AssemblyCSharp
                 {
                     if (m_uEquipTarget != UInt32.MaxValue)
                     {
-                        if (m_uEquipTarget != itemTargetType)
+                        if (m_uEquipTarget != heroBodyList[i].GetAttribute("itemtargettype").AttributeValue.AsUInt())
                         {
-                            break;
+                            continue;
                         }
                     }
                     UInt32 level = 0;
@@ -155,7 +155,7 @@ namespace AssemblyCSharp
                             continue;
                         }
                     }
-                    if (level >= m_uStrengthLevel)
+                    if (m_uStrengthLevel == UInt32.MaxValue || level >= m_uStrengthLevel)
                     {
                         curCount++;
                     }
