@@ -127,7 +127,10 @@ namespace AssemblyCSharp
         {
             yield return new WaitForSeconds(3);
             LoginingState state = GameClient.Instance.ClientFSM.CUR_STATE as LoginingState;
-            state.InitLoginingState();
+            if (state != null)
+            {
+                state.InitLoginingState();
+            }
         }
     }
 }
