@@ -141,7 +141,7 @@ namespace AssemblyCSharp
             else
             {
                 Debug.Log("Account login failed !");
-                GameClient.Instance.ClientFSM.GotoState((int)ClientState.SelectRole);
+                GameClient.Instance.ClientFSM.GotoState((int)ClientState.Login);
             }
         }
     }
