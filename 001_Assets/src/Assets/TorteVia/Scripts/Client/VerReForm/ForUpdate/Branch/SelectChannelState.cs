@@ -45,6 +45,7 @@ namespace AssemblyCSharp
                 m_connectingTime += Time.deltaTime;
                 if (m_connectingTime >= 20.0f)
                 {
+                    m_isConnecting = false;
                     UIMgr.instance.CallAlertWindow(StringTable.instance.GetString(LocalStringIndex.CONNECTION_FAILED), () =>
                     {
                         ReturnToLogin();
