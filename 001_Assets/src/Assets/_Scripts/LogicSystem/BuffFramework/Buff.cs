@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace AssemblyCSharp
@@ -429,13 +430,13 @@ namespace AssemblyCSharp
                                 kPerformer.RemoveBuff(aAddOtherBuff[j].m_uAddBuffID);
                             }
                         }
+                    }
 
-                        if (it.Current.Value[i].m_kEffectSpeed != null)
-                        {
-                            MovableEntity kMoveable = m_kPerformer as MovableEntity;
-                            float fNewSpeed = kMoveable.p_fOriginalMoveSpeed * it.Current.Value[i].m_kEffectSpeed.m_fRate;
-                            kMoveable.p_fEffectSpeed -= fNewSpeed;
-                        }
+                    if (it.Current.Value[i].m_kEffectSpeed != null)
+                    {
+                        MovableEntity kMoveable = m_kPerformer as MovableEntity;
+                        float fNewSpeed = kMoveable.p_fOriginalMoveSpeed * it.Current.Value[i].m_kEffectSpeed.m_fRate;
+                        kMoveable.p_fEffectSpeed -= fNewSpeed;
                     }
                 }
             }
@@ -718,8 +719,12 @@ namespace AssemblyCSharp
                 {
                     SequenceEvent kEvent = new SequenceEvent();
                     System.Xml.XmlElement kBuffEventNode = kBuffNode.ChildNodes[j] as System.Xml.XmlElement;
+                    if (kBuffEventNode == null)
+                    {
+                        continue;
+                    }
                     string sTime = kBuffEventNode.GetAttribute("Time");
-                    float fTime = float.Parse(sTime);
+                    float fTime = float.Parse(sTime, CultureInfo.InvariantCulture);
                     if (!kDict.ContainsKey(fTime))
                     {
                         kDict[fTime] = new List<BuffEvent>();
@@ -731,13 +736,18 @@ namespace AssemblyCSharp
                     if (kBuffEventNode.HasAttribute("Period"))
                     {
                         string sPeriod = kBuffEventNode.GetAttribute("Period");
-                        kBuffEvent.m_fPeriod = float.Parse(sPeriod);
+                        kBuffEvent.m_fPeriod = float.Parse(sPeriod, CultureInfo.InvariantCulture);
                     }
 
                     ReadGenerateEntityXMLElement(kBuffEvent.m_aGenerateEntityValue, kBuffEventNode);
                     for (int t = 0; t < kBuffEventNode.ChildNodes.Count; t++)
                     {
                         System.Xml.XmlElement kSubEvent = kBuffEventNode.ChildNodes[t] as System.Xml.XmlElement;
+                        if (kSubEvent == null)
+                        {
+                            continue;
+                        }
+
                         if (kSubEvent.Name == "GameObject")
                         {
                             GameObjectDefine kGameObject = ParseGameObjectValue(kSubEvent);
@@ -752,7 +762,7 @@ namespace AssemblyCSharp
                             }
 
                             string sScale = kSubEvent.GetAttribute("Scale");
-                            float fScale = float.Parse(sScale);
+                            float fScale = float.Parse(sScale, CultureInfo.InvariantCulture);
                             kBuffEvent.m_kDamageScaleTable[sType] = fScale;
                         }
                         else if (kSubEvent.Name == "Transfer")
@@ -775,20 +785,20 @@ namespace AssemblyCSharp
                             if (kSubEvent.HasAttribute("Value"))
                             {
                                 string sDamage = kSubEvent.GetAttribute("Value");
-                                kBuffEvent.m_kBuffDamage.m_fDamage = float.Parse(sDamage);
+                                kBuffEvent.m_kBuffDamage.m_fDamage = float.Parse(sDamage, CultureInfo.InvariantCulture);
                             }
                         }
                         else if (kSubEvent.Name == "RecoverHP")
                         {
                             string sRecoverHPRate = kSubEvent.GetAttribute("Rate");
                             kBuffEvent.m_kRecoverHP = new BERecoverHP();
-                            kBuffEvent.m_kRecoverHP.m_fRecoverHPRate = float.Parse(sRecoverHPRate);
+                            kBuffEvent.m_kRecoverHP.m_fRecoverHPRate = float.Parse(sRecoverHPRate, CultureInfo.InvariantCulture);
                         }
                         else if (kSubEvent.Name == "AddMaxHP")
                         {
                             string sAddMaxHPRate = kSubEvent.GetAttribute("Rate");
                             kBuffEvent.m_kAddMaxHP = new BEAddMaxHP();
-                            kBuffEvent.m_kAddMaxHP.m_fAddMaxHPRate = float.Parse(sAddMaxHPRate);
+                            kBuffEvent.m_kAddMaxHP.m_fAddMaxHPRate = float.Parse(sAddMaxHPRate, CultureInfo.InvariantCulture);
                         }
                         else if (kSubEvent.Name == "VisibleState")
                         {
@@ -797,7 +807,7 @@ namespace AssemblyCSharp
                             if (kSubEvent.HasAttribute("Alpha"))
                             {
                                 string sAlpha = kSubEvent.GetAttribute("Alpha");
-                                kBuffEvent.m_fAlpha = float.Parse(sAlpha);
+                                kBuffEvent.m_fAlpha = float.Parse(sAlpha, CultureInfo.InvariantCulture);
                             }
                         }
                         else if (kSubEvent.Name == "AddOtherBuff")
@@ -831,7 +841,7 @@ namespace AssemblyCSharp
 							if (kSubEvent.HasAttribute("EffectRange"))
                             {
 								string sEffectRange = kSubEvent.GetAttribute("EffectRange");
-                                kAddOtherBuff.m_fEffectRange = float.Parse(sEffectRange);
+                                kAddOtherBuff.m_fEffectRange = float.Parse(sEffectRange, CultureInfo.InvariantCulture);
                             }
 
                             kBuffEvent.m_kAddOtherBuff.m_AddOtherBuffList.Add(kAddOtherBuff);
@@ -846,7 +856,7 @@ namespace AssemblyCSharp
                         else if (kSubEvent.Name == "EffectSpeed")
                         {
                             kBuffEvent.m_kEffectSpeed = new BEEffectSpeed();
-                            kBuffEvent.m_kEffectSpeed.m_fRate = float.Parse(kSubEvent.GetAttribute("Rate"));
+                            kBuffEvent.m_kEffectSpeed.m_fRate = float.Parse(kSubEvent.GetAttribute("Rate"), CultureInfo.InvariantCulture);
                         }
                     }
                 }
