@@ -296,7 +296,8 @@ namespace AssemblyCSharp
         public void RefreshSkill()
         {
             ClearSkill();
-            m_BtnSkillFlag.GetComponent<UIToggle>().value = true;
+            if ( null != m_BtnSkillFlag )
+                m_BtnSkillFlag.GetComponent<UIToggle>().value = true;
             GuildMG mg = m_PanelLogicObject.IGuildMgr.GuildSys.IGuild.GuildMagicGhost;
             for( int i = 0; i < mg.MGSkillList.Count; i++ )
             {
