@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 namespace AssemblyCSharp
 {
@@ -234,11 +235,11 @@ namespace AssemblyCSharp
 			if (2 == sPlaceContainer.Length)
 			{
 				string sPosition = sPlaceContainer[0];
-				kPlace.x = float.Parse(sPosition);
+				kPlace.x = float.Parse(sPosition, CultureInfo.InvariantCulture);
 				//PosY = 0
 				//Default Value
 				sPosition = sPlaceContainer[1];
-				kPlace.z = float.Parse(sPosition);
+				kPlace.z = float.Parse(sPosition, CultureInfo.InvariantCulture);
 			}
 			else
 			{
