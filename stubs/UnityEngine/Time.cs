@@ -6,6 +6,7 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
@@ -13,6 +14,7 @@ namespace UnityEngine
 		internal static void Advance(float dt)
 		{
 			deltaTime = dt * timeScale;
+			unscaledDeltaTime = dt;
 			time += deltaTime;
 			realtimeSinceStartup += dt;
 			frameCount++;

@@ -191,9 +191,9 @@ namespace AssemblyCSharp
 			{
 				yield return null;
 				float fDeltaTime = Time.deltaTime;
-				if (bIgnoreTimeScale && Time.timeScale > 0f)
+				if (bIgnoreTimeScale)
 				{
-					fDeltaTime /= Time.timeScale;
+					fDeltaTime = Time.unscaledDeltaTime;
 				}
 				fElapse += fDeltaTime;
 			}
