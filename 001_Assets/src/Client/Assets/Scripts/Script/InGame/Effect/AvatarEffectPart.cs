@@ -83,6 +83,11 @@ namespace AssemblyCSharp
 
         public override void SetColor(AvatarEffectColorInfo info)
         {
+            if (m_effect == null)
+            {
+                return;
+            }
+
             if (info == null)
             {
                 m_effect.SetActive(false);
@@ -113,12 +118,14 @@ namespace AssemblyCSharp
 
         public override void Show()
         {
-            m_effect.SetActive(true);
+            if (m_effect != null)
+                m_effect.SetActive(true);
         }
 
         public override void Hide()
         {
-            m_effect.SetActive(false);
+            if (m_effect != null)
+                m_effect.SetActive(false);
         }
     }
 }
