@@ -19,6 +19,7 @@ namespace AssemblyCSharp
 		private System.Collections.Generic.Dictionary<string, uint> BeforeIDDic = new System.Collections.Generic.Dictionary<string, uint>();
 		private uint m_uNextSoundID;
 		private bool m_bMute;
+		private bool m_bMusicMute;
 		private float m_fSoundVolume;
 		private float m_fBackgroundMusicVolume;
 		private string m_strBackgroundMusicName;
@@ -125,7 +126,7 @@ namespace AssemblyCSharp
 			}
 			this.m_BackgroundSource.clip = audioClipList[name];
 			this.m_BackgroundSource.loop = true;
-			this.m_BackgroundSource.mute = this.m_bMute;
+			this.m_BackgroundSource.mute = this.m_bMusicMute;
 			this.m_BackgroundSource.volume = this.m_fBackgroundMusicVolume;
 			this.m_strBackgroundMusicName = name;
 			this.m_BackgroundSource.Play();
@@ -182,7 +183,7 @@ namespace AssemblyCSharp
 			{
 				this.m_BackgroundSource.mute = mute;
 			}
-			this.m_bMute = mute;
+			this.m_bMusicMute = mute;
 		}
 		public void SetBackgroundMusicVolume(float volume)
 		{
@@ -257,6 +258,8 @@ namespace AssemblyCSharp
 			}
 			if (this.PlayRecordVoice(sName))
 			{
+				this.m_kBeforeVoice = categorySound;
+				this.m_fBeforePlayCategorySoundEffectTime = Time.time;
 				return;
 			}
 			string name = AssemblyCSharp.SoundManager.ReplaceSoundNameOnPC(categorySound.m_sFile);
@@ -354,9 +357,12 @@ namespace AssemblyCSharp
 				uint audioSource = this.GetAudioSource();
 				AudioSource audioSource2 = this.m_SoundSourceList[audioSource];
 				audioSource2.clip = audioClip;
-				audioSource2.Play();
-				audioSource2.volume = 1f;
+				audioSource2.mute = this.m_bMute;
+				audioSource2.volume = this.m_fSoundVolume;
 				audioSource2.loop = false;
+				audioSource2.Play();
+				this.m_uBeforeVoiceNum = audioSource;
+				this.m_kAudioClip = audioClip;
 			}
 			return audioClip != null;
 		}
@@ -536,6 +542,9 @@ namespace AssemblyCSharp
 			}
 			ResMgr.instance.ClearAudioClips();
 			this.m_SoundSourceList.Clear();
+			this.PlaySoundNumDic.Clear();
+			this.BeforeIDDic.Clear();
+			this.loadsounddic.Clear();
 		}
 		private string ParseName(string name)
 		{
