@@ -963,7 +963,7 @@ namespace AssemblyCSharp
             GameObject centerObj = this.m_SelectedWindowCenter.centeredObject;
 
 
-            if (centerObj.name == m_ListItemTemplate.name)
+            if (centerObj == null || centerObj.name == m_ListItemTemplate.name)
             {
                 Transform child = this.m_SelectedWindowCenter.transform.FindChild("ItemObject_1");
                 if (child != null)
