@@ -1572,7 +1572,7 @@ namespace AssemblyCSharp
             {
                 string unlockDesc = (unLockCount * 10 + 10).ToString();
 
-                if (unLockCount == 0)
+                if (unLockCount == 0 && hte != null)
                 {
                     if (hte.EquipmentType == EquipType.SealEquip)
                         unlockDesc = (MG_EQUIP_UNLOCK_LEVEL + 25).ToString();
