@@ -27,10 +27,12 @@ namespace AssemblyCSharp
 
                     for (int k = 0; k < kXmlChileElement.ChildNodes.Count; ++k)
                     {
+                        System.Xml.XmlElement kXmlNodeElement2 = kXmlChileElement.ChildNodes[k] as System.Xml.XmlElement;
+                        if (null == kXmlNodeElement2)
+                            continue;
+
                         SecretSpaceActivityGroup _SecretSpaceActivityGroup = new SecretSpaceActivityGroup();
                         pSecretSpaceActivityGroup.Add(_SecretSpaceActivityGroup);
-
-                        System.Xml.XmlElement kXmlNodeElement2 = kXmlChileElement.ChildNodes[k] as System.Xml.XmlElement;
 
                         string _TimeLength = kXmlNodeElement2.GetAttribute("TimeLength");
                         _SecretSpaceActivityGroup.m_fTimeLength = float.Parse(_TimeLength);
@@ -38,6 +40,8 @@ namespace AssemblyCSharp
                         for (int j = 0; j < kXmlNodeElement2.ChildNodes.Count; ++j)
                         {
                             System.Xml.XmlElement kXmlChileElement2 = kXmlNodeElement2.ChildNodes[j] as System.Xml.XmlElement;
+                            if (null == kXmlChileElement2)
+                                continue;
 
                             string _EntityTemplate = kXmlChileElement2.GetAttribute("EntityTemplate");
                            _SecretSpaceActivityGroup.m_aEntityTemplate.Add(_EntityTemplate);
