@@ -44,7 +44,7 @@ namespace AssemblyCSharp
                     {
                         XmlElement kEnemyNodeChileEle = kEnemyNodeSet.ChildNodes[k] as XmlElement;
                         string time = kEnemyNodeChileEle.GetAttribute("Time");
-                        float fTime = float.Parse(time);
+                        float fTime = float.Parse(time, System.Globalization.CultureInfo.InvariantCulture);
 
                         EscortGroup kEscortGroup = new EscortGroup();
                         pEscortLevel.m_kEscortGroupTable[fTime] = kEscortGroup;
