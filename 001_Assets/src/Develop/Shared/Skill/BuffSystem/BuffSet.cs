@@ -137,8 +137,8 @@ namespace AssemblyCSharp
                 bool bRemoved = false;
                 for (int i = 0; i < kItem.Value.Count; i++)
                 {
-                    kItem.Value[i].End();
                     bRemoved = kItem.Value[i].m_bScenarioRemoveSelf; 
+                    if (bRemoved) kItem.Value[i].End();
                 }
 
                 if (bRemoved)
@@ -166,7 +166,7 @@ namespace AssemblyCSharp
 
         public void AddBuff(uint uBuffID, Performer kPerformer, Entity kSender, BERepeatAddOperate eRepeatOperate = BERepeatAddOperate.Replace)
         {
-            if (eRepeatOperate == BERepeatAddOperate.Refuse && m_kBuffTable.ContainsKey(uBuffID))
+            if (eRepeatOperate == BERepeatAddOperate.Refuse && m_kBuffTable.ContainsKey(uBuffID) && m_kBuffTable[uBuffID].Count > 0)
             {
                 return;
             }
