@@ -120,6 +120,8 @@ namespace AssemblyCSharp
                     XmlNodeList roleshowList = echild.ChildNodes;
                     for(int j=0;j<roleshowList.Count;++j)
                     {
+                        if (roleshowList[j].NodeType != XmlNodeType.Element)
+                            continue;
                         XmlElement eRoleShow = (XmlElement)roleshowList[j];
                         RoleShowConfig roleShowConfig = new RoleShowConfig();
                         string strOccupation = eRoleShow.Attributes["type"].Value;
@@ -127,6 +129,8 @@ namespace AssemblyCSharp
                         roleShowConfig.ResPathName = eRoleShow.Attributes["resource"].Value;
                         for(int k=0;k< eRoleShow.ChildNodes.Count;++k)
                         {
+                            if (eRoleShow.ChildNodes[k].NodeType != XmlNodeType.Element)
+                                continue;
                             XmlElement eStateXml = (XmlElement)eRoleShow.ChildNodes[k];
                             ShowStateConfig showStateConfig = new ShowStateConfig();
                             string strState = eStateXml.Attributes["state"].Value;
@@ -151,6 +155,8 @@ namespace AssemblyCSharp
                             showStateConfig.MapEvent = new SortedDictionary<float, List<SelectRole.RoleShowEvent>>();
                             for (int l = 0; l < eStateXml.ChildNodes.Count; l++)
                             {
+                                if (eStateXml.ChildNodes[l].NodeType != XmlNodeType.Element)
+                                    continue;
                                 XmlElement eEventXml = (XmlElement)eStateXml.ChildNodes[l];
                                 if (eEventXml.Name != "Event")
                                 {
@@ -162,6 +168,8 @@ namespace AssemblyCSharp
                                 for (int m = 0; m < eEventXml.ChildNodes.Count; m++)
                                 {
                                     XmlElement eSubRoleEventXml = eEventXml.ChildNodes[m] as XmlElement;
+                                    if (eSubRoleEventXml == null)
+                                        continue;
                                     SelectRole.RoleShowEvent roleShowEvent = null;
                                     if (eSubRoleEventXml.Name == "Wave")
                                     {
