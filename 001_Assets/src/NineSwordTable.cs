@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -126,9 +127,9 @@ namespace AssemblyCSharp
 
                 if (xmlSubNode.Name == "OpponentPosition")
                 {
-                    m_OpponentPosition = new Vector3(float.Parse(xmlSubNode.GetAttribute("value_x")),   
-                                                                        float.Parse(xmlSubNode.GetAttribute("value_y")),
-                                                                        float.Parse(xmlSubNode.GetAttribute("value_z")));
+                    m_OpponentPosition = new Vector3(float.Parse(xmlSubNode.GetAttribute("value_x"), CultureInfo.InvariantCulture),   
+                                                                        float.Parse(xmlSubNode.GetAttribute("value_y"), CultureInfo.InvariantCulture),
+                                                                        float.Parse(xmlSubNode.GetAttribute("value_z"), CultureInfo.InvariantCulture));
                 }
 
                 if (xmlSubNode.Name == "FreeChallengeCountMax")
