@@ -31,6 +31,12 @@ public class ParticleScaler : MonoBehaviour
 			return;
 		}
 		float fRatio = particleScale / m_fAppliedScale;
+		ParticleSystem[] particles = GetComponentsInChildren<ParticleSystem>(true);
+		for (int i = 0; i < particles.Length; i++)
+		{
+			particles[i].startSize *= fRatio;
+			particles[i].startSpeed *= fRatio;
+		}
 		if (alsoScaleGameobject)
 		{
 			transform.localScale = transform.localScale * fRatio;
