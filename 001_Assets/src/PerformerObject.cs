@@ -61,7 +61,8 @@ namespace AssemblyCSharp
             {
                 m_shadowID = EffectManager.instance.PlayEffect(m_kEntity.p_uID, GameConfig.EFFECT_JIAODI,
                                                                true, -1f, false, m_kEntity.p_kEntityTemplate.m_fShadowScale, new Vector3(5f, 0.015f, 5f), EffectManager.EffectMode.EM_NODE, GetGameObject().name);
-                GetShadowRoot();
+                if (GetShadowRoot() == null)
+                    return;
                 if (BONEROOT() != null)
                 {
                     if (ShadowRoot == null)
@@ -591,7 +592,7 @@ namespace AssemblyCSharp
             if (kTargetEntity == null && GameClient.Instance.p_kWorld.p_uWorldID == GlobalVars.ITREE_CHALLENGE_DUNGEON_ID)
             {
                 ImmortalTreeDungeon kEnemy = GameClient.Instance.p_kWorld.p_kEntityFinder.
-                    QueryEntity(typeof(ImmortalTreeDungeon))[0] as ImmortalTreeDungeon;
+                    QueryEntity(typeof(ImmortalTreeDungeon)).Find(e => true) as ImmortalTreeDungeon;
                 if (kEnemy != null && kEnemy.p_kEntityObject.gameObject().activeInHierarchy)
                 {
                     if (m_aTargetedEntiy.Contains(kEnemy))
@@ -1894,7 +1895,7 @@ namespace AssemblyCSharp
                 return renderer.material.GetFloat("_IlluminFactor");
             }
             Illumin info = GetIlluminInfo(renderer.name);
-            return info.factor * grayScale * m_fLightMaptIntensity;
+            return renderer.material.GetFloat("_IlluminFactor") * grayScale * m_fLightMaptIntensity;
         }
 
     }
