@@ -98,7 +98,7 @@ namespace AssemblyCSharp
 				strAttr1 = (string)StringTable.instance.GetString("phydef") + equipitem.GetAttribute( "phydef").AttributeValue.AsFloat()  + "\n";
 				break;
 			case EQUIP_SUBSORT.ITEM_WEAPON:
-				PlayerType playerType = (PlayerType)GameClient.Instance.SelfPlayer.Data.GetAttribute( "schooltype").AttributeValue.AsInt();
+				PlayerType playerType = itemplayertype;
 				if( playerType == PlayerType.FENCER)
 				{
 					strAttr1 = (string)StringTable.instance.GetString("phyatk") + equipitem.GetAttribute( "phyatk").AttributeValue.AsFloat()  + "\n";
