@@ -89,7 +89,7 @@ namespace AssemblyCSharp
 			{
                 return sTable.GetString("LEVEL_NOT_ENOUGH");
 			}
-            return sTable.GetString("MONEY_NOT_ENOUGH");
+            return string.Empty;
         }
     }
 }
