@@ -39,7 +39,7 @@ namespace AssemblyCSharp
 
                 Vector3 kSrcPlace = kEntity.p_kEntityObject.p_kPlace;
                 kSrcPlace.y = 0;
-                Vector3 kDeltaPlace = new Vector3(X, 0, Z) - kSrcPlace;
+                Vector3 kDeltaPlace = new Vector3(kTargetPlace.x, 0, kTargetPlace.z) - kSrcPlace;
                 float fDistance = kDeltaPlace.magnitude;
                 if (kEntity is MovableEntity)
                 {
@@ -133,6 +133,10 @@ namespace AssemblyCSharp
                 {
                     UIMgr.instance.SendMessage<UISceneDialogue, object[]>("BeginSlideSentence", new object[] { aSceneSentence, DirectiveOverTimeKey });
                 }
+            }
+            else if (DirectiveOverTimeKey != null)
+            {
+                DirectiveOverTimeKey();
             }
         }        
 
@@ -620,7 +624,11 @@ namespace AssemblyCSharp
 
         IEnumerator RecoverTimeScale(float realTime)
         {
-            yield return new WaitForSeconds(realTime);
+            float fEndTime = Time.realtimeSinceStartup + realTime;
+            while (Time.realtimeSinceStartup < fEndTime)
+            {
+                yield return null;
+            }
 
             Time.timeScale = 1.0f;
         }
