@@ -569,7 +569,7 @@ namespace AssemblyCSharp
                 {
                     MGQualityData qualityData = m_mgTables.GetMGQualityData(qualityid);
                     int idx = 0;
-                    for (int i = 0; i < 16; ++i)
+                    for (int i = 0; i < 16 && idx < m_LabelSelectedSkillDesc.Length; ++i)
                     {
                         MGSkillProperty type = (MGSkillProperty)i;
                         DynamicAttribute dyAttrMGAttr = mg.GetAttribute(type.ToString());
