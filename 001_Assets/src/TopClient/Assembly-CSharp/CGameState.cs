@@ -102,6 +102,7 @@ namespace AssemblyCSharp
 				if (this.m_fReceiveHeartMsgTime >= 15f)
 				{
 					this.m_eKickReason = KickReason.KR_HEART_BEAT;
+					this.ResetReceiveHeartMsgTime();
 					this.OnDisconnected();
 				}
 			}
