@@ -217,7 +217,10 @@ namespace AssemblyCSharp
         {
             uint num = Convert.ToUInt32(tog.name.Substring(6));
 
-            ResertSetPanelParent();
+            if (num != m_NowLeftToggleNum)
+            {
+                ResertSetPanelParent();
+            }
             GotoYeQianFirst();
 
             if (num != m_NowLeftToggleNum)
