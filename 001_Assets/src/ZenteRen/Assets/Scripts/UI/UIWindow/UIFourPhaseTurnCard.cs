@@ -209,6 +209,7 @@ namespace AssemblyCSharp
             }
             for (int i = 0; i < m_HaveItemGameObject.Count; i++)
             {
+                UIEventListener.Get(m_HaveItemGameObject[i]).onClick -= OnTurnCardClicked;
                 UIEventListener.Get(m_HaveItemGameObject[i]).onClick += OnTurnCardClicked;
                 m_HaveItemGameObject[i].GetComponent<BoxCollider>().enabled = false;
             }
@@ -254,6 +255,7 @@ namespace AssemblyCSharp
             int itemType = item.GetAttribute("itemtype").AttributeValue.AsInt();
             if (itemType == 16)
             {
+                m_AllFourPhaseCardList.Remove(item);
                 UpdateExchangeBag();
             }
  
@@ -298,6 +300,7 @@ namespace AssemblyCSharp
             uint turnedCount = GameClient.Instance.SelfPlayer.Data.GetAttribute("fourphasetimes").AttributeValue.AsUInt();
             if (turnedCount == 0)
             {
+                m_HaveItemGameObject.Clear();
                 for (int i = 0; i < m_TurnCardToggle.Length; i++)
                 {
                     RetrievedToggle(m_TurnCardToggle[i], "Toggle" + (i + 1));
@@ -412,6 +415,9 @@ namespace AssemblyCSharp
             scp.spriteName = m_ToggleOriginICO.spriteName;
             tog.name = togName;
             tog.transform.FindChild("Sprite").gameObject.SetActive(false);
+            tog.transform.FindChild("Checkmark").gameObject.SetActive(false);
+            tog.transform.FindChild("Background").localRotation = Quaternion.identity;
+            tog.transform.FindChild("Background").gameObject.SetActive(true);
             tog.GetComponent<BoxCollider>().enabled = true;
              
         }
