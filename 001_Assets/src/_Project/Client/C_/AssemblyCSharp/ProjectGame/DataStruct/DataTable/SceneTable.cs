@@ -48,7 +48,7 @@ namespace AssemblyCSharp
                 ResMgr.instance.UnLoadBundle(sceneFile, true);
             }
             ReadSceneTable(stInfo);
-            m_SceneTable.Add(stInfo.DungeonID, stInfo);
+            m_SceneTable[stInfo.DungeonID] = stInfo;
             if (callback != null)
             {
                 callback();
