@@ -41,7 +41,7 @@ namespace AssemblyCSharp
             if(m_kSettingTable.ContainsKey(sKey))
             {
                 string strValue = m_kSettingTable[sKey];
-                return float.Parse(strValue);
+                return float.Parse(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             return 0;
         }
