@@ -61,8 +61,8 @@ namespace AssemblyCSharp
                             XmlElement item = (XmlElement)itemNodeList[j];
                             shopItem.ItemType = itemtype;
                             shopItem.ItemID = System.Convert.ToUInt32(item.GetAttribute("itemID"));
-                            shopItem.OriginalPrice = float.Parse(item.GetAttribute("originalprice"));
-                            shopItem.PresentPrice = float.Parse(item.GetAttribute("presentprice"));
+                            shopItem.OriginalPrice = float.Parse(item.GetAttribute("originalprice"), System.Globalization.CultureInfo.InvariantCulture);
+                            shopItem.PresentPrice = float.Parse(item.GetAttribute("presentprice"), System.Globalization.CultureInfo.InvariantCulture);
                             shopItem.MoneyType = System.Convert.ToUInt32(item.GetAttribute("moneytype"));
                             shopItem.VipLevelLimit = System.Convert.ToUInt32(item.GetAttribute("viplevellimit"));
                             shopItem.RoleLevelLimit = System.Convert.ToUInt32(item.GetAttribute("rolelevellimit"));
