@@ -52,6 +52,8 @@ namespace AssemblyCSharp
 
 				XmlNodeList trackDataNodeList = nodeElement.ChildNodes;
 				for(int j =0 ;j < trackDataNodeList.Count; j ++ ){
+					if(trackDataNodeList[j].NodeType != XmlNodeType.Element)
+						continue;
 					XmlElement trackDataNode = (XmlElement)trackDataNodeList[j];
 
 					TrackData trackData;
