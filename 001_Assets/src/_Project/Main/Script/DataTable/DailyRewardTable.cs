@@ -169,9 +169,9 @@ namespace AssemblyCSharp
                 for (int j = 0; j < nodeElement.ChildNodes.Count; j++)
                 {
                     RewardItemData rewardItem = new RewardItemData();
-                    XmlElement nodeItem = (XmlElement)nodeElement.ChildNodes[j];
+                    XmlElement nodeItem = nodeElement.ChildNodes[j] as XmlElement;
 
-                    if ("Award" != nodeItem.Name)
+                    if (nodeItem == null || "Award" != nodeItem.Name)
                         continue;
 
                     rewardItem.DType = (RewardType)(int.Parse(nodeItem.Attributes["awardtype"].Value));
