@@ -68,6 +68,7 @@ namespace AssemblyCSharp
 			retVal.MonsterId = MonsterId;
 			retVal.KillCount = KillCount;
 			retVal.CurrentKillCount = CurrentKillCount;
+			retVal.DungeonId = DungeonId;
             m_InCurDungeonKillCount = 0;
 			return retVal;
 		}
