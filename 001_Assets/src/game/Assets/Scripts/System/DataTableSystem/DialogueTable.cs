@@ -240,7 +240,7 @@ namespace AssemblyCSharp
 				sentence[i].Content	=	sentNode.Attributes["text"].InnerText;
                 if (sentNode.Attributes["time"] != null)
                 {
-                    sentence[i].m_fTime = Single.Parse(sentNode.Attributes["time"].InnerText);
+                    sentence[i].m_fTime = Single.Parse(sentNode.Attributes["time"].InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (sentNode.Attributes["wave"] != null)
 				{
@@ -324,7 +324,7 @@ namespace AssemblyCSharp
                         if (element.HasAttribute("TimeLength"))
                         {
                             string TimeLength = element.GetAttribute("TimeLength");
-                            csVoice.m_fLength = float.Parse(TimeLength);
+                            csVoice.m_fLength = float.Parse(TimeLength, System.Globalization.CultureInfo.InvariantCulture);
                         }
 
                         npcDialogue.m_aWaveList.Add(csVoice);
