@@ -44,7 +44,7 @@ namespace AssemblyCSharp
                 if (kXmlElement2.HasAttribute("Speed"))
                 {
                     string sSpeed = kXmlElement2.GetAttribute("Speed");
-                    kSequenceValue.m_fSpeed = float.Parse(sSpeed);
+                    kSequenceValue.m_fSpeed = float.Parse(sSpeed, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (kXmlElement2.HasAttribute("TimeLineScale"))
                 {
