@@ -115,7 +115,7 @@ namespace AssemblyCSharp
 		{
 			S2C_SyncActivitySwitch kMessage = msg.DeSerializeProtocol<S2C_SyncActivitySwitch>();
 
-			for (int i = 9; i < kMessage.ActivityList.Count; i++) {
+			for (int i = 0; i < kMessage.ActivityList.Count; i++) {
 				if (m_kActivityMap.ContainsKey(kMessage.ActivityList[i].ActivityID)) {
 					if ((uint)m_kActivityMap[kMessage.ActivityList[i].ActivityID].State != kMessage.ActivityList[i].ActivityState) {
 						m_kActivityMap[kMessage.ActivityList[i].ActivityID].OnStateChanged();
