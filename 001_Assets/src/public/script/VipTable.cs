@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace AssemblyCSharp
@@ -42,8 +43,8 @@ namespace AssemblyCSharp
                 def.Privilege.buyHp = uint.Parse(element.GetAttribute("buyHp"));
                 def.Privilege.buyITree = uint.Parse(element.GetAttribute("buyITree"));
                 def.Privilege.buyIHuaMo = uint.Parse(element.GetAttribute("buyIHuaMo"));
-                def.Privilege.dungeonExp = float.Parse(element.GetAttribute("dungeonExp"));
-                def.Privilege.discount = float.Parse(element.GetAttribute("discount"));
+                def.Privilege.dungeonExp = float.Parse(element.GetAttribute("dungeonExp"), CultureInfo.InvariantCulture);
+                def.Privilege.discount = float.Parse(element.GetAttribute("discount"), CultureInfo.InvariantCulture);
                 for (int j = 0; j < element.ChildNodes.Count; j++)
                 {
                     XmlElement giftElement = element.ChildNodes[j] as XmlElement;
