@@ -519,7 +519,7 @@ namespace AssemblyCSharp
                     {
                         EntityTemplate kEntityTemplate = kEntityTemplateTable.GetEntityTemplate(aEntityTemplateNameInTheWorld[i]);
 
-                        if (kEntityTemplate.m_sEntityType == "Monster")
+                        if (kEntityTemplate != null && kEntityTemplate.m_sEntityType == "Monster")
                         {
                             if (!m_kMonsterDataTable.ContainsKey((uint)kEntityTemplate.m_nPropertySetID))
                             {
@@ -814,7 +814,7 @@ namespace AssemblyCSharp
             UIMgr.instance.CloseUi<UISkillButton>();
             UIMgr.instance.SendMessage<UIDungeonCombat>("HiteUIofPart");
 
-            object[] source = new object[20] ;
+            object[] source = new object[Math.Max(20, 6 + kDungeonFinishMsg.itemlist.Count * 2)] ;
 
             source[0] = kDungeonFinishMsg.SourceOfDungeon;
             source[1] = kDungeonFinishMsg.DungeonEXP;
@@ -1082,6 +1082,7 @@ namespace AssemblyCSharp
                 {
                     kEntity = p_kEntityManager.GetEntity(uEntityID);
 
+                    OnAfterGenerateEntityObject(kReference);
                     return kEntity;
                 }
             }
@@ -1106,6 +1107,7 @@ namespace AssemblyCSharp
             if (kEntityTemplate == null)
             {
                 Debug.LogError(string.Format("{0}实体模板未定义", sTemplateName));
+                OnAfterGenerateEntityObject(kReference);
                 return null;
             }
 
@@ -1120,6 +1122,7 @@ namespace AssemblyCSharp
             if (kEntity == null)
             {
                 Debug.LogError(string.Format("{0}实体{1}生成异常", sEntityType, sTemplateName));
+                OnAfterGenerateEntityObject(kReference);
                 return null;
             }
 
