@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace AssemblyCSharp
@@ -27,11 +28,11 @@ namespace AssemblyCSharp
                 AIData data = new AIData();
                 if (element.HasAttribute("minAroundRange"))
                 {
-                    data.MinAroundRange = float.Parse(element.GetAttribute("minAroundRange"));
+                    data.MinAroundRange = float.Parse(element.GetAttribute("minAroundRange"), CultureInfo.InvariantCulture);
                 }
                 if (element.HasAttribute("standTime"))
                 {
-                    data.StandTime = float.Parse(element.GetAttribute("standTime"));
+                    data.StandTime = float.Parse(element.GetAttribute("standTime"), CultureInfo.InvariantCulture);
                 }
                 m_kAIDataDict[element.GetAttribute("name")] = data;
             }
