@@ -9,6 +9,7 @@ namespace AssemblyCSharp
 		}
 		public override void Begin(int nPreState)
         {
+            mMoving = false;
             AI_PROXY.ACTOR.ActionEnd += MoveEnd;
         }
         public override void Tick(float fElaps)
