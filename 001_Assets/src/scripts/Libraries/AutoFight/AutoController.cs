@@ -77,6 +77,8 @@ namespace AssemblyCSharp
             }
             //查询寻找技能
             SelectSkill();
+            if (m_skillID == 0)
+                return;
             if (AIHelp.IsNeedChase(ACTOR.p_kEntityObject.p_kPlace, TARGETMONSTER.p_kEntityObject.p_kPlace, SKILLRANGE))
             {
                 HandleAutoCommand(new AutoChaseCommand());
@@ -170,6 +172,8 @@ namespace AssemblyCSharp
 			        }
                 }
             }
+            if (list.Count == 0)
+                return;
             int index = UnityEngine.Random.Range(0, list.Count);
             m_skillID = list[index];
             SkillInfo skillInfo = Singleton<DataTableMgr>.Instance.GetDataTable<SkillInfoTable>(
