@@ -146,6 +146,7 @@ namespace AssemblyCSharp
 		{
 			m_playerData = playerData;
 			m_taskSet = new TaskSet();
+			m_completableTaskList = new List<uint>();
 		}
 
 		//关联玩家数据，并且初妈化任务数据
