@@ -314,7 +314,7 @@ namespace AssemblyCSharp
                     if (null != sTemp)
                     {
                         MathNumValueElement kMathNumValue = new MathNumValueElement();
-                        kMathNumValue.m_dValue = double.Parse(sTemp);
+                        kMathNumValue.m_dValue = double.Parse(sTemp, System.Globalization.CultureInfo.InvariantCulture);
                         kListMathElement.Add(kMathNumValue);
                         sTemp = string.Empty;
                     }
@@ -378,7 +378,7 @@ namespace AssemblyCSharp
         //将中缀队列转为后缀队列
         private bool TurnNifixToPostfix(List<MathElement> kNifixList)
         {
-            bool bResult = false;
+            bool bResult = true;
             Stack<MathElement> kStack = new Stack<MathElement>();
 
             for (int i = 0; i < kNifixList.Count; ++i)
