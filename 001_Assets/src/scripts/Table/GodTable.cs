@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 namespace AssemblyCSharp
 {
@@ -72,14 +73,14 @@ namespace AssemblyCSharp
                             godRankInfo.mRank = rank;
                             godRankInfo.mUpperSingleAttribute = Convert.ToUInt32(godNode.GetAttribute("UpperSingleAttribute"));
                             godRankInfo.mNeedAnima = Convert.ToUInt32(godNode.GetAttribute("NeedAnima"));
-                            godRankInfo.mSuccessRate = float.Parse(godNode.GetAttribute("SuccessRate"));
+                            godRankInfo.mSuccessRate = float.Parse(godNode.GetAttribute("SuccessRate"), CultureInfo.InvariantCulture);
                             godRankInfo.mFailLoseAnima = Convert.ToUInt32(godNode.GetAttribute("FailLoseAnima"));
                             godRankInfo.mBreedBasicValue = Convert.ToUInt32(godNode.GetAttribute("BreedBasicValue"));
 
                             godRankInfo.mColor = ValueParser.ConvertStringToColor(godNode.GetAttribute("Color"));
                             godRankInfo.mIsShowOut = Convert.ToBoolean(godNode.GetAttribute("IsShowOut"));
                             godRankInfo.mOutColor = ValueParser.ConvertStringToColor(godNode.GetAttribute("OutColor"));
-                            godRankInfo.mOutZoom = float.Parse(godNode.GetAttribute("OutZoom"));
+                            godRankInfo.mOutZoom = float.Parse(godNode.GetAttribute("OutZoom"), CultureInfo.InvariantCulture);
                             godRankInfo.mGodEffectPath = godNode.GetAttribute("GodEffectPath");
                             godRankInfo.mPromoteSuccessRateConsume = uint.Parse(godNode.GetAttribute("PromoteSuccessRateConsume"));
 
