@@ -380,7 +380,7 @@ namespace AssemblyCSharp
             for (int i = 0; i < count; ++i)
             {
                 uiGameObject = uiTransform.GetChild(i).gameObject;  //!< 只要使用gameObject的地方就定义一个gameObject
-                if (uiGameObject.activeInHierarchy)
+                if (uiGameObject.activeInHierarchy && null != uiGameObject.GetComponent<UILogicBase>())
                 {
                     this.HideUI<UILogicBase>(uiGameObject);
                 }
@@ -402,7 +402,7 @@ namespace AssemblyCSharp
                         break;
                     }
 
-                    if (j == exceptTypeList.Count - 1 && child.gameObject.activeInHierarchy)  //!< 若没找到则 并且节点下所有对象都没命中则调用隐藏方法
+                    if (j == exceptTypeList.Count - 1 && child.gameObject.activeInHierarchy && null != child.GetComponent<UILogicBase>())  //!< 若没找到则 并且节点下所有对象都没命中则调用隐藏方法
                     {
                         this.HideUI<UILogicBase>(child.gameObject);
                     }
@@ -922,7 +922,7 @@ namespace AssemblyCSharp
 
         public void LoadUi<T>(bool show) where T : UILogicBase
         {
-            if (m_UIPrecacheList.ContainsKey(GetUiAssetUrl<T>()))
+            if (m_UIPrecacheList.ContainsKey(GetUiAssetUrl<T>()) && null != m_UIPrecacheList[GetUiAssetUrl<T>()])
             {
                 if (m_UIOnLoadList.Contains(typeof(T).Name))
                 {
