@@ -110,7 +110,9 @@ namespace AssemblyCSharp
 						}
 						if (www.error != null) {
 							DebugConsole.LogError ("www create failed: " + www.error);
-							yield return 2;
+							www.Dispose ();
+							m_AssetBundlePool.Remove (toDownload.m_strBundleNameList [i]);
+							yield break;
 						}
 						m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_kAssetBundle = www.assetBundle;
 						m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_nBundleTime++;
@@ -128,7 +130,8 @@ namespace AssemblyCSharp
 							//如果被取消了登录则需要释放前面加载的bundle
 							if( m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_nBundleTime <= 0)
 							{
-								m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_kAssetBundle.Unload (true);
+								if (m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_kAssetBundle != null)
+									m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_kAssetBundle.Unload (true);
 								m_AssetBundlePool.Remove (toDownload.m_strBundleNameList [i]);
 							}
 							yield break;
@@ -137,9 +140,12 @@ namespace AssemblyCSharp
 					} else {
 						ResAssetBundle loadingBundle = null;
 						m_AssetBundlePool.TryGetValue (toDownload.m_strBundleNameList [i], out loadingBundle);
-						while(loadingBundle.m_kAssetBundle == null)
+						while(loadingBundle.m_kAssetBundle == null && loadingBundle.m_eLoadingState != LoadingState.LS_LOADFINISH && m_AssetBundlePool.ContainsValue (loadingBundle))
 						{
 							yield return 1;
+						}
+						if (loadingBundle.m_kAssetBundle == null || !m_AssetBundlePool.ContainsValue (loadingBundle)) {
+							yield break;
 						}
 						m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_nBundleTime++;
 					}
@@ -193,7 +199,9 @@ namespace AssemblyCSharp
 			m_ResourceInLoadingList.Remove(bundleName);
 			if (www.error != null) {
 				DebugConsole.LogError("www create failed: " + www.error);
-				yield return 2;
+				www.Dispose();
+				m_AssetBundlePool.Remove (bundleName);
+				yield break;
 			}
 
 			m_AssetBundlePool [bundleName].m_kAssetBundle = www.assetBundle;
@@ -212,7 +220,8 @@ namespace AssemblyCSharp
 				//如果被取消了登录则需要释放前面加载的bundle
 				if(m_AssetBundlePool [bundleName].m_nBundleTime <= 0)
 				{
-					m_AssetBundlePool [bundleName].m_kAssetBundle.Unload (true);
+					if (m_AssetBundlePool [bundleName].m_kAssetBundle != null)
+						m_AssetBundlePool [bundleName].m_kAssetBundle.Unload (true);
 					m_AssetBundlePool.Remove (bundleName);
 				}
 				yield break;
@@ -316,7 +325,9 @@ namespace AssemblyCSharp
 					m_ResourceInLoadingList.Remove (bundleNameList [i]);
 					if (www.error != null) {
 						DebugConsole.LogError ("www create failed: " + www.error);
-						yield return 2;
+						www.Dispose();
+						m_AssetBundlePool.Remove (bundleNameList [i]);
+						yield break;
 					}
 					m_AssetBundlePool [bundleNameList [i]].m_kAssetBundle = www.assetBundle;
 					m_AssetBundlePool [bundleNameList [i]].m_nBundleTime++;
@@ -326,12 +337,17 @@ namespace AssemblyCSharp
 						DebugConsole.Log ("assetBundle load failed : " + bundleNameList [i]);
 						yield return 3;
 					}
+					m_AssetBundlePool [bundleNameList [i]].m_eLoadingState = LoadingState.LS_LOADFINISH;
 				} else {
 					ResAssetBundle loadingBundle = null;
 					m_AssetBundlePool.TryGetValue (bundleNameList [i], out loadingBundle);
-					while(loadingBundle.m_kAssetBundle == null)
+					while(loadingBundle.m_kAssetBundle == null && loadingBundle.m_eLoadingState != LoadingState.LS_LOADFINISH && m_AssetBundlePool.ContainsValue (loadingBundle))
 					{
 						yield return 1;
+					}
+					if (loadingBundle.m_kAssetBundle == null || !m_AssetBundlePool.ContainsValue (loadingBundle)) {
+						m_ResourceInLoadingList.Remove(bundleNameList [i]);
+						yield break;
 					}
 
 					m_AssetBundlePool [bundleNameList[i]].m_nBundleTime++;
