@@ -92,6 +92,8 @@ namespace AssemblyCSharp
                 if (www.error != null)
                 {
                     Debug.LogError("资源加载失败: " + www.error);
+                    m_AssetBundlePool.Remove(bundleName);
+                    m_LoadingStateList.Remove(bundleName);
                     yield break;
                 }
 
@@ -101,6 +103,8 @@ namespace AssemblyCSharp
                 if (ass == null)
                 {
                     Debug.LogError("资源打包错误: " + bundleName);
+                    m_AssetBundlePool.Remove(bundleName);
+                    m_LoadingStateList.Remove(bundleName);
                     yield break;
                 }
 
@@ -119,8 +123,13 @@ namespace AssemblyCSharp
             }
             else
             {
-                //需要开始加载且正在加载中
-                if (m_LoadingStateList[bundleName] == LoadingState.LS_ISLOADING)
+                //需要开始加载且正在加载中，等待加载完成
+                AssetBundle pending;
+                while (m_AssetBundlePool.TryGetValue(bundleName, out pending) && pending == null)
+                {
+                    yield return null;
+                }
+                if (pending == null)
                 {
                     yield break;
                 }
@@ -171,6 +180,7 @@ namespace AssemblyCSharp
                         if (www.error != null)
                         {
                             Debug.LogError("资源加载失败: " + www.error);
+                            RemoveFromLoadingList(bundleNameList, i);
                             yield break;
                         }
                         AudioClip clip = www.GetAudioClip(false,false);
@@ -188,6 +198,7 @@ namespace AssemblyCSharp
                         if (clip == null)
                         {
                             Debug.LogError("音乐解析失败: " + bundleNameList[i]);
+                            RemoveFromLoadingList(bundleNameList, i + 1);
                             yield break;
                         }
                         if (!m_SoundClipList.ContainsKey(bundleNameList[i]))
@@ -234,9 +245,11 @@ namespace AssemblyCSharp
                             Debug.LogError(string.Format("移除资源{0}列表时异常", bundleNameList[i]));
                         }
 
-                        if (www.error != null)
+                        if (www == null || www.error != null)
                         {
-                            Debug.LogError("资源加载失败: " + www.error);
+                            Debug.LogError("资源加载失败: " + (www == null ? bundleNameList[i] : www.error));
+                            m_AssetBundlePool.Remove(bundleNameList[i]);
+                            RemoveFromLoadingList(bundleNameList, i + 1);
                             yield break;
                         }
 
@@ -246,13 +259,16 @@ namespace AssemblyCSharp
                         if (ass == null)
                         {
                             Debug.LogError("资源打包错误: " + bundleNameList[i]);
+                            m_AssetBundlePool.Remove(bundleNameList[i]);
+                            RemoveFromLoadingList(bundleNameList, i + 1);
                             yield break;
                         }
                         m_AssetBundlePool[bundleNameList[i]] = ass;
                     }
                     else
                     {
-                         while (m_AssetBundlePool[bundleNameList[i]] == null)
+                         AssetBundle pending;
+                         while (m_AssetBundlePool.TryGetValue(bundleNameList[i], out pending) && pending == null)
                          {
                              yield return 1;
                          }
@@ -359,6 +375,14 @@ namespace AssemblyCSharp
             return m_ResourceInLoadingList.Count;
         }
 
+        private void RemoveFromLoadingList(string[] bundleNameList, int start)
+        {
+            for (int j = start; j < bundleNameList.Length; j++)
+            {
+                m_ResourceInLoadingList.Remove(bundleNameList[j]);
+            }
+        }
+
         //音频资源
         public Dictionary<string, AudioClip> GetAudioClipList()
         {
@@ -412,7 +436,7 @@ namespace AssemblyCSharp
 
             if (request.isDone)
             {
-                m_BackgroundLoadAssetsPool.Add(tempstr[0], resObj);
+                m_BackgroundLoadAssetsPool[tempstr[0]] = resObj;
             }
 
             if (saveAssetBundle)
@@ -422,7 +446,7 @@ namespace AssemblyCSharp
                     m_AssetBundlePool.Add(bundleName, assetBundle);
                 }
             }
-            else
+            else if (GetBundle(bundleName) != assetBundle)
             {
                 assetBundle.Unload(false);
             }
