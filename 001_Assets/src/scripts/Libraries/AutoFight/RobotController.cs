@@ -25,6 +25,8 @@ namespace AssemblyCSharp
                 return;
             //查询寻找技能
             SelectSkill();
+            if (m_skillID == 0)
+                return;
             if (AIHelp.IsNeedChase(ACTOR.p_kEntityObject.p_kPlace, TARGETMONSTER.p_kEntityObject.p_kPlace, SKILLRANGE))
             {
                 HandleAutoCommand(new AutoChaseCommand());
