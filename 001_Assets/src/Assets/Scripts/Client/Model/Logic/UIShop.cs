@@ -346,7 +346,10 @@ namespace AssemblyCSharp
                 }
             }
 			// 重置panel的子物体的父物体
-			ResertSetPanelParent();
+			if (yeqiannum != m_NowTopToggleNum)
+			{
+				ResertSetPanelParent();
+			}
 
 			GotoYeQianFirst();
 
