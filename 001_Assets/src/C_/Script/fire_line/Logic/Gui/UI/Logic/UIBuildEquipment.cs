@@ -287,7 +287,7 @@ namespace AssemblyCSharp
                     }
                     else
                     {
-                        PlayerType type = (PlayerType)GameClient.Instance.SelfPlayer.Data.GetAttribute("schooltype").AttributeValue.AsInt();
+                        PlayerType type = (PlayerType)mBuildEquip.GetAttribute("itemprf").AttributeValue.AsInt();
                         if (type == PlayerType.FENCER)
                         {
                             AttrInfo1 = StringTable.instance.GetString("phyatk");
