@@ -17,6 +17,26 @@ public class ConsoleTests
     }
 
     [Fact]
+    public void On_a_machine_whose_locale_writes_a_decimal_comma_the_tables_decimals_stay_as_written()
+    {
+        System.Globalization.CultureInfo kCulture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            using (GameRun kRun = new GameRun())
+            {
+                string s = kRun.Play(GameRun.TOWN + "attach EffectSettingConsole\nwait 1\nshow\nquit").Replace("\r", "");
+                Assert.Contains("GUI Label: WaveAmplitude:\nGUI TextField: 0.1", s);
+                Assert.Contains("GUI Label: AlterOverlapTime:\nGUI TextField: 0.5", s);
+            }
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = kCulture;
+        }
+    }
+
+    [Fact]
     public void The_voice_console_records_the_school_voice_into_its_file()
     {
         using (GameRun kRun = new GameRun())

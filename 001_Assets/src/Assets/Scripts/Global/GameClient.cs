@@ -75,6 +75,7 @@ public class GameClient : MonoBehaviour
     private void Awake()
     {
         _instance = this;
+        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;  //表格中的小数一律以"."解析，不随设备的区域设置
         SetupQuality();
     }
 
