@@ -43,6 +43,8 @@ namespace AssemblyCSharp
                     for (int k = 0; k < kEnemyNodeSet.ChildNodes.Count; ++k)
                     {
                         XmlElement kEnemyNodeChileEle = kEnemyNodeSet.ChildNodes[k] as XmlElement;
+                        if (null == kEnemyNodeChileEle)
+                            continue;
                         string time = kEnemyNodeChileEle.GetAttribute("Time");
                         float fTime = float.Parse(time, System.Globalization.CultureInfo.InvariantCulture);
 
@@ -54,6 +56,8 @@ namespace AssemblyCSharp
                         for (int j = 0; j < kEnemyNodeChileEle.ChildNodes.Count; ++j)
                         {
                             XmlElement kEnemyNode = kEnemyNodeChileEle.ChildNodes[j] as XmlElement;
+                            if (null == kEnemyNode)
+                                continue;
                             string enemy = kEnemyNode.GetAttribute("EntityTemplate");
                             kEscortGroup.m_aEntityTemplate.Add(enemy);
                         }
@@ -78,9 +82,13 @@ namespace AssemblyCSharp
                     for (int rewardlist = 0; rewardlist < kXmlChileElement.ChildNodes.Count; ++rewardlist)
                     {
                         XmlElement kXmlList= kXmlChileElement.ChildNodes[rewardlist] as XmlElement;
+                        if (null == kXmlList)
+                            continue;
                         for (int reward = 0; reward < kXmlList.ChildNodes.Count; ++reward)
                         {
                             XmlElement kXmlReward = kXmlList.ChildNodes[reward] as XmlElement;
+                            if (null == kXmlReward)
+                                continue;
                             string rewardID = kXmlReward.GetAttribute("Itemid");
                             uint rewardIDvalue = uint.Parse(rewardID);
                             if (!_list.Contains(rewardIDvalue))
