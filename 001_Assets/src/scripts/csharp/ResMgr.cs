@@ -144,7 +144,7 @@ namespace AssemblyCSharp
 						{
 							yield return 1;
 						}
-						if (loadingBundle.m_kAssetBundle == null || !m_AssetBundlePool.ContainsValue (loadingBundle)) {
+						if (loadingBundle.m_kAssetBundle == null) {
 							yield break;
 						}
 						m_AssetBundlePool [toDownload.m_strBundleNameList [i]].m_nBundleTime++;
@@ -345,7 +345,7 @@ namespace AssemblyCSharp
 					{
 						yield return 1;
 					}
-					if (loadingBundle.m_kAssetBundle == null || !m_AssetBundlePool.ContainsValue (loadingBundle)) {
+					if (loadingBundle.m_kAssetBundle == null) {
 						m_ResourceInLoadingList.Remove(bundleNameList [i]);
 						yield break;
 					}
