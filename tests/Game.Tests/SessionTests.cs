@@ -14,6 +14,8 @@ public class SessionTests
             string s = kRun.Play(GameRun.TOWN + "show\nquit");
             Assert.Matches("UIHeadBoard/Player/Name label=\"Lv.1  \\w+\"", s);
             Assert.Contains("UICity/Camera/Anchor_Renwutouxiang/Panel/Image Button_Touxiang/Background/Sprite_Di/Label label=\"1\"", s);
+            // the password is kept on the device only when the login screen's save-password toggle asks for it
+            Assert.DoesNotContain("secret", System.IO.File.ReadAllText(System.IO.Path.Combine(kRun.PersistentData, "PlayerPrefs.txt")));
         }
     }
 

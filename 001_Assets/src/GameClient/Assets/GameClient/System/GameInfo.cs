@@ -62,15 +62,16 @@ namespace AssemblyCSharp
             }
         }
 
+        private string m_Password;
         public string Password
         {
             set
             {
-                PlayerPrefs.SetString("password", value);
+                m_Password = value;
             }
             get
             {
-                return PlayerPrefs.GetString("password");
+                return m_Password;
             }
         }
         private string m_UserID;
