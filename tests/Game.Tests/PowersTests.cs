@@ -21,6 +21,43 @@ public class PowersTests
     }
 
     [Fact]
+    public void A_connection_lost_with_the_skill_window_open_goes_back_to_the_login_screen_without_an_error()
+    {
+        using (GameRun kRun = new GameRun())
+        {
+            kRun.Server.p_uNewRoleLevel = 5;
+            // the server goes down a few seconds after the town's announcement setting is written, the skill window then open
+            string sPrefs = System.IO.Path.Combine(kRun.PersistentData, "PlayerPrefs.txt");
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                while (!System.IO.File.Exists(sPrefs) || !System.IO.File.ReadAllText(sPrefs).Contains("IgnoreAnnouncement"))
+                {
+                    System.Threading.Thread.Sleep(200);
+                }
+                System.Threading.Thread.Sleep(5000);
+                kRun.Server.Stop();
+            });
+            System.IO.TextWriter kError = System.Console.Error;
+            System.IO.StringWriter kLog = new System.IO.StringWriter();
+            System.Console.SetError(kLog);
+            string s;
+            try
+            {
+                s = kRun.Play(TOWN + "click Panel_Bottom/Panel_Bottom/Image Button_Zuo2\nwait 1\nshow\nwait 60\nclick Button_QueDingCenter\nwait 5\nshow\nquit");
+            }
+            finally
+            {
+                System.Console.SetError(kError);
+            }
+            // the lost connection's alert, confirmed, leads to the login screen
+            int nSkill = s.IndexOf("UISkill/Camera/Anchor/Panel_Zhudongjineng/GameObject_1/11001 toggle=");
+            Assert.True(nSkill >= 0, s);
+            Assert.Contains("UILogin/Camera/Anchor/Panel_DengLu/Object_3/Button_DengLu button", s.Substring(nSkill));
+            Assert.DoesNotContain("UISkill.OnDestroy", kLog.ToString());
+        }
+    }
+
+    [Fact]
     public void Below_the_skill_open_level_the_town_shows_no_skill_button()
     {
         using (GameRun kRun = new GameRun())

@@ -272,11 +272,11 @@ public class UISkill : UILogicBase
 
     void OnDestroy()
     {
-        // 更新技能显示（此处为更新数据）
-        UpdateSkillInfo();
-        // 移除监听
         if (GameClient.Instance.SelfPlayer != null)
         {
+            // 更新技能显示（此处为更新数据）
+            UpdateSkillInfo();
+            // 移除监听
             GameClient.Instance.SelfPlayer.Data.OnAttributeChanged -= OnPlayerChanged;
             GameClient.Instance.SelfPlayer.Data.SkillSys.OnSkillChanged -= OnSkillStateChanged;
             //隐藏红点
