@@ -86,9 +86,8 @@ namespace AssemblyCSharp
                             }
                             data.SkillSet.AddSkill(uint.Parse(id.Value));
                         }
-
-                        Singleton<MonsterDataFactory>.Instance.AddMonster(data);
                     }
+                    Singleton<MonsterDataFactory>.Instance.AddMonster(data);
                 }
             }
         }

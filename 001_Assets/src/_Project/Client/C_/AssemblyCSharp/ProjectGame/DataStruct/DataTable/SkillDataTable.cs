@@ -109,8 +109,8 @@ namespace AssemblyCSharp
                             string level2 = xmlSkillNode.Attributes[SkillDataTableDefine.LEVEL].Value;
                             skill.AddBuff(uint.Parse(id2), uint.Parse(level2));
                         }
-                        Singleton<SkillFactory>.Instance.AddTemplet(skill);
                     }
+                    Singleton<SkillFactory>.Instance.AddTemplet(skill);
                 }
             }
         }
