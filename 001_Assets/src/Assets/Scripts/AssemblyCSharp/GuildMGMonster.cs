@@ -2,8 +2,6 @@ namespace AssemblyCSharp
 {
 	public class GuildMGMonster : MGMonster
 	{
-		private uint m_uMGFlagEffectID;
-
 		public GuildMGMonster(string sTemplate)
 			: base(sTemplate)
 		{
@@ -82,6 +80,7 @@ namespace AssemblyCSharp
 		{
 			base.OnEnterScene();
 			ShowHeadBoard(true);
+			ReleaseMGEffect();
 			m_uMGFlagEffectID = EffectManager.instance.PlayEffect(p_uID, GameConfig.EFFECT_HUAMO, true, -1f, false, p_kEntityTemplate.m_fShadowScale, UnityEngine.Vector3.zero, EffectManager.EffectMode.EM_NODE, p_kEntityObject.gameObject().name, new UnityEngine.Vector3(0f, 0f, 0f), false, EffectManager.EffectType.ET_DEFAULT, 1f);
 			GameClient.Instance.StartCoroutine(OnEnterSceneAfter());
 		}

@@ -4,7 +4,7 @@ namespace AssemblyCSharp
 {
 	public class MGMonster : Monster
 	{
-		private uint m_uMGFlagEffectID;
+		protected uint m_uMGFlagEffectID;
 
 		public MGMonster(string sTemplate)
 			: base(sTemplate)
