@@ -60,17 +60,18 @@ namespace AssemblyCSharp
 
         public void SendDungeonRecordMsg()
         {
-            if (GetDungeonRecordObject().BehaviourRecordList.Count <= 0)
+            int nCount = GetDungeonRecordObject().BehaviourRecordList.Count - (GetDungeonRecordObject().IsRun ? 1 : 0);
+            if (nCount <= 0)
             {
                 return;
             }
 
             //发送副本行为记录
             vallerel.C2S_DungeonRecordList dRecordList = new vallerel.C2S_DungeonRecordList();
-            dRecordList.DungeonRecordList.AddRange(GetDungeonRecordObject().BehaviourRecordList);
+            dRecordList.DungeonRecordList.AddRange(GetDungeonRecordObject().BehaviourRecordList.GetRange(0, nCount));
             NetWorkMgr.NetWork.SendNetMessage<vallerel.C2S_DungeonRecordList>(dRecordList);
 
-            GetDungeonRecordObject().BehaviourRecordList.Clear();
+            GetDungeonRecordObject().BehaviourRecordList.RemoveRange(0, nCount);
         }
 
         //发送行为记录器消息计时器
