@@ -318,14 +318,14 @@ namespace AssemblyCSharp
 					{
 						www = new WWW (GameConfig.ASSET_PATH + bundleNameList[i]);
 					}
-					while (!www.isDone) {
+					while (www != null && !www.isDone) {
 						//如果不等待会冻结游戏
 						yield return 1;
 					}
 					m_ResourceInLoadingList.Remove (bundleNameList [i]);
-					if (www.error != null) {
-						DebugConsole.LogError ("www create failed: " + www.error);
-						www.Dispose();
+					if (www == null || www.error != null) {
+						DebugConsole.LogError ("www create failed: " + (www == null ? bundleNameList [i] : www.error));
+						if (www != null) www.Dispose();
 						m_AssetBundlePool.Remove (bundleNameList [i]);
 						yield break;
 					}
