@@ -57,8 +57,9 @@ public class DungeonTests
     {
         using (GameRun kRun = new GameRun())
         {
-            // the next button turns to the cards; the free row's second card, then the paid row's third (20 gold), then back to town
-            string sScreen = kRun.Play(GameRun.TOWN + QUESTS + WON + "click Button_Fanhui\nwait 2\nclick GameObject_MianFeiPai/Object_Pai2\nwait 1\nshow\n"
+            // the next button turns to the cards, dealt once the server's rewards are in; the free row's second card, then the paid
+            // row's third (20 gold), then back to town
+            string sScreen = kRun.Play(GameRun.TOWN + QUESTS + WON + "click Button_Fanhui\nwait 4\nclick GameObject_MianFeiPai/Object_Pai2\nwait 1\nshow\n"
                 + "click GameObject_JinBinPai/Object_Pai3\nwait 1\nshow\nclick Button_Huicheng\nwait 8\nshow\nclick Image Button_Zuo1\nwait 1\nshow\nquit");
             string[] aScreens = sScreen.Split("GameClient/UI/UIHeadBoardRoot/UIHeadBoard/Player/Name");
             Assert.Contains(CARDS + "GameObject_JinBinPai/Sprite1/Label label=\"20\"", aScreens[1]);
